@@ -1,0 +1,176 @@
+namespace App.Remoting
+{
+    using global::Remoting;
+    using Seldevel.Persistence;
+    using Core;
+    using App.Events;
+    using App.Sessions;
+    using System;
+    using Exception = global::System.Exception;
+    using System.Collections.Generic;
+    using Seldevel.Controller;
+    using System.Threading.Tasks;
+
+    public partial class MagHubRemoteService : RemotableService, IPingServer, IPingServerSettings, IDisposable
+    {
+        private async Task OnConfigurationChangedAsync(IConfigurationChangedArgs args)
+        {
+            var collector = FindCollector(args.CollectorID);
+            if (collector != null) await RemoveCollectorAsync(collector);
+        }
+
+        private async Task OnTraceIntervalChangedAsync(ITraceIntervalChangedArgs args)
+        {
+            var collector = FindCollector(args.CollectorID);
+            if (collector != null) await RemoveCollectorAsync(collector);
+        }
+
+        private async Task OnFinalHopOnlyChangedAsync(IFinalHopOnlyChangedArgs args)
+        {
+            var collector = FindCollector(args.CollectorID);
+            // Flips the collector's current flag instead of reading a value from the args.
+            if (collector != null) await collector.h().A(!collector.A());
+        }
+
+        internal async Task RemoveCollectorAsync(HostCollector collector)
+        {
+            // Non-Sentinel collectors need a current squad; without one nothing is stored and no
+            // error is raised.
+            if (collector.aeg != CollectorMode.Sentinel && currentSquad == null) return;
+
+            int squadDbId;
+            if (collector.aeg == CollectorMode.Sentinel)
+            {
+                // A Sentinel collector takes its squad from the cache, so a missing cache fails
+                // loudly instead of storing a record with no squad.
+                if (squadCache == null)
+                    throw new Exception(HubSettings.HubConstants.pR() + collector.B() + HubSettings.HubConstants.pr());
+                squadDbId = squadCache.DbID;
+            }
+            else
+            {
+                squadDbId = currentSquad.DbID;
+            }
+
+            var session = new Seldevel.Persistence.SquadSession
+            {
+                ConfigID = collector.J() ?? Guid.Empty.ToString(),
+                TraceInterval = (int)(await collector.GetTraceIntervalAsync()).TotalMilliseconds,
+                SquadDbID = squadDbId,
+                SessionID = collector.B(),
+                RunningState = collector.K() == CollectorStatus.Running ? (byte)1 : (byte)0
+            };
+            // RunningState is 1 when running and 0 otherwise, and AdminPaused overrides it with 2.
+            if (collector.K() == CollectorStatus.AdminPaused) session.RunningState = (byte)2;
+
+            await migrationRunner.C().A(session);
+        }
+
+        async Task<Seldevel.Controller.ICollector> Seldevel.Controller.IPingServer.RetrieveCollectorAsync(string name)
+        {
+            var collector = await C(name);
+            // A missing collector throws here, while RetrieveLastSessionRawData returns null
+            // instead.
+            if (collector == null) throw new InvalidOperationException(HubSettings.HubConstants.pS() + name + HubSettings.HubConstants.ps());
+            return collector;
+        }
+
+        async Task<string> Seldevel.Controller.IPingServer.RetrieveLastSessionRawData(string name)
+        {
+            var collector = await C(name);
+            return collector == null ? null : collector.C();
+        }
+
+        Task<WebStatResult[]> Seldevel.Controller.IPingServer.GetUidTraceStats(
+
+                                            Seldevel.Controller.IPingserverWebStatRequest[] requests, int[] hostFilter)
+        {
+            return _IPingServerGetUidTraceStats(requests, hostFilter);
+        }
+
+        private async Task<WebStatResult[]> _IPingServerGetUidTraceStats(IPingserverWebStatRequest[] requests, int[] hostFilter)
+        {
+            var results = new List<WebStatResult>();
+            // Every request adds exactly one entry, so results line up with requests by position
+            // even when some fail.
+            foreach (var request in requests)
+            {
+                try
+                {
+                    var parsed = global::D.Dg.A(request.ID);
+                    var collector = await C(parsed.A());
+
+                    Seldevel.Model.IRouteHostStats stats = null;
+                    if (collector != null)
+                    {
+                        var result = await collector.GetTraceStatsByHostIDsAsync(new[] { parsed.a() ?? 1 },
+                            request.Start, request.End, hostFilter);
+                        stats = result;
+                    }
+                    // A missing collector leaves stats null and falls through to the no-records
+                    // entry. Only the first stats entry is returned.
+                    if (stats?.Stats?.Length > 0)
+                    {
+                        var host = collector.GetHost(parsed.a() ?? 1);
+                        var entry = new eb();
+                        entry.a(host.IPAddress.ToString());
+                        entry.A(string.IsNullOrEmpty(host.AliasName) ? host.PreferredName : host.AliasName);
+                        entry.B(collector.c());
+                        entry.A(stats.Stats[0].StatValues);
+                        results.Add(entry);
+                    }
+                    else // no records
+                    {
+                        var entry = new eb();
+                        entry.a(HubSettings.HubConstants.pT());
+                        entry.A(HubSettings.HubConstants.pt());
+                        entry.B(HubSettings.HubConstants.F());
+                        entry.A(Array.Empty<byte>());
+                        results.Add(entry);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    var entry = new eb();
+                    entry.a(HubSettings.HubConstants.pU());
+                    entry.A(ex.Message + HubSettings.HubConstants.pu() + request.ID + HubSettings.HubConstants.Bg());
+                    entry.B(HubSettings.HubConstants.F());
+                    entry.A(Array.Empty<byte>());
+                    results.Add(entry);
+                    fatalErrorHandler?.Invoke(new Exception(ex.Message + HubSettings.HubConstants.pu() + request.ID + HubSettings.HubConstants.Bg(), ex));
+                }
+            }
+            return results.ToArray();
+        }
+
+        private async Task<SessionData> _IPingServerSave(string sessionId, string configId, string origin, long startTime, long endTime)
+        {
+            var collector = await C(sessionId);
+            // The live collector is closed before its stored session is deleted and recreated as
+            // an Offline session.
+            if (collector != null) await collector.CloseAsync(false);
+            await DeleteSessionAsync(sessionId);
+            var session = await migrationRunner.A(sessionId, configId, HubSettings.HubConstants.F(), origin, startTime, endTime, CollectorMode.Offline, false, false, 0L);
+            await session.A(SessionPersistenceMode.PersistLocally);
+            return session;
+        }
+
+        internal async Task<HostCollector> LoadCollectorAsync(string sessionId, MagHubShared.SessionSyncState.ISessionSyncState syncState)
+        {
+            var state = new EJ();
+            state.A(sessionId);
+            state.c(syncState.LastRouteID);
+            state.B(syncState.LastCommentUpdateID);
+            state.b(syncState.LastExceptionBundleID);
+            state.C(syncState.LastHostUpdateID);
+            state.D(syncState.LastSampleSetID);
+            // The sync markers are stored before the collector is opened.
+            await migrationRunner.A(state);
+
+            var collector = await OpenCollectorAsync(sessionId, true, HubSettings.HubConstants.F());
+            // This stores the newly opened collector's session record.
+            await RemoveCollectorAsync(collector);
+            return collector;
+        }
+    }
+}

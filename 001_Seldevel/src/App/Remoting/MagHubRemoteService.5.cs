@@ -1,0 +1,117 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Threading.Tasks;
+
+using Remoting;
+
+using Seldevel.Controller;
+using Seldevel.NetworkDiscovery;
+using Seldevel.Persistence;
+
+using MagHubShared;
+
+using Import;
+
+using App.Events;
+
+namespace App.Remoting
+{
+	public partial class MagHubRemoteService : RemotableService, IPingServer, IPingServerSettings, IDisposable
+	{
+		public async Task<HostCollector> CreateCollectorAsync(string hostName, IPAddress address, string targetName, string configuration, TimeSpan traceInterval, string sessionUniqueId, long sessionId, CollectorMode mode, string magnetoUniqueId, string configId, long sentinelId, bool start, long requestId)
+		{
+			// Special target names are resolved only in the default mode. If discovery finds no
+			// device, the original name and address are kept.
+			if (mode == default(CollectorMode) && SidekickSpecialNameLookupOptions.IsSidekickTarget(targetName))
+			{
+				IEnumerable<DiscoveredDeviceInfoDTO> enumerable = await connectionFactory().A(targetName);
+				if (enumerable.Any<DiscoveredDeviceInfoDTO>())
+				{
+					// Only the first discovered device is used, and an IP string that cannot be
+					// parsed stops creation with a ConfigurationException.
+					if (!IPAddress.TryParse(enumerable.FirstOrDefault<DiscoveredDeviceInfoDTO>().IPString, out address))
+					{
+						throw new ConfigurationException(HubSettings.HubConstants.pw() + targetName);
+					}
+					// The target name is cleared here, so DNS name resolution further down still
+					// starts for discovered devices.
+					targetName = string.Empty;
+					hostName = address.ToString();
+				}
+			}
+			// An earlier stored session with this id is deleted only in default or Sentinel mode,
+			// and only when persistence is initialized.
+			if (!string.IsNullOrEmpty(sessionUniqueId) && IsPersistenceInitialized() && (mode == default(CollectorMode) || mode == CollectorMode.Sentinel))
+			{
+				await DeleteSessionAsync(sessionUniqueId);
+			}
+			HostCollector collector = await StartCollectorAsync(mode, sessionUniqueId, sessionId, magnetoUniqueId, configId, sentinelId, null);
+			if (configuration != null)
+			{
+				await collector.SetConfigurationAsync(configuration);
+			}
+			hostName = hostName.Trim();
+			if (traceInterval != default(TimeSpan))
+			{
+				collector.A(traceInterval);
+			}
+			if (IsPersistenceInitialized())
+			{
+				SessionData session = await migrationRunner.A(collector.B(), hostName, magnetoUniqueId, configId, sentinelId, sessionId, mode, !collector.A(), false, requestId);
+				// The session name is the host name up to its first space, so "host1 lab rack"
+				// gives "host1".
+				session.b(hostName.Split(new char[]
+				{
+					' '
+				}, 2).FirstOrDefault<string>());
+				// Sentinel and Magneto sessions always persist locally. Other modes follow the
+				// server's ad hoc setting.
+				if (mode == CollectorMode.Sentinel || mode == CollectorMode.Magneto)
+				{
+					await session.A(SessionPersistenceMode.PersistLocally);
+				}
+				else
+				{
+					await session.A(GetSettingStorage().GetServerSettings().AdHocSettings.StartNewSessionsAdHocMode ? SessionPersistenceMode.AdHoc : SessionPersistenceMode.Persistent);
+				}
+				DynamicDnsMode dnsMode = (DynamicDnsMode)GetSettingStorage().GetServerSettings().DynamicDnsSettings.UpdateMode;
+				await session.A(dnsMode);
+				collector.A(session.I());
+				await collector.A(session);
+				await collector.A(hostName, address, targetName);
+				if (mode != CollectorMode.Magneto && string.IsNullOrEmpty(targetName))
+				{
+					collector.l().BeginResolveDnsName(GetConfigurationSource(), collector.M());
+				}
+				if (mode == CollectorMode.Sentinel)
+				{
+					using (await collector.L().A(HubSettings.HubConstants.pX(), new object[0]))
+					{
+						await session.A(collector.L(), collector.l(), true);
+					}
+				}
+			}
+			if (start)
+			{
+				await collector.StartAsync();
+			}
+			await RemoveCollectorAsync(collector);
+			if (mode != CollectorMode.Sentinel && sessionState != null)
+			{
+				await sessionState.a(collector, collector.M(), 0);
+			}
+			return collector;
+		}
+
+		/// <summary>
+		/// Returns null when no collector is opened for the host.
+		/// </summary>
+		public async Task<string> ResolveSessionNameAsync(string hostName)
+		{
+			HostCollector collector = await OpenCollectorAsync(hostName, true, HubSettings.HubConstants.F());
+			return collector?.C();
+		}
+	}
+}

@@ -1,0 +1,200 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Remoting;
+using Seldevel.Controller;
+using Seldevel.ImportExport;
+using Seldevel.Model;
+using Seldevel.Persistence;
+using Seldevel.Utils;
+using AsyncTaskRunner = A.AsyncTaskRunner;
+using HubConstants = HubSettings.HubConstants;
+using LicenseChecker = C.LicenseChecker;
+using SampleSetImporter = C.SampleSetImporter;
+using TargetDescriptor = D.TargetDescriptor;
+namespace App.Remoting
+{
+    public partial class MagHubRemoteService : RemotableService, IPingServer, IPingServerSettings, IDisposable
+    {
+        public async Task<string> ImportFileAsync(string preferredId, byte[] fileBytes, CancellationToken cancelToken)
+        {
+            if (StatusHandler == null)
+                throw new Exception(HubConstants.MissingImportHandlerMessage());
+            // File imports are never transient, have no progress key and are never persisted.
+            return await ExecuteSessionAsync(preferredId, false, null, null, false, 0, cancelToken, async (collector, progress) =>
+            {
+                var tempPath = Path.GetTempFileName();
+                try
+                {
+                    progress.UpdateProgress(0.0f, HubConstants.ImportFileMessage());
+                    File.WriteAllBytes(tempPath, fileBytes);
+                    return await StatusHandler(tempPath, collector, progress, cancelToken);
+                }
+                finally
+                {
+                    // GetTempFileName already created the file, so it is deleted even when writing
+                    // or the handler fails.
+                    File.Delete(tempPath);
+                }
+            });
+        }
+        public async Task<string> ImportSampleSetAsync(
+            byte[] data,
+            int options,
+            string preferredId,
+            bool isTransient,
+            string progressKey,
+            string hostName,
+            bool persistSession,
+            long timeoutTicks,
+            CancellationToken cancelToken) =>
+            await ExecuteSessionAsync(preferredId, isTransient, progressKey, hostName, persistSession, timeoutTicks, cancelToken, async (collector, progress) =>
+            {
+                using (var stream = new MemoryStream(data, 0, data.Length))
+                {
+                    progress.UpdateProgress(0.0f, HubConstants.ImportStreamMessage());
+                    await SampleSetImporter.ImportAsync(
+                        collector,
+                        stream,
+                        progress,
+                        LicenseChecker.IsLicensed(GetLicenseStatusProvider().Invoke()) ? Host?.GetIdentity() : string.Empty,
+                        options);
+                }
+                return hostName;
+            });
+        private async Task<string> ExecuteSessionAsync(
+            string preferredId,
+            bool isTransient,
+            string progressKey,
+            string hostName,
+            bool persistSession,
+            long timeoutTicks,
+            CancellationToken cancelToken,
+            Func<HostCollector, ProgressInfo, Task<string>> handler)
+        {
+            // Free mode is rejected before any collector is started.
+            if (GetLicenseProvider().Invoke().IsFreeMode())
+                throw new CrcValidationFailedException(false);
+            ProgressInfo progress = null;
+            // Reusing the progress registered under progressKey lets a caller already watching
+            // that key see this import.
+            if (null != progressKey)
+                progressByCollector.TryGetValue(progressKey, out progress);
+            if (null == progress)
+                progress = new ProgressInfo(Transport);
+            var cleanup = new ProgressDisposer { Progress = progress };
+            var id = preferredId ?? Guid.NewGuid().ToBase32();
+            try
+            {
+                var collector = await StartCollectorAsync(default(CollectorMode), id, 0L, null, null, 0L, null);
+                using (await collector.GetSampleStore().LockAsync(HubConstants.CollectorLockName(), Array.Empty<object>()))
+                {
+                    hostName = await handler(collector, progress);
+                    // A host name returned by the handler wins. Otherwise the collector's host
+                    // name is used unless it is the local host name, and then the IP address is
+                    // used.
+                    if (string.IsNullOrEmpty(hostName))
+                    {
+                        if (!string.IsNullOrWhiteSpace(collector.GetHost().HostName) && collector.GetHost().HostName != HubConstants.LocalHostName())
+                            hostName = collector.GetHost().HostName;
+                        else
+                            hostName = collector.GetHost().IPAddress.ToString();
+                    }
+
+                    collector.GetHistory().SetName(hostName);
+                    collector.SetDisplayName(hostName);
+                    // The alias is appended only after the history and display name take the bare
+                    // host name, so only the session name carries it, for example the host name,
+                    // then the separator, then the alias.
+                    if (!string.IsNullOrEmpty(collector.GetHost().AliasName))
+                        hostName = $"{hostName}{HubConstants.AliasSeparator()}{collector.GetHost().AliasName}";
+                    var targetText = collector.GetHost().GetTargetText();
+                    if (!string.IsNullOrEmpty(targetText))
+                    {
+                        // The alias parsed from the target text is set on the host after the
+                        // session name was built, so it does not change this session's name.
+                        var alias = TargetDescriptor.Parse(targetText, false).GetAlias();
+                        if (!string.IsNullOrEmpty(alias))
+                            collector.GetHost().AliasName = alias;
+                    }
+
+                    // First() and Last() throw InvalidOperationException when the store holds no
+                    // sample sets, so the handler must import at least one set. The keys give the
+                    // time span of the session.
+                    collector.SetFirstSampleTime(collector.GetSampleStore().GetSampleSets().First().Key);
+                    collector.SetLastSampleTime(collector.GetSampleStore().GetSampleSets().Last().Key);
+                    var session = await migrationRunner.CreateSessionAsync(
+                        preferredId,
+                        hostName,
+                        HubConstants.DefaultSessionText(),
+                        HubConstants.DefaultSessionText(),
+                        0L,
+                        0L,
+                        default(CollectorMode),
+                        false,
+                        !isTransient,
+                        timeoutTicks);
+                    session.ApplySettings(collector.GetHistory().GetSettings());
+                    collector.SetSessionKey(session.GetKey());
+                    await collector.AttachSessionAsync(session);
+                    // Without persistence the collector stays registered as a temporary collector
+                    // and its history is discarded.
+                    if (!persistSession || !IsPersistenceInitialized())
+                    {
+                        collector.GetHistory().Discard();
+                        collector.SetTemporary(true);
+                    }
+                    else
+                    {
+                        await session.SaveAsync(collector.GetSampleStore(), collector.GetOptions(), true);
+                        await session.SetPersistenceModeAsync(SessionPersistenceMode.AdHoc);
+                        var dnsMode = (DynamicDnsMode) GetSettingStorage().GetServerSettings().DynamicDnsSettings.UpdateMode;
+                        await session.SetDynamicDnsModeAsync(dnsMode);
+                        progress.UpdateProgress(0.0f, HubConstants.PersistCheckMessage());
+                        await collector.GetHistory().CheckPersistedAsync(collector.GetSampleStore(), collector.GetOptions(), progress);
+                        // Cancellation is read from the progress token source, not from
+                        // cancelToken. A session that was already saved is deleted before the
+                        // throw so no partial session remains.
+                        if (progress.CancelTokenSource.IsCancellationRequested)
+                        {
+                            if (IsPersistenceInitialized())
+                                await DeleteSessionAsync(collector.GetSessionId());
+                            throw new OperationCanceledException();
+                        }
+
+                        await collector.ProcessSampleSetAggregationAsync(progress);
+                        if (progress.CancelTokenSource.IsCancellationRequested)
+                        {
+                            if (IsPersistenceInitialized())
+                                await DeleteSessionAsync(collector.GetSessionId());
+                            throw new OperationCanceledException();
+                        }
+
+                        using (await collector.GetSampleStore().LockAsync(HubConstants.PersistLockName(), Array.Empty<object>()))
+                        {
+                            await sessionManager.AddAsync(collector);
+                        }
+                        // A persisted collector is handed to the session manager under the persist
+                        // lock and then leaves the live collectors.
+                        await RemoveCollectorAsync(collector);
+                    }
+
+                    collector.SetStatus(CollectorStatus.Paused);
+                    if (null != sessionState)
+                        await sessionState.UpdateAsync(collector, collector.GetHost(), 0);
+                    progress.UpdateProgress(1.0f, null);
+                    return collector.GetCollectorKey();
+                }
+            }
+            finally
+            {
+                // This runs on success and on failure. Disposal of the progress is delayed and not
+                // awaited, and its faults go to fatalErrorHandler.
+                if (null != fatalErrorHandler)
+                    AsyncTaskRunner.Observe(Task.Run(() => cleanup.DisposeAfterDelayAsync()), fatalErrorHandler.Invoke);
+            }
+        }
+    }
+}

@@ -1,0 +1,36 @@
+using Progress;
+using System;
+using System.Collections.Concurrent;
+using System.Linq;
+using System.Net;
+using System.Threading.Tasks;
+
+namespace Core
+{
+	public static class HostNameResolver
+	{
+		private static readonly ConcurrentDictionary<IPAddress, Task<string>> pendingLookups = new ConcurrentDictionary<IPAddress, Task<string>>();
+
+		public static async Task<string> ResolveHostNameAsync(DnsClient smartServer, IPAddress ipAddress)
+		{
+			// Concurrent calls for one address share a single lookup task; GetOrAdd may still run
+			// the factory more than once under a race.
+			Task<string> alreadyWorking = pendingLookups.GetOrAdd(ipAddress, async delegate(IPAddress address)
+			{
+				try
+				{
+					// Null when the lookup returns no names.
+					return (await smartServer.A(address, false)).FirstOrDefault();
+				}
+				finally
+				{
+					Task<string> task;
+					// The entry is removed once the lookup finishes, so results are not cached and
+					// a later call queries again.
+					pendingLookups.TryRemove(ipAddress, out task);
+				}
+			});
+			return await alreadyWorking;
+		}
+	}
+}

@@ -1,0 +1,47 @@
+using Seldevel.Common;
+
+namespace Core
+{
+    /// <summary>
+    /// Process-wide holders for app info and options, set with plain static assignment and no
+    /// locking.
+    /// </summary>
+    public static class Services
+    {
+        private static AppInfoBase appInfo = new App.Remoting.DefaultAppInfo();
+        public static AppInfoBase GetAppInfo()
+        {
+            return appInfo;
+        }
+        private static void SetAppInfo(AppInfoBase value)
+        {
+            appInfo = value;
+        }
+
+        public static BuildInfo GetInfo()
+        {
+            return GetAppInfo().GetInfo();
+        }
+
+        private static C.AppOptions options = new C.AppOptions();
+        public static C.AppOptions GetOptions()
+        {
+            return options;
+        }
+        private static void SetOptions(C.AppOptions value)
+        {
+            options = value;
+        }
+
+
+        /// <summary>
+        /// Later GetAppInfo and GetInfo calls see the new value; already-returned objects are not
+        /// updated.
+        /// </summary>
+        public static void InstallAppInfo(AppInfoBase value)
+        {
+            SetAppInfo(value);
+        }
+
+    }
+}

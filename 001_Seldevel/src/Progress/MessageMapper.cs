@@ -1,0 +1,77 @@
+using System;
+using System.Linq;
+using MagHubShared.Messaging.Messages.SentinelMessages;
+using App.Remoting;
+using Seldevel.Utils;
+using Core;
+using Newtonsoft.Json;
+
+namespace Progress
+{
+    /// <summary>
+    /// Extension methods that copy local records into message data for the hub.
+    /// </summary>
+    public static class MessageMapper
+    {
+        public static HostMessageData ToHostMessageData(this HostRecord host)
+        {
+            return new HostMessageData
+            {
+                ObjectID = host.GetObjectID(),
+                HostID = host.HostID,
+                IPAddress = host.IPAddress.ToString(),
+                Hostname = host.HostName,
+                Alias = host.AliasName,
+            };
+        }
+
+        public static ExceptionBundleMessageData ToExceptionBundleMessageData(this Seldevel.ExceptionManagement.ExceptionBundle bundle)
+        {
+            return new ExceptionBundleMessageData
+            {
+                ObjectID = bundle.CloudID,
+                ExceptionBundleJson = bundle.ToJson(Formatting.None),
+            };
+        }
+
+        public static RouteMessageData ToRouteMessageData(this RouteRecord route)
+        {
+            return new RouteMessageData
+            {
+                ObjectID = route.GetObjectID(),
+                HostIDs = route.GetHosts().GetHostIDs(),
+            };
+        }
+
+        public static SampleSetMessageData ToSampleSetMessageData(this SampleSetRecord sampleSet)
+        {
+            // Latencies are packed as raw bytes, four per value, in the machine's native byte
+            // order. For example, 3 latencies give a 12-byte array, and an empty set gives an
+            // empty array.
+            var latencies = sampleSet.GetLatencies().Values.ToArray();
+            var latenciesBytes = new byte[latencies.Length * 4];
+            Buffer.BlockCopy(latencies, 0, latenciesBytes, 0, latenciesBytes.Length);
+
+            return new SampleSetMessageData
+            {
+                ObjectID = sampleSet.GetObjectID(),
+                SampleSetDateTime = sampleSet.GetSampleSetDateTime().ToUnixTime(),
+                IsStartTrace = sampleSet.GetIsStartTrace(),
+                Latencies = latenciesBytes,
+                RouteID = sampleSet.GetRoute().GetObjectID(),
+                TraceInterval = (uint)Math.Ceiling(sampleSet.GetTraceInterval().TotalMilliseconds),
+            };
+        }
+
+        public static CommentMessageData ToCommentMessageData(this CollectorComment comment)
+        {
+            return new CommentMessageData
+            {
+                CommentID = comment.GetCommentID(),
+                CommentValue = comment.GetCommentValue(),
+                DateTime = comment.GetDateTime().ToUnixTime(),
+                ObjectID = comment.GetObjectID(),
+            };
+        }
+    }
+}

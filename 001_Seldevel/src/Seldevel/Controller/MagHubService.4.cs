@@ -1,0 +1,247 @@
+#region Using Directives
+
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Security.Cryptography;
+using Seldevel.NetworkInterop.Utils;
+using System.Net.NetworkInformation;
+using MagHubShared.PacketPayload;
+using Seldevel.Utils;
+using MagHubShared.Messaging;
+using System.Net.Http;
+using MagHubShared.Attributes;
+using MagHubShared.Messaging.Messages.HubMessages;
+using System.Collections.Concurrent;
+using MagHubShared.SessionSyncState;
+using System.IO.Compression;
+using MagHubClient;
+using MagHubClient.NetworkingHardware;
+using MagHubShared.Messaging.Messages.MagnetoMessages;
+using Seldevel.Protocol;
+using Seldevel.Extensions;
+using MagHubShared.Messaging.Messages;
+
+#endregion
+
+namespace Seldevel.Controller
+{
+    public partial class MagHubService : IDisposable
+    {
+        private async Task<bool> HandleMessageAsync(object msg)
+        {
+            switch (msg)
+            {
+                case SentinelDeletedMessage sentinelDeletedMessage:
+                    HandleSentinelClientDeletedMessage(sentinelDeletedMessage);
+                    break;
+                case CreateNewSessionRequestMessage request:
+                    CreateNewSessionMessageHandler(request);
+                    break;
+                case LndRequestMessage request:
+                    HandleLndRequestMessage(request);
+                    break;
+                case LndStopMessage request:
+                    HandleLndStopMessage(request);
+                    break;
+                case AdminSessionAppropriationMessage s:
+                    HandleAdminSessionMessage(s);
+                    break;
+                case BetaEndedMessage b:
+                    HandleBetaEndedMessage(b);
+                    break;
+                case SentinelSupportTicketMessage t:
+                    HandleSentinelSupportTicketMessage(t);
+                    break;
+                case VersionUpdateMessage v:
+                    HandleUpdateVersionMessage(v);
+                    break;
+                case ClientDetailsRequestMessage _:
+                    _sentinelClient.SendClientDetails();
+                    break;
+                case DeactivateClientMessage o:
+                    HandleDeactivateClientMessage(o);
+                    break;
+                case SidekickTargetLookupMessage sidekickTargetLookupMessage:
+                    await HandleSidekickTargetLookupMessage(sidekickTargetLookupMessage);
+                    break;
+                case SessionDataReceivedAckMessage session:
+                    await HandleSentinelDataAckMessage(session);
+                    break;
+
+                case SentinelStartSessionsSyncMessage startSync:
+                    await HandleSentinelStartSessionsSyncAsync(startSync);
+                    break;
+                case SentinelStopSessionsSyncMessage stopSync:
+                    HandleSentinelStopSessionsSync(stopSync);
+                    break;
+                case SentinelRequestSessionListMessage request:
+                    await HandleSentinelRequestSessionListAsync(request);
+                    break;
+                case MagHubShared.Messaging.Messages.SentinelMessages.BatchUpdateMessage request:
+                    await HandleSentinelSessionRecoverBatchHandlerAsync(request);
+                    break;
+                case SentinelRecoverSessionsMessage request:
+                    await RecoverSessionsMessageHandlerAsync(request);
+                    break;
+                case SentinelChangeMaghubConfigLink b:
+                    await SentinelChangeMaghubConfigLinkAsync(b);
+                    break;
+                case HeartbeatMessage _:
+                    await _sentinelClient.SendOutboundMessage(
+                        new MagHubShared.Messaging.Messages.SentinelMessages.HeartbeatPongMessage
+                        {
+                            UnixTimestampInMS = DateTime.UtcNow.ToUnixTime()
+                        });
+                    break;
+                case NetworkInterfaceDataRequest req:
+                    _sentinelClient.SendSentinelNetworkInterfaceData(req.RequestId);
+                    break;
+                default:
+                    return false;
+            }
+
+            return true;
+        }
+
+
+
+        async Task HandleSentinelDataAckMessage(
+            SessionDataReceivedAckMessage msg)
+        {
+            try
+            {
+                if (SessionDataReceived != null) await SessionDataReceived(msg).ConfigureAwait(false);
+
+                await _sentinelClient
+                    .SendOutboundMessage(new MagHubShared.Messaging.Messages.SentinelMessages.CommandResultsMessage
+                    {
+                        Success = true,
+                        RequestId = msg.RequestId
+                    })
+                    .ConfigureAwait(false);
+            }
+            catch (Exception ex)
+            {
+                if (SessionDataReceivedError != null) SessionDataReceivedError(ex);
+
+                await _sentinelClient
+                    .SendOutboundMessage(new MagHubShared.Messaging.Messages.SentinelMessages.CommandResultsMessage
+                    {
+                        Success = false,
+                        MessageResultJson = serializeError(ex),
+                        RequestId = msg.RequestId
+                    })
+                    .ConfigureAwait(false);
+            }
+        }
+
+
+        async Task HandleSentinelStartSessionsSyncAsync(SentinelStartSessionsSyncMessage msg)
+        {
+            await _sentinelClient.UpdateSyncStateListAsync(msg.SessionsToStart);
+            _sentinelCollectors.ForEach(pair =>
+            {
+                if (msg.SessionsToStart.Any(s => s.SessionID == pair.Value._collector.GetSessionId()))
+                    try
+                    {
+                        pair.Value.SendNewData = true;
+                    }
+                    catch (Exception ex)
+                    {
+                        pair.Value.OnContextException(ex);
+                    }
+            });
+            await _sentinelClient
+                .SendOutboundMessage(new MagHubShared.Messaging.Messages.SentinelMessages.CommandResultsMessage
+                {
+                    Success = true,
+                    RequestId = msg.RequestId
+                })
+                .ConfigureAwait(false);
+        }
+
+
+        void HandleSentinelStopSessionsSync(SentinelStopSessionsSyncMessage msg)
+        {
+            _sentinelCollectors.ForEach(pair =>
+            {
+                if (msg.SessionsToStop.Contains(pair.Value._collector.GetSessionId()))
+                    try
+                    {
+                        pair.Value.SendNewData = false;
+                    }
+                    catch (Exception ex)
+                    {
+                        pair.Value.OnContextException(ex);
+                    }
+            });
+        }
+
+
+        async Task HandleSentinelRequestSessionListAsync(SentinelRequestSessionListMessage msg)
+        {
+            List<SentinelSessionSyncState> list = new List<SentinelSessionSyncState>();
+            foreach (var pair in _sentinelCollectors)
+            {
+                var collector = pair.Value._collector;
+                var st = await collector.GetSyncStateAsync().ConfigureAwait(false);
+                st.OriginalTarget = collector.GetOriginalTarget();
+                st.TraceInterval = (long) collector.GetTraceInterval().TotalMilliseconds;
+                st.TraceStatus = collector.GetStatus() == CollectorStatus.Running
+                    ? TraceStatusEnum.Running
+                    : TraceStatusEnum.Paused;
+                st.ConfigurationID = collector.GetConfigurationId();
+                st.SentinelID = collector.GetSentinelId();
+                st.SessionID = collector.GetSessionId();
+                st.SessionUniqueID = pair.Key;
+                if (st.SessionUniqueID.Contains(HubSettings.HubConstants.SessionIdPrefix()))
+                    st.SessionUniqueID = st.SessionUniqueID.Substring(HubSettings.HubConstants.SessionIdPrefix().Length);
+                list.Add(st);
+            }
+
+            await _sentinelClient
+                .SendOutboundMessage(new MagHubShared.Messaging.Messages.SentinelMessages.SentinelSyncStateResultsMessage
+                {
+                    SyncStates = list.ToArray(),
+                    RequestId = msg.RequestId
+                })
+                .ConfigureAwait(false);
+        }
+
+
+
+        async void HandleUpdateVersionMessage(VersionUpdateMessage msg)
+        {
+            try
+            {
+                var plat = ClientDetailsGetter().Platform;
+                //download the new version
+                var inst = await GetVersionInstallerBytes(plat, msg.Version);
+                if (inst.Length == 0) return;
+                if (VersionDownloaded != null) VersionDownloaded(msg.Version, inst);
+            }
+            catch (Exception ex)
+            {
+                if (SentinelVersionInstallFailed != null) SentinelVersionInstallFailed(ex);
+            }
+        }
+
+        private async Task<byte[]> GetVersionInstallerBytes(int platform, string version)
+        {
+            using (var client = new HttpClient())
+            {
+                client.DefaultRequestHeaders.Add("aoeu-up-plat", platform.ToString());
+                client.DefaultRequestHeaders.Add("aoeu-up-version", version);
+                client.DefaultRequestHeaders.Add("aoeu-up-id", _mhsession.SentinelID.ToString());
+                var inst = await client
+                    .GetByteArrayAsync(
+                        $"{HubSettings.HubConstants.UrlScheme()}://{_mhsession.MaghubHostname}/sentinel/updatesentinel")
+                    .ConfigureAwait(false);
+
+                return inst;
+            }
+        }
+    }
+}

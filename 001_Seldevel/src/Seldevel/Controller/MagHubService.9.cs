@@ -1,0 +1,264 @@
+using App.Remoting;
+using C;
+using Core;
+using D;
+using MagHubShared.Messaging.Messages.SentinelMessages;
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Net;
+using System.Threading.Tasks;
+using Seldevel.Model;
+using Seldevel.Utils;
+
+namespace Seldevel.Controller
+{
+    public partial class MagHubService : IDisposable
+    {
+        private async Task<long> MagnetoMessageDataHandlerAsync(HostCollector cltr, object msg,
+            bool topLevel)
+        {
+            long count = 0;
+            if (cltr.CollectionStatus == CollectorStatus.Closed)
+                return 1;
+
+            if (topLevel)
+                beginBatchHandling();
+
+            try
+            {
+                try
+                {
+                    {
+                        if (msg is HostMessageData hostMsgData)
+                        {
+                            var sw = Stopwatch.StartNew();
+                            var possiblyUpdatedHost = cltr.HostMgmt().GetHostByHostID(hostMsgData.HostID);
+                            var deserializedHostIPAddress = IPAddress.Parse(hostMsgData.IPAddress);
+                            if (possiblyUpdatedHost != null)
+                            {
+                                if (possiblyUpdatedHost.ObjectID == 0 &&
+                                    cltr.Mode == CollectorMode.Magneto)
+                                {
+                                    possiblyUpdatedHost.ModelID = hostMsgData.HostID;
+                                    if (possiblyUpdatedHost.HostID != 1)
+                                        Console.WriteLine(string.Format(HubSettings.HubConstants.Ls(), cltr.UUID,
+                                            possiblyUpdatedHost.HostID, possiblyUpdatedHost));
+                                }
+
+                                if (hostMsgData.HostID == 1 &&
+                                    possiblyUpdatedHost.SetIPAddress(deserializedHostIPAddress) == false)
+                                    await cltr.AddRouteEndpointByIPAsync(
+                                        deserializedHostIPAddress,
+                                        TargetDescriptor.FromRouteTypes(cltr.RouteTypes, false));
+
+                                await cltr.HostMgmt().SetAliasNameAsync(possiblyUpdatedHost, hostMsgData.Alias);
+                                await cltr.HostMgmt().SetDnsHostNameAsync(possiblyUpdatedHost,
+                                    hostMsgData.Hostname);
+
+                                possiblyUpdatedHost.ObjectID = hostMsgData.ObjectID;
+                                possiblyUpdatedHost.HostID = hostMsgData.HostID;
+                                sw.Stop();
+                                if (sw.Elapsed.TotalMilliseconds > 150)
+                                    Console.WriteLine(string.Format(HubSettings.HubConstants.LT(), cltr.UUID,
+                                        sw.Elapsed.TotalMilliseconds, hostMsgData.HostID));
+                            }
+                            else
+                            {
+                                var newHost = new HostRecord(hostMsgData.HostID, hostMsgData.Hostname,
+                                    deserializedHostIPAddress, hostMsgData.Alias);
+                                newHost.ObjectID = hostMsgData.ObjectID;
+                                newHost.ModelID = hostMsgData.HostID;
+                                cltr.HostMgmt().AddHostWithKnownID(newHost);
+                                sw.Stop();
+                                if (sw.Elapsed.TotalMilliseconds > 150)
+                                    Console.WriteLine(string.Format(HubSettings.HubConstants.Lt(), cltr.UUID,
+                                        sw.Elapsed.TotalMilliseconds, hostMsgData.HostID));
+                            }
+
+                            count++;
+                        }
+                        else if (msg is RouteMessageData routeMsgData)
+                        {
+                            var newRoute = new RouteRecord(
+                                routeMsgData.HostIDs.Select(cltr.HostMgmt().GetHostByHostID).ToArray())
+                            {
+                                ObjectID = routeMsgData.ObjectID,
+                                Assign = true,
+                                RouteID = routeMsgData.ObjectID
+                            };
+                            using (await cltr.TelemetryModelObject.LockAsync(HubSettings.HubConstants.LU()))
+                                cltr.TelemetryModelObject.Routes.Add(newRoute);
+
+                            var batch = getBatchForCollector(cltr);
+                            batch.hasRouteChange = true;
+
+                            count++;
+                        }
+                        else if (msg is SampleSetMessageData sampleSetMsgData)
+                        {
+                            RouteRecord rModel;
+                            using (await cltr.TelemetryModelObject.LockAsync(HubSettings.HubConstants.Lu()))
+                            {
+                                rModel = cltr.TelemetryModelObject.Routes.TryGetValue(sampleSetMsgData.RouteID);
+
+                                if (rModel == null)
+                                {
+                                    rModel = await cltr.RouteMgmt.AddRouteCustomAsync(cltr.TelemetryModelObject,
+                                        cltr.HostMgmt(), sampleSetMsgData.RouteID);
+                                    if (rModel == null)
+                                        throw new Exception(string.Format(HubSettings.HubConstants.LV(),
+                                            sampleSetMsgData.RouteID, cltr.RouteMgmt.RouteCount));
+                                }
+                            }
+
+                            var traceInterval = TimeSpan.FromMilliseconds(sampleSetMsgData.TraceInterval);
+                            if (traceInterval.TotalMinutes > 10)
+                                traceInterval =
+                                    TimeSpan.FromMilliseconds(sampleSetMsgData.TraceInterval / 10000);
+
+                            var precalculatedLatencies = new float[sampleSetMsgData.Latencies.Length / 4];
+                            var recalculatedLatencySize =
+                                precalculatedLatencies.Length != rModel.AllHosts.Count();
+
+                            Buffer.BlockCopy(sampleSetMsgData.Latencies, 0, precalculatedLatencies, 0,
+                                sampleSetMsgData.Latencies.Length);
+
+                            if (recalculatedLatencySize)
+                            {
+                                var overrideLast = precalculatedLatencies[precalculatedLatencies.Length - 1];
+                                var recalculateSize = rModel.AllHosts.Count();
+                                precalculatedLatencies = new float[recalculateSize];
+                                for (int i = 0; i < recalculateSize; i++)
+                                {
+                                    if (i == recalculateSize - 1)
+                                        precalculatedLatencies[i] = overrideLast;
+                                    else
+                                        precalculatedLatencies[i] = FloatComparer.TimeoutValue;
+                                }
+                            }
+
+                            var sampleSet = new SampleSetRecord(sampleSetMsgData.IsStartTrace,
+                                sampleSetMsgData.SampleSetDateTime.FromUnixTime(), traceInterval, rModel);
+                            sampleSet.Assign = true;
+                            sampleSet.ObjectID = sampleSetMsgData.SampleSetDateTime;
+
+                            if (DateTime.UtcNow - sampleSet.DateOfTrace > TimeSpan.FromSeconds(1))
+                            {
+                                var uuid = cltr.UUID;
+                                if (uuid == HubSettings.HubConstants.Lv()
+                                    || uuid == HubSettings.HubConstants.LW()
+                                    || uuid == HubSettings.HubConstants.Lw()
+                                    || uuid == HubSettings.HubConstants.LX()
+                                    || uuid == HubSettings.HubConstants.Lx()
+                                    || uuid == HubSettings.HubConstants.LY()
+                                    || uuid == HubSettings.HubConstants.Ly()
+                                )
+                                    Console.WriteLine(string.Format(HubSettings.HubConstants.LZ(),
+                                        cltr.UUID, sampleSet.DateOfTrace));
+                            }
+
+                            var hash = 0;
+                            foreach (var path in rModel.AllHosts)
+                                sampleSet.Latencies[path.Key] = precalculatedLatencies[hash++];
+                            {
+                                using (await cltr.TelemetryModelObject.LockAsync(HubSettings.HubConstants.Lz()))
+                                    if (!cltr.TelemetryModelObject.SampleSets.Add(sampleSet))
+                                        return count;
+                            }
+                            await cltr.DbContext.AddSampleAsync(sampleSet.DateOfTrace);
+
+                            var batch = getBatchForCollector(cltr);
+                            batch.mostRecentSampleSet = sampleSet;
+                            foreach (var host in sampleSet.Route.AllHosts)
+                                batch.hostsWithData[host.Value] = sampleSet.DateOfTrace;
+
+                            count++;
+                        }
+                        else if (msg is CommentMessageData commentMsgData)
+                        {
+                            var comment = new CollectorComment
+                                {
+                                    CommentValue = commentMsgData.CommentValue,
+                                    DateTime = commentMsgData.DateTime.FromUnixTime(),
+                                    ObjectID = commentMsgData.ObjectID,
+                                    CommentID = commentMsgData.CommentID
+                                }
+                                ;
+                            await cltr.UpdateCommentAsync(comment,
+                                commentMsgData.Deleted
+                                    ? CommentAction.Delete
+                                    : CommentAction.Add);
+                            count++;
+                        }
+                        else if (msg is ExceptionBundleMessageData exceptionBundleMsgData)
+                        {
+                            count++;
+                            var exc = SerializedException.DeserializeFromString(exceptionBundleMsgData.ExceptionBundleJson, null);
+                            exc.Data[HubSettings.HubConstants.lA()] = exceptionBundleMsgData.ObjectID;
+                            cltr.Exception(exc);
+                        }
+                        else if (msg is BatchUpdateMessage batchUpdateMsg)
+                        {
+                            if (batchUpdateMsg.HostUpdates != null)
+                                foreach (var h in batchUpdateMsg.HostUpdates)
+                                    count += await MagnetoMessageDataHandlerAsync(cltr, h, false);
+                            if (batchUpdateMsg.NewRoutes != null)
+                                foreach (var r in batchUpdateMsg.NewRoutes)
+                                    count += await MagnetoMessageDataHandlerAsync(cltr, r, false);
+                            if (batchUpdateMsg.NewSampleSets != null)
+                                foreach (var r in batchUpdateMsg.NewSampleSets)
+                                    count += await MagnetoMessageDataHandlerAsync(cltr, r, false);
+                            if (batchUpdateMsg.CommentUpdates != null)
+                                foreach (var r in batchUpdateMsg.CommentUpdates)
+                                    count += await MagnetoMessageDataHandlerAsync(cltr, r, false);
+                            if (batchUpdateMsg.ExceptionBundles != null)
+                                foreach (var r in batchUpdateMsg.ExceptionBundles)
+                                    count += await MagnetoMessageDataHandlerAsync(cltr, r, false);
+                        }
+                        else
+                        {
+                            throw new ArgumentException(HubSettings.HubConstants.Lm() + msg.GetType());
+                        }
+                    }
+                }
+                catch (Exception)
+                {
+                    var tag = new Dictionary<string, object>();
+                    tag.Add(HubSettings.HubConstants.la(), cltr.UUID);
+                }
+            }
+            finally
+            {
+                try
+                {
+                    if (topLevel)
+                        await endBatchHandlingAsync(count);
+                }
+                catch (Exception e)
+                {
+                    Console.WriteLine(HubSettings.HubConstants.lB() + e.Message);
+                }
+            }
+
+            return count;
+        }
+
+        public async Task MagHubServiceRuntimeStartAsync()
+        {
+            if (sentinelConnectionEstablishedAsyncHandler != null)
+                await sentinelConnectionEstablishedAsyncHandler(_sentinelClient);
+        }
+
+        #region callbacks
+
+        private async Task MagHubSessionClosedAsync_Helper(string sessionId)
+        {
+            if (sessionClosedAsyncCallback != null)
+                await sessionClosedAsyncCallback(sessionId);
+        }
+
+        #endregion callbacks
+    }
+}

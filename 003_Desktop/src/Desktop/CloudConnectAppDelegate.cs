@@ -1,0 +1,123 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+
+using AppKit;
+
+using App.Text;
+using App.Windows;
+using c;
+using MagHubShared;
+using Seldevel.Controller;
+
+namespace Desktop
+{
+	public partial class CloudConnectAppDelegate : NSApplicationDelegate
+	{
+		/// <summary>
+		/// A null result from B().GetSentinels() means nothing changed, so the list keeps its
+		/// current contents; only a non-null result rebuilds it.
+		/// </summary>
+		public static async Task UpdateSentinelsListAsync()
+		{
+			var sentinels = await B().GetSentinels();
+
+			if (sentinels == null)
+			{
+				// No change
+				return;
+			}
+
+			// The list is rebuilt in a fixed order: bqE first, then the fetched sentinels, then
+			// bqe last.
+			bqj.Clear();
+
+			bqj.Add(bqE);
+
+			bqj.AddRange(sentinels);
+
+			bqj.Add(bqe);
+		}
+
+		public void SetSelectdSentinelByName(string name)
+		{
+			// Matching uses string.Equals and is case-sensitive. The first match wins, and no
+			// match sets Selected to null.
+			var item = bqj.FirstOrDefault(x => x.Name.Equals(name));
+
+			B().Sentinels.Selected = item;
+		}
+
+		public void SetSelectdSentinelById(long id)
+		{
+			var item = bqj.FirstOrDefault(x => x.ID.Equals(id));
+
+			B().Sentinels.Selected = item;
+		}
+
+		/// <summary>
+		/// Returns true only for the first button (0), after the cloud config has been cleared.
+		/// Button 1 runs v() and returns false, as does any other result.
+		/// </summary>
+		private async Task<bool> _onUseMagnetoConfigUrlAsync(string alertMessage)
+		{
+			// A null or empty message is replaced with ConfigConstants.A.adQ.
+			if (string.IsNullOrEmpty(alertMessage))
+			{
+				alertMessage = ConfigConstants.A.adQ;
+			}
+
+			var choice = Alerts.ShowChoiceAlert(
+				StringTable.q(),
+				alertMessage + Environment.NewLine,
+				NSAlertStyle.Warning,
+				new[]
+				{
+					AlertButton<int>.A(StringTable.Q(), 0),
+					AlertButton<int>.A(StringTable.J(), 1),
+					AlertButton<int>.A(StringTable.K(), 2)
+				});
+
+			switch (choice)
+			{
+				case 0:
+					await B().ClearCloudConnectConfigAsync();
+					return true;
+				case 1:
+					v();
+					return false;
+				default:
+					return false;
+			}
+		}
+
+		public async Task _onUseMagnetoConfigUrl(string configUrl)
+		{
+			// Magneto config or activation URLs are logged as errors and never applied.
+			if (MagHubConfigUrl.IsMagnetoConfigOrActivationUrl(configUrl))
+			{
+				ErrorLogger.b().b(new InvalidOperationException(LocalizationResources.Strings.CloudConnectControllerDeprecatedMessage));
+				return; // Deprecated
+			}
+
+			// Check to see if we are configured
+			var alreadyConfigured = await B().IsSentinelEnabledAsync();
+			if (alreadyConfigured == true)
+			{
+				// Replacing an existing configuration needs the user's confirmation; declining
+				// leaves it untouched.
+				var replace = await c(ConfigConstants.A.adS);
+				if (!replace)
+				{
+					return;
+				}
+			}
+
+			if (B() != null)
+			{
+				await B().UseMagHubConfigUrlAsync(configUrl, false);
+			}
+		}
+	}
+}
