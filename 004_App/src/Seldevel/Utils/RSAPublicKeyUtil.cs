@@ -1,6 +1,6 @@
 using System;
 using System.IO;
-using bi;
+using Resources;
 using Org.BouncyCastle.Crypto.Encodings;
 using Org.BouncyCastle.Crypto.Parameters;
 using Org.BouncyCastle.OpenSsl;
