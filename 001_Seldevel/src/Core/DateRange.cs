@@ -50,7 +50,7 @@ namespace Core
         /// </summary>
         public override bool Equals(object obj)
         {
-            return ((Object)obj) == this;
+            return this == (obj as DateRange);
         }
 
         /// <summary>

@@ -18,7 +18,7 @@ namespace DataAccess
 		{
 			using (SqliteCommand cmd = db.CreateCommand())
 			{
-				cmd.CommandText = DynamicSql.DB();
+				cmd.CommandText = LastRowIdQuery;
 				return Convert.ToInt32(cmd.ExecuteScalar());
 			}
 		}
@@ -33,7 +33,7 @@ namespace DataAccess
 		{
 			using (SqliteCommand cmd = db.CreateCommand())
 			{
-				cmd.CommandText = DynamicSql.DB();
+				cmd.CommandText = LastRowIdQuery;
 				return Convert.ToInt64(cmd.ExecuteScalar());
 			}
 		}

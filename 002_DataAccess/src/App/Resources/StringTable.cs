@@ -14,7 +14,7 @@ namespace App.Resources
         /// so the array must hold at least 15860 bytes. It has to be assigned before the first
         /// getter whose slot is still empty runs.
         /// </summary>
-        internal static byte[] EncodedBytes;
+        internal static byte[] EncodedBytes = new byte[15860];
 
         /// <summary>
         /// There is one slot per getter, indexed by the number in the getter's name. The highest
@@ -24,7 +24,7 @@ namespace App.Resources
         /// NullReferenceException on the first call, and an array that is too short throws
         /// IndexOutOfRangeException for the getters past its end.
         /// </summary>
-        internal static string[] DecodedCache;
+        internal static string[] DecodedCache = new string[374];
 
         /// <summary>
         /// This is the decode step shared by every getter. The index argument is the cache slot,

@@ -1,0 +1,9 @@
+namespace App.Remoting
+{
+    /// <summary>
+    /// A host the engine traces.
+    /// </summary>
+    public class HostRecord
+    {
+    }
+}

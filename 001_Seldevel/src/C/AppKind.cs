@@ -1,0 +1,10 @@
+namespace C
+{
+    /// <summary>
+    /// Which kind of program is running.
+    /// </summary>
+    public enum AppKind
+    {
+        id
+    }
+}

@@ -1,0 +1,9 @@
+namespace C
+{
+    /// <summary>
+    /// Process-wide options, held by Core.Services.
+    /// </summary>
+    public class AppOptions
+    {
+    }
+}

@@ -1,0 +1,12 @@
+namespace Core
+{
+    /// <summary>
+    /// The lock a LockScope takes: read, upgradeable read or write.
+    /// </summary>
+    public enum LockMode
+    {
+        LD,
+        Ld,
+        LE
+    }
+}

@@ -1,0 +1,51 @@
+using System.Runtime.InteropServices;
+using System.Text;
+namespace HubSettings
+{
+    /// <summary>
+    /// The engine's hidden texts. The block is never shipped, so it stays blank (zero bytes) and
+    /// every getter reads an empty text. Each getter owns the next cache slot, in order; a getter
+    /// added later takes the next slot and the cache grows by one.
+    /// </summary>
+    [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
+    internal partial class HubConstants
+    {
+        internal static byte[] EncodedBytes = new byte[0];
+
+        internal static string[] DecodedCache = new string[26];
+
+        private static string DecodeAndCache(int index, int offset, int length)
+        {
+            string value = Encoding.UTF8.GetString(EncodedBytes, offset, length);
+            DecodedCache[index] = value;
+            return value;
+        }
+
+        public static string i() { return DecodedCache[0] ?? DecodeAndCache(0, 0, 0); }
+        public static string bG() { return DecodedCache[1] ?? DecodeAndCache(1, 0, 0); }
+        public static string FL() { return DecodedCache[2] ?? DecodeAndCache(2, 0, 0); }
+        public static string Fl() { return DecodedCache[3] ?? DecodeAndCache(3, 0, 0); }
+        public static string FM() { return DecodedCache[4] ?? DecodeAndCache(4, 0, 0); }
+        public static string Fm() { return DecodedCache[5] ?? DecodeAndCache(5, 0, 0); }
+        public static string FN() { return DecodedCache[6] ?? DecodeAndCache(6, 0, 0); }
+        public static string Fn() { return DecodedCache[7] ?? DecodeAndCache(7, 0, 0); }
+        public static string FO() { return DecodedCache[8] ?? DecodeAndCache(8, 0, 0); }
+        public static string Fo() { return DecodedCache[9] ?? DecodeAndCache(9, 0, 0); }
+        public static string FP() { return DecodedCache[10] ?? DecodeAndCache(10, 0, 0); }
+        public static string Fp() { return DecodedCache[11] ?? DecodeAndCache(11, 0, 0); }
+        public static string FQ() { return DecodedCache[12] ?? DecodeAndCache(12, 0, 0); }
+        public static string Fq() { return DecodedCache[13] ?? DecodeAndCache(13, 0, 0); }
+        public static string FR() { return DecodedCache[14] ?? DecodeAndCache(14, 0, 0); }
+        public static string Fr() { return DecodedCache[15] ?? DecodeAndCache(15, 0, 0); }
+        public static string FS() { return DecodedCache[16] ?? DecodeAndCache(16, 0, 0); }
+        public static string Fs() { return DecodedCache[17] ?? DecodeAndCache(17, 0, 0); }
+        public static string FT() { return DecodedCache[18] ?? DecodeAndCache(18, 0, 0); }
+        public static string Ft() { return DecodedCache[19] ?? DecodeAndCache(19, 0, 0); }
+        public static string FU() { return DecodedCache[20] ?? DecodeAndCache(20, 0, 0); }
+        public static string Fu() { return DecodedCache[21] ?? DecodeAndCache(21, 0, 0); }
+        public static string FV() { return DecodedCache[22] ?? DecodeAndCache(22, 0, 0); }
+        public static string Fv() { return DecodedCache[23] ?? DecodeAndCache(23, 0, 0); }
+        public static string jy() { return DecodedCache[24] ?? DecodeAndCache(24, 0, 0); }
+        public static string jZ() { return DecodedCache[25] ?? DecodeAndCache(25, 0, 0); }
+    }
+}

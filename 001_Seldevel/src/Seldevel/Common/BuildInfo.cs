@@ -1,0 +1,26 @@
+using System;
+
+namespace Seldevel.Common
+{
+    /// <summary>
+    /// The program's build: its version, the machine it runs on and when it was made.
+    /// </summary>
+    public class BuildInfo
+    {
+        private readonly string version;
+        private readonly string machineId;
+        private readonly DateTime date;
+
+        public BuildInfo(string version, string machineId, DateTime date)
+        {
+            this.version = version;
+            this.machineId = machineId;
+            this.date = date;
+        }
+
+        public string GetMachineId()
+        {
+            return machineId;
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using System.Data;
+
+namespace DataAccess
+{
+    /// <summary>
+    /// The record handed to a RecordCallback: the reader's current row.
+    /// </summary>
+    public class Fn
+    {
+        public Fn(IDataRecord record)
+        {
+            Record = record;
+        }
+
+        public IDataRecord Record { get; }
+    }
+}
