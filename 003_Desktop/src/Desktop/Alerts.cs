@@ -151,7 +151,7 @@ namespace Desktop
 
 		public static Task ShowSheetAsync (NSWindow window, string detail, NSAlertStyle style)
 		{
-			return ShowSheetMessageAsync (window, CloudConnectAppDelegate.a (), detail, style);
+			return ShowSheetMessageAsync (window, CloudConnectAppDelegate.ApplicationName, detail, style);
 		}
 
 		public static async Task ShowSheetMessageAsync (NSWindow window, string message, string detail, NSAlertStyle style)

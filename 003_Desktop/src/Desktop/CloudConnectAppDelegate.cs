@@ -97,7 +97,7 @@ namespace Desktop
 			// Magneto config or activation URLs are logged as errors and never applied.
 			if (MagHubConfigUrl.IsMagnetoConfigOrActivationUrl(configUrl))
 			{
-				ErrorLogger.b().b(new InvalidOperationException(LocalizationResources.Strings.CloudConnectControllerDeprecatedMessage));
+				ErrorLogger.Instance.LogException(new InvalidOperationException(LocalizationResources.Strings.CloudConnectControllerDeprecatedMessage));
 				return; // Deprecated
 			}
 

@@ -66,7 +66,7 @@ namespace Desktop
 		{
 			var runner = new TaskCompletionSource<nint> ();
 
-			CloudConnectAppDelegate.A ().InvokeOnMainThread (() => {
+			CloudConnectAppDelegate.Instance.InvokeOnMainThread (() => {
 				// The panel must run on the main thread; the task lets callers await it from
 				// anywhere.
 				runner.TrySetResult (panel.RunModal (fileTypes));
@@ -78,7 +78,7 @@ namespace Desktop
 			if (result == 0)
 				throw new System.OperationCanceledException ();
 
-			panel.PerformClose (CloudConnectAppDelegate.A ());
+			panel.PerformClose (CloudConnectAppDelegate.Instance);
 
 			return panel.Urls.Select (c => c.Path).ToArray ();
 		}

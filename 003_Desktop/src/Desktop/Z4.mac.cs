@@ -17,7 +17,7 @@ namespace Desktop
         {
             var tcs = new TaskCompletionSource<nint>();
             var spConvertModel = new ProgressView();
-            var alert = NSAlert.WithMessage(CloudConnectAppDelegate.a(), Strings.PP2FileLoadingCancelButton, default, default, Strings.PP2FileLoading);
+            var alert = NSAlert.WithMessage(CloudConnectAppDelegate.ApplicationName, Strings.PP2FileLoadingCancelButton, default, default, Strings.PP2FileLoading);
             alert.AccessoryView = spConvertModel;
             alert.ShowsSuppressionButton = false;
             alert.AlertStyle = NSAlertStyle.Informational;

@@ -103,12 +103,12 @@ namespace GridRows
 
       private void OnFileModeSelected(object sender, EventArgs e)
       {
-         FireAndForget.Run(ViewModel.SetPersistenceModeAsync(SessionPersistenceMode.File), ErrorLogger.Instance.Catch);
+         FireAndForget.Run(ViewModel.SetPersistenceModeAsync(SessionPersistenceMode.File), ErrorLogger.Instance.LogException);
       }
 
       private void OnDatabaseModeSelected(object sender, EventArgs e)
       {
-         FireAndForget.Run(ViewModel.SetPersistenceModeAsync(SessionPersistenceMode.Database), ErrorLogger.Instance.Catch);
+         FireAndForget.Run(ViewModel.SetPersistenceModeAsync(SessionPersistenceMode.Database), ErrorLogger.Instance.LogException);
       }
 
       #region Event Handlers
@@ -195,7 +195,7 @@ namespace GridRows
          }
          catch (Exception ex)
          {
-            ErrorLogger.Instance.Catch(ex);
+            ErrorLogger.Instance.LogException(ex);
          }
       }
 
@@ -209,7 +209,7 @@ namespace GridRows
          }
          catch (Exception ex)
          {
-            ErrorLogger.Instance.Catch(ex);
+            ErrorLogger.Instance.LogException(ex);
          }
       }
 
@@ -281,7 +281,7 @@ namespace GridRows
             }
             catch (Exception ex)
             {
-               ErrorLogger.Instance.Catch(ex);
+               ErrorLogger.Instance.LogException(ex);
             }
          }
       }
@@ -303,7 +303,7 @@ namespace GridRows
          }
          catch (Exception ex)
          {
-            ErrorLogger.Instance.Catch(ex);
+            ErrorLogger.Instance.LogException(ex);
          }
       }
 
@@ -425,7 +425,7 @@ namespace GridRows
          }
          catch (Exception ex)
          {
-            ErrorLogger.Instance.Catch(ex, false, Window, null, null);
+            ErrorLogger.Instance.LogException(ex, false, Window, null, null);
          }
       }
 
@@ -437,7 +437,7 @@ namespace GridRows
          }
          catch (Exception ex)
          {
-            ErrorLogger.Instance.Catch(ex);
+            ErrorLogger.Instance.LogException(ex);
          }
 
          Close();
@@ -494,7 +494,7 @@ namespace GridRows
          }
          catch (Exception ex)
          {
-            ErrorLogger.Instance.Catch(ex);
+            ErrorLogger.Instance.LogException(ex);
             return null;
          }
       }
@@ -540,7 +540,7 @@ namespace GridRows
          }
          catch (Exception ex)
          {
-            ErrorLogger.Instance.Catch(ex);
+            ErrorLogger.Instance.LogException(ex);
          }
 
          // Clears the slider target so it no longer sends actions to this controller after detach.
@@ -565,7 +565,7 @@ namespace GridRows
          }
          catch (Exception ex)
          {
-            ErrorLogger.Instance.Catch(ex);
+            ErrorLogger.Instance.LogException(ex);
          }
       }
 
@@ -602,7 +602,7 @@ namespace GridRows
          }
          catch (Exception ex)
          {
-            ErrorLogger.Instance.Catch(ex);
+            ErrorLogger.Instance.LogException(ex);
          }
       }
 
@@ -613,7 +613,7 @@ namespace GridRows
             return;
          }
 
-         FireAndForget.Run(CreateTraceAsync(target, true), ErrorLogger.Instance.Catch);
+         FireAndForget.Run(CreateTraceAsync(target, true), ErrorLogger.Instance.LogException);
       }
 
       public async Task TraceIPAddressAsync(IPAddress address, long? port = null)
@@ -624,7 +624,7 @@ namespace GridRows
          {
             if (port.HasValue)
             {
-               ErrorLogger.Instance.Catch(new Exception(StringTable.InvalidAddressMessage()));
+               ErrorLogger.Instance.LogException(new Exception(StringTable.InvalidAddressMessage()));
                Close();
             }
 
@@ -637,7 +637,7 @@ namespace GridRows
          }
          catch (Exception ex)
          {
-            ErrorLogger.Instance.Catch(ex);
+            ErrorLogger.Instance.LogException(ex);
          }
       }
 
@@ -798,7 +798,7 @@ namespace GridRows
             }
             catch (Exception ex)
             {
-               ErrorLogger.Instance.Report(ex);
+               ErrorLogger.Instance.LogException(ex);
 
                // Failures other than cancel and CRC errors are reported and rethrown with the file
                // extension, without its dot and uppercased, in the message.
@@ -807,7 +807,7 @@ namespace GridRows
          }
          catch (AggregateException ex)
          {
-            ErrorLogger.Instance.Catch(ex);
+            ErrorLogger.Instance.LogException(ex);
          }
       }
 
@@ -832,7 +832,7 @@ namespace GridRows
          }
          catch (Exception ex)
          {
-            ErrorLogger.Instance.Catch(ex, false, Window, null, null);
+            ErrorLogger.Instance.LogException(ex, false, Window, null, null);
          }
       }
 
@@ -924,7 +924,7 @@ namespace GridRows
          }
          catch (Exception ex)
          {
-            ErrorLogger.Instance.Catch(ex, false, Window, null, null);
+            ErrorLogger.Instance.LogException(ex, false, Window, null, null);
          }
       }
 

@@ -848,5 +848,17 @@ return Entries[1017] ?? DecodeString(1017, 20929, 14);        }
 // This is the highest slot read here, so Entries must accept index 1018 or the lookup throws
 // before any decoding happens. The range this entry covers ends at 20943 + 9 = 20952.
 return Entries[1018] ?? DecodeString(1018, 20943, 9);        }
+        public static string r()
+        {
+return Entries[1019] ?? DecodeString(1019, 20952, 0);        }
+        public static string aB()
+        {
+return Entries[1020] ?? DecodeString(1020, 20952, 0);        }
+        public static string aV()
+        {
+return Entries[1021] ?? DecodeString(1021, 20952, 0);        }
+        public static string av()
+        {
+return Entries[1022] ?? DecodeString(1022, 20952, 0);        }
     }
 }

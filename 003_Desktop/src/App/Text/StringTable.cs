@@ -13,7 +13,7 @@ namespace App.Text
         /// decoding throws a NullReferenceException. It must also hold at least 6024 bytes, since
         /// the last entry starts at 6010 and runs 14 bytes (6010 + 14 = 6024).
         /// </summary>
-        internal static byte[] EncodedData;
+        internal static byte[] EncodedData = new byte[20952];
         /// <summary>
         /// Cache of decoded texts, one slot per getter number. A null slot means the text has not
         /// been decoded yet. The array must exist with at least 375 slots (numbers 0 through 374)
@@ -21,7 +21,7 @@ namespace App.Text
         /// its bytes are never read. Replacing the whole array drops every cached text, so each
         /// getter decodes again on its next call.
         /// </summary>
-        internal static string[] Entries;
+        internal static string[] Entries = new string[1023];
 
         /// <summary>
         /// Decodes one text and stores it in its slot. The index must be the same slot the calling

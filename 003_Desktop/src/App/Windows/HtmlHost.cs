@@ -70,7 +70,7 @@ namespace App.Windows
             // Observers are removed in Dispose with these tokens.
             boundsChangedToken = NSNotificationCenter.DefaultCenter.AddObserver (NSView.BoundsChangedNotification, this.ClipView_BoundsChanged, scrollView.ContentView);
             frameChangedToken = NSNotificationCenter.DefaultCenter.AddObserver (NSView.FrameChangedNotification, this.ClipView_FrameChanged, scrollView);
-            baseWebController = new HtmlPageController (litehtmlNSView.LiteHtmlContainer, new MainThreadInvoker (CloudConnectAppDelegate.Shared.InvokeOnMainThread), new Type[0]);
+            baseWebController = new HtmlPageController (litehtmlNSView.LiteHtmlContainer, new MainThreadInvoker (CloudConnectAppDelegate.Instance.InvokeOnMainThread), new Type[0]);
             baseWebController.Bridge = new ResourceResolver (this.GetResourceCoordinate);
             baseWebController.SetControlCreatedHandler (this.controlHtmlOperationalControlCreated);
             baseWebController.SetResetHandler (() => CloudConnectAppDelegate.SetActiveContext (null));
@@ -83,7 +83,7 @@ namespace App.Windows
         }
         private void forwardShowWindow ()
         {
-            CloudConnectAppDelegate.Shared.ShowCloudConnectWindow ();
+            CloudConnectAppDelegate.Instance.ShowCloudConnectWindow ();
         }
         /// <summary>
         /// Unlike the other test handlers this has no try/catch; as async void, a failing test call
@@ -100,7 +100,7 @@ namespace App.Windows
                 var testResult = await CloudConnectAppDelegate.Client.TestSentinelConfiguration ();
                 Alerts.ShowMessage (testResult);
             } catch (Exception ex) {
-                ErrorLogger.Default.LogException (ex);
+                ErrorLogger.Instance.LogException (ex);
             }
         }
         private async void sentinelLinkReturn ()
@@ -114,7 +114,7 @@ namespace App.Windows
                     ClipboardHelper.CopyToClipboard (httpAddress);
                 }
             } catch (Exception ex) {
-                ErrorLogger.Default.LogException (ex);
+                ErrorLogger.Instance.LogException (ex);
             }
         }
         public void FocusFirstResponder ()

@@ -52,7 +52,7 @@ namespace IxdaRex.Mac
 			// below the window above it.
 			for (int i = openInstances.Count - 1; i >= 0; i--) {
 				if (above == null) {
-					openInstances [i].window.OrderFront (Desktop.CloudConnectAppDelegate.A ());
+					openInstances [i].window.OrderFront (Desktop.CloudConnectAppDelegate.Instance);
 				} else {
 					openInstances [i].window.OrderWindow (NSWindowOrderingMode.Below, openInstances [i + 1].window.WindowNumber);
 				}

@@ -1,0 +1,8 @@
+using AppKit;
+
+namespace App.Windows
+{
+	public class BaseTraceWindowContentView : NSView
+	{
+	}
+}

@@ -1,0 +1,60 @@
+using System;
+
+namespace Desktop
+{
+	/// <summary>
+	/// A button for Alerts.ShowChoiceAlert and the sheet choices: its title, and the value a click
+	/// answers.
+	/// </summary>
+	public class AlertButton<T>
+	{
+		private readonly string title;
+		private readonly T value;
+
+		private AlertButton(string title, T value)
+		{
+			this.title = title;
+			this.value = value;
+		}
+
+		public static AlertButton<T> A(string title, T value)
+		{
+			return new AlertButton<T>(title, value);
+		}
+
+		public string A()
+		{
+			return title;
+		}
+
+		public T a()
+		{
+			return value;
+		}
+	}
+
+	/// <summary>
+	/// A button for Alerts.ShowButtonsAlert: its title, and the action a click runs.
+	/// </summary>
+	public class AlertButton2
+	{
+		private readonly string title;
+		private readonly Action action;
+
+		public AlertButton2(string title, Action action)
+		{
+			this.title = title;
+			this.action = action;
+		}
+
+		public string A()
+		{
+			return title;
+		}
+
+		public Action a()
+		{
+			return action;
+		}
+	}
+}

@@ -1,0 +1,26 @@
+using System.Collections.Generic;
+using AppKit;
+
+namespace h
+{
+	/// <summary>
+	/// Holds each shown window until it closes, so nothing collects a window still on screen.
+	/// </summary>
+	public static class WindowRegistry
+	{
+		private static readonly List<NSWindow> windows = new List<NSWindow>();
+
+		public static void a(NSWindow window)
+		{
+			lock (windows)
+			{
+				if (windows.Contains(window))
+				{
+					return;
+				}
+				windows.Add(window);
+			}
+			window.WillClose += (sender, e) => { lock (windows) windows.Remove(window); };
+		}
+	}
+}

@@ -1,0 +1,65 @@
+// Stand-in for AppKit's NSPasteboard and NSBitmapImageRep (Xamarin.Mac), which these machines
+// lack: the pasteboard keeps strings in this process.
+using System;
+using System.Collections.Generic;
+using CoreGraphics;
+using Foundation;
+
+namespace AppKit
+{
+	public class NSPasteboard : NSObject
+	{
+		readonly Dictionary<string, string> strings = new Dictionary<string, string> ();
+		nint changeCount;
+
+		public static NSPasteboard GeneralPasteboard { get; } = new NSPasteboard ();
+
+		/// <summary>Clears the pasteboard for the given types.</summary>
+		public nint DeclareTypes (string[] newTypes, NSObject newOwner)
+		{
+			lock (strings) {
+				strings.Clear ();
+				foreach (string type in newTypes) {
+					strings [type] = null;
+				}
+				return ++changeCount;
+			}
+		}
+
+		public bool SetStringForType (string str, string type)
+		{
+			lock (strings) {
+				if (!strings.ContainsKey (type)) {
+					return false;
+				}
+				strings [type] = str;
+				return true;
+			}
+		}
+
+		public string GetStringForType (string type)
+		{
+			lock (strings) {
+				return strings.TryGetValue (type, out string str) ? str : null;
+			}
+		}
+	}
+
+	public enum NSBitmapImageFileType : ulong
+	{
+		Png = 4,
+	}
+
+	public class NSBitmapImageRep : NSObject
+	{
+		public NSBitmapImageRep (CGImage cgImage)
+		{
+		}
+
+		/// <summary>CGImage.ScreenImage never makes an image here, so nothing reaches this.</summary>
+		public NSData RepresentationUsingTypeProperties (NSBitmapImageFileType storageType, NSDictionary properties)
+		{
+			throw new NotSupportedException ();
+		}
+	}
+}

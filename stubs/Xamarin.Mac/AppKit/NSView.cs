@@ -1,0 +1,141 @@
+// Stand-in for AppKit's views, controls and table views (Xamarin.Mac), which these machines
+// lack: views keep their state and draw nothing; no text is laid out, so it measures empty.
+using System.Collections.Generic;
+using CoreGraphics;
+using Foundation;
+
+namespace AppKit
+{
+	public enum NSCellStateValue : long
+	{
+		Mixed = -1,
+		Off = 0,
+		On = 1,
+	}
+
+	public class NSView : NSObject
+	{
+		readonly List<NSView> subviews = new List<NSView> ();
+
+		public NSView ()
+		{
+		}
+
+		public NSView (CGRect frameRect)
+		{
+			Frame = frameRect;
+		}
+
+		public CGRect Frame { get; set; }
+		public NSView Superview { get; private set; }
+		public NSView[] Subviews => subviews.ToArray ();
+		public bool NeedsDisplay { get; set; }
+		public virtual bool IsFlipped => false;
+
+		public void AddSubview (NSView aView)
+		{
+			subviews.Add (aView);
+			aView.Superview = this;
+		}
+
+		public void SetFrameSize (CGSize newSize)
+		{
+			Frame = new CGRect (Frame.X, Frame.Y, newSize.Width, newSize.Height);
+		}
+
+		public CGSize SizeThatFits (CGSize size)
+		{
+			return Frame.Size;
+		}
+	}
+
+	public class NSControl : NSView
+	{
+		public NSControl ()
+		{
+		}
+
+		public NSControl (CGRect frameRect) : base (frameRect)
+		{
+		}
+
+		public string StringValue { get; set; } = "";
+	}
+
+	public class NSButton : NSControl
+	{
+		public string Title { get; set; }
+		public nint Tag { get; set; }
+		public NSCellStateValue State { get; set; }
+	}
+
+	public class NSTextField : NSControl
+	{
+		public NSTextField (CGRect frameRect) : base (frameRect)
+		{
+		}
+	}
+
+	public class NSProgressIndicator : NSView
+	{
+		public bool Indeterminate { get; set; } = true;
+		public double MinValue { get; set; }
+		public double MaxValue { get; set; } = 100;
+		public double DoubleValue { get; set; }
+	}
+
+	public class NSTextStorage : NSObject
+	{
+		public string Value { get; set; } = "";
+	}
+
+	public class NSTextContainer : NSObject
+	{
+	}
+
+	public class NSLayoutManager : NSObject
+	{
+		public CGRect BoundingRectForGlyphRange (NSRange glyphRange, NSTextContainer container)
+		{
+			return CGRect.Empty;
+		}
+	}
+
+	public class NSTextView : NSView
+	{
+		public NSTextStorage TextStorage { get; } = new NSTextStorage ();
+		public NSTextContainer TextContainer { get; } = new NSTextContainer ();
+		public NSLayoutManager LayoutManager { get; } = new NSLayoutManager ();
+	}
+
+	public class NSTableColumn : NSObject
+	{
+	}
+
+	public class NSTableRowView : NSView
+	{
+	}
+
+	public class NSTableView : NSControl
+	{
+		public NSIndexSet SelectedRows { get; private set; } = new NSIndexSet ();
+
+		public void SelectRows (NSIndexSet indexes, bool byExtendingSelection)
+		{
+			SelectedRows = indexes;
+		}
+	}
+
+	/// <summary>The table's callbacks, which a source overrides.</summary>
+	public class NSTableViewSource : NSObject
+	{
+		public virtual nint GetRowCount (NSTableView tableView) => 0;
+		public virtual NSView GetViewForItem (NSTableView tableView, NSTableColumn tableColumn, nint row) => null;
+		public virtual NSTableRowView GetRowView (NSTableView tableView, nint row) => null;
+		public virtual nfloat GetRowHeight (NSTableView tableView, nint row) => 17;
+		public virtual bool ShouldSelectRow (NSTableView tableView, nint row) => true;
+		public virtual void SortDescriptorsChanged (NSTableView tableView, NSSortDescriptor[] oldDescriptors) { }
+		public virtual void SelectionDidChange (NSNotification notification) { }
+		public virtual void SelectionIsChanging (NSNotification notification) { }
+	}
+}

@@ -1,0 +1,48 @@
+// Stand-in for CoreGraphics (Xamarin.Mac), which these machines lack: geometry values, and no
+// screen to take images from.
+namespace CoreGraphics
+{
+	public struct CGSize
+	{
+		public nfloat Width;
+		public nfloat Height;
+
+		public CGSize (nfloat width, nfloat height)
+		{
+			Width = width;
+			Height = height;
+		}
+	}
+
+	public struct CGRect
+	{
+		public static readonly CGRect Empty = new CGRect ();
+
+		public nfloat X;
+		public nfloat Y;
+		public nfloat Width;
+		public nfloat Height;
+
+		public CGRect (nfloat x, nfloat y, nfloat width, nfloat height)
+		{
+			X = x;
+			Y = y;
+			Width = width;
+			Height = height;
+		}
+
+		public CGSize Size => new CGSize (Width, Height);
+	}
+
+	public class CGImage
+	{
+		/// <summary>
+		/// There is no window server to read pixels from, so no image can be made: null, as the
+		/// real call answers when it cannot capture.
+		/// </summary>
+		public static CGImage ScreenImage (int windownumber, CGRect bounds)
+		{
+			return null;
+		}
+	}
+}
