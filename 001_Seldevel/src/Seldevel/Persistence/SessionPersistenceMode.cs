@@ -1,0 +1,45 @@
+namespace Seldevel.Persistence
+{
+    /// <summary>
+    /// How a stored session is kept: AdHoc sessions live until they are saved to a file, the
+    /// others stay in the local session store.
+    /// </summary>
+    public enum SessionPersistenceMode
+    {
+        AdHoc = 0,
+        PersistLocally = 1
+    }
+
+    /// <summary>
+    /// The dynamic DNS update mode a session takes from the server settings.
+    /// </summary>
+    public enum DynamicDnsMode
+    {
+        Disabled = 0,
+        UpdateOnChange = 1,
+        AlwaysUpdate = 2
+    }
+
+    /// <summary>
+    /// The running state stored for a squad's session: 1 means it was running and is started
+    /// again when the squad opens.
+    /// </summary>
+    public enum CollectorRunState : byte
+    {
+        stopped = 0,
+        restarting = 1,
+        adminPaused = 2
+    }
+
+    public enum OpenSquadResultStatus
+    {
+        Success,
+        AlreadyOpen,
+        SquadNotFound
+    }
+
+    public class OpenSquadResult
+    {
+        public OpenSquadResultStatus Status { get; set; }
+    }
+}
