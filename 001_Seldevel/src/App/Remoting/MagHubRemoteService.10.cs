@@ -91,7 +91,7 @@ namespace App.Remoting
                 // so a SquadNotFound result leaves no group open.
                 await CloseDownSquadAsync();
 
-                var squad = await DataStore.GetSquadPersistence().GetSquadAsync(SquadDBGuid);
+                var squad = await migrationRunner.GetSquadPersistence().GetSquadAsync(SquadDBGuid);
 
                 if (squad == null)
                 {
@@ -102,11 +102,11 @@ namespace App.Remoting
 
                 currentSquad = squad;
 
-                var settings = GetSettingsProvider().GetServerSettings();
+                var settings = GetSettingStorage().GetServerSettings();
                 // The group is recorded as last opened before its lock is taken, so this is saved
                 // even if another process already holds it.
                 settings.LastSquadGuid = currentSquad.Guid.ToString();
-                GetSettingsProvider().SaveServerSettings(settings);
+                GetSettingStorage().SaveServerSettings(settings);
 
 
                 // One process creates the semaphore with a single slot; later processes open that
@@ -126,13 +126,13 @@ namespace App.Remoting
 
                 // Sessions are reconfigured only after the lock is held, so two processes never
                 // restart the same collectors.
-                var sessions = await DataStore.GetSquadPersistence().ListSquadSessionsAsync(squad.DbID);
+                var sessions = await migrationRunner.GetSquadPersistence().ListSquadSessionsAsync(squad.DbID);
                 if (sessions.Any())
                 {
                     await ReconfigureAsync(sessions);
                 }
 
-                var summaries = await DataStore.GetSquadPersistence().ListSquadSummariesAsync(squad.DbID);
+                var summaries = await migrationRunner.GetSquadPersistence().ListSquadSummariesAsync(squad.DbID);
 
                 foreach (var summary in summaries)
                 {
@@ -187,10 +187,10 @@ namespace App.Remoting
 
         public async Task OpenNewSquadAsync(string SquadDBGuid)
         {
-            var squad = await DataStore.GetSquadPersistence().GetSquadAsync(SquadDBGuid);
+            var squad = await migrationRunner.GetSquadPersistence().GetSquadAsync(SquadDBGuid);
             if (squad != null)
             {
-                await DataStore.GetSquadPersistence().SaveSquadAsync(squad.DbID);
+                await migrationRunner.GetSquadPersistence().SaveSquadAsync(squad.DbID);
             }
             if (OnSquadNew != null)
             {

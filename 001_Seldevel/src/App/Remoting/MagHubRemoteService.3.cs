@@ -63,7 +63,7 @@ namespace App.Remoting
             // RunningState is 1 when running and 0 otherwise, and AdminPaused overrides it with 2.
             if (collector.K() == CollectorStatus.AdminPaused) session.RunningState = (byte)2;
 
-            await migrationRunner.C().A(session);
+            await migrationRunner.GetSquadPersistence().SaveSquadSessionAsync(session);
         }
 
         async Task<Seldevel.Controller.ICollector> Seldevel.Controller.IPingServer.RetrieveCollectorAsync(string name)
@@ -150,8 +150,8 @@ namespace App.Remoting
             // an Offline session.
             if (collector != null) await collector.CloseAsync(false);
             await DeleteSessionAsync(sessionId);
-            var session = await migrationRunner.A(sessionId, configId, HubSettings.HubConstants.F(), origin, startTime, endTime, CollectorMode.Offline, false, false, 0L);
-            await session.A(SessionPersistenceMode.PersistLocally);
+            var session = await migrationRunner.CreateSessionAsync(sessionId, configId, HubSettings.HubConstants.F(), origin, startTime, endTime, CollectorMode.Offline, false, false, 0L);
+            await session.SetPersistenceModeAsync(SessionPersistenceMode.PersistLocally);
             return session;
         }
 

@@ -53,7 +53,7 @@ namespace App.Remoting
                     TargetCloudConnectAccountId = magnetoId,
                 };
 
-                var localState = await migrationRunner.A(newSessionMessage.SessionUniqueId, newSessionMessage.TargetDescription, newSessionMessage.MagnetoUniqueID, requestId, sentinelID, sessionID, CollectorMode.PersistAndStream, false, false, sessionID);
+                var localState = await migrationRunner.CreateSessionAsync(newSessionMessage.SessionUniqueId, newSessionMessage.TargetDescription, newSessionMessage.MagnetoUniqueID, requestId, sentinelID, sessionID, CollectorMode.PersistAndStream, false, false, sessionID);
                 CreateNewSessionResultMessage createSessionResult;
                 try
                 {
@@ -89,14 +89,14 @@ namespace App.Remoting
                 }
 
                 var cloudSession = await StartCollectorAsync(CollectorMode.PersistAndStream, newSessionMessage.SessionUniqueId, sessionID, newSessionMessage.MagnetoUniqueID, createSessionResult.SentinelUniqueID, newSessionMessage.SentinelID, null);
-                await localState.A(SessionPersistenceMode.PersistLocally);
+                await localState.SetPersistenceModeAsync(SessionPersistenceMode.PersistLocally);
                 cloudSession.A(localState.I());
                 await cloudSession.A(localState);
                 // IPAddress.Parse throws if the hub returns no address or an unparsable one.
                 await cloudSession.A(host, IPAddress.Parse(createSessionResult.TargetIPAddress), createSessionResult.TargetHostname);
                 await cloudSession.SetConfigurationAsync(teamGuid);
                 var mode = (DynamicDnsMode)GetSettingStorage().GetServerSettings().DynamicDnsSettings.UpdateMode;
-                await localState.A(mode);
+                await localState.SetDynamicDnsModeAsync(mode);
                 await cloudSession.StartAsync();
                 await RemoveCollectorAsync(cloudSession);
                 return cloudSession.C();

@@ -59,10 +59,10 @@ namespace App.Remoting
 			}
 			if (IsPersistenceInitialized())
 			{
-				SessionData session = await migrationRunner.A(collector.B(), hostName, magnetoUniqueId, configId, sentinelId, sessionId, mode, !collector.A(), false, requestId);
+				SessionData session = await migrationRunner.CreateSessionAsync(collector.B(), hostName, magnetoUniqueId, configId, sentinelId, sessionId, mode, !collector.A(), false, requestId);
 				// The session name is the host name up to its first space, so "host1 lab rack"
 				// gives "host1".
-				session.b(hostName.Split(new char[]
+				session.SetName(hostName.Split(new char[]
 				{
 					' '
 				}, 2).FirstOrDefault<string>());
@@ -70,14 +70,14 @@ namespace App.Remoting
 				// server's ad hoc setting.
 				if (mode == CollectorMode.Sentinel || mode == CollectorMode.Magneto)
 				{
-					await session.A(SessionPersistenceMode.PersistLocally);
+					await session.SetPersistenceModeAsync(SessionPersistenceMode.PersistLocally);
 				}
 				else
 				{
-					await session.A(GetSettingStorage().GetServerSettings().AdHocSettings.StartNewSessionsAdHocMode ? SessionPersistenceMode.AdHoc : SessionPersistenceMode.Persistent);
+					await session.SetPersistenceModeAsync(GetSettingStorage().GetServerSettings().AdHocSettings.StartNewSessionsAdHocMode ? SessionPersistenceMode.AdHoc : SessionPersistenceMode.PersistLocally);
 				}
 				DynamicDnsMode dnsMode = (DynamicDnsMode)GetSettingStorage().GetServerSettings().DynamicDnsSettings.UpdateMode;
-				await session.A(dnsMode);
+				await session.SetDynamicDnsModeAsync(dnsMode);
 				collector.A(session.I());
 				await collector.A(session);
 				await collector.A(hostName, address, targetName);

@@ -49,7 +49,7 @@ namespace App.Remoting
                 // to the caller.
                 try
                 {
-                    context.session = await migrationRunner.A(collectorId, false);
+                    context.session = await migrationRunner.LoadSessionAsync(collectorId, false);
                 }
                 catch (RepositoryException ex)
                 {
@@ -65,15 +65,15 @@ namespace App.Remoting
                 if (context.session != null)
                 {
                     if (!string.IsNullOrEmpty(traceTag))
-                        context.session.B(traceTag);
+                        context.session.SetTraceTag(traceTag);
 
-                    if (context.session.D() == CollectorMode.Sentinel)
+                    if (context.session.Mode == CollectorMode.Sentinel)
                     {
-                        if (context.session.b() != hubService?.SentinelClient?.SentinelUniqueID)
-                            OnNonFatalError(new Exception(string.Concat(new string[] { HubSettings.HubConstants.Nn(), collectorId, HubSettings.HubConstants.pY(), context.session.b(), HubSettings.HubConstants.py(), hubService?.SentinelClient?.SentinelUniqueID, HubSettings.HubConstants.Bg() })));
+                        if (context.session.ConfigID != hubService?.SentinelClient?.SentinelUniqueID)
+                            OnNonFatalError(new Exception(string.Concat(new string[] { HubSettings.HubConstants.Nn(), collectorId, HubSettings.HubConstants.pY(), context.session.ConfigID, HubSettings.HubConstants.py(), hubService?.SentinelClient?.SentinelUniqueID, HubSettings.HubConstants.Bg() })));
                     }
 
-                    collector = await StartCollectorAsync(context.session.D(), context.session.a(), context.session.B(), context.session.c(), context.session.b(), context.session.C(), context.RunAsync);
+                    collector = await StartCollectorAsync(context.session.Mode, context.session.SessionID, context.session.CloudSessionID, context.session.MagnetoUniqueID, context.session.ConfigID, context.session.SentinelID, context.RunAsync);
                     collector.A(context.session.I());
 
                     if (persistPings)
@@ -88,12 +88,12 @@ namespace App.Remoting
                         await StartAggregationProcess(collector, null, null);
 
                     // Sentinel collectors never update the session state.
-                    if (context.session.D() != CollectorMode.Sentinel && sessionState != null)
+                    if (context.session.Mode != CollectorMode.Sentinel && sessionState != null)
                         await sessionState.a(collector, collector.M(), 0);
 
                     // The flag is false only when the license is Professional and the session's
                     // e() is true.
-                    await collector.AdjustRouteAsync(GetLicenseStatusProvider().Invoke() != LicenseStatusMode.Professional || !context.session.e(), null);
+                    await collector.AdjustRouteAsync(GetLicenseStatusProvider().Invoke() != LicenseStatusMode.Professional || !context.session.IsFinalHopOnly(), null);
 
                     return collector;
                 }
@@ -102,15 +102,15 @@ namespace App.Remoting
                 // to the runner and null is returned.
                 if (await IsMagnetoEnabledAsync() || await IsSentinelEnabledAsync())
                 {
-                    await migrationRunner.c(collectorId);
+                    await migrationRunner.DeleteSessionAsync(collectorId);
                     return null;
                 }
 
-                var mac = await migrationRunner.B(collectorId);
+                var mac = await migrationRunner.GetSessionHostAsync(collectorId);
 
                 if (string.IsNullOrEmpty(mac))
                 {
-                    await migrationRunner.c(collectorId);
+                    await migrationRunner.DeleteSessionAsync(collectorId);
                     return null;
                 }
 
@@ -153,7 +153,7 @@ namespace App.Remoting
                 if (client.aeg == CollectorMode.Sentinel)
                 {
                     activeCollectors.TryRemove(e.CollectorID, out removed);
-                    await migrationRunner.C().A(client.B(), squadCache.DbID);
+                    await migrationRunner.GetSquadPersistence().RemoveSquadSessionAsync(client.B(), squadCache.DbID);
                 }
                 else
                 {
@@ -161,7 +161,7 @@ namespace App.Remoting
                     // squad is present.
                     if (collectors.TryRemove(e.CollectorID, out removed) && currentSquad != null)
                     {
-                        await migrationRunner.C().A(client.B(), currentSquad.DbID);
+                        await migrationRunner.GetSquadPersistence().RemoveSquadSessionAsync(client.B(), currentSquad.DbID);
                     }
                 }
                 stoppedCollectors.TryRemove(client.B(), out removed);

@@ -30,6 +30,9 @@ namespace Seldevel.Persistence
         public string TraceTag { get; internal set; }
         public long Created { get; internal set; }
 
+        /// <summary>The session was made with its all-hops flag off.</summary>
+        public bool IsFinalHopOnly() => !AllHops;
+
         public void SetName(string name)
         {
             Name = name;
