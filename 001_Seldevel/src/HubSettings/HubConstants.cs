@@ -12,7 +12,7 @@ namespace HubSettings
     {
         internal static byte[] EncodedBytes = new byte[0];
 
-        internal static string[] DecodedCache = new string[26];
+        internal static string[] DecodedCache = new string[29];
 
         private static string DecodeAndCache(int index, int offset, int length)
         {
@@ -47,5 +47,8 @@ namespace HubSettings
         public static string Fv() { return DecodedCache[23] ?? DecodeAndCache(23, 0, 0); }
         public static string jy() { return DecodedCache[24] ?? DecodeAndCache(24, 0, 0); }
         public static string jZ() { return DecodedCache[25] ?? DecodeAndCache(25, 0, 0); }
+        public static string gv() { return DecodedCache[26] ?? DecodeAndCache(26, 0, 0); }
+        public static string gW() { return DecodedCache[27] ?? DecodeAndCache(27, 0, 0); }
+        public static string gw() { return DecodedCache[28] ?? DecodeAndCache(28, 0, 0); }
     }
 }
