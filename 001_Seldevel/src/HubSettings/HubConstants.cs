@@ -12,7 +12,7 @@ namespace HubSettings
     {
         internal static byte[] EncodedBytes = new byte[0];
 
-        internal static string[] DecodedCache = new string[29];
+        internal static string[] DecodedCache = new string[50];
 
         private static string DecodeAndCache(int index, int offset, int length)
         {
@@ -50,5 +50,26 @@ namespace HubSettings
         public static string gv() { return DecodedCache[26] ?? DecodeAndCache(26, 0, 0); }
         public static string gW() { return DecodedCache[27] ?? DecodeAndCache(27, 0, 0); }
         public static string gw() { return DecodedCache[28] ?? DecodeAndCache(28, 0, 0); }
+        public static string Nn() { return DecodedCache[29] ?? DecodeAndCache(29, 0, 0); }
+        public static string NQ() { return DecodedCache[30] ?? DecodeAndCache(30, 0, 0); }
+        public static string F() { return DecodedCache[31] ?? DecodeAndCache(31, 0, 0); }
+        public static string Nq() { return DecodedCache[32] ?? DecodeAndCache(32, 0, 0); }
+        public static string Nr() { return DecodedCache[33] ?? DecodeAndCache(33, 0, 0); }
+        public static string NR() { return DecodedCache[34] ?? DecodeAndCache(34, 0, 0); }
+        public static string pR() { return DecodedCache[35] ?? DecodeAndCache(35, 0, 0); }
+        public static string pr() { return DecodedCache[36] ?? DecodeAndCache(36, 0, 0); }
+        public static string pS() { return DecodedCache[37] ?? DecodeAndCache(37, 0, 0); }
+        public static string ps() { return DecodedCache[38] ?? DecodeAndCache(38, 0, 0); }
+        public static string pT() { return DecodedCache[39] ?? DecodeAndCache(39, 0, 0); }
+        public static string pt() { return DecodedCache[40] ?? DecodeAndCache(40, 0, 0); }
+        public static string pU() { return DecodedCache[41] ?? DecodeAndCache(41, 0, 0); }
+        public static string pu() { return DecodedCache[42] ?? DecodeAndCache(42, 0, 0); }
+        public static string Bg() { return DecodedCache[43] ?? DecodeAndCache(43, 0, 0); }
+        public static string px() { return DecodedCache[44] ?? DecodeAndCache(44, 0, 0); }
+        public static string pY() { return DecodedCache[45] ?? DecodeAndCache(45, 0, 0); }
+        public static string py() { return DecodedCache[46] ?? DecodeAndCache(46, 0, 0); }
+        public static string pZ() { return DecodedCache[47] ?? DecodeAndCache(47, 0, 0); }
+        public static string pX() { return DecodedCache[48] ?? DecodeAndCache(48, 0, 0); }
+        public static string pw() { return DecodedCache[49] ?? DecodeAndCache(49, 0, 0); }
     }
 }

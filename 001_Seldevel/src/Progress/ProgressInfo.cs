@@ -21,7 +21,7 @@ namespace Progress
     /// Progress of one load or save, found by LoaderID; it reports progress, carries the cancel,
     /// and tells when its operations are done.
     /// </summary>
-    public class ProgressInfo : IProgressInfo, IDisposable
+    public class ProgressInfo : Remoting.RemotableBase, IProgressInfo, IDisposable
     {
         public ProgressInfo(object transport)
         {
@@ -39,7 +39,9 @@ namespace Progress
 
         public void Cancel() => CancelTokenSource.Cancel();
 
-        public void Dispose()
+        public void SetCurrentOperationCompleted() => CurrentOperationsCompleted?.Invoke();
+
+        public override void Dispose()
         {
             CurrentOperationsCompleted?.Invoke();
         }

@@ -3,7 +3,9 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Threading.Tasks.Dataflow;
+using App.Events;
 using Core;
+using Progress;
 using MagHubShared.Messaging.Messages.MagnetoMessages;
 using Remoting;
 using Seldevel.Controller;
@@ -20,37 +22,37 @@ namespace App.Remoting
             // The name is cleared before DNS resolution is started, so the host shows no old name
             // while the lookup runs.
             await this.RenameHostAsync(op, string.Empty);
-            this.l().BeginResolveDnsName(this.i(), host);
+            this.HostRegistry.BeginResolveDnsName(this.DnsResolver, host);
         }
 
-        private async Task SetHostAliasAsync(int op,
+        public async Task SetHostAliasAsync(int op,
             string paramaliasName)
         {
             HostRecord host = (HostRecord)this.GetHost(op);
-            await this.l().SetAliasNameAsync(host, paramaliasName);
+            await this.HostRegistry.SetAliasNameAsync(host, paramaliasName);
         }
 
-        private async Task InitializeCustomValueAsync(int op,
+        public async Task InitializeCustomValueAsync(int op,
             string name, string value)
         {
-            await this.l().SetCustomValueAsync((HostRecord)this.GetHost(op),
+            await this.HostRegistry.SetCustomValueAsync((HostRecord)this.GetHost(op),
                             name, value);
         }
 
         private async Task taskAsync(string sentinelID)
         {
-            this.L().A();
+            this.SetNeedsUpload(true);
 
             /** 1. Create progInfo. We'll need it. **/
-            ProgressInfo progInfo = this.aEh.b(sentinelID);
+            ProgressInfo progInfo = this.CreateUploadProgress(sentinelID);
             try
             {
-                using (await this.L().A(HubSettings.HubConstants.Nr(), Array.Empty<object>()))
+                using (await this.DataRegistry.AcquireDisposableLockAsync(HubSettings.HubConstants.Nr(), Array.Empty<object>()))
                 {
-                    await this.aEI.A(this.L(), this.l(), true);
+                    await this._SampleUploader.PrepareAsync(this.DataRegistry, this.HostRegistry, true);
 
                     var hostCount =
-                        this.L().D().c().Count(x => x.b());
+                        this.DataRegistry.HostRegistry.GetHosts().Count(x => x.IPAddress != null);
                     var iteration = 0;
                     // If hostCount is zero, no callback ever reaches it, so the wait below ends
                     // only through cancellation.
@@ -69,8 +71,8 @@ namespace App.Remoting
                             // here.
                             tcs.SetResult(true);
                         }
-                        else if (iteration % aEU == 0
-                        && hostCount > aEU)
+                        else if (iteration % ProgressReportStep == 0
+                        && hostCount > ProgressReportStep)
                         {
                             // Reports only every aEU items and only when there are more than aEU
                             // hosts. Example: 250 hosts with aEU of 50 reports 20, 40, 60 and 80
@@ -81,8 +83,8 @@ namespace App.Remoting
                         return Task.CompletedTask;
                     }
 
-                    this.aEI.A(OnItemProcessed);
-                    this.aEI.a(this.A);
+                    this._SampleUploader.AddItemProcessed(OnItemProcessed);
+                    this._SampleUploader.AddFaulted(this.OnUploadFaulted);
                     CancellationToken cts;
                     try
                     {
@@ -92,7 +94,7 @@ namespace App.Remoting
                         // throws instead of waiting for the remaining hosts.
                         using (cts.Register(/** On cancel, close the tcs **/() => tcs.TrySetCanceled()))
                         {
-                            await this.aEI.A(this.L(), this.l(), progInfo);
+                            await this._SampleUploader.UploadAsync(this.DataRegistry, this.HostRegistry, progInfo);
                             await Task.Run(async () =>
                             {
                                 return await tcs.Task;
@@ -104,8 +106,8 @@ namespace App.Remoting
                     {
                         // Detaches both handlers even on failure or cancellation, so a later run
                         // does not receive callbacks meant for this one.
-                        this.aEI.a(OnItemProcessed);
-                        this.aEI.A(this.A);
+                        this._SampleUploader.RemoveItemProcessed(OnItemProcessed);
+                        this._SampleUploader.RemoveFaulted(this.OnUploadFaulted);
                     }
                     cts = progInfo.CancelTokenSource.Token;
                     // Stops before aggregation if cancellation came after the last item completed
@@ -118,7 +120,7 @@ namespace App.Remoting
                     /** 4. Bail if we've been cancelled. **/
                     cts = progInfo.CancelTokenSource.Token;
                     cts.ThrowIfCancellationRequested();
-                    this.B(false);
+                    this.SetNeedsUpload(false);
 
                     /** 6. Dispose progInfo and mark as completed **/
                     progInfo.SetCurrentOperationCompleted();
@@ -131,9 +133,9 @@ namespace App.Remoting
         #region self
         private async Task InvokeInitializationHandlerAsync()
         {
-            if (this.aeC != null)
+            if (this.InitializationHandler != null)
             {
-                await this.aeC(this, this.l());
+                await this.InitializationHandler(this, this.HostRegistry);
             }
         }
         #endregion
@@ -141,19 +143,19 @@ namespace App.Remoting
         #region ICollector Implementation
         public async Task SetTraceIntervalAsync(TimeSpan interval)
         {
-            if (interval == default(TimeSpan) || interval == this.N())
+            if (interval == default(TimeSpan) || interval == this.TraceInterval)
             {
                 // An interval of zero is ignored rather than applied, as is the current interval.
                 return;  /** not changed .. or explicitly changing to 0 **/
             }
 
-            if (this.K() == ConnectionType.Cloud)
+            if (this.ConnectionType == ConnectionType.Cloud)
             {
-                this.A(interval);
+                this.SetTraceInterval(interval);
             }
             else
             {
-                if (this.aeg == CollectorMode.Magneto)
+                if (this._Mode == CollectorMode.Magneto)
                 {
                     /** Some Magneto sentinel's don't go that low **/
                     if (interval < TimeSpan.FromSeconds(1.0))
@@ -164,35 +166,35 @@ namespace App.Remoting
                             (HubSettings.HubConstants.Nq());
                     }
                     /** Notify the sentinel of our new interval **/
-                    this.A(interval);
+                    this.SetTraceInterval(interval);
 
                     /** Need to convert from TimeSpan to uint for 
                          *  Magneto messages **/
 
-                    DataflowBlock.Post<IMagnetoMessageForSession>(this.aei, new TraceIntervalMessage
+                    DataflowBlock.Post<IMagnetoMessageForSession>(this._MagnetoMessages, new TraceIntervalMessage
                     {
-                        SentinelID = this.D(),
-                        SessionID = this.I(),
+                        SentinelID = this.SentinelID,
+                        SessionID = this.SessionID,
                         Interval = (UInt32)Math.Ceiling(
                             interval.TotalMilliseconds)
                     });
                 }
                 else
                 {
-                    this.A(interval);
-                    this.s();
+                    this.SetTraceInterval(interval);
+                    this.RestartTimer();
                 }
             }
 
             /** If we have something to do after this, then do it. **/
-            if (this.aee != null)
+            if (this.TraceIntervalChanged != null)
             {
                 // Raised only when the interval actually changed and no exception was thrown
                 // above.
-                await this.aee(new TraceIntervalChangedArgs
+                await this.TraceIntervalChanged(new TraceIntervalChangedArgs
                 {
                     Interval = interval,
-                    CollectorID = this.C()
+                    CollectorID = this.CollectorID
                 });
             }
         }

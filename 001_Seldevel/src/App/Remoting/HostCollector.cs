@@ -12,7 +12,6 @@ using Seldevel.Settings;
 using Seldevel.Utils;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Jint;
 using Remoting;
 using MagHubShared.Messaging.Messages;
 using MagHubShared.Messaging.Messages.MagnetoMessages;
@@ -20,7 +19,6 @@ using Nito.AsyncEx;
 using A;
 using C;
 using App.Events;
-using App.Sessions;
 using Core;
 
 namespace App.Remoting

@@ -1,9 +1,46 @@
+using System.Collections.Concurrent;
+using System.Net;
+using Seldevel.Model;
+
 namespace App.Remoting
 {
     /// <summary>
-    /// A host the engine traces.
+    /// A host the engine traces: its ID within the collector, address, resolved name, alias and
+    /// custom values.
     /// </summary>
-    public class HostRecord
+    public class HostRecord : IHost
     {
+        private readonly ConcurrentDictionary<string, string> customValues = new ConcurrentDictionary<string, string>();
+
+        public HostRecord(int hostId, string hostName, IPAddress address, string alias)
+        {
+            HostID = hostId;
+            HostName = hostName;
+            IPAddress = address;
+            AliasName = alias;
+        }
+
+        public int HostID { get; }
+        public string HostKey => HostID.ToString();
+        public IPAddress IPAddress { get; set; }
+        public string HostName { get; set; }
+        public string AliasName { get; set; }
+
+        /// <summary>The resolved name when there is one, else the address.</summary>
+        public string PreferredName => string.IsNullOrEmpty(HostName) ? IPAddress?.ToString() : HostName;
+
+        public string GetProperty(string name)
+        {
+            customValues.TryGetValue(name, out var value);
+            return value;
+        }
+
+        public void SetProperty(string name, string value)
+        {
+            if (value == null)
+                customValues.TryRemove(name, out _);
+            else
+                customValues[name] = value;
+        }
     }
 }

@@ -13,7 +13,7 @@ namespace App.Remoting
             // Unlike RunTrace, this takes no account lock and does no licence or hub check.
             // Session and sentinel ids are zero.
             var cloudSession = await CreateCollectorAsync(targetDesc, targetIP, hostName, team, traceInterval, teamGuid, 0, CollectorMode.AnalyzeLocally, null, null, 0, createLocalCloudConnectSession, 0);
-            return cloudSession.C();
+            return cloudSession.CollectorID;
         }
     }
 }

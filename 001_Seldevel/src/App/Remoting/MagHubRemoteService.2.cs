@@ -95,18 +95,6 @@ namespace App.Remoting
             return req.settings.collectorId;
         }
 
-        public async Task<string> CreateNewTraceAsync(string sessionId, IPAddress localBind,
-                string aClientChosenCollectorName, string aStartingPingDestination, TimeSpan warmupTime, string warmupPingDestination,
-                bool isSentinelEnabled)
-        {
-            // The collector is created with a fixed 5000 ms sample period, diagnostic mode, empty
-            // local ping settings and userId 0.
-            var ret = await CreateCollectorAsync(sessionId, localBind, aClientChosenCollectorName, aStartingPingDestination, warmupTime,
-                warmupPingDestination, 5000L, CollectorMode.Diagnostic, "", "", 0, isSentinelEnabled, 0);
-
-            return ret.GetCollectorId();
-        }
-
         private async Task<HostCollector> CreateCollectorAsync(string sessionId, IPAddress localBind, string aClientChosenCollectorName,
             string aStartingPingDestination, TimeSpan warmupTime, string warmupPingDestination,
             long samplePeriodMs, CollectorMode aCollectorMode,
@@ -494,29 +482,6 @@ namespace App.Remoting
             return canAccept;
         }
 
-        /// <summary>
-        /// The collectors map is searched first and activeCollectors second. The result is null
-        /// when the id is in neither.
-        /// </summary>
-        public HostCollector FindCollector(string collectorId)
-        {
-            HostCollector collector;
-            collectors.TryGetValue(collectorId, out collector);
-            if (collector == null)
-            {
-                activeCollectors.TryGetValue(collectorId, out collector);
-            }
-            return collector;
-        }
-
-        /// <summary>
-        /// Only the collectors map is checked, not activeCollectors.
-        /// </summary>
-        public bool ContainsCollectorKey(string collectorId)
-        {
-            return collectors.ContainsKey(collectorId);
-        }
-
         #endregion
 
         #region MAHUB
@@ -676,58 +641,6 @@ namespace App.Remoting
 
         #region Collector Stuff
 
-        public void ResetCollectorPool()
-        {
-            collectorPool.Clear();
-        }
-
-        /// <summary>
-        /// Any state other than Stopped counts here, which is broader than the Running-only filters
-        /// below.
-        /// </summary>
-        public IEnumerable<ICollector> ListActiveCollectors()
-        {
-            var returnArray = new List<ICollector>();
-
-            foreach (var keyValue in collectors)
-            {
-                var collector = keyValue.Value;
-                if (collector.GetState() != CollectorState.Stopped)
-                {
-                    returnArray.Add(collector);
-                }
-            }
-
-            return returnArray;
-        }
-
-        public async Task PauseAllRunningCollectorsAsync()
-        {
-            foreach (var collector in collectors)
-            {
-                var state = collector.Value.GetState();
-                if (state == CollectorState.Running)
-                {
-                    var key = collector.Key;
-                    await PauseCollectorAsync(key);
-                }
-            }
-        }
-
-        public string[] GetRunningCollectorsIDs()
-        {
-            return collectors.Values
-                .Where(c => c.GetState() == CollectorState.Running)
-                .Select(cc => cc.GetCollectorId()).ToArray();
-        }
-        
-        public ICollector[] ToCollectorArray()
-        {
-            return collectors.Values
-                .Where(c => c.GetState() == CollectorState.Running)
-                .Select<HostCollector, ICollector>(c => c).ToArray();
-        }
-
         /// <summary>
         /// This returns "restart" while a running collector uses the session. Known-collector info
         /// is removed only when the result is "deleted".
@@ -785,10 +698,6 @@ namespace App.Remoting
 
         #region Configuration
         
-        public IBaseConfiguration[] GetConfigurations()
-        {
-            return GetSettingStorage().GetServerConfigurations();
-        }
         #endregion
 
         #region Cloud Configuration
@@ -838,30 +747,9 @@ namespace App.Remoting
             await UpdateAgentFromConfigAsync();
         }
 
-        public Task<bool> IsMagnetoEnabledAsync()
-        {
-            return Task.FromResult(IsMagnetoEnabled());
-        }
-
-        public bool IsMagnetoEnabled()
-        {
-            return hubService?.MagnetoClient != null;
-        }
-
         #endregion
 
         #region Sentinel Configuration
-
-        public Task<bool> IsSentinelEnabledAsync()
-        {
-            return Task.FromResult(IsSentinelClientEnabled());
-        }
-
-        public bool IsSentinelClientEnabled()
-        {
-            var ret = GetSettingStorage().GetServerSettings().CloudServerSettings.IsSentinelClient;
-            return ret;
-        }
 
         public async Task<IEnumerable<ClientSentinelInfo>> GetSentinels()
         {

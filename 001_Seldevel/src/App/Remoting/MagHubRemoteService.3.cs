@@ -4,7 +4,6 @@ namespace App.Remoting
     using Seldevel.Persistence;
     using Core;
     using App.Events;
-    using App.Sessions;
     using System;
     using Exception = global::System.Exception;
     using System.Collections.Generic;
@@ -29,22 +28,22 @@ namespace App.Remoting
         {
             var collector = FindCollector(args.CollectorID);
             // Flips the collector's current flag instead of reading a value from the args.
-            if (collector != null) await collector.h().A(!collector.A());
+            if (collector != null) await collector.SetFinalHopOnlyAsync(!collector.FinalHopOnly);
         }
 
         internal async Task RemoveCollectorAsync(HostCollector collector)
         {
             // Non-Sentinel collectors need a current squad; without one nothing is stored and no
             // error is raised.
-            if (collector.aeg != CollectorMode.Sentinel && currentSquad == null) return;
+            if (collector.Mode != CollectorMode.Sentinel && currentSquad == null) return;
 
             int squadDbId;
-            if (collector.aeg == CollectorMode.Sentinel)
+            if (collector.Mode == CollectorMode.Sentinel)
             {
                 // A Sentinel collector takes its squad from the cache, so a missing cache fails
                 // loudly instead of storing a record with no squad.
                 if (squadCache == null)
-                    throw new Exception(HubSettings.HubConstants.pR() + collector.B() + HubSettings.HubConstants.pr());
+                    throw new Exception(HubSettings.HubConstants.pR() + collector.CollectorID + HubSettings.HubConstants.pr());
                 squadDbId = squadCache.DbID;
             }
             else
@@ -54,21 +53,21 @@ namespace App.Remoting
 
             var session = new Seldevel.Persistence.SquadSession
             {
-                ConfigID = collector.J() ?? Guid.Empty.ToString(),
+                ConfigID = collector.ConfigurationID ?? Guid.Empty.ToString(),
                 TraceInterval = (int)(await collector.GetTraceIntervalAsync()).TotalMilliseconds,
                 SquadDbID = squadDbId,
-                SessionID = collector.B(),
-                RunningState = collector.K() == CollectorStatus.Running ? (byte)1 : (byte)0
+                SessionID = collector.CollectorID,
+                RunningState = collector.Status == CollectorStatus.Running ? (byte)1 : (byte)0
             };
             // RunningState is 1 when running and 0 otherwise, and AdminPaused overrides it with 2.
-            if (collector.K() == CollectorStatus.AdminPaused) session.RunningState = (byte)2;
+            if (collector.Status == CollectorStatus.AdminPaused) session.RunningState = (byte)2;
 
             await migrationRunner.GetSquadPersistence().SaveSquadSessionAsync(session);
         }
 
         async Task<Seldevel.Controller.ICollector> Seldevel.Controller.IPingServer.RetrieveCollectorAsync(string name)
         {
-            var collector = await C(name);
+            var collector = await GetCollectorByIDAsync(name);
             // A missing collector throws here, while RetrieveLastSessionRawData returns null
             // instead.
             if (collector == null) throw new InvalidOperationException(HubSettings.HubConstants.pS() + name + HubSettings.HubConstants.ps());
@@ -77,8 +76,8 @@ namespace App.Remoting
 
         async Task<string> Seldevel.Controller.IPingServer.RetrieveLastSessionRawData(string name)
         {
-            var collector = await C(name);
-            return collector == null ? null : collector.C();
+            var collector = await GetCollectorByIDAsync(name);
+            return collector == null ? null : collector.CollectorID;
         }
 
         Task<WebStatResult[]> Seldevel.Controller.IPingServer.GetUidTraceStats(
@@ -98,7 +97,7 @@ namespace App.Remoting
                 try
                 {
                     var parsed = global::D.Dg.A(request.ID);
-                    var collector = await C(parsed.A());
+                    var collector = await GetCollectorByIDAsync(parsed.A());
 
                     Seldevel.Model.IRouteHostStats stats = null;
                     if (collector != null)
@@ -115,7 +114,7 @@ namespace App.Remoting
                         var entry = new eb();
                         entry.a(host.IPAddress.ToString());
                         entry.A(string.IsNullOrEmpty(host.AliasName) ? host.PreferredName : host.AliasName);
-                        entry.B(collector.c());
+                        entry.B(collector.CollectorName);
                         entry.A(stats.Stats[0].StatValues);
                         results.Add(entry);
                     }
@@ -145,11 +144,11 @@ namespace App.Remoting
 
         private async Task<SessionData> _IPingServerSave(string sessionId, string configId, string origin, long startTime, long endTime)
         {
-            var collector = await C(sessionId);
+            var collector = await GetCollectorByIDAsync(sessionId);
             // The live collector is closed before its stored session is deleted and recreated as
             // an Offline session.
             if (collector != null) await collector.CloseAsync(false);
-            await DeleteSessionAsync(sessionId);
+            await migrationRunner.DeleteSessionAsync(sessionId);
             var session = await migrationRunner.CreateSessionAsync(sessionId, configId, HubSettings.HubConstants.F(), origin, startTime, endTime, CollectorMode.Offline, false, false, 0L);
             await session.SetPersistenceModeAsync(SessionPersistenceMode.PersistLocally);
             return session;
@@ -165,7 +164,7 @@ namespace App.Remoting
             state.C(syncState.LastHostUpdateID);
             state.D(syncState.LastSampleSetID);
             // The sync markers are stored before the collector is opened.
-            await migrationRunner.A(state);
+            await migrationRunner.SaveSyncStateAsync(state);
 
             var collector = await OpenCollectorAsync(sessionId, true, HubSettings.HubConstants.F());
             // This stores the newly opened collector's session record.

@@ -12,7 +12,8 @@ using Seldevel.Persistence;
 
 using MagHubShared;
 
-using Import;
+using App.Core;
+using Seldevel.Model;
 
 using App.Events;
 
@@ -45,21 +46,21 @@ namespace App.Remoting
 			// and only when persistence is initialized.
 			if (!string.IsNullOrEmpty(sessionUniqueId) && IsPersistenceInitialized() && (mode == default(CollectorMode) || mode == CollectorMode.Sentinel))
 			{
-				await DeleteSessionAsync(sessionUniqueId);
+				await migrationRunner.DeleteSessionAsync(sessionUniqueId);
 			}
 			HostCollector collector = await StartCollectorAsync(mode, sessionUniqueId, sessionId, magnetoUniqueId, configId, sentinelId, null);
 			if (configuration != null)
 			{
-				await collector.SetConfigurationAsync(configuration);
+				await collector.ApplySettingsAsync(configuration);
 			}
 			hostName = hostName.Trim();
 			if (traceInterval != default(TimeSpan))
 			{
-				collector.A(traceInterval);
+				collector.SetTraceInterval(traceInterval);
 			}
 			if (IsPersistenceInitialized())
 			{
-				SessionData session = await migrationRunner.CreateSessionAsync(collector.B(), hostName, magnetoUniqueId, configId, sentinelId, sessionId, mode, !collector.A(), false, requestId);
+				SessionData session = await migrationRunner.CreateSessionAsync(collector.CollectorID, hostName, magnetoUniqueId, configId, sentinelId, sessionId, mode, !collector.FinalHopOnly, false, requestId);
 				// The session name is the host name up to its first space, so "host1 lab rack"
 				// gives "host1".
 				session.SetName(hostName.Split(new char[]
@@ -78,19 +79,28 @@ namespace App.Remoting
 				}
 				DynamicDnsMode dnsMode = (DynamicDnsMode)GetSettingStorage().GetServerSettings().DynamicDnsSettings.UpdateMode;
 				await session.SetDynamicDnsModeAsync(dnsMode);
-				collector.A(session.I());
-				await collector.A(session);
-				await collector.A(hostName, address, targetName);
+				collector.SetSessionKey(session.GetKey());
+				await collector.AttachSessionAsync(session);
+				await collector.SetTargetAsync(hostName, address, targetName);
 				if (mode != CollectorMode.Magneto && string.IsNullOrEmpty(targetName))
 				{
-					collector.l().BeginResolveDnsName(GetConfigurationSource(), collector.M());
+					collector.HostRegistry.BeginResolveDnsName(GetConfigurationSource(), collector.GetHost());
 				}
 				if (mode == CollectorMode.Sentinel)
 				{
-					using (await collector.L().A(HubSettings.HubConstants.pX(), new object[0]))
+					using (await collector.DataRegistry.AcquireDisposableLockAsync(HubSettings.HubConstants.pX(), new object[0]))
 					{
-						await session.A(collector.L(), collector.l(), true);
+						await session.SaveAsync(collector.DataRegistry, collector.HostRegistry, true);
 					}
+				}
+			}
+			else
+			{
+				// Without a session store the target still goes to the collector.
+				await collector.SetTargetAsync(hostName, address, targetName);
+				if (mode != CollectorMode.Magneto && string.IsNullOrEmpty(targetName))
+				{
+					collector.HostRegistry.BeginResolveDnsName(GetConfigurationSource(), collector.GetHost());
 				}
 			}
 			if (start)
@@ -100,7 +110,7 @@ namespace App.Remoting
 			await RemoveCollectorAsync(collector);
 			if (mode != CollectorMode.Sentinel && sessionState != null)
 			{
-				await sessionState.a(collector, collector.M(), 0);
+				await sessionState.UpdateAsync(collector, collector.GetHost(), 0);
 			}
 			return collector;
 		}
@@ -111,7 +121,7 @@ namespace App.Remoting
 		public async Task<string> ResolveSessionNameAsync(string hostName)
 		{
 			HostCollector collector = await OpenCollectorAsync(hostName, true, HubSettings.HubConstants.F());
-			return collector?.C();
+			return collector?.CollectorID;
 		}
 	}
 }

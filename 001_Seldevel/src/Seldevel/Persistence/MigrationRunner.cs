@@ -46,7 +46,7 @@ namespace Seldevel.Persistence
         public SquadPersistence GetSquadPersistence() => squads;
 
         public Task<SessionData> CreateSessionAsync(string sessionId, string hostName, string magnetoUniqueId, string configId,
-            long sentinelId, long cloudSessionId, int mode, bool allHops, bool persist, long requestId)
+            long sentinelId, long cloudSessionId, Seldevel.Controller.CollectorMode mode, bool allHops, bool persist, long requestId)
         {
             var session = new SessionData(this)
             {
@@ -66,7 +66,7 @@ namespace Seldevel.Persistence
             Execute("INSERT OR REPLACE INTO Sessions (SessionID, HostName, Name, MagnetoUniqueID, ConfigID, SentinelID, CloudSessionID, Mode, AllHops, Persist, RequestID, PersistenceMode, DnsMode, Created) " +
                 "VALUES ($id, $host, $name, $magneto, $config, $sentinel, $cloud, $mode, $allHops, $persist, $request, $pm, $dns, $created)",
                 ("$id", sessionId), ("$host", hostName), ("$name", hostName), ("$magneto", magnetoUniqueId), ("$config", configId),
-                ("$sentinel", sentinelId), ("$cloud", cloudSessionId), ("$mode", mode), ("$allHops", allHops), ("$persist", persist),
+                ("$sentinel", sentinelId), ("$cloud", cloudSessionId), ("$mode", (int)mode), ("$allHops", allHops), ("$persist", persist),
                 ("$request", requestId), ("$pm", (int)session.PersistenceMode), ("$dns", (int)session.DnsMode), ("$created", session.Created));
             return Task.FromResult(session);
         }
@@ -100,6 +100,17 @@ namespace Seldevel.Persistence
             return Task.CompletedTask;
         }
 
+        /// <summary>Keeps the sync markers of a hub session.</summary>
+        public Task SaveSyncStateAsync(Seldevel.Controller.EJ state)
+        {
+            Execute("CREATE TABLE IF NOT EXISTS SyncStates (SessionID TEXT PRIMARY KEY, LastRouteID INTEGER, LastCommentUpdateID INTEGER, " +
+                "LastExceptionBundleID INTEGER, LastHostUpdateID INTEGER, LastSampleSetID INTEGER);" +
+                "INSERT OR REPLACE INTO SyncStates VALUES ($id, $route, $comment, $bundle, $host, $set)",
+                ("$id", state.SessionID), ("$route", state.LastRouteID), ("$comment", state.LastCommentUpdateID),
+                ("$bundle", state.LastExceptionBundleID), ("$host", state.LastHostUpdateID), ("$set", state.LastSampleSetID));
+            return Task.CompletedTask;
+        }
+
         internal void UpdateSession(string sessionId, string column, object value)
         {
             // The column name comes from SessionData's own setters, never from outside.
@@ -123,7 +134,7 @@ namespace Seldevel.Persistence
                 ConfigID = r.IsDBNull(4) ? null : r.GetString(4),
                 SentinelID = r.GetInt64(5),
                 CloudSessionID = r.GetInt64(6),
-                Mode = r.GetInt32(7),
+                Mode = (Seldevel.Controller.CollectorMode)r.GetInt32(7),
                 AllHops = r.GetBoolean(8),
                 Persist = r.GetBoolean(9),
                 RequestID = r.GetInt64(10),

@@ -1,4 +1,8 @@
+using System.Linq;
+using System.Text;
 using System.Threading.Tasks;
+using Newtonsoft.Json;
+using Seldevel.Model;
 
 namespace Seldevel.Persistence
 {
@@ -21,7 +25,7 @@ namespace Seldevel.Persistence
         public string ConfigID { get; internal set; }
         public long SentinelID { get; internal set; }
         public long CloudSessionID { get; internal set; }
-        public int Mode { get; internal set; }
+        public Seldevel.Controller.CollectorMode Mode { get; internal set; }
         public bool AllHops { get; internal set; }
         public bool Persist { get; internal set; }
         public long RequestID { get; internal set; }
@@ -64,6 +68,27 @@ namespace Seldevel.Persistence
         {
             store.UpdateSession(SessionID, "Data", sessionFile);
             return Task.CompletedTask;
+        }
+
+        /// <summary>The key the collector writes this session under.</summary>
+        public string GetKey() => SessionID;
+
+        /// <summary>Keeps the collector's sample sets with the record (the reply times by host and time).</summary>
+        public Task SaveAsync(DataRegistry samples, HostRegistry hosts, bool full)
+        {
+            var sets = samples.CachedSamples.GetRange(System.DateTime.MinValue, System.DateTime.MaxValue)
+                .Select(s => new { s.SampleTime, s.ReplyTimes });
+            return SaveDataAsync(Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(sets)));
+        }
+
+        /// <summary>The sample sets kept by SaveAsync; null when none were kept.</summary>
+        public System.Collections.Generic.List<SampleSetRecord> LoadSamples()
+        {
+            var data = LoadData();
+            if (data == null)
+                return null;
+            var sets = JsonConvert.DeserializeObject<System.Collections.Generic.List<SampleSetRecord>>(Encoding.UTF8.GetString(data));
+            return sets;
         }
 
         /// <summary>The session file bytes kept with the record, or null.</summary>

@@ -1,0 +1,54 @@
+using System;
+using Seldevel.Controller;
+
+namespace App.Events
+{
+    public interface IConfigurationChangedArgs
+    {
+        string CollectorID { get; }
+        string ConfigurationID { get; }
+        string ConfigurationName { get; }
+    }
+
+    public class ConfigurationChangedArgs : IConfigurationChangedArgs
+    {
+        public string CollectorID { get; set; }
+        public string ConfigurationID { get; set; }
+        public string ConfigurationName { get; set; }
+    }
+
+    public interface ITraceIntervalChangedArgs
+    {
+        string CollectorID { get; }
+        TimeSpan Interval { get; }
+    }
+
+    public class TraceIntervalChangedArgs : ITraceIntervalChangedArgs
+    {
+        public string CollectorID { get; set; }
+        public TimeSpan Interval { get; set; }
+    }
+
+    public interface IFinalHopOnlyChangedArgs
+    {
+        string CollectorID { get; }
+    }
+
+    public interface ICollectorStatusEventArgs
+    {
+        string CollectorID { get; }
+        CollectorStatus OldStatus { get; }
+        CollectorStatus NewStatus { get; }
+    }
+
+    public class CollectorStatusEventArgs : ICollectorStatusEventArgs
+    {
+        public string CollectorID { get; set; }
+        public CollectorStatus OldStatus { get; set; }
+        public CollectorStatus NewStatus { get; set; }
+    }
+
+    public class SettingsChangedEventArgs
+    {
+    }
+}

@@ -1,0 +1,27 @@
+using System;
+using System.Threading.Tasks;
+
+namespace App.Extensions
+{
+    public static class TaskExtensions
+    {
+        /// <summary>A task that completes when this one does; a fault goes to the handler instead of the awaiter.</summary>
+        public static async Task SilenceOnError(this Task task, Action<Exception> onError)
+        {
+            try
+            {
+                await task;
+            }
+            catch (Exception ex)
+            {
+                onError?.Invoke(ex);
+            }
+        }
+
+        /// <summary>True when one of the key's segments (split at ':', '/' or '.') equals the segment.</summary>
+        public static bool ContainsSegment(this string key, string segment)
+        {
+            return key != null && Array.IndexOf(key.Split(':', '/', '.'), segment) >= 0;
+        }
+    }
+}

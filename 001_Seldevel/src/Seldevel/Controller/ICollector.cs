@@ -1,0 +1,71 @@
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+using Seldevel.Model;
+
+namespace Seldevel.Controller
+{
+    /// <summary>A running trace of one target: its route, samples and statistics.</summary>
+    public interface ICollector
+    {
+        string CollectorID { get; }
+        string CollectorName { get; }
+        string ConfigurationID { get; }
+        CollectorStatus Status { get; }
+        bool IsClosed { get; }
+        IHost TargetHost { get; }
+
+        event ConfigurationChangedHandler ConfigurationChanged;
+        event TraceIntervalChangedHandler TraceIntervalChanged;
+        event CollectorStatusHandler StatusChanged;
+
+        IHost GetHost(int hostId);
+        /// <summary>The hosts of the current route, from the first hop to the target.</summary>
+        IHost[] GetRouteHosts();
+        Task<IRouteHostStats> GetTraceStatsByHostIDsAsync(int[] hostIds, DateTime start, DateTime end, int[] statDefIds, CancellationToken cancelToken = default);
+        Task<TimeSpan> GetTraceIntervalAsync();
+        Task SetTraceIntervalAsync(TimeSpan interval);
+        Task ApplySettingsAsync(string configurationId);
+        Task SetHostAliasAsync(int hostId, string aliasName);
+        Task InitializeCustomValueAsync(int hostId, string name, string value);
+        Task StartAsync();
+        Task PauseAsync();
+        Task CloseAsync(bool deleteSession);
+    }
+
+    /// <summary>A request for the statistics of one host of a trace (ID "collector/host").</summary>
+    public interface IPingserverWebStatRequest
+    {
+        string ID { get; }
+        DateTime Start { get; }
+        DateTime End { get; }
+    }
+
+    public class WebStatResult
+    {
+        public string Address { get; set; }
+        public string Name { get; set; }
+        public string CollectorName { get; set; }
+        public byte[] StatValues { get; set; }
+    }
+
+    /// <summary>The ping server: it creates, finds and closes collectors.</summary>
+    public interface IPingServer
+    {
+        Task<string> CreateNewTraceAsync(string hostName, System.Net.IPAddress address, string targetName, string configuration, TimeSpan traceInterval, string sessionUniqueId, bool start);
+        Task<ICollector> RetrieveCollectorAsync(string name);
+        Task<string> RetrieveLastSessionRawData(string name);
+        Task<WebStatResult[]> GetUidTraceStats(IPingserverWebStatRequest[] requests, int[] hostFilter);
+        System.Collections.Generic.IEnumerable<ICollector> ListActiveCollectors();
+        string[] GetRunningCollectorsIDs();
+        Task PauseAllRunningCollectorsAsync();
+        IHostStatDef[] GetAllHostStatDefs();
+    }
+
+    /// <summary>The ping server's settings side: configurations and their defaults.</summary>
+    public interface IPingServerSettings
+    {
+        Seldevel.Settings.IBaseConfiguration[] GetConfigurations();
+        string GetDefaultConfigID();
+    }
+}

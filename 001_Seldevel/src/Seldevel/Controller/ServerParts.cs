@@ -1,0 +1,83 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Threading;
+using System.Threading.Tasks;
+using App.Remoting;
+using Progress;
+using Seldevel.NetworkDiscovery;
+
+namespace Seldevel.Controller
+{
+    /// <summary>A link of the ping server to a hub server.</summary>
+    public class Dc : IDisposable
+    {
+        public void Dispose()
+        {
+        }
+    }
+
+    /// <summary>The program that hosts the ping server.</summary>
+    public class cw
+    {
+    }
+
+    /// <summary>Packs exceptions for the hub's report.</summary>
+    public class Bt
+    {
+    }
+
+    /// <summary>The connection settings the cloud link is built from.</summary>
+    public class bu
+    {
+    }
+
+    /// <summary>The transport channel of remote callers.</summary>
+    public class BT
+    {
+    }
+
+    /// <summary>Time stamps of the server's statistics.</summary>
+    public class TimestampProvider
+    {
+    }
+
+    /// <summary>Looks up devices of the local network by a special target name.</summary>
+    public class BI
+    {
+        /// <summary>The devices the name stands for: the addresses of the bracketed name.</summary>
+        public async Task<IEnumerable<DiscoveredDeviceInfoDTO>> A(string specialName)
+        {
+            var name = specialName.Trim('[', ']');
+            try
+            {
+                var addresses = await Dns.GetHostAddressesAsync(name);
+                return addresses.Select(a => new DiscoveredDeviceInfoDTO { IPString = a.ToString(), Name = name }).ToList();
+            }
+            catch (System.Net.Sockets.SocketException)
+            {
+                return Enumerable.Empty<DiscoveredDeviceInfoDTO>();
+            }
+        }
+    }
+
+    /// <summary>Imports a file into a collector, reporting progress; gives the session name.</summary>
+    public delegate Task<string> ProgressRequestHandler(string path, HostCollector collector, ProgressInfo progress, CancellationToken cancelToken);
+}
+
+namespace Seldevel.Controller
+{
+    /// <summary>The sessions the server keeps open for saving.</summary>
+    public class Bs
+    {
+        private readonly System.Collections.Concurrent.ConcurrentDictionary<string, App.Remoting.HostCollector> sessions =
+            new System.Collections.Concurrent.ConcurrentDictionary<string, App.Remoting.HostCollector>();
+
+        public System.Threading.Tasks.Task AddAsync(App.Remoting.HostCollector collector)
+        {
+            sessions[collector.CollectorID] = collector;
+            return System.Threading.Tasks.Task.CompletedTask;
+        }
+    }
+}

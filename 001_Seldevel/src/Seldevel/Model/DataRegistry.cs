@@ -1,0 +1,129 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Nito.AsyncEx;
+
+namespace Seldevel.Model
+{
+    /// <summary>The sample sets of a collector in time order.</summary>
+    public class SampleCache
+    {
+        private readonly List<SampleSetRecord> samples = new List<SampleSetRecord>();
+
+        public int Count
+        {
+            get { lock (samples) return samples.Count; }
+        }
+
+        public void Add(SampleSetRecord sample)
+        {
+            lock (samples)
+            {
+                int index = samples.Count;
+                while (index > 0 && samples[index - 1].SampleTime > sample.SampleTime)
+                    index--;
+                samples.Insert(index, sample);
+            }
+        }
+
+        /// <summary>The sample sets from one time to another, both included.</summary>
+        public List<SampleSetRecord> GetRange(DateTime from, DateTime to)
+        {
+            lock (samples)
+                return samples.Where(s => s.SampleTime >= from && s.SampleTime <= to).ToList();
+        }
+
+        public SampleSetRecord First()
+        {
+            lock (samples) return samples.FirstOrDefault();
+        }
+
+        public SampleSetRecord Last()
+        {
+            lock (samples) return samples.LastOrDefault();
+        }
+    }
+
+    /// <summary>
+    /// The sample store of a collector: the sample sets it took, read and written under one
+    /// async lock.
+    /// </summary>
+    public class DataRegistry
+    {
+        private readonly AsyncLock storeLock = new AsyncLock();
+
+        public DataRegistry(HostRegistry hosts)
+        {
+            HostRegistry = hosts;
+        }
+
+        public HostRegistry HostRegistry { get; }
+
+        public SampleCache CachedSamples { get; } = new SampleCache();
+
+        public DateTime UtcNow => DateTime.UtcNow;
+
+        /// <summary>Takes the store's lock; the name and values only describe the holder.</summary>
+        public async Task<IDisposable> AcquireDisposableLockAsync(string name, params object[] args)
+        {
+            return await storeLock.LockAsync();
+        }
+    }
+
+    /// <summary>Aggregation buckets kept by the store; this in-memory store keeps none.</summary>
+    public class AggregateCache
+    {
+        public bool CachesAggregations => false;
+
+        public IEnumerable<AggregateBucket> GetRange(DateTime from, DateTime to) => Enumerable.Empty<AggregateBucket>();
+
+        public Task<List<SessionItem>> GetItemsAsync(string hostKey, DateTime from, DateTime to, System.Threading.CancellationToken cancelToken)
+        {
+            return Task.FromResult(new List<SessionItem>());
+        }
+    }
+
+    /// <summary>Sums sample sets into the ping figures of one host.</summary>
+    public class Aggregator
+    {
+        public AggregateCache Cache { get; } = new AggregateCache();
+
+        public Task EnsureAggregatedAsync(AggregateBucket bucket) => Task.CompletedTask;
+
+        public PingSampleRecord Aggregate(IEnumerable<SampleSetRecord> samples, App.Remoting.HostRecord host, DateTime start)
+        {
+            var record = new PingSampleRecord { Start = start, End = start };
+            double sum = 0, sumOfSquares = 0;
+            foreach (var sample in samples)
+            {
+                if (sample.SampleTime > record.End)
+                    record.End = sample.SampleTime;
+                if (!sample.TryGetReplyTime(host, out var replyTime))
+                    continue;
+                record.TotalCount++;
+                if (replyTime < 0)
+                {
+                    record.TotalNotDone++;
+                    continue;
+                }
+                record.Count++;
+                sum += replyTime;
+                sumOfSquares += replyTime * replyTime;
+                if (record.ReplyTimeMinimum < 0 || replyTime < record.ReplyTimeMinimum)
+                    record.ReplyTimeMinimum = replyTime;
+                if (replyTime > record.ReplyTimeMaximum)
+                    record.ReplyTimeMaximum = replyTime;
+            }
+            record.ReplyTimeAverage = record.Count > 0 ? (float)(sum / record.Count) : -1;
+            record.ReplyTimeAverage2 = record.Count > 0 ? (float)(sumOfSquares / record.Count) : -1;
+            return record;
+        }
+    }
+
+    public class DateTimeRange
+    {
+        public DateTime Start { get; set; }
+        public DateTime End { get; set; }
+    }
+}

@@ -1,0 +1,16 @@
+using System.Net;
+
+namespace Seldevel.Model
+{
+    /// <summary>A host on a traced route, as callers of a collector see it.</summary>
+    public interface IHost
+    {
+        int HostID { get; }
+        string HostKey { get; }
+        IPAddress IPAddress { get; }
+        string HostName { get; }
+        string AliasName { get; set; }
+        string PreferredName { get; }
+        string GetProperty(string name);
+    }
+}

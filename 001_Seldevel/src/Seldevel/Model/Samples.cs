@@ -1,0 +1,71 @@
+using System;
+using System.Collections.Generic;
+using App.Remoting;
+
+namespace Seldevel.Model
+{
+    /// <summary>The TTL each host answered at in one sample set.</summary>
+    public class HopList
+    {
+        private readonly Dictionary<int, ushort> ttls = new Dictionary<int, ushort>();
+
+        public void Add(int hostId, ushort ttl) => ttls[hostId] = ttl;
+
+        public bool TryGetTtl(int hostId, out ushort ttl) => ttls.TryGetValue(hostId, out ttl);
+    }
+
+    /// <summary>
+    /// One round of pings over the route: the reply time of each host in milliseconds, or a
+    /// negative value when the host did not answer.
+    /// </summary>
+    public class SampleSetRecord
+    {
+        public SampleSetRecord(DateTime sampleTime)
+        {
+            SampleTime = sampleTime;
+        }
+
+        public DateTime SampleTime { get; }
+
+        public Dictionary<int, float> ReplyTimes { get; } = new Dictionary<int, float>();
+
+        public HopList Hops { get; } = new HopList();
+
+        /// <summary>False when the host was not pinged in this set.</summary>
+        public bool TryGetReplyTime(HostRecord host, out float replyTimeMilliseconds)
+        {
+            return ReplyTimes.TryGetValue(host.HostID, out replyTimeMilliseconds);
+        }
+    }
+
+    /// <summary>A stored statistic item of one host over a period.</summary>
+    public class SessionItem
+    {
+        public DateTime Start { get; set; }
+        public DateTime End { get; set; }
+        public TimeSpan Duration => End - Start;
+        /// <summary>Average reply time of the answered pings, negative when none answered.</summary>
+        public float ReplyTimeAverage { get; set; }
+        /// <summary>Number of answered pings.</summary>
+        public int Count { get; set; }
+    }
+
+    /// <summary>Ping figures of one host over a period.</summary>
+    public class PingSampleRecord : SessionItem
+    {
+        public uint TotalCount { get; set; }
+        /// <summary>Pings that got no answer.</summary>
+        public uint TotalNotDone { get; set; }
+        /// <summary>Average of the squared reply times.</summary>
+        public float ReplyTimeAverage2 { get; set; }
+        public float ReplyTimeMinimum { get; set; } = -1;
+        public float ReplyTimeMaximum { get; set; } = -1;
+    }
+
+    /// <summary>An aggregation bucket of the store.</summary>
+    public class AggregateBucket : SessionItem
+    {
+        public bool IsFinal { get; set; }
+        public bool? IsValid { get; set; }
+    }
+}

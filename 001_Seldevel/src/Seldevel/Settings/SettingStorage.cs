@@ -1,0 +1,126 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json;
+
+namespace Seldevel.Settings
+{
+    /// <summary>
+    /// The program's settings, kept as JSON files in the settings folder: the user's application
+    /// data folder, unless the SELDEVEL_SETTINGS_FOLDER environment variable or the caller names
+    /// another.
+    /// </summary>
+    public class SettingStorage
+    {
+        public const string SettingsFolderVariable = "SELDEVEL_SETTINGS_FOLDER";
+        private const string ServerSettingsFile = "ServerSettings.json";
+        private const string ConfigurationsFile = "Configurations.json";
+
+        /// <summary>The configurations a new settings folder starts with; the first is the default.</summary>
+        public static ServerConfiguration[] DefaultConfigurations()
+        {
+            return new[]
+            {
+                new ServerConfiguration { ID = "default", Name = "Default", Engine = new EngineSettings { ConfigurationID = "default" } },
+                new ServerConfiguration { ID = "final-hop", Name = "Final hop only", Engine = new EngineSettings { ConfigurationID = "final-hop", FinalHopOnly = true } }
+            };
+        }
+
+        private readonly object sync = new object();
+        private ServerSettings serverSettings;
+        private List<ServerConfiguration> configurations;
+
+        public SettingStorage(string folder = null)
+        {
+            Folder = folder ?? DefaultFolder();
+            Directory.CreateDirectory(Folder);
+        }
+
+        public string Folder { get; }
+
+        public static string DefaultFolder()
+        {
+            var configured = Environment.GetEnvironmentVariable(SettingsFolderVariable);
+            if (!string.IsNullOrEmpty(configured))
+                return configured;
+            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Seldevel");
+        }
+
+        public ServerSettings GetServerSettings()
+        {
+            lock (sync)
+                return serverSettings ?? (serverSettings = Load<ServerSettings>(ServerSettingsFile) ?? new ServerSettings());
+        }
+
+        public void SaveServerSettings(ServerSettings settings)
+        {
+            lock (sync)
+            {
+                serverSettings = settings;
+                Save(ServerSettingsFile, settings);
+            }
+        }
+
+        public IBaseConfiguration[] GetServerConfigurations()
+        {
+            lock (sync)
+                return Configurations().Cast<IBaseConfiguration>().ToArray();
+        }
+
+        /// <summary>The configuration with this ID; an empty or unknown ID gives the default one.</summary>
+        public ServerConfiguration GetServerConfiguration(string id)
+        {
+            lock (sync)
+            {
+                var all = Configurations();
+                return all.FirstOrDefault(c => c.ID == id)
+                    ?? all.FirstOrDefault(c => c.ID == GetServerSettings().DefaultConfigurationID)
+                    ?? all[0];
+            }
+        }
+
+        public void SaveServerConfiguration(ServerConfiguration configuration)
+        {
+            lock (sync)
+            {
+                var all = Configurations();
+                all.RemoveAll(c => c.ID == configuration.ID);
+                all.Add(configuration);
+                Save(ConfigurationsFile, all);
+            }
+        }
+
+        /// <summary>Forgets what was read, so the files are read again.</summary>
+        public void Reload()
+        {
+            lock (sync)
+            {
+                serverSettings = null;
+                configurations = null;
+            }
+        }
+
+        private List<ServerConfiguration> Configurations()
+        {
+            if (configurations == null)
+            {
+                configurations = Load<List<ServerConfiguration>>(ConfigurationsFile);
+                if (configurations == null || configurations.Count == 0)
+                    configurations = DefaultConfigurations().ToList();
+            }
+            return configurations;
+        }
+
+        private T Load<T>(string file) where T : class
+        {
+            var path = Path.Combine(Folder, file);
+            return File.Exists(path) ? JsonConvert.DeserializeObject<T>(File.ReadAllText(path)) : null;
+        }
+
+        private void Save(string file, object value)
+        {
+            File.WriteAllText(Path.Combine(Folder, file), JsonConvert.SerializeObject(value, Formatting.Indented));
+        }
+    }
+}

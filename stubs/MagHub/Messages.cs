@@ -1,0 +1,72 @@
+// Stand-in for the maker's MagHubShared messages that the local engine posts for Magneto sessions.
+namespace MagHubShared.Messaging.Messages.MagnetoMessages
+{
+    public interface IMagnetoMessageForSession
+    {
+        long SentinelID { get; set; }
+        long SessionID { get; set; }
+    }
+
+    public class SetSettingsMessage : IMagnetoMessageForSession
+    {
+        public long SentinelID { get; set; }
+        public long SessionID { get; set; }
+        public string ConfigID { get; set; }
+        public string ConfigJson { get; set; }
+        public int GenericPacketType { get; set; }
+    }
+
+    public class TraceIntervalMessage : IMagnetoMessageForSession
+    {
+        public long SentinelID { get; set; }
+        public long SessionID { get; set; }
+        public uint Interval { get; set; }
+    }
+}
+
+namespace MagHubShared.Messaging.Messages.HubMessages
+{
+    public class SentinelDeletedMessage { public long SentinelID { get; set; } }
+    public class BetaEndedMessage { }
+    public class SidekickTargetLookupMessage { public string SpecialName { get; set; } }
+    public class SidekickTargetLookupResultMessage { public string SpecialName { get; set; } }
+}
+
+namespace MagHubShared.Messaging.Messages.SentinelMessages
+{
+    public class LndRequestMessage { public long SentinelID { get; set; } public string RequestGuid { get; set; } }
+    public class LndStopMessage { public long SentinelID { get; set; } public string RequestGuid { get; set; } }
+    public class LndDataMessage { public string RequestGuid { get; set; } }
+    public class AdminSessionAppropriationMessage { public long SessionID { get; set; } }
+    public class SentinelSupportTicketMessage { public string Ticket { get; set; } }
+    public class SessionDataReceivedAckMessage { public long SessionID { get; set; } }
+    public class SessionDeletedMessage { public long SessionID { get; set; } }
+}
+
+namespace MagHubShared.SessionSyncState
+{
+    /// <summary>The last item of each kind that the hub holds of a session.</summary>
+    public interface ISessionSyncState
+    {
+        long LastRouteID { get; }
+        long LastCommentUpdateID { get; }
+        long LastExceptionBundleID { get; }
+        long LastHostUpdateID { get; }
+        long LastSampleSetID { get; }
+    }
+
+    public class SentinelSessionSyncState : ISessionSyncState
+    {
+        public long SessionID { get; set; }
+        public long LastRouteID { get; set; }
+        public long LastCommentUpdateID { get; set; }
+        public long LastExceptionBundleID { get; set; }
+        public long LastHostUpdateID { get; set; }
+        public long LastSampleSetID { get; set; }
+    }
+
+    public class CerebroSessionSyncRequest
+    {
+        public long SessionID { get; set; }
+    }
+}
