@@ -72,6 +72,7 @@ namespace Seldevel.Tests
             Assert.True(IPAddress.IsLoopback(collector.TargetHost.IPAddress));
             Assert.Equal(0, stat.GetValue(HostStatDefList.TotalNotDoneDef, 0));
             Assert.False(float.IsNaN(stat.GetValue(HostStatDefList.AverageDef, 0f)));
+            Assert.Equal(stat.GetValue(HostStatDefList.AverageDef, 0f), stat.GetValue(HostStatDefList.All.First(d => d.Name == "Avg"), float.NaN));
             Assert.Equal(0, stat.GetValue<int>(HostStatDefList.All.First(d => d.Name == "PL"), -1));
             Assert.Equal(1, stat.GetValue<int>(HostStatDefList.TtlDef, 0));
             Assert.Single(collector.GetRouteHosts());

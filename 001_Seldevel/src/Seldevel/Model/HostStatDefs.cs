@@ -88,7 +88,7 @@ namespace Seldevel.Model
         {
             HasAlertDef, LatestReplyAvailableDef, LatestReplyDef, AverageDef, MinimumDef, MaximumDef, R2MSDef,
             TotalCountDef, TotalNotDoneDef, TtlDef, LocalHostTtlDef, ConfigurationNameDef, SentinelNameDef, StatusDef,
-            new HostStatDef(15, "Avg", HostStatKind.Column, stat => stat.GetValue<float>(AverageDef, float.NaN)),
+            new HostStatDef(15, "Avg", HostStatKind.Column, stat => stat.GetValue<float>(AverageDef, 0f)),
             new HostStatDef(16, "PL", HostStatKind.Column, stat =>
                 {
                     int count = stat.GetValue<int>(TotalCountDef, 0);
