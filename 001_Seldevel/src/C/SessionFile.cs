@@ -20,6 +20,9 @@ namespace C
         public string Name { get; set; }
         public string Owner { get; set; }
         public string Target { get; set; }
+        public string TargetAddress { get; set; }
+        /// <summary>The host IDs of the route, first hop first.</summary>
+        public int[] Route { get; set; } = new int[0];
         public List<SessionFileHost> Hosts { get; set; } = new List<SessionFileHost>();
         public List<SessionFileSampleSet> SampleSets { get; set; } = new List<SessionFileSampleSet>();
 

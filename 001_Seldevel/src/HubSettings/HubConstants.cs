@@ -12,7 +12,7 @@ namespace HubSettings
     {
         internal static byte[] EncodedBytes = new byte[0];
 
-        internal static string[] DecodedCache = new string[50];
+        internal static string[] DecodedCache = new string[62];
 
         private static string DecodeAndCache(int index, int offset, int length)
         {
@@ -71,5 +71,17 @@ namespace HubSettings
         public static string pZ() { return DecodedCache[47] ?? DecodeAndCache(47, 0, 0); }
         public static string pX() { return DecodedCache[48] ?? DecodeAndCache(48, 0, 0); }
         public static string pw() { return DecodedCache[49] ?? DecodeAndCache(49, 0, 0); }
+        public static string QL() { return DecodedCache[50] ?? DecodeAndCache(50, 0, 0); }
+        public static string Ql() { return DecodedCache[51] ?? DecodeAndCache(51, 0, 0); }
+        public static string QM() { return DecodedCache[52] ?? DecodeAndCache(52, 0, 0); }
+        public static string Qk() { return DecodedCache[53] ?? DecodeAndCache(53, 0, 0); }
+        public static string MissingImportHandlerMessage() { return DecodedCache[54] ?? DecodeAndCache(54, 0, 0); }
+        public static string ImportFileMessage() { return DecodedCache[55] ?? DecodeAndCache(55, 0, 0); }
+        public static string ImportStreamMessage() { return DecodedCache[56] ?? DecodeAndCache(56, 0, 0); }
+        public static string CollectorLockName() { return DecodedCache[57] ?? DecodeAndCache(57, 0, 0); }
+        public static string LocalHostName() { return DecodedCache[58] ?? DecodeAndCache(58, 0, 0); }
+        public static string AliasSeparator() { return DecodedCache[59] ?? DecodeAndCache(59, 0, 0); }
+        public static string DefaultSessionText() { return DecodedCache[60] ?? DecodeAndCache(60, 0, 0); }
+        public static string PersistCheckMessage() { return DecodedCache[61] ?? DecodeAndCache(61, 0, 0); }
     }
 }

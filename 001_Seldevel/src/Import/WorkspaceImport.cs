@@ -7,7 +7,6 @@ using System.IO;
 using System.IO.Compression;
 using A;
 using D;
-using App.Sessions;
 using Progress;
 using Seldevel.Controller;
 using Seldevel.Model;
@@ -116,7 +115,7 @@ namespace Import
                                 // This relinks the session: every occurrence of the entry name in
                                 // the workspace JSON becomes the new session ID. The JSON is
                                 // parsed again only after all entries are done.
-                                workspaceJson = workspaceJson.Replace(entryName, collector?.SessionID);
+                                workspaceJson = workspaceJson.Replace(entryName, collector?.CollectorID);
                                 // Overall progress advances one entry at a time; with 3 entries,
                                 // finishing the second reports 2 / 3 * 100 ≈ 66.7 percent.
                                 progressTracker.A(new ProgressChangedEventArgs

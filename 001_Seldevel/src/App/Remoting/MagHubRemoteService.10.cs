@@ -27,7 +27,7 @@ namespace App.Remoting
             HostCollector collector;
             if (collectors.TryGetValue(ID, out collector))
             {
-                await ClearMarkersAsync(collector, false);
+                await collector.ClearMarkersAsync();
             }
         }
 
@@ -42,12 +42,12 @@ namespace App.Remoting
         {
             try
             {
-                var c = await CreateCollectorFromSessionHostAsync(session.SessionID, false, HubSettings.HubConstants.F());
+                var c = await OpenCollectorAsync(session.SessionID, false, HubSettings.HubConstants.F());
                 if (c == null)
                 {
                     throw new Exception(HubSettings.HubConstants.Qk() + session.SessionID);
                 }
-                await c.SetConfigurationAsync(session.ConfigID);
+                await c.ApplySettingsAsync(session.ConfigID);
                 await c.SetTraceIntervalAsync(TimeSpan.FromMilliseconds(session.TraceInterval));
                 // Only sessions saved in the restarting state are started again; the rest keep
                 // their settings but stay stopped.
@@ -61,13 +61,13 @@ namespace App.Remoting
                     {
                         // A failed start is reported on its own, so the configuration already
                         // applied is kept.
-                        OnError?.Invoke(exc);
+                        errorRaised?.Invoke(exc);
                     }
                 }
             }
             catch (Exception exc)
             {
-                OnError?.Invoke(exc);
+                errorRaised?.Invoke(exc);
             }
         }
 

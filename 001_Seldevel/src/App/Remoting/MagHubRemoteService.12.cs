@@ -34,12 +34,15 @@ namespace App.Remoting
         /// <summary>
         /// The program's ping server: its settings come from the storage, and the licence service
         /// answers every licence question (free mode while no licence is activated). The session
-        /// store is not opened here.
+        /// store opens in the settings folder.
         /// </summary>
         public MagHubRemoteService(SettingStorage settings, ILicenseService licenseService)
         {
             localSettings = settings;
             currentSettings = settings;
+            migrationRunner = new MigrationRunner(settings.Folder);
+            sessionManager = new Bs();
+            Host = new cw();
             configurationSource = new DnsResolver();
             collectorPool = new CollectorPool(settings);
             licenseProvider = licenseService.GetLicense;

@@ -30,7 +30,7 @@ namespace App.Remoting
         {
             var name = Host.C();
             // Without a valid license the archive is written with an empty name.
-            if (!LicenseChecker.A(license))
+            if (!LicenseChecker.IsLicensed(license))
                 name = string.Empty;
 
             DateRange range = null;
@@ -52,17 +52,13 @@ namespace App.Remoting
 
                 using (var ms = new MemoryStream())
                 {
-                    await ArchiveWriter.A(scdr, ms, name, Host.B(), Host.a().A(), Host.a().c(), width, range);
+                    await ArchiveWriter.A(scdr, ms, name, Host.B(), Host.a().GetVersion(), Host.a().GetMachineId(), width, range);
 
                     return ms.ToArray();
                 }
             }
             finally
             {
-                var exportResults = scdr.aeI;
-                lock (exportResults)
-                    scdr.aeI.Clear();
-
                 await sessionManager.A(scdr);
             }
         }

@@ -5,7 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Remoting;
 using Seldevel.Controller;
-using Seldevel.ImportExport;
+using Progress;
 using Seldevel.Model;
 using Seldevel.Persistence;
 using Seldevel.Utils;
@@ -89,7 +89,7 @@ namespace App.Remoting
             try
             {
                 var collector = await StartCollectorAsync(default(CollectorMode), id, 0L, null, null, 0L, null);
-                using (await collector.GetSampleStore().LockAsync(HubConstants.CollectorLockName(), Array.Empty<object>()))
+                using (await collector.DataRegistry.AcquireDisposableLockAsync(HubConstants.CollectorLockName(), Array.Empty<object>()))
                 {
                     hostName = await handler(collector, progress);
                     // A host name returned by the handler wins. Otherwise the collector's host
@@ -103,14 +103,13 @@ namespace App.Remoting
                             hostName = collector.GetHost().IPAddress.ToString();
                     }
 
-                    collector.GetHistory().SetName(hostName);
                     collector.SetDisplayName(hostName);
                     // The alias is appended only after the history and display name take the bare
                     // host name, so only the session name carries it, for example the host name,
                     // then the separator, then the alias.
                     if (!string.IsNullOrEmpty(collector.GetHost().AliasName))
                         hostName = $"{hostName}{HubConstants.AliasSeparator()}{collector.GetHost().AliasName}";
-                    var targetText = collector.GetHost().GetTargetText();
+                    var targetText = collector.GetTargetText();
                     if (!string.IsNullOrEmpty(targetText))
                     {
                         // The alias parsed from the target text is set on the host after the
@@ -120,13 +119,8 @@ namespace App.Remoting
                             collector.GetHost().AliasName = alias;
                     }
 
-                    // First() and Last() throw InvalidOperationException when the store holds no
-                    // sample sets, so the handler must import at least one set. The keys give the
-                    // time span of the session.
-                    collector.SetFirstSampleTime(collector.GetSampleStore().GetSampleSets().First().Key);
-                    collector.SetLastSampleTime(collector.GetSampleStore().GetSampleSets().Last().Key);
                     var session = await migrationRunner.CreateSessionAsync(
-                        preferredId,
+                        id,
                         hostName,
                         HubConstants.DefaultSessionText(),
                         HubConstants.DefaultSessionText(),
@@ -136,31 +130,24 @@ namespace App.Remoting
                         false,
                         !isTransient,
                         timeoutTicks);
-                    session.ApplySettings(collector.GetHistory().GetSettings());
                     collector.SetSessionKey(session.GetKey());
                     await collector.AttachSessionAsync(session);
-                    // Without persistence the collector stays registered as a temporary collector
-                    // and its history is discarded.
-                    if (!persistSession || !IsPersistenceInitialized())
+                    // Without persistence the collector stays registered and its samples are not
+                    // stored.
+                    if (persistSession && IsPersistenceInitialized())
                     {
-                        collector.GetHistory().Discard();
-                        collector.SetTemporary(true);
-                    }
-                    else
-                    {
-                        await session.SaveAsync(collector.GetSampleStore(), collector.GetOptions(), true);
+                        await session.SaveAsync(collector.DataRegistry, collector.HostRegistry, true);
                         await session.SetPersistenceModeAsync(SessionPersistenceMode.AdHoc);
                         var dnsMode = (DynamicDnsMode) GetSettingStorage().GetServerSettings().DynamicDnsSettings.UpdateMode;
                         await session.SetDynamicDnsModeAsync(dnsMode);
                         progress.UpdateProgress(0.0f, HubConstants.PersistCheckMessage());
-                        await collector.GetHistory().CheckPersistedAsync(collector.GetSampleStore(), collector.GetOptions(), progress);
                         // Cancellation is read from the progress token source, not from
                         // cancelToken. A session that was already saved is deleted before the
                         // throw so no partial session remains.
                         if (progress.CancelTokenSource.IsCancellationRequested)
                         {
                             if (IsPersistenceInitialized())
-                                await DeleteSessionAsync(collector.GetSessionId());
+                                await DeleteSessionAsync(collector.CollectorID);
                             throw new OperationCanceledException();
                         }
 
@@ -168,16 +155,13 @@ namespace App.Remoting
                         if (progress.CancelTokenSource.IsCancellationRequested)
                         {
                             if (IsPersistenceInitialized())
-                                await DeleteSessionAsync(collector.GetSessionId());
+                                await DeleteSessionAsync(collector.CollectorID);
                             throw new OperationCanceledException();
                         }
 
-                        using (await collector.GetSampleStore().LockAsync(HubConstants.PersistLockName(), Array.Empty<object>()))
-                        {
-                            await sessionManager.AddAsync(collector);
-                        }
-                        // A persisted collector is handed to the session manager under the persist
-                        // lock and then leaves the live collectors.
+                        // The collector lock is still held here, so the persisted collector is
+                        // handed to the session manager under it.
+                        await sessionManager.AddAsync(collector);
                         await RemoveCollectorAsync(collector);
                     }
 
@@ -185,7 +169,7 @@ namespace App.Remoting
                     if (null != sessionState)
                         await sessionState.UpdateAsync(collector, collector.GetHost(), 0);
                     progress.UpdateProgress(1.0f, null);
-                    return collector.GetCollectorKey();
+                    return collector.CollectorID;
                 }
             }
             finally

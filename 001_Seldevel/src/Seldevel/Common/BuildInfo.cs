@@ -18,6 +18,11 @@ namespace Seldevel.Common
             this.date = date;
         }
 
+        public string GetVersion()
+        {
+            return version;
+        }
+
         public string GetMachineId()
         {
             return machineId;

@@ -31,6 +31,8 @@ namespace Seldevel.Controller
         Task StartAsync();
         Task PauseAsync();
         Task CloseAsync(bool deleteSession);
+        Task SetPersistenceModeAsync(Seldevel.Persistence.SessionPersistenceMode mode);
+        Task ProcessSampleSetAggregationAsync(Progress.ProgressInfo progress);
     }
 
     /// <summary>A request for the statistics of one host of a trace (ID "collector/host").</summary>
@@ -60,6 +62,11 @@ namespace Seldevel.Controller
         string[] GetRunningCollectorsIDs();
         Task PauseAllRunningCollectorsAsync();
         IHostStatDef[] GetAllHostStatDefs();
+        Task<Seldevel.Persistence.ISquad> StartNewSquad(string description);
+        Progress.IProgressInfo CreateProgressInfo();
+        Task<string> LoadPP2Async(byte[] samples, string progressKey, int limit, bool isTransient, string preferredId,
+            string hostName, bool persistSession, long timeoutTicks, CancellationToken token = default);
+        Task<ICollector> GetCollectorByIDAsync(string collectorId);
     }
 
     /// <summary>The ping server's settings side: configurations and their defaults.</summary>

@@ -18,9 +18,20 @@ namespace Seldevel.Controller
         }
     }
 
-    /// <summary>The program that hosts the ping server.</summary>
+    /// <summary>The program that hosts the ping server: who runs it and which build.</summary>
     public class cw
     {
+        private readonly DefaultAppInfo app = new DefaultAppInfo();
+
+        /// <summary>The user the program runs for; exported files carry it.</summary>
+        public string C() => Environment.UserName;
+
+        public string B() => app.GetDisplayName();
+
+        public Seldevel.Common.BuildInfo a() => app.GetInfo();
+
+        /// <summary>The user and machine that imported sessions are stamped with.</summary>
+        public string GetIdentity() => Environment.UserName + "@" + Environment.MachineName;
     }
 
     /// <summary>Packs exceptions for the hub's report.</summary>
@@ -77,6 +88,13 @@ namespace Seldevel.Controller
         public System.Threading.Tasks.Task AddAsync(App.Remoting.HostCollector collector)
         {
             sessions[collector.CollectorID] = collector;
+            return System.Threading.Tasks.Task.CompletedTask;
+        }
+
+        /// <summary>The collector is saved and leaves the list.</summary>
+        public System.Threading.Tasks.Task A(App.Remoting.HostCollector collector)
+        {
+            sessions.TryRemove(collector.CollectorID, out _);
             return System.Threading.Tasks.Task.CompletedTask;
         }
     }

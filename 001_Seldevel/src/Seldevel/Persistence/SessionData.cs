@@ -9,7 +9,16 @@ namespace Seldevel.Persistence
     /// <summary>
     /// A stored session's record. Its setters write through to the session store.
     /// </summary>
-    public class SessionData
+    /// <summary>What a list of stored sessions shows of each.</summary>
+    public interface ISessionSnapshot
+    {
+        string SessionID { get; }
+        string Name { get; }
+        string HostName { get; }
+        SessionPersistenceMode PersistenceMode { get; }
+    }
+
+    public class SessionData : ISessionSnapshot
     {
         private readonly MigrationRunner store;
 

@@ -1,0 +1,66 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Core;
+using Seldevel.Controller;
+
+namespace App.Remoting
+{
+    public partial class HostCollector : global::Remoting.RemotableService, ICollector
+    {
+        /// <summary>The route of a loaded session, which is not traced again while it is not running.</summary>
+        internal void SetImportedRoute(IEnumerable<HostRecord> hosts)
+        {
+            lock (_RunSync)
+                _Route = hosts.Select(h => (h, (ushort)0)).ToList();
+        }
+
+        /// <summary>The text the target was typed as.</summary>
+        public string GetTargetText() => _TargetName;
+
+        /// <summary>Clears the alert marks of the hosts.</summary>
+        public Task ClearMarkersAsync()
+        {
+            _HostsWithAlert.Clear();
+            return Task.CompletedTask;
+        }
+
+        public Task SetPersistenceModeAsync(Seldevel.Persistence.SessionPersistenceMode mode)
+        {
+            return Session == null ? Task.CompletedTask : Session.SetPersistenceModeAsync(mode);
+        }
+
+        /// <summary>The stored session's mode; null when the collector has no stored session.</summary>
+        public Task<Seldevel.Persistence.SessionPersistenceMode?> GetPersistenceModeAsync()
+        {
+            return Task.FromResult(Session?.PersistenceMode);
+        }
+
+        /// <summary>
+        /// Writes the samples of the range (all when null) as comma-separated text: a header of
+        /// the route's hosts when asked, then one line per sample set, its time in the timeFormat
+        /// ("u" when empty) and each host's reply time in ms, blank when the host was not pinged.
+        /// </summary>
+        public async Task A(Stream output, bool includeHeader, string timeFormat, DateRange range, CancellationToken cancellationToken)
+        {
+            var from = range == null ? DateTime.MinValue : new DateTime(range.GetStartTicks(), DateTimeKind.Utc);
+            var to = range == null ? DateTime.MaxValue : new DateTime(range.GetEndTicks(), DateTimeKind.Utc);
+            var hosts = GetRouteHosts();
+            using (var writer = new StreamWriter(output, new System.Text.UTF8Encoding(false), 4096, true))
+            {
+                if (includeHeader)
+                    await writer.WriteLineAsync("Time," + string.Join(",", hosts.Select(h => h.PreferredName)));
+                foreach (var sample in DataRegistry.CachedSamples.GetRange(from, to))
+                {
+                    cancellationToken.ThrowIfCancellationRequested();
+                    var cells = hosts.Select(h => sample.ReplyTimes.TryGetValue(h.HostID, out var ms) ? ms.ToString(CultureInfo.InvariantCulture) : string.Empty);
+                    await writer.WriteLineAsync(sample.SampleTime.ToString(string.IsNullOrEmpty(timeFormat) ? "u" : timeFormat, CultureInfo.InvariantCulture) + "," + string.Join(",", cells));
+                }
+            }
+        }
+    }
+}
