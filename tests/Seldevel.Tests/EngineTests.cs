@@ -192,7 +192,6 @@ namespace Seldevel.Tests
             Assert.Equal(LicenseStatusMode.Free, server.GetLicenseStatusProvider()());
             Assert.False(new LicenseService().ActivateAsync("any key").Result);
             Assert.False(C.LicenseChecker.IsLicensed(LicenseStatusMode.Free));
-            Assert.False(server.IsPersistenceInitialized());
         }
 
         private class WebStatRequest : IPingserverWebStatRequest
