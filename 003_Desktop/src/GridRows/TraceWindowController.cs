@@ -103,12 +103,12 @@ namespace GridRows
 
       private void OnFileModeSelected(object sender, EventArgs e)
       {
-         FireAndForget.Run(ViewModel.SetPersistenceModeAsync(SessionPersistenceMode.File), ErrorLogger.Instance.Catch);
+         FireAndForget.Run(ViewModel.SetPersistenceModeAsync(SessionPersistenceMode.AdHoc), ErrorLogger.Instance.Catch);
       }
 
       private void OnDatabaseModeSelected(object sender, EventArgs e)
       {
-         FireAndForget.Run(ViewModel.SetPersistenceModeAsync(SessionPersistenceMode.Database), ErrorLogger.Instance.Catch);
+         FireAndForget.Run(ViewModel.SetPersistenceModeAsync(SessionPersistenceMode.PersistLocally), ErrorLogger.Instance.Catch);
       }
 
       #region Event Handlers
@@ -292,13 +292,13 @@ namespace GridRows
          {
             SessionPersistenceMode? mode = await ViewModel.GetPersistenceModeAsync();
 
-            if (mode == SessionPersistenceMode.File)
+            if (mode == SessionPersistenceMode.AdHoc)
             {
-               await ViewModel.SetPersistenceModeAsync(SessionPersistenceMode.Database);
+               await ViewModel.SetPersistenceModeAsync(SessionPersistenceMode.PersistLocally);
             }
             else
             {
-               await ViewModel.SetPersistenceModeAsync(SessionPersistenceMode.File);
+               await ViewModel.SetPersistenceModeAsync(SessionPersistenceMode.AdHoc);
             }
          }
          catch (Exception ex)
@@ -529,7 +529,7 @@ namespace GridRows
             CollectorStatus status = ViewModel.GetCollectorStatus();
             if (status == CollectorStatus.Paused || status == CollectorStatus.Collecting)
             {
-               if (ViewModel.GetProfileMode() == SessionPersistenceMode.File)
+               if (ViewModel.GetProfileMode() == SessionPersistenceMode.AdHoc)
                {
                   if (!CloudConnectAppDelegate.IsFreeProgram || !CloudConnectAppDelegate.Edition.IsFreeMode())
                   {

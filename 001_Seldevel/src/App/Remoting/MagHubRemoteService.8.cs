@@ -184,7 +184,7 @@ namespace App.Remoting {
             if (magnetoUniqueId == null)
                 return new ISessionSnapshot[0];
 
-            ISessionSnapshot[] snapshots = await this.migrationRunner.A(magnetoUniqueId);
+            ISessionSnapshot[] snapshots = await this.migrationRunner.ListSessionSnapshotsAsync(magnetoUniqueId);
             // Only snapshots with no matching running session are returned.
             return snapshots.Where(this.HasNoMatchingSession).ToArray();
         }
@@ -197,7 +197,7 @@ namespace App.Remoting {
             // its stored range.
             foreach (var mgr in this.collectors.Values.Where(ata => ata.aeg == CollectorMode.Magneto)) {
 
-                DateTimeRange dtRange = await this.migrationRunner.b(mgr.B());
+                DateTimeRange dtRange = await this.migrationRunner.GetSessionRangeAsync(mgr.B());
                 ICloudConnectSessionInfo cloudInfo = await mgr.B(dtRange.End);
 
                 cloudInfos.Add(cloudInfo);

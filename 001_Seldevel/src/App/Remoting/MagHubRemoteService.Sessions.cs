@@ -98,8 +98,6 @@ namespace App.Remoting
             adHocLoadCycles += increment * sucessfullyLoadedCount;
         }
 
-        public int GetAdHocLoadCycles() => adHocLoadCycles;
-
         /// <summary>Reopens a stored session by its ID; null when there is none.</summary>
         public async Task<string> LoadSessionAsync(string sessionId)
         {
@@ -151,10 +149,11 @@ namespace App.Remoting
         #endregion
 
         #region Squads
-        /// <summary>Makes a squad with this description and opens it.</summary>
+        /// <summary>Makes a squad with this description and its all-targets summary, and opens it.</summary>
         public async Task<ISquad> StartNewSquad(string description)
         {
             var squad = await migrationRunner.GetSquadPersistence().CreateSquadAsync(description);
+            await migrationRunner.GetSquadPersistence().CreateSquadSummaryAsync(squad.DbID, description, true);
             await openSquadAsync(squad.Guid.ToString(), true);
             return currentSquad;
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.Data.Sqlite;
 
@@ -86,6 +87,25 @@ namespace Seldevel.Persistence
         {
             return Task.FromResult(Query("SELECT SessionID, HostName, Name, MagnetoUniqueID, ConfigID, SentinelID, CloudSessionID, Mode, AllHops, Persist, RequestID, PersistenceMode, DnsMode, TraceTag, Created FROM Sessions ORDER BY Created",
                 ReadSession).ToArray());
+        }
+
+        /// <summary>The stored sessions made for this Magneto.</summary>
+        public async Task<ISessionSnapshot[]> ListSessionSnapshotsAsync(string magnetoUniqueId)
+        {
+            return (await ListSessionsAsync()).Where(s => s.MagnetoUniqueID == magnetoUniqueId).ToArray<ISessionSnapshot>();
+        }
+
+        /// <summary>The time span of a stored session's kept samples; both ends default when none are kept.</summary>
+        public async Task<Seldevel.Model.DateTimeRange> GetSessionRangeAsync(string sessionId)
+        {
+            var samples = (await LoadSessionAsync(sessionId, false))?.LoadSamples();
+            var range = new Seldevel.Model.DateTimeRange();
+            if (samples != null && samples.Count > 0)
+            {
+                range.Start = samples.Min(s => s.SampleTime);
+                range.End = samples.Max(s => s.SampleTime);
+            }
+            return range;
         }
 
         /// <summary>The host a stored session traced, or null when the session is unknown.</summary>
