@@ -1,7 +1,14 @@
-// Stand-in for the maker's MagHubClient library: the hub clients the cloud link holds. No hub is
-// reachable from these machines, so a client is never connected and has no unique ID until one
-// is assigned.
+// Stand-in for the maker's MagHubClient library: the hub clients the cloud link holds. They talk
+// to the in-process hub stand-in (LocalHub) instead of a hub server: it keeps the account's
+// sentinels, the sessions made on them and the messages posted to it.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
+using System.Threading.Tasks.Dataflow;
+using MagHubShared;
+using MagHubShared.Data_Transfer_Objects;
 
 namespace MagHubClient
 {
@@ -11,14 +18,219 @@ namespace MagHubClient
         Rejected
     }
 
-    public class SentinelClient
+    public enum MagHubClientConnectionState
     {
+        Disconnected = 0,
+        Connecting,
+        Connected,
+        AUTHORIZED
+    }
+
+    public static class MagHubClientConnectionStateExtensions
+    {
+        public static bool IsConnected(this MagHubClientConnectionState state)
+        {
+            return state == MagHubClientConnectionState.Connected || state == MagHubClientConnectionState.AUTHORIZED;
+        }
+    }
+
+    /// <summary>
+    /// Stand-in for the hub server, in this process: the sentinels of the account, the sessions
+    /// made on them, and every message posted, which it hands to the clients that wait for it.
+    /// </summary>
+    public class LocalHub
+    {
+        private static readonly Dictionary<Uri, LocalHub> hubs = new Dictionary<Uri, LocalHub>();
+
+        /// <summary>The hub at the link's first server: clients with the same server share it.</summary>
+        public static LocalHub For(MagHubConfigUrl url)
+        {
+            lock (hubs)
+            {
+                var server = url.MagHubServers[0];
+                if (!hubs.TryGetValue(server, out var hub))
+                    hubs[server] = hub = new LocalHub();
+                return hub;
+            }
+        }
+
+        private readonly object sync = new object();
+        private readonly List<SentinelInfo> sentinels = new List<SentinelInfo>();
+        private readonly List<object> messages = new List<object>();
+        private event Action<object> posted;
+        private long lastSentinelID;
+
+        public SentinelInfo[] Sentinels { get { lock (sync) return sentinels.ToArray(); } }
+
+        public object[] Messages { get { lock (sync) return messages.ToArray(); } }
+
+        public SentinelInfo AddSentinel(string name)
+        {
+            lock (sync)
+            {
+                var info = new SentinelInfo { SentinelID = (++lastSentinelID).ToString(), SentinelName = name, CloudEnabled = true };
+                sentinels.Add(info);
+                return info;
+            }
+        }
+
+        public SentinelInfo FindSentinel(string sentinelID)
+        {
+            lock (sync)
+                return sentinels.FirstOrDefault(s => s.SentinelID == sentinelID);
+        }
+
+        public bool RemoveSentinel(string sentinelID)
+        {
+            lock (sync)
+                return sentinels.RemoveAll(s => s.SentinelID == sentinelID) > 0;
+        }
+
+        /// <summary>Keeps the message and hands it to everyone waiting for messages.</summary>
+        public void Post(object message)
+        {
+            lock (sync)
+                messages.Add(message);
+            posted?.Invoke(message);
+        }
+
+        /// <summary>The first message of type T that matches, posted after this call, or cancellation.</summary>
+        public async Task<T> WaitForAsync<T>(Func<T, bool> match, CancellationToken token)
+        {
+            var answer = new TaskCompletionSource<T>(TaskCreationOptions.RunContinuationsAsynchronously);
+            Action<object> handler = m => { if (m is T t && match(t)) answer.TrySetResult(t); };
+            posted += handler;
+            try
+            {
+                using (token.Register(() => answer.TrySetCanceled(token)))
+                    return await answer.Task;
+            }
+            finally
+            {
+                posted -= handler;
+            }
+        }
+    }
+
+    public abstract class LocalHubClient
+    {
+        protected LocalHubClient(LocalHub hub, MagHubConfigUrl configUrl)
+        {
+            Hub = hub;
+            MagHubConfigUrl = configUrl;
+        }
+
+        public LocalHub Hub { get; }
+
+        public MagHubConfigUrl MagHubConfigUrl { get; }
+
+        public MagHubClientConnectionState ConnectionState { get; private set; }
+
+        public bool IsConnected => ConnectionState.IsConnected();
+
+        public string LastConnectionErrorMessage { get; protected set; }
+
+        /// <summary>The hub is in this process, so it is reached at once.</summary>
+        public void StartConnectionMaintainer() => ConnectionState = MagHubClientConnectionState.AUTHORIZED;
+
+        public void Close() => ConnectionState = MagHubClientConnectionState.Disconnected;
+    }
+
+    public class SentinelClient : LocalHubClient
+    {
+        public SentinelClient(LocalHub hub, MagHubConfigUrl configUrl) : base(hub, configUrl)
+        {
+        }
+
         public string SentinelUniqueID { get; set; }
     }
 
-    public class MagnetoClient
+    public class MagnetoClient : LocalHubClient
     {
+        public MagnetoClient(LocalHub hub, MagHubConfigUrl configUrl) : base(hub, configUrl)
+        {
+            MagnetoMessageOutboxQueue = new ActionBlock<object>(m => hub.Post(m));
+        }
+
         public string MagnetoUniqueID { get; set; }
+
+        /// <summary>Messages sent here go to the hub in order.</summary>
+        public ITargetBlock<object> MagnetoMessageOutboxQueue { get; }
+
+        public Task<SentinelInfo[]> GetClusterSentinels() => Task.FromResult(Hub.Sentinels);
+
+        public Task<SentinelInfo> CreateSentinel(string name) => Task.FromResult(Hub.AddSentinel(name));
+
+        public Task DeleteSentinel(string sentinelID, bool confirmed)
+        {
+            if (!Hub.RemoveSentinel(sentinelID))
+                throw new InvalidOperationException("Unknown sentinel " + sentinelID);
+            return Task.CompletedTask;
+        }
+
+        public Task ForceReconnect(string sentinelID)
+        {
+            FindSentinel(sentinelID);
+            return Task.CompletedTask;
+        }
+
+        public Task UpdateSentinelName(string sentinelID, string newName)
+        {
+            FindSentinel(sentinelID).SentinelName = newName;
+            return Task.CompletedTask;
+        }
+
+        /// <summary>The sessions the hub holds: all of this account's and those of this sentinel.</summary>
+        public Task<(int, int, SentinelInfo)> GetSentinelInfo(long sentinelID)
+        {
+            var sessions = Hub.Messages.OfType<MagHubShared.Messaging.Messages.MagnetoMessages.CreateNewSessionMessage>().ToList();
+            return Task.FromResult((sessions.Count, sessions.Count(s => s.SentinelID == sentinelID), FindSentinel(sentinelID.ToString())));
+        }
+
+        /// <summary>The sentinel's configuration link: the hub's address and the sentinel's ID.</summary>
+        public Task<(bool, string)> GetSentinelConfigLink(string sentinelID)
+        {
+            var sentinel = Hub.FindSentinel(sentinelID);
+            return Task.FromResult(sentinel == null ? (false, "Unknown sentinel " + sentinelID) : (true, ConfigLink(sentinelID)));
+        }
+
+        /// <summary>The account's link for new sentinels.</summary>
+        public Task<(bool, string)> GetAutoSentinelConfigLink() => Task.FromResult((true, ConfigLink(MagnetoUniqueID)));
+
+        /// <summary>The hub keeps the mail it is asked to send; it answers with what it sent.</summary>
+        public Task<(bool, string)> SendSentinelAutoConfigLink(string recipient)
+        {
+            Hub.Post(new SentMail { Recipient = recipient, Link = ConfigLink(MagnetoUniqueID) });
+            return Task.FromResult((true, recipient));
+        }
+
+        public Task<(bool, string)> SendMagicLink(string recipient, string linkTarget)
+        {
+            Hub.Post(new SentMail { Recipient = recipient, Link = ConfigLink(linkTarget) });
+            return Task.FromResult((true, recipient));
+        }
+
+        /// <summary>Posts the message and waits for the first answer of type T that matches.</summary>
+        public async Task<T> SendMessageWithExpectedResponse<T>(CancellationToken token, object message, Func<T, bool> match, bool throwOnTimeout)
+        {
+            var answer = Hub.WaitForAsync(match, token);
+            Hub.Post(message);
+            return await answer;
+        }
+
+        private string ConfigLink(string id) => (MagHubConfigUrl?.MagHubServers.FirstOrDefault()?.ToString() ?? "") + id;
+
+        private SentinelInfo FindSentinel(string sentinelID)
+        {
+            return Hub.FindSentinel(sentinelID) ?? throw new InvalidOperationException("Unknown sentinel " + sentinelID);
+        }
+    }
+
+    /// <summary>A mail the hub was asked to send.</summary>
+    public class SentMail
+    {
+        public string Recipient { get; set; }
+        public string Link { get; set; }
     }
 }
 
@@ -32,6 +244,48 @@ namespace MagHubShared
             return !string.IsNullOrEmpty(targetName) && targetName.StartsWith("[") && targetName.EndsWith("]");
         }
     }
+
+    public enum MagHubConfigMode
+    {
+        Magneto = 0,
+        Sentinel
+    }
+
+    /// <summary>
+    /// A hub configuration link, as "http://hub-server/sentinel/UNIQUE-ID?key=SECURITY-KEY": the
+    /// hub server, the mode of the client it configures, its unique ID and key.
+    /// </summary>
+    public class MagHubConfigUrl
+    {
+        public Uri[] MagHubServers { get; set; } = new Uri[0];
+        public MagHubConfigMode Mode { get; set; }
+        public string UniqueID { get; set; }
+        public string SecurityKey { get; set; }
+
+        public static bool TryParse(string configUrl, out MagHubConfigUrl url)
+        {
+            url = null;
+            if (!Uri.TryCreate(configUrl, UriKind.Absolute, out var uri))
+                return false;
+            var segments = uri.AbsolutePath.Trim('/').Split('/');
+            if (segments.Length != 2 || !Enum.TryParse(segments[0], true, out MagHubConfigMode mode) || segments[1].Length == 0)
+                return false;
+            var key = uri.Query.TrimStart('?').Split('&').FirstOrDefault(p => p.StartsWith("key="));
+            url = new MagHubConfigUrl
+            {
+                MagHubServers = new[] { new Uri(uri.GetLeftPart(UriPartial.Authority) + "/") },
+                Mode = mode,
+                UniqueID = Uri.UnescapeDataString(segments[1]),
+                SecurityKey = key == null ? null : Uri.UnescapeDataString(key.Substring(4))
+            };
+            return true;
+        }
+
+        public static bool IsMagnetoConfigOrActivationUrl(string configUrl)
+        {
+            return TryParse(configUrl, out var url) && url.Mode == MagHubConfigMode.Magneto;
+        }
+    }
 }
 
 namespace MagHubShared.Data_Transfer_Objects
@@ -39,5 +293,11 @@ namespace MagHubShared.Data_Transfer_Objects
     public class SentinelInfo
     {
         public string SentinelID { get; set; }
+        public string SentinelName { get; set; }
+        public string SentinelHostname { get; set; }
+        public string SentinelIPEndpoint { get; set; }
+        public int NumberOfEngines { get; set; }
+        public bool CloudEnabled { get; set; }
+        public bool LndEnabled { get; set; }
     }
 }

@@ -16,6 +16,22 @@ namespace MagHubShared.Messaging.Messages.MagnetoMessages
         public int GenericPacketType { get; set; }
     }
 
+    /// <summary>A Magneto asks the hub for a new session on a sentinel.</summary>
+    public class CreateNewSessionMessage
+    {
+        public string SessionUniqueId { get; set; }
+        public long SessionID { get; set; }
+        public long SentinelID { get; set; }
+        public string RequestUniqueID { get; set; }
+        public string MagnetoUniqueID { get; set; }
+        public string ConfigID { get; set; }
+        public string ConfigJson { get; set; }
+        public int GenericPacketType { get; set; }
+        public string TargetDescription { get; set; }
+        public uint TraceInterval { get; set; }
+        public string TargetCloudConnectAccountId { get; set; }
+    }
+
     public class TraceIntervalMessage : IMagnetoMessageForSession
     {
         public long SentinelID { get; set; }
@@ -34,8 +50,40 @@ namespace MagHubShared.Messaging.Messages.HubMessages
 
 namespace MagHubShared.Messaging.Messages.SentinelMessages
 {
-    public class LndRequestMessage { public long SentinelID { get; set; } public string RequestGuid { get; set; } }
-    public class LndStopMessage { public long SentinelID { get; set; } public string RequestGuid { get; set; } }
+    public class LndRequestMessage
+    {
+        public long SentinelID { get; set; }
+        public string MagnetoUniqueID { get; set; }
+        public string RequestGuid { get; set; }
+        public bool UseProtocolArp { get; set; }
+        public bool UseProtocolSsdp { get; set; }
+        public bool UseProtocolSubnetPing { get; set; }
+        public bool UseProtocolZeroconf { get; set; }
+    }
+    public class LndRequestAcceptedMessage { public string RequestGuid { get; set; } }
+    public class LndStopMessage { public long SentinelID { get; set; } public string MagnetoUniqueID { get; set; } public string RequestGuid { get; set; } }
+
+    public enum SessionRefusedReason
+    {
+        None = 0,
+        SessionLimit,
+        UnlicensedTool
+    }
+
+    /// <summary>The sentinel's answer to a new session request.</summary>
+    public class CreateNewSessionResultMessage
+    {
+        public long SessionID { get; set; }
+        public long SentinelID { get; set; }
+        public string RequestUniqueID { get; set; }
+        public string SentinelUniqueID { get; set; }
+        public bool Successful { get; set; }
+        public SessionRefusedReason RefusedReason { get; set; }
+        public string ErrorMessage { get; set; }
+        public int SessionLimit { get; set; }
+        public string TargetIPAddress { get; set; }
+        public string TargetHostname { get; set; }
+    }
     public class LndDataMessage { public string RequestGuid { get; set; } }
     public class AdminSessionAppropriationMessage { public long SessionID { get; set; } }
     public class SentinelSupportTicketMessage { public string Ticket { get; set; } }

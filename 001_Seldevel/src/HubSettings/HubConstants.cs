@@ -12,7 +12,7 @@ namespace HubSettings
     {
         internal static byte[] EncodedBytes = new byte[0];
 
-        internal static string[] DecodedCache = new string[62];
+        internal static string[] DecodedCache = new string[66];
 
         private static string DecodeAndCache(int index, int offset, int length)
         {
@@ -83,5 +83,9 @@ namespace HubSettings
         public static string AliasSeparator() { return DecodedCache[59] ?? DecodeAndCache(59, 0, 0); }
         public static string DefaultSessionText() { return DecodedCache[60] ?? DecodeAndCache(60, 0, 0); }
         public static string PersistCheckMessage() { return DecodedCache[61] ?? DecodeAndCache(61, 0, 0); }
+        public static string Qd() { return DecodedCache[62] ?? DecodeAndCache(62, 0, 0); }
+        public static string QD() { return DecodedCache[63] ?? DecodeAndCache(63, 0, 0); }
+        public static string Qg() { return DecodedCache[64] ?? DecodeAndCache(64, 0, 0); }
+        public static string QE() { return DecodedCache[65] ?? DecodeAndCache(65, 0, 0); }
     }
 }

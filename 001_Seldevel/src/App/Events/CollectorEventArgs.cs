@@ -52,3 +52,30 @@ namespace App.Events
     {
     }
 }
+
+namespace App.Events
+{
+    /// <summary>Agent mode was switched on or off.</summary>
+    public class AgentEnablementChangedArgs
+    {
+        public bool Enabled { get; set; }
+        public string ErrorMessage { get; set; }
+    }
+
+    /// <summary>Magneto and Sentinel mode after a Cloud Connect configuration change.</summary>
+    public class CloudConnectConfigChangedArgs
+    {
+        public bool MagnetoEnabled { get; set; }
+        public bool SentinelEnabled { get; set; }
+    }
+
+    /// <summary>A sentinel refused a new session.</summary>
+    public class SessionRefusedArgs
+    {
+        public long SentinelID { get; set; }
+        public long SessionID { get; set; }
+        public MagHubShared.Messaging.Messages.SentinelMessages.SessionRefusedReason Reason { get; set; }
+        public string Message { get; set; }
+        public int SessionLimit { get; set; }
+    }
+}

@@ -283,6 +283,12 @@ namespace App.Remoting
         /// <summary>Sets the status without running the loop (a loaded or imported collector).</summary>
         public void SetStatus(CollectorStatus status) => Status = status;
 
+        /// <summary>This Magneto session's state for the Cloud Connect page: its data ends at lastDataTime.</summary>
+        public Task<ICloudConnectSessionInfo> GetCloudConnectSessionInfoAsync(DateTime lastDataTime)
+        {
+            return Task.FromResult<ICloudConnectSessionInfo>(new CloudConnectSessionInfo { SessionUniqueID = CollectorID, SentinelID = SentinelID, LastDataTime = lastDataTime });
+        }
+
         private async Task StopLoopAsync()
         {
             Task running;

@@ -240,6 +240,24 @@ namespace App.Remoting
             return collector.ProcessSampleSetAggregationAsync(progress).ContinueWith(t => completed?.Invoke());
         }
 
+        /// <summary>
+        /// Makes this program a Sentinel of the hub the config link names: the link is kept in
+        /// the server settings and the cloud link's clients follow it. Other links are refused.
+        /// </summary>
+        public async Task UseMagHubConfigUrlAsync(string configUrl, bool fromAgentConfig)
+        {
+            if (!MagHubShared.MagHubConfigUrl.TryParse(configUrl, out var url) || url.Mode != MagHubShared.MagHubConfigMode.Sentinel)
+                throw new CloudConnectException(HubSettings.HubConstants.QE());
+            var settings = GetSettingStorage().GetServerSettings();
+            settings.CloudServerSettings.IsSentinelClient = true;
+            settings.CloudServerSettings.SentinelConfigUrl = configUrl;
+            GetSettingStorage().SaveServerSettings(settings);
+            if (hubService == null)
+                hubService = new MagHubService(GetSettingStorage());
+            hubService.UpdateMagHubClients(true);
+            batchReady?.Invoke(new CloudConnectConfigChangedArgs { MagnetoEnabled = IsMagnetoEnabled(), SentinelEnabled = true });
+        }
+
         public Task<bool> IsMagnetoEnabledAsync()
         {
             return Task.FromResult(IsMagnetoEnabled());

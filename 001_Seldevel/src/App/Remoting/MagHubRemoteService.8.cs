@@ -1,10 +1,11 @@
 using A;
+using App.Events;
+using App.Extensions;
 
 using MagHubClient;
 using MagHubShared.Messaging.Messages;
 using MagHubShared.Messaging.Messages.MagnetoMessages;
 using MagHubShared.Messaging.Messages.SentinelMessages;
-using MagHubShared.Serialization.MessagePack;
 
 using Nito.AsyncEx;
 
@@ -22,12 +23,9 @@ using System.Threading.Tasks.Dataflow;
 
 using Seldevel.Common;
 using Seldevel.Controller;
-using Seldevel.Diagnostics;
 using Seldevel.Model;
 using Seldevel.Persistence;
 using Seldevel.Settings;
-using Seldevel.Settings.Server;
-using Seldevel.UI;
 
 namespace App.Remoting {
     public partial class MagHubRemoteService : RemotableService, IPingServer, IPingServerSettings, IDisposable {
@@ -43,7 +41,7 @@ namespace App.Remoting {
             // persistence after its configuration is applied, one collector at a time.
             bool persist = GetSettingStorage().GetServerSettings().AdHocSettings.StartNewSessionsAdHocMode;
             foreach (var mgr in this.collectors) {
-                await mgr.Value.SetConfigurationAsync(mgr.Value.J());
+                await mgr.Value.ApplySettingsAsync(mgr.Value.ConfigurationID);
                 if (!persist)
                     await mgr.Value.SetPersistenceModeAsync(SessionPersistenceMode.PersistLocally);
             }
@@ -189,16 +187,18 @@ namespace App.Remoting {
             return snapshots.Where(this.HasNoMatchingSession).ToArray();
         }
 
+        private bool HasNoMatchingSession(ISessionSnapshot snapshot) => FindCollector(snapshot.SessionID) == null;
+
 
         public async Task<ICloudConnectSessionInfo[]> GetCloudConnectSessionInfosAsync() {
 
             List<ICloudConnectSessionInfo> cloudInfos = new List<ICloudConnectSessionInfo>();
             // Only Magneto-mode collectors are queried, one after another, each using the end of
             // its stored range.
-            foreach (var mgr in this.collectors.Values.Where(ata => ata.aeg == CollectorMode.Magneto)) {
+            foreach (var mgr in this.collectors.Values.Where(ata => ata.Mode == CollectorMode.Magneto)) {
 
-                DateTimeRange dtRange = await this.migrationRunner.GetSessionRangeAsync(mgr.B());
-                ICloudConnectSessionInfo cloudInfo = await mgr.B(dtRange.End);
+                DateTimeRange dtRange = await this.migrationRunner.GetSessionRangeAsync(mgr.CollectorID);
+                ICloudConnectSessionInfo cloudInfo = await mgr.GetCloudConnectSessionInfoAsync(dtRange.End);
 
                 cloudInfos.Add(cloudInfo);
             }
@@ -211,7 +211,7 @@ namespace App.Remoting {
             if (GetSettingStorage().GetServerSettings().CloudServerSettings.AgentLinkID != config.ConfigLinkID) {
 
                 try {
-                    string magHubSentinel = await this.hubService.GetAutoSentinelLinkFromConfig(config);
+                    string magHubSentinel = await this.hubService.GetSentinelConfigForDownload(config);
                     if (string.IsNullOrEmpty(magHubSentinel))
                         throw new Exception(HubSettings.HubConstants.QD());
 

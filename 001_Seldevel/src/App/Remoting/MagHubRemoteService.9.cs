@@ -2,6 +2,7 @@ using MagHubClient;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
+using App.Events;
 using Seldevel.Controller;
 
 namespace App.Remoting

@@ -10,3 +10,14 @@ namespace Seldevel.Controller
         }
     }
 }
+
+namespace Seldevel.Controller
+{
+    /// <summary>A configuration link the hub does not know.</summary>
+    public class ResourceNotFoundException : Exception
+    {
+        public ResourceNotFoundException(string message) : base(message)
+        {
+        }
+    }
+}

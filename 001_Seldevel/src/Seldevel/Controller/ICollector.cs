@@ -74,5 +74,8 @@ namespace Seldevel.Controller
     {
         Seldevel.Settings.IBaseConfiguration[] GetConfigurations();
         string GetDefaultConfigID();
+        Task<string> SendSentinelAutoConfigLink(string payload);
+        Task<string> GetSentinelConfigLink(string sentinelId);
+        Task<string> SendMagicLink(string recipient, string linkTarget);
     }
 }

@@ -56,6 +56,8 @@ namespace Seldevel.Settings
         public string SentinelID { get; set; }
         public string AgentName { get; set; }
         public string AgentLinkID { get; set; }
+        /// <summary>The hub config link this program is a Sentinel of.</summary>
+        public string SentinelConfigUrl { get; set; }
     }
 
     public class ServerSettings

@@ -16,6 +16,7 @@ namespace Seldevel.Settings
         public const string SettingsFolderVariable = "SELDEVEL_SETTINGS_FOLDER";
         private const string ServerSettingsFile = "ServerSettings.json";
         private const string ConfigurationsFile = "Configurations.json";
+        private const string MagHubClientSettingsFile = "MagHubClientSettings.json";
 
         /// <summary>The configurations a new settings folder starts with; the first is the default.</summary>
         public static ServerConfiguration[] DefaultConfigurations()
@@ -30,6 +31,7 @@ namespace Seldevel.Settings
         private readonly object sync = new object();
         private ServerSettings serverSettings;
         private List<ServerConfiguration> configurations;
+        private Seldevel.Controller.MagHubClientSettings magHubClientSettings;
 
         public SettingStorage(string folder = null)
         {
@@ -91,6 +93,36 @@ namespace Seldevel.Settings
             }
         }
 
+        /// <summary>The cloud link's settings: one object, which callers lock while they change it.</summary>
+        public Seldevel.Controller.MagHubClientSettings GetMagHubClientSettings()
+        {
+            lock (sync)
+                return magHubClientSettings ?? (magHubClientSettings = Load<Seldevel.Controller.MagHubClientSettings>(MagHubClientSettingsFile) ?? new Seldevel.Controller.MagHubClientSettings());
+        }
+
+        public void SaveMagHubClientSettings(Seldevel.Controller.MagHubClientSettings settings)
+        {
+            lock (sync)
+            {
+                magHubClientSettings = settings;
+                Save(MagHubClientSettingsFile, settings);
+            }
+        }
+
+        /// <summary>Forgets the cloud link: its client settings and the Sentinel config link.</summary>
+        public void ClearMaghubClientSettings()
+        {
+            lock (sync)
+            {
+                var cloud = GetServerSettings().CloudServerSettings;
+                cloud.IsSentinelClient = false;
+                cloud.SentinelConfigUrl = null;
+                SaveServerSettings(GetServerSettings());
+                magHubClientSettings = null;
+                File.Delete(Path.Combine(Folder, MagHubClientSettingsFile));
+            }
+        }
+
         /// <summary>Forgets what was read, so the files are read again.</summary>
         public void Reload()
         {
@@ -98,6 +130,7 @@ namespace Seldevel.Settings
             {
                 serverSettings = null;
                 configurations = null;
+                magHubClientSettings = null;
             }
         }
 

@@ -1,0 +1,76 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Threading.Tasks;
+using App.Events;
+using App.Remoting;
+using Seldevel.Controller;
+using Seldevel.Licensing;
+using Seldevel.Persistence;
+using Seldevel.Settings;
+using Xunit;
+
+namespace Seldevel.Tests
+{
+    /// <summary>The ping server's settings and Cloud Connect side, as the program creates the server.</summary>
+    public class CloudEngineTests : IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "seldevel-cloud-" + Guid.NewGuid().ToString("N"));
+        private readonly SettingStorage settings;
+        private readonly MagHubRemoteService server;
+
+        public CloudEngineTests()
+        {
+            Environment.SetEnvironmentVariable(SettingStorage.SettingsFolderVariable, folder);
+            settings = new SettingStorage();
+            server = new MagHubRemoteService(settings, new LicenseService());
+        }
+
+        public void Dispose()
+        {
+            server.Dispose();
+            Environment.SetEnvironmentVariable(SettingStorage.SettingsFolderVariable, null);
+            Directory.Delete(folder, true);
+        }
+
+        [Fact]
+        public async Task ApplySettingsTakesTheNewDefaultIntoServerAndCollectors()
+        {
+            var id = await server.CreateNewTraceAsync("127.0.0.1", IPAddress.Loopback, "", null, TimeSpan.FromSeconds(1), null, false);
+            var collector = server.FindCollector(id);
+            var changed = false;
+            server.AddDisconnected(args => { changed = true; return Task.CompletedTask; });
+            var serverSettings = settings.GetServerSettings();
+            serverSettings.DefaultConfigurationID = "final-hop";
+            settings.SaveServerSettings(serverSettings);
+
+            await server.ApplySettingsAsync();
+
+            Assert.Equal("final-hop", server.GetAddress());
+            Assert.Equal("final-hop", server.GetDefaultConfigID());
+            Assert.True(changed);
+            Assert.Equal(SessionPersistenceMode.PersistLocally, await collector.GetPersistenceModeAsync());
+        }
+
+        [Fact]
+        public async Task SentinelConfigLinkJoinsTheHubAndClearingLeavesIt()
+        {
+            Assert.False(await server.IsSentinelEnabledAsync());
+            await Assert.ThrowsAsync<CloudConnectException>(() => server.UseMagHubConfigUrlAsync("http://127.0.0.1:9/magneto/m-1", false));
+
+            await server.UseMagHubConfigUrlAsync("http://127.0.0.1:9/sentinel/agent-1?key=k", false);
+
+            Assert.True(await server.IsSentinelEnabledAsync());
+            Assert.Equal("agent-1", server.GetHubService().SentinelClient.SentinelUniqueID);
+            Assert.Equal("Connection OK!", await server.TestSentinelServerConnection());
+            // No Magneto account: the account's sentinels can't be managed.
+            Assert.Null(await server.GetSentinels());
+            await Assert.ThrowsAsync<Exception>(() => server.DeleteSentinel("1"));
+
+            await server.ClearCloudConnectConfig();
+
+            Assert.False(await server.IsSentinelEnabledAsync());
+            Assert.False(server.GetHubService().SentinelClient.IsConnected);
+        }
+    }
+}
