@@ -245,6 +245,12 @@ namespace MagHubShared
         }
     }
 
+    public static class ClientDisplayStringHelpers
+    {
+        /// <summary>The hub's refusal of a trace, as the agent shows it.</summary>
+        public static string AgentStartTraceError(string error) => "Cloud Connect agent can't start the trace: " + error;
+    }
+
     public enum MagHubConfigMode
     {
         Magneto = 0,

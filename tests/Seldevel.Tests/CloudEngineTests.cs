@@ -72,5 +72,12 @@ namespace Seldevel.Tests
             Assert.False(await server.IsSentinelEnabledAsync());
             Assert.False(server.GetHubService().SentinelClient.IsConnected);
         }
+
+        [Fact]
+        public async Task RemoteTraceIsRefusedInFreeMode()
+        {
+            await Assert.ThrowsAsync<Exception>(() => server.RunTrace("session-1", "account", "127.0.0.1", TimeSpan.FromSeconds(1), null, 1, 1, "request"));
+            Assert.Empty(server.ListActiveCollectors());
+        }
     }
 }

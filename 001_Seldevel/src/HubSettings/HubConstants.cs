@@ -12,7 +12,7 @@ namespace HubSettings
     {
         internal static byte[] EncodedBytes = new byte[0];
 
-        internal static string[] DecodedCache = new string[66];
+        internal static string[] DecodedCache = new string[69];
 
         private static string DecodeAndCache(int index, int offset, int length)
         {
@@ -87,5 +87,8 @@ namespace HubSettings
         public static string QD() { return DecodedCache[63] ?? DecodeAndCache(63, 0, 0); }
         public static string Qg() { return DecodedCache[64] ?? DecodeAndCache(64, 0, 0); }
         public static string QE() { return DecodedCache[65] ?? DecodeAndCache(65, 0, 0); }
+        public static string pV() { return DecodedCache[66] ?? DecodeAndCache(66, 0, 0); }
+        public static string pv() { return DecodedCache[67] ?? DecodeAndCache(67, 0, 0); }
+        public static string pW() { return DecodedCache[68] ?? DecodeAndCache(68, 0, 0); }
     }
 }

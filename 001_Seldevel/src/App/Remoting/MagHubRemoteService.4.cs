@@ -90,16 +90,16 @@ namespace App.Remoting
 
                 var cloudSession = await StartCollectorAsync(CollectorMode.PersistAndStream, newSessionMessage.SessionUniqueId, sessionID, newSessionMessage.MagnetoUniqueID, createSessionResult.SentinelUniqueID, newSessionMessage.SentinelID, null);
                 await localState.SetPersistenceModeAsync(SessionPersistenceMode.PersistLocally);
-                cloudSession.A(localState.I());
-                await cloudSession.A(localState);
+                cloudSession.SetSessionKey(localState.GetKey());
+                await cloudSession.AttachSessionAsync(localState);
                 // IPAddress.Parse throws if the hub returns no address or an unparsable one.
-                await cloudSession.A(host, IPAddress.Parse(createSessionResult.TargetIPAddress), createSessionResult.TargetHostname);
-                await cloudSession.SetConfigurationAsync(teamGuid);
+                await cloudSession.SetTargetAsync(host, IPAddress.Parse(createSessionResult.TargetIPAddress), createSessionResult.TargetHostname);
+                await cloudSession.ApplySettingsAsync(teamGuid);
                 var mode = (DynamicDnsMode)GetSettingStorage().GetServerSettings().DynamicDnsSettings.UpdateMode;
                 await localState.SetDynamicDnsModeAsync(mode);
                 await cloudSession.StartAsync();
                 await RemoveCollectorAsync(cloudSession);
-                return cloudSession.C();
+                return cloudSession.CollectorID;
             }
         }
     }
