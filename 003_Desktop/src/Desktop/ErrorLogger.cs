@@ -13,5 +13,15 @@ namespace Desktop
 		{
 			ConsoleLogger.WriteLine(ex.ToString());
 		}
+
+		/// <summary>Logs the exception and, unless quiet, tells the user in a sheet on the window.</summary>
+		public void LogException(Exception ex, bool quiet, AppKit.NSWindow window, string message, string detail)
+		{
+			LogException(ex);
+			if (!quiet && window != null)
+			{
+				_ = Alerts.ShowSheetMessageAsync(window, message ?? CloudConnectAppDelegate.ApplicationName, detail ?? ex.Message, AppKit.NSAlertStyle.Warning);
+			}
+		}
 	}
 }

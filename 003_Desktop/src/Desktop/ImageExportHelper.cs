@@ -41,7 +41,7 @@ namespace Desktop
 				var timeGraph = source as TimeGraphHost;
 				if (timeGraph != null)
 				{
-					var rows = ((ChartController)timeGraph).f().Rows.Select<DataRow, TraceGraphRow>(row => row.i());
+					var rows = ((ChartController)timeGraph).TraceGridTable.Rows.Select<DataRow, TraceGraphRow>(row => row.TraceRow);
 
 					var renderState = new ChartRenderState(
 						timeGraph.ViewModel,
@@ -55,7 +55,7 @@ namespace Desktop
 			}
 
 			var width = source.Window.ContentView.Frame.Width;
-			var timeGraphController = source.Window.ContentViewController.a().B().FirstOrDefault();
+			var timeGraphController = source.Window.ContentViewController.SplitView.B().FirstOrDefault();
 
 			// Height stays 0 when the window has no time graph controller.
 			double height = 0d;
@@ -64,7 +64,7 @@ namespace Desktop
 				height = (double)timeGraphController.View.Frame.Height;
 			}
 
-			var columnDisplayStates = source.f().GetColumnDisplayStates();
+			var columnDisplayStates = source.TraceGridTable.GetColumnDisplayStates();
 
 			IImageCanvas canvas = null;
 
@@ -176,7 +176,7 @@ namespace Desktop
 			{
 				var fileToSavePath = await new SaveFileDialog(
 					LocalizationResources.Strings.ImageExportDialogTitle,
-					source.ViewModel.c().PreferredName,
+					source.ViewModel.TargetHost.PreferredName,
 					new[] { StringTable.Fz() }).GetFilePathAsync();
 
 				imageData.Save(fileToSavePath, true);

@@ -26,16 +26,16 @@ namespace Desktop
             alert.BeginSheetForResponse(window, response => tcs.TrySetResult(response));
             var cts = new CancellationTokenSource();
             var data = File.ReadAllBytes(filePath);
-            var token = CloudConnectAppDelegate.D().IsFreeMode() ? FreeModeInfo.J() : string.Empty;
-            var freeIDMaximum = CloudConnectAppDelegate.D().IsFreeMode() ? 1000 : -1;
-            var progress = CloudConnectAppDelegate.B().CreateProgressInfo();
+            var token = CloudConnectAppDelegate.Edition.IsFreeMode() ? FreeModeInfo.J() : string.Empty;
+            var freeIDMaximum = CloudConnectAppDelegate.Edition.IsFreeMode() ? 1000 : -1;
+            var progress = CloudConnectAppDelegate.PingServer.CreateProgressInfo();
             progress.ProgressChanged += (c) =>
             {
                 spConvertModel.SetProgress(c.ProgressPercent);
             };
             var work = Task.Run(() =>
             {
-                return CloudConnectAppDelegate.B().LoadPP2Async(data, progress.LoaderID, freeIDMaximum, false, default, default, false, default, CancellationToken.None);
+                return CloudConnectAppDelegate.PingServer.LoadPP2Async(data, progress.LoaderID, freeIDMaximum, false, default, default, false, default, CancellationToken.None);
             });
             // Whichever finishes first decides the outcome: the user's response to the sheet or
             // the load itself.
@@ -53,7 +53,7 @@ namespace Desktop
             // work has already completed at this point, so this returns its ID at once or rethrows
             // its exception.
             var id = await work;
-            var collector = await CloudConnectAppDelegate.B().GetCollectorByIDAsync(id);
+            var collector = await CloudConnectAppDelegate.PingServer.GetCollectorByIDAsync(id);
             return collector;
         }
     }

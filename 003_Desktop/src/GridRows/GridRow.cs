@@ -48,7 +48,7 @@ namespace GridRows
         public override GridCellBase CreateCell(int columnIndex)
         {
             GridCellBase gridCell = this.a().ElementAtOrDefault(columnIndex);
-            if (gridCell != null)
+            if (gridCell == null)
             {
                 ColumnDef prop = bss[columnIndex];
                 gridCell = new GridCell(this, prop);
@@ -107,13 +107,13 @@ namespace GridRows
 
         public override void UpdateCells(TraceGraphRow row)
         {
-            this.a(row);
+            TraceRow = row;
 
             // Cells are cleared rather than skipped when there is no trace data, so stale values
             // from the previous row never stay visible.
             foreach (GridCellBase cell in this.a())
             {
-                if (this.i() == null)
+                if (TraceRow == null)
                 {
                     cell.Value = string.Empty;
                     continue;
@@ -125,7 +125,7 @@ namespace GridRows
                 // SetDetail, not from the trace data.
                 if (name == StringTable.fL() || name == StringTable.fl() || name == StringTable.Bg())
                     continue;
-                cell.A(this.i());
+                cell.Update(TraceRow);
             }
         }
 

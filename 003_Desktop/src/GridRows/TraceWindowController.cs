@@ -7,6 +7,8 @@ using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using a;
+using App.Events;
+using App.Remoting;
 using A;
 using App.Text;
 using App.Windows;
@@ -78,7 +80,7 @@ namespace GridRows
          GridType = GridType.Trace;
 
          Window.ContentView.TimeSliderView.Slider.Target = this;
-         Window.ContentView.TimeSliderView.Slider.Action = new Selector(StringTable.ValueChangedSelector());
+         Window.ContentView.TimeSliderView.Slider.Action = new Selector("valueChanged:");
 
          TraceGridTable.IsTargetHost = new TraceGridTableView.IsTargetHostDelegate(ViewModel.IsTargetHost);
          TraceGridTable.GetTargetHost = GetTargetHost;
@@ -147,7 +149,7 @@ namespace GridRows
       {
          // Events for other remote agents are ignored; a null view model or collector compares
          // unequal to any id here.
-         if (e.SentinelUniqueID != ViewModel?.Collector?.SentinelId)
+         if (e.SentinelUniqueID != ViewModel?.Collector?.SentinelUniqueID)
          {
             return;
          }
@@ -159,7 +161,7 @@ namespace GridRows
                // The agent's name is shown when known, otherwise its id.
                var sentinel = CloudConnectAppDelegate.Sentinels.FirstOrDefault(p => p.UniqueID == e.SentinelUniqueID);
 
-               TraceGridView.ShowNoticeBar(string.Concat(StringTable.SentinelOfflinePrefix(), sentinel?.Name ?? e.SentinelUniqueID, StringTable.SentinelOfflineSuffix()));
+               TraceGridView.ShowNoticeBar(string.Concat(StringTable.SentinelOfflinePrefix(), sentinel?.MachineName ?? e.SentinelUniqueID, StringTable.SentinelOfflineSuffix()));
 
                return;
             }
@@ -382,7 +384,7 @@ namespace GridRows
 
             // Result 0 cancels, 1 opens the file in a new window, anything else replaces the
             // current session.
-            int result = await Alerts.ShowSheetChoiceAsync(Window, cts, NSAlertStyle.Informational, CloudConnectAppDelegate.ApplicationName, message, new AlertButton<int>[] { AlertButton<int>.Create(StringTable.CancelLabel(), 0), AlertButton<int>.Create(StringTable.OpenInNewWindowLabel(), 1), AlertButton<int>.Create(StringTable.ReplaceSessionLabel(), 2) });
+            int result = await Alerts.ShowSheetChoiceAsync(Window, cts, NSAlertStyle.Informational, CloudConnectAppDelegate.ApplicationName, message, new AlertButton<int>[] { AlertButton<int>.A(StringTable.CancelLabel(), 0), AlertButton<int>.A(StringTable.OpenInNewWindowLabel(), 1), AlertButton<int>.A(StringTable.ReplaceSessionLabel(), 2) });
             switch (result)
             {
                case 0:
@@ -527,7 +529,7 @@ namespace GridRows
          try
          {
             CollectorStatus status = ViewModel.GetCollectorStatus();
-            if (status == CollectorStatus.Paused || status == CollectorStatus.Collecting)
+            if (status == CollectorStatus.Paused || status == CollectorStatus.Running)
             {
                if (ViewModel.GetProfileMode() == SessionPersistenceMode.AdHoc)
                {
@@ -720,7 +722,7 @@ namespace GridRows
 
          // Status is fed through the normal change handler so the title bar and menus reflect a
          // collector that was already running when loaded.
-         await OnCollectorStatusChanged(new CollectorStatusEventArgs { NewStatus = status, CollectorID = ViewModel.Collector.CollectorId });
+         await OnCollectorStatusChanged(new CollectorStatusEventArgs { NewStatus = status, CollectorID = ViewModel.Collector.CollectorID });
       }
 
       public async Task RestoreWindowDetailsAsync(TraceWindowDetails details)
@@ -817,7 +819,7 @@ namespace GridRows
          {
             await RestartCollectionAsync();
 
-            ICollector collector = await CollectorLookup.LookupCollectorAsync(Window, path);
+            ICollector collector = await FileLoadingHelper.LoadCollectorAsync(Window, path);
 
             await LoadCollectorAsync(collector).ConfigureAwait(false);
             await ViewModel.ConfigureTargetAsync();
@@ -867,7 +869,7 @@ namespace GridRows
 
             // Values are escaped before being placed inside AppleScript string literals so quotes
             // or backslashes in a target or path cannot end the literal early.
-            string script = string.Format(StringTable.MailScriptFormat(), EscapeAppleScript(ViewModel.TargetDescription), EscapeAppleScript(dataPath), EscapeAppleScript(imagePath));
+            string script = string.Format(SetPeriods, EscapeAppleScript(ViewModel.TargetDescription), EscapeAppleScript(dataPath), EscapeAppleScript(imagePath));
 
             // Script errors are discarded; the files are deleted in finally once the script
             // returns.
@@ -984,7 +986,7 @@ namespace GridRows
             string id = ViewModel.TargetPeriod == null ? string.Empty : ViewModel.TargetPeriod.ToString();
 
             TitleBar.SetData(ViewModel.TargetDescription ?? string.Empty, id);
-            TitleBar.SetCollecting(e.NewStatus == CollectorStatus.Collecting);
+            TitleBar.SetCollecting(e.NewStatus == CollectorStatus.Running);
             TitleBar.ActionsButton.Menu.SaveItem.Enabled = true;
             TitleBar.ActionsButton.Menu.ExportItem.Enabled = true;
             TitleBar.ActionsButton.Menu.EmailItem.Enabled = true;
@@ -992,7 +994,7 @@ namespace GridRows
 
             RefreshToolbar();
 
-            if (e.NewStatus == CollectorStatus.Collecting)
+            if (e.NewStatus == CollectorStatus.Running)
             {
                // Each time collection starts the target is recorded as a recent trace file.
                RegisterTraceFile(TraceFileRef.Create(ViewModel.TargetDescription, false));

@@ -70,6 +70,7 @@ namespace AppKit
 		public void BeginSheetForResponse (NSWindow window, System.Action<nint> onEnded)
 		{
 			Window.SheetEnded = onEnded;
+			window.AttachedSheet = Window;
 			nint? answer = NSApplication.Answer (DefaultResponse);
 			if (answer != null) {
 				window.EndSheet (Window, (NSModalResponse)(long)answer.Value);

@@ -50,16 +50,40 @@ namespace AppKit
 		Png = 4,
 	}
 
+	public enum NSBitmapFormat : ulong
+	{
+		AlphaFirst = 1,
+	}
+
+	public static class NSColorSpace
+	{
+		public const string DeviceRGB = "NSDeviceRGBColorSpace";
+	}
+
+	/// <summary>A bitmap of a given size; nothing is drawn into it, so it encodes blank.</summary>
 	public class NSBitmapImageRep : NSObject
 	{
+		readonly int width, height;
+		readonly bool hasSize;
+
 		public NSBitmapImageRep (CGImage cgImage)
 		{
 		}
 
-		/// <summary>CGImage.ScreenImage never makes an image here, so nothing reaches this.</summary>
+		public NSBitmapImageRep (IntPtr planes, nint width, nint height, nint bps, nint spp, bool alpha, bool isPlanar, string colorSpaceName, NSBitmapFormat bitmapFormat, nint rBytes, nint pBits)
+		{
+			this.width = (int)width;
+			this.height = (int)height;
+			hasSize = true;
+		}
+
+		/// <summary>CGImage.ScreenImage never makes an image here, so only a sized bitmap encodes.</summary>
 		public NSData RepresentationUsingTypeProperties (NSBitmapImageFileType storageType, NSDictionary properties)
 		{
-			throw new NotSupportedException ();
+			if (!hasSize) {
+				throw new NotSupportedException ();
+			}
+			return new NSData (NGraphics.BlankPng.Encode (width, height));
 		}
 	}
 }

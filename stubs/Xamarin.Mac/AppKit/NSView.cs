@@ -27,6 +27,10 @@ namespace AppKit
 		}
 
 		public CGRect Frame { get; set; }
+		public CGRect Bounds => new CGRect (0, 0, Frame.Width, Frame.Height);
+		public bool Hidden { get; set; }
+		public bool WantsLayer { get; set; }
+		public CoreAnimation.CALayer Layer { get; } = new CoreAnimation.CALayer ();
 		public NSView Superview { get; private set; }
 		public NSView[] Subviews => subviews.ToArray ();
 		public bool NeedsDisplay { get; set; }

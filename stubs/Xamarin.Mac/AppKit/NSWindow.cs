@@ -31,6 +31,7 @@ namespace AppKit
 
 	public enum NSModalResponse : long
 	{
+		Stop = -1000,
 		Cancel = 0,
 		OK = 1,
 	}
@@ -38,6 +39,9 @@ namespace AppKit
 	public class NSScreen : NSObject
 	{
 		public static NSScreen MainScreen { get; } = new NSScreen ();
+
+		/// <summary>There is no display: one of a common laptop size stands in.</summary>
+		public CGRect VisibleFrame { get; } = new CGRect (0, 0, 1440, 875);
 	}
 
 	public class NSWindowDelegate : NSObject
@@ -46,6 +50,7 @@ namespace AppKit
 
 	public class NSViewController : NSObject
 	{
+		public NSView View { get; set; }
 	}
 
 	public class NSWindow : NSObject
@@ -65,6 +70,9 @@ namespace AppKit
 		}
 
 		public string Title { get; set; }
+		public CGRect Frame { get; private set; }
+		/// <summary>The sheet shown on this window until it ends.</summary>
+		public NSWindow AttachedSheet { get; internal set; }
 		public nint WindowNumber { get; }
 		public bool AutorecalculatesKeyViewLoop { get; set; }
 		public NSWindowDelegate Delegate { get; set; }
@@ -83,9 +91,15 @@ namespace AppKit
 
 		public void MakeKeyAndOrderFront (NSObject sender)
 		{
+			Console.WriteLine ("[AppKit] window shown: " + GetType ().Name + " \"" + Title + "\"");
 			if (CanBecomeKeyWindow) {
 				BecomeKeyWindow ();
 			}
+		}
+
+		public void SetFrame (CGRect frameRect, bool display)
+		{
+			Frame = frameRect;
 		}
 
 		public void OrderFront (NSObject sender)
@@ -108,11 +122,34 @@ namespace AppKit
 			WillClose?.Invoke (this, EventArgs.Empty);
 		}
 
+		public void EndSheet (NSWindow sheet)
+		{
+			EndSheet (sheet, NSModalResponse.Stop);
+		}
+
 		public void EndSheet (NSWindow sheet, NSModalResponse returnCode)
 		{
 			Action<nint> ended = sheet.SheetEnded;
 			sheet.SheetEnded = null;
+			if (AttachedSheet == sheet) {
+				AttachedSheet = null;
+			}
 			ended?.Invoke ((nint)(long)returnCode);
+		}
+	}
+
+	public class NSWindowController : NSObject
+	{
+		public NSWindow Window { get; set; }
+
+		public void ShowWindow (NSObject sender)
+		{
+			Window?.MakeKeyAndOrderFront (sender);
+		}
+
+		public void Close ()
+		{
+			Window?.Close ();
 		}
 	}
 

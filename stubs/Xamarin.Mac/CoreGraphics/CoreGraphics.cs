@@ -32,6 +32,15 @@ namespace CoreGraphics
 		}
 
 		public CGSize Size => new CGSize (Width, Height);
+		public nfloat Bottom => Y + Height;
+
+		public void Inflate (nfloat x, nfloat y)
+		{
+			X -= x;
+			Y -= y;
+			Width += 2 * x;
+			Height += 2 * y;
+		}
 	}
 
 	public class CGImage

@@ -19,6 +19,15 @@ namespace Foundation
 		}
 	}
 
+	/// <summary>Names the Objective-C selector a method answers to.</summary>
+	[AttributeUsage (AttributeTargets.Method)]
+	public class ActionAttribute : Attribute
+	{
+		public ActionAttribute (string selector)
+		{
+		}
+	}
+
 	public class NSNotification : NSObject
 	{
 	}
@@ -42,6 +51,12 @@ namespace Foundation
 		public NSData (byte[] bytes)
 		{
 			this.bytes = bytes;
+		}
+
+		public bool Save (string file, bool auxiliaryFile)
+		{
+			System.IO.File.WriteAllBytes (file, bytes);
+			return true;
 		}
 
 		public byte[] ToArray ()

@@ -12,6 +12,8 @@ namespace Seldevel.Controller
         public string MachineName { get; set; }
         /// <summary>The hub's sentinel ID in hex.</summary>
         public string HexSlotID { get; set; }
+        /// <summary>The hub's sentinel ID.</summary>
+        public string UniqueID { get; set; }
         public int NumberOfEngines { get; set; }
         public bool CloudEnabled { get; set; }
         public bool LndEnabled { get; set; }
@@ -24,6 +26,7 @@ namespace Seldevel.Controller
                 Hostname = info.SentinelHostname,
                 MachineName = info.SentinelName,
                 HexSlotID = Convert.ToInt64(info.SentinelID).ToString("X2"),
+                UniqueID = info.SentinelID,
                 NumberOfEngines = info.NumberOfEngines,
                 CloudEnabled = info.CloudEnabled,
                 LndEnabled = info.LndEnabled

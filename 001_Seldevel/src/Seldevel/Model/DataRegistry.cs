@@ -121,7 +121,13 @@ namespace Seldevel.Model
         }
     }
 
-    public class DateTimeRange
+    public interface IDateTimeRange
+    {
+        DateTime Start { get; }
+        DateTime End { get; }
+    }
+
+    public class DateTimeRange : IDateTimeRange
     {
         public DateTime Start { get; set; }
         public DateTime End { get; set; }

@@ -860,5 +860,89 @@ return Entries[1021] ?? DecodeString(1021, 20952, 0);        }
         public static string av()
         {
 return Entries[1022] ?? DecodeString(1022, 20952, 0);        }
+        public static string SentinelOfflinePrefix()
+        {
+return Entries[1023] ?? DecodeString(1023, 20952, 0);        }
+        public static string SentinelOfflineSuffix()
+        {
+return Entries[1024] ?? DecodeString(1024, 20952, 0);        }
+        public static string NoticeSeparator()
+        {
+return Entries[1025] ?? DecodeString(1025, 20952, 0);        }
+        public static string MissingConfigurationMessage()
+        {
+return Entries[1026] ?? DecodeString(1026, 20952, 0);        }
+        public static string TitleWithConfigurationFormat()
+        {
+return Entries[1027] ?? DecodeString(1027, 20952, 0);        }
+        public static string DefaultWindowTitle()
+        {
+return Entries[1028] ?? DecodeString(1028, 20952, 0);        }
+        public static string OpenFileQuestion()
+        {
+return Entries[1029] ?? DecodeString(1029, 20952, 0);        }
+        public static string CancelLabel()
+        {
+return Entries[1030] ?? DecodeString(1030, 20952, 0);        }
+        public static string OpenInNewWindowLabel()
+        {
+return Entries[1031] ?? DecodeString(1031, 20952, 0);        }
+        public static string ReplaceSessionLabel()
+        {
+return Entries[1032] ?? DecodeString(1032, 20952, 0);        }
+        public static string InvalidAddressMessage()
+        {
+return Entries[1033] ?? DecodeString(1033, 20952, 0);        }
+        public static string CannotOpenFilePrefix()
+        {
+return Entries[1034] ?? DecodeString(1034, 20952, 0);        }
+        public static string CannotOpenFileSuffix()
+        {
+return Entries[1035] ?? DecodeString(1035, 20952, 0);        }
+        public static string CollectedDataFileName()
+        {
+return Entries[1036] ?? DecodeString(1036, 20952, 0);        }
+        public static string SnapshotFileName()
+        {
+return Entries[1037] ?? DecodeString(1037, 20952, 0);        }
+        public static string SessionFileExtension()
+        {
+return Entries[1038] ?? DecodeString(1038, 20952, 0);        }
+        public static string SavingLabel()
+        {
+return Entries[1039] ?? DecodeString(1039, 20952, 0);        }
+        public static string TextFileExtension()
+        {
+return Entries[1040] ?? DecodeString(1040, 20952, 0);        }
+        public static string fk()
+        {
+return Entries[1041] ?? DecodeString(1041, 20952, 0);        }
+        public static string Bg()
+        {
+return Entries[1042] ?? DecodeString(1042, 20952, 0);        }
+        public static string fL()
+        {
+return Entries[1043] ?? DecodeString(1043, 20952, 0);        }
+        public static string fl()
+        {
+return Entries[1044] ?? DecodeString(1044, 20952, 0);        }
+        public static string q()
+        {
+return Entries[1045] ?? DecodeString(1045, 20952, 0);        }
+        public static string fB()
+        {
+return Entries[1046] ?? DecodeString(1046, 20952, 0);        }
+        public static string Fz()
+        {
+return Entries[1047] ?? DecodeString(1047, 20952, 0);        }
+        public static string Q()
+        {
+return Entries[1048] ?? DecodeString(1048, 20952, 0);        }
+        public static string J()
+        {
+return Entries[1049] ?? DecodeString(1049, 20952, 0);        }
+        public static string K()
+        {
+return Entries[1050] ?? DecodeString(1050, 20952, 0);        }
     }
 }
