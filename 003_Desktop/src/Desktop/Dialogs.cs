@@ -73,11 +73,12 @@ namespace Desktop
             public ExportFormat Format { get; set; }
         }
 
-        /// <summary>The first button exports the visible range, the second the whole session, the third cancels.</summary>
+        /// <summary>The default button exports the visible range, the next the whole session, the last cancels.</summary>
         public static async Task<ExportSettings> ShowAsync(NSWindow window, ExportOptions options)
         {
+            // The sheet's buttons come in reverse order: the last one given is the default.
             int choice = await Alerts.ShowSheetChoiceAsync(window, new CancellationTokenSource(), NSAlertStyle.Informational, Strings.TextFileExportSaveDialogTitle, null,
-                AlertButton<int>.A(Strings.ExportVisibleRange, 0), AlertButton<int>.A(Strings.ExportWholeSession, 1), AlertButton<int>.A(Strings.DialogCancelButton, 2));
+                AlertButton<int>.A(Strings.DialogCancelButton, 2), AlertButton<int>.A(Strings.ExportWholeSession, 1), AlertButton<int>.A(Strings.ExportVisibleRange, 0));
             if (choice == 2)
                 throw new OperationCanceledException();
             return new ExportSettings { IsVisibleRangeOnly = choice == 0 };

@@ -36,14 +36,14 @@ namespace a
         public IHostStatDef Stat { get; }
     }
 
-    /// <summary>The columns of a grid: the host, then the hop and reply statistics of the engine.</summary>
+    /// <summary>The columns of a grid: the host, its hop and reply count, then the engine's computed columns (average, loss).</summary>
     public class ColumnSource
     {
         public ColumnSource(GridType gridType)
         {
             var columns = new List<ColumnDef> { new ColumnDef(Strings.HostColumnTitle, null) };
-            IHostStatDef[] stats = { HostStatDefList.TtlDef, HostStatDefList.TotalCountDef, HostStatDefList.TotalNotDoneDef, HostStatDefList.AverageDef, HostStatDefList.MinimumDef, HostStatDefList.MaximumDef, HostStatDefList.LatestReplyDef };
-            columns.AddRange(stats.Select(d => new ColumnDef(d.Name, d)));
+            IHostStatDef[] stats = { HostStatDefList.TtlDef, HostStatDefList.TotalCountDef };
+            columns.AddRange(stats.Concat(HostStatDefList.All.Where(d => d.Kind == HostStatKind.Column)).Select(d => new ColumnDef(d.Name, d)));
             Columns = columns;
         }
 

@@ -1,6 +1,8 @@
 // Stand-in for AppKit's NSAlert (Xamarin.Mac), which these machines lack: the user takes the
-// default (first) button unless a test preset an answer in NSApplication.PresetAnswers.
+// default (first) button unless a test preset an answer in NSApplication.PresetAnswers, and waits
+// on a sheet that shows progress.
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using Foundation;
 
@@ -60,6 +62,8 @@ namespace AppKit
 		{
 		}
 
+		bool ShowsProgress => AccessoryView is NSProgressIndicator || (AccessoryView?.Subviews.Any (v => v is NSProgressIndicator) ?? false);
+
 		nint DefaultResponse => buttons.Count > 0 ? buttons [0].Tag : 1000;
 
 		public nint RunModal ()
@@ -71,7 +75,8 @@ namespace AppKit
 		{
 			Window.SheetEnded = onEnded;
 			window.AttachedSheet = Window;
-			nint? answer = NSApplication.Answer (DefaultResponse);
+			// A user who takes the default waits on a sheet that shows progress until it ends.
+			nint? answer = ShowsProgress ? (NSApplication.PresetAnswers.TryDequeue (out nint? preset) ? preset : null) : NSApplication.Answer (DefaultResponse);
 			if (answer != null) {
 				window.EndSheet (Window, (NSModalResponse)(long)answer.Value);
 			}

@@ -16,7 +16,7 @@ namespace Seldevel.ImportExport
         /// <summary>The target as typed, host first, then the alias when there is one.</summary>
         public string TargetName { get; }
 
-        /// <summary>The name the trace goes by: the alias, or empty for the host itself.</summary>
+        /// <summary>The name the trace goes by: empty for a typed target, which goes by the target as typed.</summary>
         public string Mode { get; }
 
         public bool IsFile { get; }
@@ -30,7 +30,7 @@ namespace Seldevel.ImportExport
             {
                 TargetDescriptor descriptor = TargetDescriptor.Parse(target, false);
                 string alias = descriptor.Alias ?? string.Empty;
-                return new TraceFileRef(alias.Length == 0 ? descriptor.Host : descriptor.Host + " " + alias, alias, false);
+                return new TraceFileRef(alias.Length == 0 ? descriptor.Host : descriptor.Host + " " + alias, string.Empty, false);
             }
             catch (TraceTargetException ex)
             {

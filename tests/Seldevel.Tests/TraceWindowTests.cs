@@ -1,0 +1,264 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using App.Windows;
+using AppKit;
+using c;
+using Desktop;
+using Foundation;
+using GridRows;
+using LocalizationResources;
+using Seldevel.Controller;
+using Seldevel.Model;
+using Seldevel.Persistence;
+using Seldevel.Settings;
+using Seldevel.Utils;
+using Xunit;
+
+namespace Seldevel.Tests
+{
+	/// <summary>The trace window as the launch opens it, over the real ping server, under the AppKit stand-in.</summary>
+	public class TraceWindowTests : IDisposable
+	{
+		static readonly TimeSpan Patience = TimeSpan.FromSeconds(60);
+		readonly string folder = Path.Combine(Path.GetTempPath(), "seldevel-window-" + Guid.NewGuid().ToString("N"));
+		readonly string workingFolder = Environment.CurrentDirectory;
+		readonly TraceWindowController window;
+
+		public TraceWindowTests()
+		{
+			Directory.CreateDirectory(folder);
+			Environment.CurrentDirectory = folder;
+			Environment.SetEnvironmentVariable(SettingStorage.SettingsFolderVariable, Path.Combine(folder, "settings"));
+			NSApplication.PresetAnswers.Clear();
+			var app = CloudConnectAppDelegate.Instance ?? new CloudConnectAppDelegate();
+			app.DidFinishLaunching(new NSNotification());
+			window = app.OpenTraceWindow();
+		}
+
+		public void Dispose()
+		{
+			window.Close();
+			CloudConnectAppDelegate.PingServer.Dispose();
+			NSApplication.PresetAnswers.Clear();
+			Environment.CurrentDirectory = workingFolder;
+			Environment.SetEnvironmentVariable(SettingStorage.SettingsFolderVariable, null);
+			Directory.Delete(folder, true);
+		}
+
+		static async Task WaitUntilAsync(Func<bool> condition)
+		{
+			var until = DateTime.UtcNow + Patience;
+			while (!condition())
+			{
+				Assert.True(DateTime.UtcNow < until, "condition not met in time");
+				await Task.Delay(100);
+			}
+		}
+
+		static int Replies(a.DataRow row) => row?.TraceRow?.Stat?.GetValue(HostStatDefList.TotalCountDef, 0) ?? 0;
+
+		async Task TraceLoopbackAsync()
+		{
+			window.TitleBar.TargetInput.Value = "127.0.0.1";
+			window.TitleBar.TargetInput.Enter();
+			await WaitUntilAsync(() => Replies(window.TraceGridTable.GetTargetHostRow()) >= 2);
+		}
+
+		[Fact]
+		public async Task TypedTargetIsTracedAndItsRowGetsReplies()
+		{
+			await TraceLoopbackAsync();
+
+			var row = window.TraceGridTable.GetTargetHostRow();
+			Assert.Equal("127.0.0.1", window.ViewModel.TargetDescription);
+			Assert.Equal(CollectorStatus.Running, window.ViewModel.GetCollectorStatus());
+			Assert.Single(window.TraceGridTable.Rows);
+			Assert.Equal(window.ViewModel.TargetHost.PreferredName, row.HostDescriptionCell.Value);
+			Assert.Equal("1", row.Cells.Single(cell => cell.a().Stat == HostStatDefList.TtlDef).Value);
+			var average = HostStatDefList.All.Single(def => def.Kind == HostStatKind.Column && def.Name == "Avg");
+			Assert.NotEqual(string.Empty, row.Cells.Single(cell => cell.a().Stat == average).Value);
+			Assert.Same(row.TraceRow, window.TraceGridTable.GetRoundTripRow().TraceRow);
+			Assert.True(window.TitleBar.IsCollecting);
+			// The title names the target as it was known when the trace started (before its name resolved).
+			Assert.Contains(window.Window.Title, new[] { "127.0.0.1", window.ViewModel.TargetHost.PreferredName });
+		}
+
+		[Theory]
+		[InlineData("")]
+		[InlineData("bad!host")]
+		public async Task TargetThatNamesNoHostShowsTheErrorSheet(string target)
+		{
+			NSApplication.PresetAnswers.Enqueue(null);
+			window.TitleBar.TargetInput.Value = target;
+			window.TitleBar.StartItem.PerformClick();
+
+			await WaitUntilAsync(() => window.Window.AttachedSheet != null);
+			Assert.False(window.ViewModel.HasTarget);
+			Assert.Empty(CloudConnectAppDelegate.PingServer.ListActiveCollectors());
+		}
+
+		[Fact]
+		public async Task StopPausesTheTraceAndStartAndRefreshRestartIt()
+		{
+			await TraceLoopbackAsync();
+			var first = window.ViewModel.Collector;
+
+			await window.RestartCollectionAsync();
+			Assert.Equal(CollectorStatus.Paused, first.Status);
+			await WaitUntilAsync(() => !window.TitleBar.IsCollecting);
+
+			window.TitleBar.StartItem.PerformClick();
+			await WaitUntilAsync(() => first.Status == CollectorStatus.Running && window.TitleBar.IsCollecting);
+
+			window.TitleBar.RefreshItem.PerformClick();
+			await WaitUntilAsync(() => window.ViewModel.Collector != null && window.ViewModel.Collector != first && Replies(window.TraceGridTable.GetTargetHostRow()) >= 1);
+			Assert.Equal("127.0.0.1", window.ViewModel.TargetDescription);
+		}
+
+		[Fact]
+		public async Task SessionMenuSwitchesBetweenDatabaseAndFileMode()
+		{
+			await TraceLoopbackAsync();
+
+			window.TitleBar.SessionButton.Menu.DatabaseModeItem.PerformClick();
+			await WaitUntilAsync(() => window.TitleBar.PersistenceMode == SessionPersistenceMode.PersistLocally);
+			Assert.Equal(SessionPersistenceMode.PersistLocally, await window.ViewModel.Collector.GetPersistenceModeAsync());
+
+			window.TitleBar.SessionButton.View.Click();
+			await WaitUntilAsync(() => window.TitleBar.PersistenceMode == SessionPersistenceMode.AdHoc);
+			Assert.Equal(SessionPersistenceMode.AdHoc, await window.ViewModel.Collector.GetPersistenceModeAsync());
+		}
+
+		[Fact]
+		public async Task AgentGoingOfflineShowsANoticeAndComingBackClearsIt()
+		{
+			await TraceLoopbackAsync();
+			string agent = window.ViewModel.Collector.SentinelUniqueID;
+
+			CloudConnectAppDelegate.PingServer.OnSentinelOnlineStatusChanged(agent + "-other", false);
+			Assert.False(window.TraceGridView.IsNoticeBarVisible);
+			CloudConnectAppDelegate.PingServer.OnSentinelOnlineStatusChanged(agent, false);
+			await WaitUntilAsync(() => window.TraceGridView.IsNoticeBarVisible);
+			Assert.Contains(agent ?? string.Empty, window.TraceGridView.NoticeText);
+
+			CloudConnectAppDelegate.PingServer.OnSentinelOnlineStatusChanged(agent, true);
+			await WaitUntilAsync(() => !window.TraceGridView.IsNoticeBarVisible);
+		}
+
+		[Fact]
+		public async Task TimeSliderMovesTheFocusTime()
+		{
+			await TraceLoopbackAsync();
+			var slider = window.Window.ContentView.TimeSliderView.Slider;
+			long now = DateTime.UtcNow.ToUnixTime();
+			slider.MinValue = now - 3600;
+			slider.MaxValue = now;
+			slider.DoubleValue = now - 60;
+
+			window.OnTimeSliderValueChanged(slider);
+
+			Assert.Equal(now - 60, window.ViewModel.FocusTime);
+			// Free mode keeps the graph on real time whatever focus is chosen.
+			Assert.Equal(TimeGraphModel.TimeGraphFocusMode.AutomaticRealTime, window.ViewModel.TimeGraph.FocusMode);
+		}
+
+		[Fact]
+		public async Task WindowDetailsAreCapturedAndRestored()
+		{
+			Assert.Null(window.CaptureWindowDetails());
+			await TraceLoopbackAsync();
+
+			var details = window.CaptureWindowDetails();
+			Assert.Equal(window.ViewModel.SessionId, details.SessionID);
+			Assert.Equal(-1, details.FocusPeriod);
+			Assert.Contains(window.ViewModel.TargetHost.HostID, details.TimeGraphHostIDs);
+			Assert.True(details.ColumnDisplayStates[Strings.HostColumnTitle]);
+
+			details.WindowPosition = new Seldevel.Common.SeldevelRect(5000, 5000, 800, 500);
+			details.FocusPeriod = 120000;
+			details.ColumnDisplayStates[Strings.HostColumnTitle] = false;
+			await window.RestoreWindowDetailsAsync(details);
+
+			Assert.Equal(800, (double)window.Window.Frame.Width);
+			Assert.True(window.Window.Frame.X + window.Window.Frame.Width <= NSScreen.MainScreen.VisibleFrame.Width);
+			// Free mode keeps the graph on real time.
+			Assert.Equal(TimeGraphModel.TimeGraphFocusMode.AutomaticRealTime, window.ViewModel.TimeGraph.FocusMode);
+			Assert.Equal(TimeSpan.FromMinutes(2), window.ViewModel.TimeGraph.PreferredPeriod);
+			Assert.False(window.TraceGridTable.GetColumnDisplayStates()[Strings.HostColumnTitle]);
+		}
+
+		string SavedFile() => Directory.GetFiles(folder).SingleOrDefault();
+
+		[Fact]
+		public async Task SessionIsSavedAsASessionFile()
+		{
+			await TraceLoopbackAsync();
+
+			await window.SaveSessionFileAsync(true);
+
+			using (var file = File.OpenRead(SavedFile()))
+			{
+				var session = C.SessionFile.Read(file);
+				Assert.NotNull(session);
+			}
+		}
+
+		[Fact]
+		public async Task TraceIsExportedAsText()
+		{
+			await TraceLoopbackAsync();
+
+			window.ExportTextFile();
+
+			await WaitUntilAsync(() => SavedFile() != null && File.ReadAllLines(SavedFile()).Length >= 2);
+		}
+
+		[Fact]
+		public async Task WindowIsExportedAsAPngImage()
+		{
+			await TraceLoopbackAsync();
+
+			await ImageExportHelper.ExportWindowImageAsync(window);
+
+			byte[] png = File.ReadAllBytes(SavedFile());
+			Assert.Equal(new byte[] { 137, 80, 78, 71 }, png.Take(4));
+			Assert.Equal((int)window.Window.ContentView.Bounds.Width, png[16] << 24 | png[17] << 16 | png[18] << 8 | png[19]);
+		}
+
+		[Fact]
+		public async Task CopyPutsTheTraceTextOnTheClipboard()
+		{
+			await TraceLoopbackAsync();
+
+			window.CopyTraceToClipboard();
+
+			string text = NSPasteboard.GeneralPasteboard.GetStringForType(App.Text.StringTable.aB());
+			Assert.StartsWith(Strings.HostColumnTitle, text);
+			Assert.Contains(window.ViewModel.TargetHost.PreferredName, text);
+		}
+
+		[Fact]
+		public async Task SessionFileNamedOnTheCommandLineIsRefusedInFreeMode()
+		{
+			await TraceLoopbackAsync();
+			string path = Path.Combine(folder, "trace.pp2");
+			File.WriteAllBytes(path, await CloudConnectAppDelegate.PingServer.SavePP2Async(window.ViewModel.Collector.CollectorID, default, default, -1, Seldevel.Licensing.LicenseStatusMode.Free));
+			var console = new StringWriter();
+			var output = Console.Out;
+			Console.SetOut(console);
+			try
+			{
+				NSApplication.SharedApplication.Delegate = CloudConnectAppDelegate.Instance;
+				CloudConnectAppDelegate.Instance.OpenFile(NSApplication.SharedApplication, path);
+
+				await WaitUntilAsync(() => console.ToString().Contains(Strings.ImportErrorMessage));
+			}
+			finally
+			{
+				Console.SetOut(output);
+			}
+		}
+	}
+}
