@@ -134,6 +134,8 @@ namespace MagHubClient
         public void StartConnectionMaintainer() => ConnectionState = MagHubClientConnectionState.AUTHORIZED;
 
         public void Close() => ConnectionState = MagHubClientConnectionState.Disconnected;
+
+        protected string ConfigLink(string id) => (MagHubConfigUrl?.MagHubServers.FirstOrDefault()?.ToString() ?? "") + id;
     }
 
     public class SentinelClient : LocalHubClient
@@ -143,6 +145,17 @@ namespace MagHubClient
         }
 
         public string SentinelUniqueID { get; set; }
+
+        /// <summary>The hub keeps the mail with the sentinel's link; it answers with the link.</summary>
+        public Task<string> SendMagicLink(string recipient, string sentinelID)
+        {
+            var mail = new SentMail { Recipient = recipient, Link = ConfigLink(sentinelID) };
+            Hub.Post(mail);
+            return Task.FromResult(mail.Link);
+        }
+
+        /// <summary>Asks the hub for a mail with a link that joins this sentinel to an account.</summary>
+        public Task<string> SendEmptySentinelEmail() => SendMagicLink(null, SentinelUniqueID);
     }
 
     public class MagnetoClient : LocalHubClient
@@ -197,17 +210,14 @@ namespace MagHubClient
         /// <summary>The account's link for new sentinels.</summary>
         public Task<(bool, string)> GetAutoSentinelConfigLink() => Task.FromResult((true, ConfigLink(MagnetoUniqueID)));
 
-        /// <summary>The hub keeps the mail it is asked to send; it answers with what it sent.</summary>
-        public Task<(bool, string)> SendSentinelAutoConfigLink(string recipient)
-        {
-            Hub.Post(new SentMail { Recipient = recipient, Link = ConfigLink(MagnetoUniqueID) });
-            return Task.FromResult((true, recipient));
-        }
+        /// <summary>The hub keeps the mail it is asked to send; it answers with the link it sent.</summary>
+        public Task<(bool, string)> SendSentinelAutoConfigLink(string recipient) => SendMagicLink(recipient, MagnetoUniqueID);
 
         public Task<(bool, string)> SendMagicLink(string recipient, string linkTarget)
         {
-            Hub.Post(new SentMail { Recipient = recipient, Link = ConfigLink(linkTarget) });
-            return Task.FromResult((true, recipient));
+            var mail = new SentMail { Recipient = recipient, Link = ConfigLink(linkTarget) };
+            Hub.Post(mail);
+            return Task.FromResult((true, mail.Link));
         }
 
         /// <summary>Posts the message and waits for the first answer of type T that matches.</summary>
@@ -217,8 +227,6 @@ namespace MagHubClient
             Hub.Post(message);
             return await answer;
         }
-
-        private string ConfigLink(string id) => (MagHubConfigUrl?.MagHubServers.FirstOrDefault()?.ToString() ?? "") + id;
 
         private SentinelInfo FindSentinel(string sentinelID)
         {

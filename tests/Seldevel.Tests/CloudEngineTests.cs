@@ -63,6 +63,7 @@ namespace Seldevel.Tests
             Assert.True(await server.IsSentinelEnabledAsync());
             Assert.Equal("agent-1", server.GetHubService().SentinelClient.SentinelUniqueID);
             Assert.Equal("Connection OK!", await server.TestSentinelServerConnection());
+            Assert.Equal(MagHubClient.MagHubClientConnectionState.AUTHORIZED, (await server.GetSentinelConnectionInfo()).ConnectionState);
             // No Magneto account: the account's sentinels can't be managed.
             Assert.Null(await server.GetSentinels());
             await Assert.ThrowsAsync<Exception>(() => server.DeleteSentinel("1"));
@@ -78,6 +79,21 @@ namespace Seldevel.Tests
         {
             await Assert.ThrowsAsync<Exception>(() => server.RunTrace("session-1", "account", "127.0.0.1", TimeSpan.FromSeconds(1), null, 1, 1, "request"));
             Assert.Empty(server.ListActiveCollectors());
+        }
+
+        [Fact]
+        public async Task AgentConfigurationTestChecksItsIDsAndTheHubLink()
+        {
+            Assert.Contains("Not a valid Sentinel client configuration", await server.TestSentinelConfiguration());
+            await server.UseMagHubConfigUrlAsync("http://127.0.0.1:9/sentinel/agent-2", false);
+            var config = new CloudConnectAgentConfig { ConfigLinkID = "link-1", AgentName = "agent", CloudId = Seldevel.Utils.GuidExtensions.NewBase32Guid(), ApiKey = "not a key" };
+
+            await server.UpdateAgentFromConfig(config);
+
+            Assert.Equal("\r\nInvalid format for Authorization API Key - double check your API key", await server.TestSentinelConfiguration());
+            config.ApiKey = Guid.NewGuid().ToString();
+            Assert.Equal("", await server.TestSentinelConfiguration());
+            Assert.Equal("agent", settings.GetServerSettings().CloudServerSettings.AgentName);
         }
     }
 }

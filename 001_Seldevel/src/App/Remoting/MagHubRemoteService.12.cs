@@ -30,6 +30,8 @@ namespace App.Remoting
         private readonly Dictionary<string, ProgressInfo> progressByCollector = new Dictionary<string, ProgressInfo>();
         private Func<LicenseStatusMode> licenseModeProvider;
         private bool autoStartWorkers;
+        /// <summary>The agent configuration this program was given, when it runs as an agent.</summary>
+        private CloudConnectAgentConfig _cloudConnectAgentConfig;
 
         /// <summary>
         /// The program's ping server: its settings come from the storage, and the licence service

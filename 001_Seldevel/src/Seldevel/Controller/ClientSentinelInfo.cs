@@ -45,6 +45,40 @@ namespace Seldevel.Controller
         public string ConfigLinkID { get; set; }
         public string AgentName { get; set; }
         public string MachineID { get; set; }
+        public string CloudId { get; set; }
+        public string ApiKey { get; set; }
+    }
+
+    /// <summary>The Sentinel side of the cloud link as the Cloud Connect page shows it.</summary>
+    public interface ISentinelConnectionInfo
+    {
+        MagHubClient.MagHubClientConnectionState ConnectionState { get; }
+        string LastConnectionErrorMessage { get; }
+        int OpenSentinelSessions { get; }
+    }
+
+    public class SentinelConnectionInfo : ISentinelConnectionInfo
+    {
+        public MagHubClient.MagHubClientConnectionState ConnectionState { get; set; }
+        public string LastConnectionErrorMessage { get; set; }
+        public int OpenSentinelSessions { get; set; }
+    }
+
+    /// <summary>The Magneto side of the cloud link as the Cloud Connect page shows it.</summary>
+    public interface IMagnetoConnectionInfo
+    {
+        MagHubClient.MagHubClientConnectionState ConnectionState { get; }
+        string LastConnectionErrorMessage { get; }
+        int OpenMagnetoSessions { get; }
+        string MagnetoUniqueId { get; }
+    }
+
+    public class MagnetoConnectionInfo : IMagnetoConnectionInfo
+    {
+        public MagHubClient.MagHubClientConnectionState ConnectionState { get; set; }
+        public string LastConnectionErrorMessage { get; set; }
+        public int OpenMagnetoSessions { get; set; }
+        public string MagnetoUniqueId { get; set; }
     }
 
     /// <summary>A Magneto session's state: its sentinel and its data so far.</summary>

@@ -58,6 +58,12 @@ namespace Seldevel.Settings
         public string AgentLinkID { get; set; }
         /// <summary>The hub config link this program is a Sentinel of.</summary>
         public string SentinelConfigUrl { get; set; }
+        public Seldevel.Controller.ClientSentinelInfo SentinelInfo { get; set; }
+    }
+
+    public class WebServerSettings
+    {
+        public bool DisplayCloudConnectPage { get; set; }
     }
 
     public class ServerSettings
@@ -66,6 +72,7 @@ namespace Seldevel.Settings
         public AdHocSettings AdHocSettings { get; set; } = new AdHocSettings();
         public DynamicDnsSettings DynamicDnsSettings { get; set; } = new DynamicDnsSettings();
         public CloudServerSettings CloudServerSettings { get; set; } = new CloudServerSettings();
+        public WebServerSettings WebServerSettings { get; set; } = new WebServerSettings();
         public bool FlexMigrationEnabled { get; set; }
         public string LastSquadGuid { get; set; }
     }
