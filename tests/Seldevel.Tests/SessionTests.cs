@@ -107,6 +107,8 @@ namespace Seldevel.Tests
             Assert.Equal("lab", squad.Description);
             var collector = await TraceAsync(0);
             var id = collector.CollectorID;
+            using (var other = new MagHubRemoteService(new SettingStorage(), new LicenseService()))
+                await Assert.ThrowsAsync<SessionAlreadyInUseException>(() => other.OpenSquadAsync(squad.Guid.ToString()));
 
             await server.CloseDownSquadAsync();
             Assert.True(collector.IsClosed);
