@@ -24,7 +24,6 @@ namespace Seldevel.Persistence
 
         private readonly SqliteConnection connection;
         private readonly SquadPersistence squads;
-        private bool migrationEnabled;
 
         public MigrationRunner(string settingsFolder)
         {
@@ -35,12 +34,12 @@ namespace Seldevel.Persistence
             squads = new SquadPersistence(this);
         }
 
-        public bool IsMigrationEnabled() => migrationEnabled;
-
-        /// <summary>Turns the flex migration on or off; the schema itself is always in place.</summary>
+        /// <summary>
+        /// Brings the store's schema up to date. The flex migration setting changes nothing here:
+        /// this store has a single schema.
+        /// </summary>
         public void Start(bool isMigrationStart)
         {
-            migrationEnabled = isMigrationStart;
             Execute(Schema);
         }
 
