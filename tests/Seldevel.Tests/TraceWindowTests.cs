@@ -240,25 +240,87 @@ namespace Seldevel.Tests
 		}
 
 		[Fact]
-		public async Task SessionFileNamedOnTheCommandLineIsRefusedInFreeMode()
+		public async Task ChosenConfigurationIsAppliedToTheTrace()
+		{
+			await TraceLoopbackAsync();
+
+			window.TitleBar.ChooseConfiguration(new i.ConfigurationSelection { ConfigurationId = "no-such-configuration" });
+			window.TitleBar.ChooseConfiguration(new i.ConfigurationSelection { ConfigurationId = "final-hop" });
+
+			await WaitUntilAsync(() => window.ViewModel.ConfigurationId == "final-hop");
+			Assert.True(window.ViewModel.Collector.FinalHopOnly);
+		}
+
+		async Task<string> SessionFileAsync()
 		{
 			await TraceLoopbackAsync();
 			string path = Path.Combine(folder, "trace.pp2");
 			File.WriteAllBytes(path, await CloudConnectAppDelegate.PingServer.SavePP2Async(window.ViewModel.Collector.CollectorID, default, default, -1, Seldevel.Licensing.LicenseStatusMode.Free));
+			return path;
+		}
+
+		static async Task<string> ConsoleOfAsync(Func<StringWriter, Task> action)
+		{
 			var console = new StringWriter();
 			var output = Console.Out;
 			Console.SetOut(console);
 			try
 			{
-				NSApplication.SharedApplication.Delegate = CloudConnectAppDelegate.Instance;
-				CloudConnectAppDelegate.Instance.OpenFile(NSApplication.SharedApplication, path);
-
-				await WaitUntilAsync(() => console.ToString().Contains(Strings.ImportErrorMessage));
+				await action(console);
+				return console.ToString();
 			}
 			finally
 			{
 				Console.SetOut(output);
 			}
+		}
+
+		[Fact]
+		public async Task SessionFileNamedOnTheCommandLineIsRefusedInFreeMode()
+		{
+			string path = await SessionFileAsync();
+
+			string console = await ConsoleOfAsync(async output =>
+			{
+				CloudConnectAppDelegate.Instance.OpenFile(NSApplication.SharedApplication, path);
+				await WaitUntilAsync(() => output.ToString().Contains(Strings.ImportErrorMessage));
+			});
+
+			Assert.Contains("[AppKit] window shown", console);
+		}
+
+		[Fact]
+		public async Task SessionFileChosenInTheOpenPanelReplacesTheTraceAndIsRefusedInFreeMode()
+		{
+			string path = await SessionFileAsync();
+			var trace = window.ViewModel.Collector;
+			NSOpenPanel.PresetFiles = new[] { path };
+
+			string console = await ConsoleOfAsync(output => window.OpenFileFromPanelAsync());
+
+			Assert.Contains(Strings.ImportErrorMessage, console);
+			Assert.Equal(CollectorStatus.Paused, trace.Status);
+		}
+
+		[Fact]
+		public async Task CancelOnTheLoadingSheetStopsTheLoad()
+		{
+			string path = await SessionFileAsync();
+			var trace = window.ViewModel.Collector;
+			NSOpenPanel.PresetFiles = new[] { path };
+			// Open in a new window (the choice sheet's second button), then Cancel on its loading sheet.
+			NSApplication.PresetAnswers.Enqueue(1001);
+			NSApplication.PresetAnswers.Enqueue(1);
+
+			string console = await ConsoleOfAsync(async output =>
+			{
+				await window.OpenFileFromPanelAsync();
+				await WaitUntilAsync(() => NSApplication.PresetAnswers.IsEmpty);
+			});
+
+			Assert.Contains("[AppKit] window shown", console);
+			Assert.DoesNotContain(Strings.ImportErrorMessage, console);
+			Assert.Equal(CollectorStatus.Running, trace.Status);
 		}
 	}
 }

@@ -34,8 +34,11 @@ namespace Desktop
 		/// <summary>This build is the free program: free mode holds it to one trace per window.</summary>
 		public static bool IsFreeProgram => true;
 
-		/// <summary>The remote agents Cloud Connect lists.</summary>
+		/// <summary>The agents Cloud Connect lists: this computer, the account's sentinels, then the entry that manages them.</summary>
 		public static List<ClientSentinelInfo> Sentinels { get; } = new List<ClientSentinelInfo>();
+
+		private static readonly ClientSentinelInfo bqE = new ClientSentinelInfo { MachineName = LocalizationResources.Strings.ThisComputerSentinel, Hostname = Environment.MachineName };
+		private static readonly ClientSentinelInfo bqe = new ClientSentinelInfo { MachineName = LocalizationResources.Strings.ManageSentinelsItem };
 
 		public CloudConnectAppDelegate()
 		{
@@ -79,6 +82,21 @@ namespace Desktop
 			TraceWindowController controller = OpenTraceWindow();
 			FireAndForget.Run(controller.OpenCollectorFileAsync(filename), ErrorLogger.Instance.LogException);
 			return true;
+		}
+
+		/// <summary>A Cloud Connect config link the program is opened with.</summary>
+		public override void OpenUrls(NSApplication application, NSUrl[] urls)
+		{
+			foreach (NSUrl url in urls)
+			{
+				FireAndForget.Run(_onUseMagnetoConfigUrl(url.AbsoluteString), ErrorLogger.Instance.LogException);
+			}
+		}
+
+		/// <summary>Brings up Cloud Connect: its agent list is fetched again from the hub.</summary>
+		public void ShowCloudConnectWindow()
+		{
+			FireAndForget.Run(UpdateSentinelsListAsync(), ErrorLogger.Instance.LogException);
 		}
 
 		/// <summary>Keeps a window's frame on the screen: it shrinks to fit and moves inside.</summary>

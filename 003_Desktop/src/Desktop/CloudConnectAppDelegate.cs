@@ -16,12 +16,12 @@ namespace Desktop
 	public partial class CloudConnectAppDelegate : NSApplicationDelegate
 	{
 		/// <summary>
-		/// A null result from B().GetSentinels() means nothing changed, so the list keeps its
+		/// A null result from PingServer.GetSentinels() means nothing changed, so the list keeps its
 		/// current contents; only a non-null result rebuilds it.
 		/// </summary>
 		public static async Task UpdateSentinelsListAsync()
 		{
-			var sentinels = await B().GetSentinels();
+			var sentinels = await PingServer.GetSentinels();
 
 			if (sentinels == null)
 			{
@@ -31,29 +31,29 @@ namespace Desktop
 
 			// The list is rebuilt in a fixed order: bqE first, then the fetched sentinels, then
 			// bqe last.
-			bqj.Clear();
+			Sentinels.Clear();
 
-			bqj.Add(bqE);
+			Sentinels.Add(bqE);
 
-			bqj.AddRange(sentinels);
+			Sentinels.AddRange(sentinels);
 
-			bqj.Add(bqe);
+			Sentinels.Add(bqe);
 		}
 
 		public void SetSelectdSentinelByName(string name)
 		{
 			// Matching uses string.Equals and is case-sensitive. The first match wins, and no
 			// match sets Selected to null.
-			var item = bqj.FirstOrDefault(x => x.Name.Equals(name));
+			var item = Sentinels.FirstOrDefault(x => x.MachineName.Equals(name));
 
-			B().Sentinels.Selected = item;
+			PingServer.Sentinels.Selected = item;
 		}
 
 		public void SetSelectdSentinelById(long id)
 		{
-			var item = bqj.FirstOrDefault(x => x.ID.Equals(id));
+			var item = Sentinels.FirstOrDefault(x => x.ID.Equals(id));
 
-			B().Sentinels.Selected = item;
+			PingServer.Sentinels.Selected = item;
 		}
 
 		/// <summary>
@@ -82,10 +82,10 @@ namespace Desktop
 			switch (choice)
 			{
 				case 0:
-					await B().ClearCloudConnectConfigAsync();
+					await PingServer.ClearCloudConnectConfig();
 					return true;
 				case 1:
-					v();
+					ShowCloudConnectWindow();
 					return false;
 				default:
 					return false;
@@ -102,21 +102,21 @@ namespace Desktop
 			}
 
 			// Check to see if we are configured
-			var alreadyConfigured = await B().IsSentinelEnabledAsync();
+			var alreadyConfigured = await PingServer.IsSentinelEnabledAsync();
 			if (alreadyConfigured == true)
 			{
 				// Replacing an existing configuration needs the user's confirmation; declining
 				// leaves it untouched.
-				var replace = await c(ConfigConstants.A.adS);
+				var replace = await _onUseMagnetoConfigUrlAsync(ConfigConstants.A.adS);
 				if (!replace)
 				{
 					return;
 				}
 			}
 
-			if (B() != null)
+			if (PingServer != null)
 			{
-				await B().UseMagHubConfigUrlAsync(configUrl, false);
+				await PingServer.UseMagHubConfigUrlAsync(configUrl, false);
 			}
 		}
 	}

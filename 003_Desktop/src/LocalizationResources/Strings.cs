@@ -11,6 +11,8 @@ namespace LocalizationResources
 
 		public static string PP2FileDialogSaveTitle => "Save Session File";
 
+		public static string PP2FileDialogOpenTitle => "Open Session File";
+
 		public static string PP2FileLoading => "Loading session file...";
 
 		public static string PP2FileLoadingCancelButton => "Cancel";
@@ -40,5 +42,13 @@ namespace LocalizationResources
 		public static string ImportErrorDetail => "It is damaged, or this edition cannot open it.";
 
 		public static string CloudConnectControllerDeprecatedMessage => "Controller configuration links are no longer supported.";
+
+		public static string CloudConnectConfigInUseMessage => "This computer is already configured for Cloud Connect.";
+
+		public static string CloudConnectReplaceConfigMessage => "Replace the current Cloud Connect configuration with the one in this link?";
+
+		public static string ThisComputerSentinel => "This Computer";
+
+		public static string ManageSentinelsItem => "Manage Agents...";
 	}
 }

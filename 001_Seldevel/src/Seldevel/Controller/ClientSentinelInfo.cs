@@ -12,8 +12,10 @@ namespace Seldevel.Controller
         public string MachineName { get; set; }
         /// <summary>The hub's sentinel ID in hex.</summary>
         public string HexSlotID { get; set; }
-        /// <summary>The hub's sentinel ID.</summary>
-        public string UniqueID { get; set; }
+        /// <summary>The hub's sentinel ID, read from its hex form.</summary>
+        public long ID => string.IsNullOrEmpty(HexSlotID) ? 0 : Convert.ToInt64(HexSlotID, 16);
+        /// <summary>The hub's sentinel ID as the hub's messages name it.</summary>
+        public string UniqueID => ID.ToString(System.Globalization.CultureInfo.InvariantCulture);
         public int NumberOfEngines { get; set; }
         public bool CloudEnabled { get; set; }
         public bool LndEnabled { get; set; }
@@ -26,7 +28,6 @@ namespace Seldevel.Controller
                 Hostname = info.SentinelHostname,
                 MachineName = info.SentinelName,
                 HexSlotID = Convert.ToInt64(info.SentinelID).ToString("X2"),
-                UniqueID = info.SentinelID,
                 NumberOfEngines = info.NumberOfEngines,
                 CloudEnabled = info.CloudEnabled,
                 LndEnabled = info.LndEnabled

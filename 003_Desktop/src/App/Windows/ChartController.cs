@@ -48,6 +48,7 @@ namespace App.Windows
 			TitleBar.StartItem.Activated += (sender, e) => StartTraceFromInput();
 			TitleBar.RefreshItem.Activated += OnRefreshRequested;
 			TitleBar.ActionsButton.Menu.CopyItem.Activated += (sender, e) => CopyTraceToClipboard();
+			TitleBar.ActionsButton.Menu.OpenItem.Activated += (sender, e) => FireAndForget.Run(OpenFileFromPanelAsync(), ErrorLogger.Instance.LogException);
 			TitleBar.ConfigurationChosen += ApplyConfigurationSelection;
 		}
 
@@ -92,6 +93,21 @@ namespace App.Windows
 
 		/// <summary>Opens a file in this window, asking first where the window's trace would be replaced.</summary>
 		public Task OpenFileAsync(string path) => ConfirmAndOpenFileAsync(path);
+
+		/// <summary>Opens the session file the user chooses in the open panel; a cancelled panel opens nothing.</summary>
+		public async Task OpenFileFromPanelAsync()
+		{
+			string path;
+			try
+			{
+				path = await new FilePicker(new[] { App.Text.StringTable.SessionFileExtension() }, LocalizationResources.Strings.PP2FileDialogOpenTitle).PickFileAsync();
+			}
+			catch (OperationCanceledException)
+			{
+				return;
+			}
+			await ConfirmAndOpenFileAsync(path);
+		}
 
 		public virtual Task LoadConfigurationAsync() => Task.CompletedTask;
 
@@ -250,6 +266,7 @@ namespace App.Windows
 		public NSMenuItem ExportItem { get; } = new NSMenuItem(string.Empty) { Enabled = false };
 		public NSMenuItem EmailItem { get; } = new NSMenuItem(string.Empty) { Enabled = false };
 		public NSMenuItem CopyItem { get; } = new NSMenuItem(string.Empty) { Enabled = false };
+		public NSMenuItem OpenItem { get; } = new NSMenuItem(string.Empty);
 	}
 
 	/// <summary>The time graph: the hosts it draws and the time it focuses on.</summary>

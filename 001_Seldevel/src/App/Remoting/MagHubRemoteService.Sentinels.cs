@@ -16,8 +16,16 @@ namespace App.Remoting
         public bool IsOnline { get; set; }
     }
 
+    /// <summary>The sentinel the user picked in the program's sentinel list.</summary>
+    public class SentinelSelection
+    {
+        public ClientSentinelInfo Selected { get; set; }
+    }
+
     public partial class MagHubRemoteService
     {
+        public SentinelSelection Sentinels { get; } = new SentinelSelection();
+
         private Action<IMagnetoSentinelOnlineStatusChangedArgs> sentinelStatusChanged;
 
         /// <summary>

@@ -1,0 +1,17 @@
+using LocalizationResources;
+
+namespace c
+{
+    /// <summary>The texts of the Cloud Connect configuration prompts.</summary>
+    public static class ConfigConstants
+    {
+        public static class A
+        {
+            /// <summary>Shown when a prompt is given no message of its own.</summary>
+            public static string adQ => Strings.CloudConnectConfigInUseMessage;
+
+            /// <summary>Asks before an existing configuration is replaced by a new link.</summary>
+            public static string adS => Strings.CloudConnectReplaceConfigMessage;
+        }
+    }
+}
