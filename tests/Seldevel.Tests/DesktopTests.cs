@@ -176,6 +176,9 @@ namespace Seldevel.Tests
 			var console = Console.Out;
 			Console.SetOut(TextWriter.Synchronized(output));
 			var before = Services.GetAppInfo();
+			// The launch opens the engine's settings and session store: a temporary folder here.
+			string settings = Path.Combine(Path.GetTempPath(), "seldevel-main-" + Guid.NewGuid().ToString("N"));
+			Environment.SetEnvironmentVariable(Seldevel.Settings.SettingStorage.SettingsFolderVariable, settings);
 			try
 			{
 				var main = new Thread(() => typeof(CloudConnectAppDelegate).Assembly.EntryPoint.Invoke(null, new object[] { new string[0] }));
@@ -196,6 +199,12 @@ namespace Seldevel.Tests
 			finally
 			{
 				Console.SetOut(console);
+				CloudConnectAppDelegate.PingServer?.Dispose();
+				Environment.SetEnvironmentVariable(Seldevel.Settings.SettingStorage.SettingsFolderVariable, null);
+				if (Directory.Exists(settings))
+				{
+					Directory.Delete(settings, true);
+				}
 			}
 		}
 	}

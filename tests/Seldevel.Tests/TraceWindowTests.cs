@@ -24,10 +24,13 @@ namespace Seldevel.Tests
 		static readonly TimeSpan Patience = TimeSpan.FromSeconds(60);
 		readonly string folder = Path.Combine(Path.GetTempPath(), "seldevel-window-" + Guid.NewGuid().ToString("N"));
 		readonly string workingFolder = Environment.CurrentDirectory;
+		readonly Seldevel.Common.AppInfoBase appInfo = Core.Services.GetAppInfo();
 		readonly TraceWindowController window;
+		readonly Xunit.Abstractions.ITestOutputHelper output;
 
-		public TraceWindowTests()
+		public TraceWindowTests(Xunit.Abstractions.ITestOutputHelper output)
 		{
+			this.output = output;
 			Directory.CreateDirectory(folder);
 			Environment.CurrentDirectory = folder;
 			Environment.SetEnvironmentVariable(SettingStorage.SettingsFolderVariable, Path.Combine(folder, "settings"));
@@ -43,6 +46,7 @@ namespace Seldevel.Tests
 			CloudConnectAppDelegate.PingServer.Dispose();
 			NSApplication.PresetAnswers.Clear();
 			Environment.CurrentDirectory = workingFolder;
+			Core.Services.InstallAppInfo(appInfo);
 			Environment.SetEnvironmentVariable(SettingStorage.SettingsFolderVariable, null);
 			Directory.Delete(folder, true);
 		}
@@ -76,13 +80,14 @@ namespace Seldevel.Tests
 			Assert.Equal(CollectorStatus.Running, window.ViewModel.GetCollectorStatus());
 			Assert.Single(window.TraceGridTable.Rows);
 			Assert.Equal(window.ViewModel.TargetHost.PreferredName, row.HostDescriptionCell.Value);
-			Assert.Equal("1", row.Cells.Single(cell => cell.a().Stat == HostStatDefList.TtlDef).Value);
+			Assert.Equal("1", row.a().Single(cell => cell.a().Stat == HostStatDefList.TtlDef).Value);
 			var average = HostStatDefList.All.Single(def => def.Kind == HostStatKind.Column && def.Name == "Avg");
-			Assert.NotEqual(string.Empty, row.Cells.Single(cell => cell.a().Stat == average).Value);
+			Assert.NotEqual(string.Empty, row.a().Single(cell => cell.a().Stat == average).Value);
 			Assert.Same(row.TraceRow, window.TraceGridTable.GetRoundTripRow().TraceRow);
 			Assert.True(window.TitleBar.IsCollecting);
 			// The title names the target as it was known when the trace started (before its name resolved).
 			Assert.Contains(window.Window.Title, new[] { "127.0.0.1", window.ViewModel.TargetHost.PreferredName });
+			output.WriteLine(window.ViewModel.Grid.ExportAsString(null));
 		}
 
 		[Theory]
@@ -115,6 +120,26 @@ namespace Seldevel.Tests
 			window.TitleBar.RefreshItem.PerformClick();
 			await WaitUntilAsync(() => window.ViewModel.Collector != null && window.ViewModel.Collector != first && Replies(window.TraceGridTable.GetTargetHostRow()) >= 1);
 			Assert.Equal("127.0.0.1", window.ViewModel.TargetDescription);
+		}
+
+		[Fact]
+		public async Task ClosingTheWindowClosesItsTraceAndClosingThePanelPausesIt()
+		{
+			await TraceLoopbackAsync();
+			var trace = window.ViewModel.Collector;
+			window.TitleBar.SessionButton.Menu.ClosePanelItem.PerformClick();
+			await WaitUntilAsync(() => window.IsClosed);
+			Assert.Equal(CollectorStatus.Paused, trace.Status);
+
+			var other = CloudConnectAppDelegate.Instance.OpenTraceWindow();
+			other.TitleBar.TargetInput.Value = "127.0.0.1";
+			other.TitleBar.TargetInput.Enter();
+			await WaitUntilAsync(() => other.ViewModel.HasSession);
+			trace = other.ViewModel.Collector;
+			other.TitleBar.SessionButton.Menu.CloseWindowItem.PerformClick();
+			await WaitUntilAsync(() => other.IsClosed);
+			Assert.True(trace.IsClosed);
+			Assert.DoesNotContain(trace, CloudConnectAppDelegate.PingServer.ListActiveCollectors());
 		}
 
 		[Fact]
@@ -225,6 +250,12 @@ namespace Seldevel.Tests
 			byte[] png = File.ReadAllBytes(SavedFile());
 			Assert.Equal(new byte[] { 137, 80, 78, 71 }, png.Take(4));
 			Assert.Equal((int)window.Window.ContentView.Bounds.Width, png[16] << 24 | png[17] << 16 | png[18] << 8 | png[19]);
+
+			// The chart image (the one mailed) is drawn at twice the window's width.
+			var chart = new MemoryStream();
+			await ImageExportHelper.ExportChartPngAsync(window, chart);
+			png = chart.ToArray();
+			Assert.Equal(2 * (int)window.Window.ContentView.Frame.Width, png[16] << 24 | png[17] << 16 | png[18] << 8 | png[19]);
 		}
 
 		[Fact]

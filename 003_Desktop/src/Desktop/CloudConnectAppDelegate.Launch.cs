@@ -31,8 +31,8 @@ namespace Desktop
 		public static EditionProvider EditionProvider { get; private set; }
 		public static Edition Edition => EditionProvider.GetCurrent();
 
-		/// <summary>This build is the free program: free mode holds it to one trace per window.</summary>
-		public static bool IsFreeProgram => true;
+		/// <summary>This build is the full program, which runs in free mode until a licence is activated; not the separate free program.</summary>
+		public static bool IsFreeProgram => false;
 
 		/// <summary>The agents Cloud Connect lists: this computer, the account's sentinels, then the entry that manages them.</summary>
 		public static List<ClientSentinelInfo> Sentinels { get; } = new List<ClientSentinelInfo>();
@@ -56,7 +56,6 @@ namespace Desktop
 
 			ConsoleLogger.WriteLineFormat(" {0} {1}", nameof(DidFinishLaunching), ApplicationName);
 
-			PingServer?.Dispose();
 			Storage = new SettingStorage();
 			var licenseService = new LicenseService();
 			EditionProvider = new EditionProvider(new Edition(licenseService));

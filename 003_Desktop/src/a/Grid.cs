@@ -145,8 +145,6 @@ namespace a
 
         public List<GridCellBase> a() => cells;
 
-        public IReadOnlyList<GridCellBase> Cells => cells;
-
         /// <summary>The host column's cell.</summary>
         public GridCellBase HostDescriptionCell => cells.FirstOrDefault(cell => cell.a().Stat == null);
 
