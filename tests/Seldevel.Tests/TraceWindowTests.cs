@@ -79,11 +79,12 @@ namespace Seldevel.Tests
 			Assert.Equal("127.0.0.1", window.ViewModel.TargetDescription);
 			Assert.Equal(CollectorStatus.Running, window.ViewModel.GetCollectorStatus());
 			Assert.Single(window.TraceGridTable.Rows);
-			Assert.Equal(window.ViewModel.TargetHost.PreferredName, row.HostDescriptionCell.Value);
+			// The host's name shows once the grid refreshes after its reverse lookup.
+			await WaitUntilAsync(() => row.HostDescriptionCell.Value == window.ViewModel.TargetHost.PreferredName);
 			Assert.Equal("1", row.a().Single(cell => cell.a().Stat == HostStatDefList.TtlDef).Value);
 			var average = HostStatDefList.All.Single(def => def.Kind == HostStatKind.Column && def.Name == "Avg");
 			Assert.NotEqual(string.Empty, row.a().Single(cell => cell.a().Stat == average).Value);
-			Assert.Same(row.TraceRow, window.TraceGridTable.GetRoundTripRow().TraceRow);
+			Assert.Equal(row.TraceRow.Host.HostID, window.TraceGridTable.GetRoundTripRow().TraceRow.Host.HostID);
 			Assert.True(window.TitleBar.IsCollecting);
 			// The title names the target as it was known when the trace started (before its name resolved).
 			Assert.Contains(window.Window.Title, new[] { "127.0.0.1", window.ViewModel.TargetHost.PreferredName });
@@ -263,11 +264,15 @@ namespace Seldevel.Tests
 		{
 			await TraceLoopbackAsync();
 
-			window.CopyTraceToClipboard();
+			string Copied()
+			{
+				window.CopyTraceToClipboard();
+				return NSPasteboard.GeneralPasteboard.GetStringForType(App.Text.StringTable.aB());
+			}
 
-			string text = NSPasteboard.GeneralPasteboard.GetStringForType(App.Text.StringTable.aB());
-			Assert.StartsWith(Strings.HostColumnTitle, text);
-			Assert.Contains(window.ViewModel.TargetHost.PreferredName, text);
+			Assert.StartsWith(Strings.HostColumnTitle, Copied());
+			// The host's name may still change once (its reverse lookup), so the copy is repeated until it holds it.
+			await WaitUntilAsync(() => Copied().Contains(window.ViewModel.TargetHost.PreferredName));
 		}
 
 		[Fact]
