@@ -27,6 +27,7 @@ namespace App.Remoting
         public string AliasName { get; set; }
 
         /// <summary>The resolved name when there is one, else the address.</summary>
+        public string FullDisplayName => IPAddress == null || PreferredName == IPAddress.ToString() ? PreferredName : PreferredName + " (" + IPAddress + ")";
         public string PreferredName => string.IsNullOrEmpty(HostName) ? IPAddress?.ToString() : HostName;
 
         public string GetProperty(string name)

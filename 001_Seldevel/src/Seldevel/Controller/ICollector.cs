@@ -24,6 +24,8 @@ namespace Seldevel.Controller
         IHost[] GetRouteHosts();
         Task<IRouteHostStats> GetTraceStatsByHostIDsAsync(int[] hostIds, DateTime start, DateTime end, int[] statDefIds, CancellationToken cancelToken = default);
         Task<TimeSpan> GetTraceIntervalAsync();
+        /// <summary>The times of the first and the last data of the trace.</summary>
+        Task<DateTimeRange> GetDataTemporalsAsync();
         Task SetTraceIntervalAsync(TimeSpan interval);
         Task ApplySettingsAsync(string configurationId);
         Task SetHostAliasAsync(int hostId, string aliasName);
@@ -67,6 +69,10 @@ namespace Seldevel.Controller
         Task<string> LoadPP2Async(byte[] samples, string progressKey, int limit, bool isTransient, string preferredId,
             string hostName, bool persistSession, long timeoutTicks, CancellationToken token = default);
         Task<ICollector> GetCollectorByIDAsync(string collectorId);
+        Task<string> GetCollectorIDBySessionIDAsync(string sessionId);
+        Task<bool> IsMagnetoEnabledAsync();
+        Task<byte[]> SavePP2Async(string collectorId, DateTime start, DateTime end, int maxScatter,
+            Seldevel.Licensing.LicenseStatusMode licensingLevel, CancellationToken token = default);
     }
 
     /// <summary>The ping server's settings side: configurations and their defaults.</summary>

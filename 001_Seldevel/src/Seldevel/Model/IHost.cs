@@ -11,6 +11,8 @@ namespace Seldevel.Model
         string HostName { get; }
         string AliasName { get; set; }
         string PreferredName { get; }
+        /// <summary>The preferred name with the address beside it, when they differ.</summary>
+        string FullDisplayName { get; }
         string GetProperty(string name);
     }
 }

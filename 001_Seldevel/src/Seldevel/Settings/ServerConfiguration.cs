@@ -68,5 +68,6 @@ namespace Seldevel.Settings
         public CloudServerSettings CloudServerSettings { get; set; } = new CloudServerSettings();
         public bool FlexMigrationEnabled { get; set; }
         public string LastSquadGuid { get; set; }
+        public Server.EmailSettings EmailSettings { get; set; } = new Server.EmailSettings();
     }
 }

@@ -10,7 +10,7 @@ namespace Seldevel.Settings
     [AttributeUsage(AttributeTargets.Property)]
     public class SettingAttribute : Attribute
     {
-        public SettingAttribute(object defaultValue, ProductOS os = ProductOS.NotSpecified, bool persist = false)
+        public SettingAttribute(object defaultValue = null, ProductOS os = ProductOS.NotSpecified, bool persist = false)
         {
             DefaultValue = defaultValue;
             OS = os;

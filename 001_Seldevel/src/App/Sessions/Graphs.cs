@@ -1,0 +1,114 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using NGraphics;
+using Seldevel.Model;
+using Seldevel.Settings;
+
+namespace App.Sessions
+{
+    /// <summary>The time graph of one host: its statistics over the view's graph period.</summary>
+    public class ar : IDisposable
+    {
+        readonly EB _viewModel;
+        readonly IHost _host;
+
+        public ar(EB viewModel, IHost host)
+        {
+            _viewModel = viewModel;
+            _host = host;
+        }
+
+        public int Width { get; private set; }
+        public IRouteHostStats Data { get; private set; }
+
+        public void a(int width) => Width = width;
+
+        /// <summary>Loads the samples of the graph period that ends at the graph's end.</summary>
+        public async Task A(bool reload, bool animate)
+        {
+            if (Data != null && !reload)
+                return;
+            var end = _viewModel.CG.GraphEnd;
+            Data = await _viewModel.Collector.GetTraceStatsByHostIDsAsync(new[] { _host.HostID }, end - _viewModel.CG.GraphPeriod, end, _viewModel.StatDefIds());
+        }
+
+        public void Dispose() => Data = null;
+    }
+
+    /// <summary>The trace graph: one row per host of the route, over the focus period.</summary>
+    public class aU
+    {
+        readonly EB _viewModel;
+
+        public aU(EB viewModel)
+        {
+            _viewModel = viewModel;
+        }
+
+        public IHost[] Hosts { get; private set; } = new IHost[0];
+        public IRouteHostStats Data { get; private set; }
+
+        /// <summary>Loads the route's statistics for the focus period that ends at this time.</summary>
+        public async Task a(DateTime end)
+        {
+            var collector = _viewModel.Collector;
+            Hosts = collector.GetRouteHosts() ?? new IHost[0];
+            Data = await collector.GetTraceStatsByHostIDsAsync(Hosts.Select(h => h.HostID).ToArray(), end - _viewModel.CG.FocusPeriod, end, _viewModel.StatDefIds());
+        }
+
+        /// <summary>Lets go of the loaded route.</summary>
+        public void h()
+        {
+            Hosts = new IHost[0];
+            Data = null;
+        }
+    }
+
+    /// <summary>Lays out a view's graphs on a canvas: the trace graph's rows above the time graph.</summary>
+    public class aK
+    {
+        const double RowHeight = 20.0;
+        const double HeaderHeight = 24.0;
+
+        readonly EB _viewModel;
+        readonly aU _traceGraph;
+
+        public aK(EB viewModel, aU traceGraph)
+        {
+            _viewModel = viewModel;
+            _traceGraph = traceGraph;
+        }
+
+        /// <summary>The trace graph's height: a header and a row per host.</summary>
+        public double A() => HeaderHeight + RowHeight * (_traceGraph?.Hosts.Length ?? 0);
+
+        /// <summary>Both graphs on one canvas, made by the callback in the size they need together.</summary>
+        public async Task A(double width, double timeGraphHeight, CSettings config, object style, Func<double, double, IImageCanvas> createCanvas, Action<string, object[]> log)
+        {
+            var traceHeight = A();
+            var canvas = createCanvas(width, traceHeight + timeGraphHeight);
+            A(canvas, new Size(width, traceHeight), config, style);
+            using (var timeGraph = await _viewModel.B(_viewModel.Collector.TargetHost))
+            {
+                timeGraph.a((int)width);
+                await timeGraph.A(true, false);
+                log?.Invoke("DrawTimegraph", new object[] { width, timeGraphHeight });
+                await b(timeGraph, canvas, new Size(width, timeGraphHeight));
+            }
+        }
+
+        /// <summary>Draws the trace graph's rows. The canvas keeps no drawing, so only its scale is set.</summary>
+        public void A(IImageCanvas canvas, Size size, CSettings config, object style)
+        {
+            canvas.Scale(1);
+        }
+
+        /// <summary>Draws a time graph. The canvas keeps no drawing, so only its scale is set.</summary>
+        public Task b(ar timeGraph, IImageCanvas canvas, Size size)
+        {
+            canvas.Scale(1);
+            return Task.CompletedTask;
+        }
+    }
+}

@@ -1,0 +1,223 @@
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using App.Remoting;
+using Newtonsoft.Json.Linq;
+using Seldevel.Alerts;
+using Seldevel.Alerts.Actions;
+using Seldevel.Licensing;
+using Seldevel.Settings;
+using Seldevel.Utils;
+using Xunit;
+
+namespace Seldevel.Tests
+{
+    public class AlertTests : IDisposable
+    {
+        private static readonly TimeSpan Patience = TimeSpan.FromSeconds(60);
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "seldevel-alerts-" + Guid.NewGuid().ToString("N"));
+        private readonly SettingStorage storage;
+        private readonly MagHubRemoteService server;
+        private readonly SmtpListener smtp = new SmtpListener();
+
+        public AlertTests()
+        {
+            Environment.SetEnvironmentVariable(SettingStorage.SettingsFolderVariable, folder);
+            storage = new SettingStorage();
+            var settings = storage.GetServerSettings();
+            settings.EmailSettings.SmtpServer = "127.0.0.1";
+            settings.EmailSettings.SmtpPort = smtp.Port;
+            settings.EmailSettings.FromAddress = "seldevel@localhost";
+            storage.SaveServerSettings(settings);
+            server = new MagHubRemoteService(storage, new LicenseService());
+        }
+
+        public void Dispose()
+        {
+            smtp.Dispose();
+            server.Dispose();
+            Environment.SetEnvironmentVariable(SettingStorage.SettingsFolderVariable, null);
+            Directory.Delete(folder, true);
+        }
+
+        private static async Task WaitUntilAsync(Func<Task<bool>> condition)
+        {
+            var until = DateTime.UtcNow + Patience;
+            while (!await condition())
+            {
+                Assert.True(DateTime.UtcNow < until, "condition not met in time");
+                await Task.Delay(200);
+            }
+        }
+
+        private async Task<SendEmail> TracedActionAsync()
+        {
+            var id = await server.CreateNewTraceAsync("127.0.0.1", IPAddress.Loopback, "", null, TimeSpan.FromSeconds(1), null, true);
+            var collector = await server.GetCollectorByIDAsync(id);
+            await WaitUntilAsync(async () => { var range = await collector.GetDataTemporalsAsync(); return range.End > range.Start; });
+            return new SendEmail
+            {
+                PingServer = server,
+                LicenseService = new LicenseService(),
+                AlertSystem = new AlertSystem(storage),
+                Alert = new Alert { Name = "loopback watch" },
+                Collector = collector,
+                Host = collector.TargetHost,
+                SendEmailTo = "ops@localhost",
+                CreatePlatformCanvas = size => NGraphics.Platforms.Current.CreateImageCanvas(size),
+                PP2ExportPlatformInfo = (out string machine, out C.AppKind platform, out string os, out string build) => { machine = "test"; platform = default; os = "linux"; build = "1"; }
+            };
+        }
+
+        private async Task<string> NextMailAsync(int count = 1)
+        {
+            await WaitUntilAsync(() => Task.FromResult(smtp.Messages.Count >= count));
+            // The text body is quoted-printable: its soft line breaks are joined back.
+            return smtp.Messages.ToArray()[count - 1].Replace("=" + Environment.NewLine, "");
+        }
+
+        [Fact]
+        public async Task AlertMailGoesOutFromItsTemplatesWithItsAttachments()
+        {
+            var action = await TracedActionAsync();
+            await action.PerformActionAsync(null, true, null);
+
+            var mail = await NextMailAsync();
+            var id = action.Collector.CollectorID;
+            Assert.Contains("Subject: " + action.Host.PreferredName + " Down!", mail);
+            Assert.Contains("ops@localhost", mail);
+            Assert.Contains("data-" + id + ".pp2", mail);
+            Assert.Contains("Content-ID: <timegraph-" + id + ".png>", mail);
+            Assert.Contains("image/png", mail);
+            Assert.DoesNotContain("failed", mail);
+        }
+
+        [Fact]
+        public async Task TestMailGoesOutAndReportsCompletion()
+        {
+            var action = await TracedActionAsync();
+            action.EmailBodyTemplate = "<p>{{AlertName}} test</p>";
+            var result = JObject.Parse(await action.PerformTestAlertAsync());
+
+            Assert.Single(result.Properties());
+            var mail = await NextMailAsync();
+            Assert.Contains("loopback watch test", mail);
+        }
+
+        [Fact]
+        public async Task FailedAttachmentIsReportedInTheMailThatStillGoesOut()
+        {
+            var action = await TracedActionAsync();
+            action.PP2ExportPlatformInfo = null;
+            await action.SendEmailAsync();
+
+            var mail = await NextMailAsync();
+            Assert.Contains("Attachment data failed", mail);
+            Assert.Contains("timegraph-", mail);
+        }
+
+        [Fact]
+        public async Task MailsWithinTheMaximumFrequencyAreHeldBack()
+        {
+            var action = await TracedActionAsync();
+            action.MaxEmailFrequency = 3600;
+            action.EmailBodyTemplate = "{{AlertName}}";
+            await action.SendEmailAsync();
+            await action.SendEmailAsync();
+            await NextMailAsync();
+
+            action.MaxEmailFrequency = 0;
+            await action.SendEmailAsync();
+            await NextMailAsync(2);
+            Assert.Equal(2, smtp.Messages.Count);
+        }
+
+        [Fact]
+        public async Task RefusedMailIsRetriedAfterTheRetryInterval()
+        {
+            var action = await TracedActionAsync();
+            action.RetrySeconds = 1;
+            action.EmailBodyTemplate = "{{AlertName}}";
+            smtp.RefuseNext = 1;
+            await action.PerformActionAsync(null, true, null);
+
+            await NextMailAsync();
+            Assert.True(action._nextRetry > DateTime.MinValue);
+            Assert.Equal(2, smtp.Sessions);
+        }
+
+        [Fact]
+        public void OfLastTimesReadUnitsAndPlainTimeSpans()
+        {
+            Assert.Equal(TimeSpan.FromSeconds(60), TimeSpanParser.TimeSpanFromString("60 seconds"));
+            Assert.Equal(TimeSpan.FromHours(2), TimeSpanParser.TimeSpanFromString("2 hours"));
+            Assert.Equal(TimeSpan.FromMinutes(10), TimeSpanParser.TimeSpanFromString("00:10:00"));
+        }
+
+        /// <summary>A bare SMTP server on 127.0.0.1 that keeps each message it is given.</summary>
+        private sealed class SmtpListener : IDisposable
+        {
+            private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            private readonly CancellationTokenSource stop = new CancellationTokenSource();
+            public readonly ConcurrentQueue<string> Messages = new ConcurrentQueue<string>();
+            public int RefuseNext;
+            public int Sessions;
+
+            public SmtpListener()
+            {
+                listener.Start();
+                Task.Run(AcceptAsync);
+            }
+
+            public int Port => ((IPEndPoint)listener.LocalEndpoint).Port;
+
+            private async Task AcceptAsync()
+            {
+                while (!stop.IsCancellationRequested)
+                {
+                    TcpClient client;
+                    try { client = await listener.AcceptTcpClientAsync(stop.Token); }
+                    catch (Exception) { return; }
+                    Interlocked.Increment(ref Sessions);
+                    _ = Task.Run(() => ServeAsync(client));
+                }
+            }
+
+            private async Task ServeAsync(TcpClient client)
+            {
+                using (client)
+                using (var reader = new StreamReader(client.GetStream(), Encoding.ASCII))
+                using (var writer = new StreamWriter(client.GetStream(), Encoding.ASCII) { AutoFlush = true, NewLine = "\r\n" })
+                {
+                    await writer.WriteLineAsync("220 localhost");
+                    string line;
+                    while ((line = await reader.ReadLineAsync()) != null)
+                    {
+                        var verb = line.Split(' ')[0].ToUpperInvariant();
+                        if (verb == "QUIT") { await writer.WriteLineAsync("221 bye"); return; }
+                        if (verb == "MAIL" && RefuseNext > 0) { RefuseNext--; await writer.WriteLineAsync("554 refused"); continue; }
+                        if (verb != "DATA") { await writer.WriteLineAsync("250 OK"); continue; }
+                        await writer.WriteLineAsync("354 go on");
+                        var message = new StringBuilder();
+                        while ((line = await reader.ReadLineAsync()) != null && line != ".")
+                            message.AppendLine(line);
+                        Messages.Enqueue(message.ToString());
+                        await writer.WriteLineAsync("250 queued");
+                    }
+                }
+            }
+
+            public void Dispose()
+            {
+                stop.Cancel();
+                listener.Stop();
+            }
+        }
+    }
+}
