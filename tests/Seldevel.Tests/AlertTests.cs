@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using App.Remoting;
@@ -108,6 +109,21 @@ namespace Seldevel.Tests
             Assert.Single(result.Properties());
             var mail = await NextMailAsync();
             Assert.Contains("loopback watch test", mail);
+        }
+
+        [Fact]
+        public async Task AttachTagsLeaveContentReferencesAndAttachOnceForBothBodies()
+        {
+            var action = await TracedActionAsync();
+            var sessionId = ((HostCollector)action.Collector).Session.SessionID;
+            var rendered = await action.RenderTemplateAsync("{{Host.PreferredName}} <img src=\"{{#attach_timegraph ''}}\">", sessionId, action.Host.HostID, true, false);
+            Assert.Equal(action.Host.PreferredName + " <img src=\"{{#content:timegraph-" + action.Collector.CollectorID + ".png\">", rendered);
+
+            action.EmailBodyTemplate = "{{#attach_data '{samples:5}'}}";
+            action.EmailTextBodyTemplate = "{{#attach_data '{samples:5}'}}";
+            await action.SendEmailAsync();
+            var mail = await NextMailAsync();
+            Assert.Single(Regex.Matches(mail, "application/octet-stream"));
         }
 
         [Fact]

@@ -14,7 +14,7 @@ namespace Seldevel.Alerts.Actions
     {
         readonly object _sync = new object();
         readonly List<SendEmail> _queue = new List<SendEmail>();
-        Task _worker = Task.CompletedTask;
+        bool _running;
 
         public void QueueAlertAction(SendEmail action)
         {
@@ -24,8 +24,11 @@ namespace Seldevel.Alerts.Actions
                     return;
                 action._nextRetry = DateTime.MinValue;
                 _queue.Add(action);
-                if (_worker.IsCompleted)
-                    _worker = Task.Run(RunAsync);
+                if (!_running)
+                {
+                    _running = true;
+                    Task.Run(RunAsync);
+                }
             }
         }
 
@@ -43,7 +46,10 @@ namespace Seldevel.Alerts.Actions
                 lock (_sync)
                 {
                     if (_queue.Count == 0)
+                    {
+                        _running = false;
                         return;
+                    }
                     next = _queue.Where(a => a._nextRetry <= Clock.UtcNow).FirstOrDefault();
                 }
 
