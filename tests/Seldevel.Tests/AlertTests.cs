@@ -117,6 +117,7 @@ namespace Seldevel.Tests
             var action = await TracedActionAsync();
             var sessionId = ((HostCollector)action.Collector).Session.SessionID;
             var rendered = await action.RenderTemplateAsync("{{Host.PreferredName}} <img src=\"{{#attach_timegraph ''}}\">", sessionId, action.Host.HostID, true, false);
+            Assert.Equal("{{Host.FullDisplayName}}", (string)JObject.Parse(action.GetTemplateVariables())["Host.FullDisplayName"]);
             Assert.Equal(action.Host.PreferredName + " <img src=\"{{#content:timegraph-" + action.Collector.CollectorID + ".png\">", rendered);
 
             action.EmailBodyTemplate = "{{#attach_data '{samples:5}'}}";
