@@ -4,6 +4,8 @@ using System.Threading;
 
 using App.Text;
 
+using static SystemConfiguration.DynamicStore;
+
 namespace Desktop
 {
 	/// <summary>
@@ -12,42 +14,6 @@ namespace Desktop
 	/// </summary>
 	public class NetworkReachabilityMonitor : IDisposable
 	{
-		[DllImport("/System/Library/Frameworks/SystemConfiguration.framework/Versions/Current/SystemConfiguration")]
-		extern static IntPtr SCDynamicStoreCreate(IntPtr allocator, IntPtr name, IntPtr callout, GH context);
-
-		[DllImport("/System/Library/Frameworks/SystemConfiguration.framework/Versions/Current/SystemConfiguration")]
-		extern static IntPtr SCDynamicStoreKeyCreateNetworkServiceEntity(IntPtr cfAllocatorRef, IntPtr domain, IntPtr serviceID, IntPtr entity);
-
-		[DllImport("/System/Library/Frameworks/SystemConfiguration.framework/Versions/Current/SystemConfiguration")]
-		extern static bool SCDynamicStoreSetNotificationKeys(IntPtr store, IntPtr keys, IntPtr patterns);
-
-		[DllImport("/System/Library/Frameworks/SystemConfiguration.framework/Versions/Current/SystemConfiguration")]
-		extern static IntPtr SCDynamicStoreCreateRunLoopSource(IntPtr allocator, IntPtr storeRef, int order);
-
-		[DllImport("/System/Library/Frameworks/ApplicationServices.framework/Versions/Current/ApplicationServices")]
-		extern static IntPtr __CFStringMakeConstantString(string cStr);
-
-		[DllImport("/System/Library/Frameworks/CoreFoundation.framework/Versions/Current/CoreFoundation")]
-		extern static IntPtr CFArrayCreate(IntPtr allocator, IntPtr[] values, int numberOfValues, IntPtr callBacks);
-
-		[DllImport("/System/Library/Frameworks/CoreFoundation.framework/Versions/Current/CoreFoundation")]
-		extern static IntPtr CFRunLoopGetMain();
-
-		[DllImport("/System/Library/Frameworks/CoreFoundation.framework/Versions/Current/CoreFoundation")]
-		extern static void CFRunLoopAddSource(IntPtr rl, IntPtr source, IntPtr mode);
-
-		[DllImport("/System/Library/Frameworks/CoreFoundation.framework/Versions/Current/CoreFoundation")]
-		extern static void CFRunLoopRemoveSource(IntPtr rl, IntPtr source, IntPtr mode);
-
-		[DllImport("/System/Library/Frameworks/CoreFoundation.framework/Versions/Current/CoreFoundation")]
-		extern static IntPtr CFBundleGetBundleWithIdentifier(IntPtr cfStringRef);
-
-		[DllImport("/System/Library/Frameworks/CoreFoundation.framework/Versions/Current/CoreFoundation")]
-		extern static IntPtr CFBundleGetDataPointerForName(IntPtr cfBundleRef, IntPtr symbol);
-
-		[DllImport("/System/Library/Frameworks/CoreFoundation.framework/Versions/Current/CoreFoundation")]
-		extern static void CFRelease(IntPtr cf);
-
 		private delegate void ReachabilityCallback(IntPtr store, IntPtr changedKeys, IntPtr info);
 
 		/// <summary>

@@ -860,5 +860,56 @@ return Entries[1021] ?? DecodeString(1021, 20952, 0);        }
         public static string av()
         {
 return Entries[1022] ?? DecodeString(1022, 20952, 0);        }
+        public static string S()
+        {
+return Entries[1023] ?? DecodeString(1023, 20952, 0);        }
+        public static string s()
+        {
+return Entries[1024] ?? DecodeString(1024, 20952, 0);        }
+        public static string T()
+        {
+return Entries[1025] ?? DecodeString(1025, 20952, 0);        }
+        public static string t()
+        {
+return Entries[1026] ?? DecodeString(1026, 20952, 0);        }
+        public static string U()
+        {
+return Entries[1027] ?? DecodeString(1027, 20952, 0);        }
+        public static string u()
+        {
+return Entries[1028] ?? DecodeString(1028, 20952, 0);        }
+        public static string V()
+        {
+return Entries[1029] ?? DecodeString(1029, 20952, 0);        }
+        public static string v()
+        {
+return Entries[1030] ?? DecodeString(1030, 20952, 0);        }
+        public static string W()
+        {
+return Entries[1031] ?? DecodeString(1031, 20952, 0);        }
+        public static string w()
+        {
+return Entries[1032] ?? DecodeString(1032, 20952, 0);        }
+        public static string X()
+        {
+return Entries[1033] ?? DecodeString(1033, 20952, 0);        }
+        public static string x()
+        {
+return Entries[1034] ?? DecodeString(1034, 20952, 0);        }
+        public static string Y()
+        {
+return Entries[1035] ?? DecodeString(1035, 20952, 0);        }
+        public static string y()
+        {
+return Entries[1036] ?? DecodeString(1036, 20952, 0);        }
+        public static string Z()
+        {
+return Entries[1037] ?? DecodeString(1037, 20952, 0);        }
+        public static string z()
+        {
+return Entries[1038] ?? DecodeString(1038, 20952, 0);        }
+        public static string aA()
+        {
+return Entries[1039] ?? DecodeString(1039, 20952, 0);        }
     }
 }
