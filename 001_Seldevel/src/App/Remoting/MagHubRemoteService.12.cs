@@ -34,12 +34,15 @@ namespace App.Remoting
         /// <summary>
         /// The program's ping server: its settings come from the storage, and the licence service
         /// answers every licence question (free mode while no licence is activated). The session
-        /// store is not opened here.
+        /// store opens in the settings folder.
         /// </summary>
         public MagHubRemoteService(SettingStorage settings, ILicenseService licenseService)
         {
             localSettings = settings;
             currentSettings = settings;
+            migrationRunner = new MigrationRunner(settings.Folder);
+            sessionManager = new Bs();
+            Host = new cw();
             configurationSource = new DnsResolver();
             collectorPool = new CollectorPool(settings);
             licenseProvider = licenseService.GetLicense;
@@ -235,6 +238,24 @@ namespace App.Remoting
         private Task StartAggregationProcess(HostCollector collector, ProgressInfo progress, Action completed)
         {
             return collector.ProcessSampleSetAggregationAsync(progress).ContinueWith(t => completed?.Invoke());
+        }
+
+        /// <summary>
+        /// Makes this program a Sentinel of the hub the config link names: the link is kept in
+        /// the server settings and the cloud link's clients follow it. Other links are refused.
+        /// </summary>
+        public async Task UseMagHubConfigUrlAsync(string configUrl, bool fromAgentConfig)
+        {
+            if (!MagHubShared.MagHubConfigUrl.TryParse(configUrl, out var url) || url.Mode != MagHubShared.MagHubConfigMode.Sentinel)
+                throw new CloudConnectException(HubSettings.HubConstants.QE());
+            var settings = GetSettingStorage().GetServerSettings();
+            settings.CloudServerSettings.IsSentinelClient = true;
+            settings.CloudServerSettings.SentinelConfigUrl = configUrl;
+            GetSettingStorage().SaveServerSettings(settings);
+            if (hubService == null)
+                hubService = new MagHubService(GetSettingStorage());
+            hubService.UpdateMagHubClients(true);
+            batchReady?.Invoke(new CloudConnectConfigChangedArgs { MagnetoEnabled = IsMagnetoEnabled(), SentinelEnabled = true });
         }
 
         public Task<bool> IsMagnetoEnabledAsync()
