@@ -11,6 +11,9 @@ namespace AppKit
 	{
 		double value;
 
+		public double AltIncrementValue { get; set; }
+		public NSTickMarkPosition TickMarkPosition { get; set; }
+		public float FloatValue => (float)DoubleValue;
 		public double MinValue { get; set; }
 		public double MaxValue { get; set; } = 1;
 		public NSObject Target { get; set; }
@@ -73,6 +76,7 @@ namespace AppKit
 	{
 		public static NSColor WindowBackground { get; } = FromHsba (0, 0, 0.93f, 1);
 		public static NSColor Text { get; } = FromHsba (0, 0, 0, 1);
+		public static NSColor TextBackground { get; } = FromHsba (0, 0, 1, 1);
 
 		public nfloat Hue { get; private set; }
 		public nfloat Saturation { get; private set; }
@@ -93,9 +97,11 @@ namespace AppKit
 
 	public class NSFont : NSObject
 	{
+		public string FontName { get; private set; }
 		public nfloat PointSize { get; private set; }
 		public bool Bold { get; private set; }
 
+		public static NSFont FromFontName (string fontName, nfloat fontSize) => new NSFont { FontName = fontName, PointSize = fontSize };
 		public static NSFont SystemFontOfSize (nfloat size) => new NSFont { PointSize = size };
 		public static NSFont BoldSystemFontOfSize (nfloat size) => new NSFont { PointSize = size, Bold = true };
 	}

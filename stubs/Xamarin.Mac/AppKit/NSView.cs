@@ -34,6 +34,36 @@ namespace AppKit
 		public NSView Superview { get; private set; }
 		public NSView[] Subviews => subviews.ToArray ();
 		public bool NeedsDisplay { get; set; }
+		public string ToolTip { get; set; }
+		public nfloat AlphaValue { get; set; } = 1;
+
+		public static readonly NSString BoundsChangedNotification = new NSString ("NSViewBoundsDidChangeNotification");
+		public static readonly NSString FrameChangedNotification = new NSString ("NSViewFrameDidChangeNotification");
+
+		/// <summary>The window the view is in: its own as a window's content view, else its superview's.</summary>
+		public NSWindow Window => window ?? Superview?.Window;
+		internal NSWindow window;
+
+		public virtual bool AcceptsFirstResponder ()
+		{
+			return false;
+		}
+
+		public virtual bool BecomeFirstResponder ()
+		{
+			return AcceptsFirstResponder ();
+		}
+
+		public virtual bool ResignFirstResponder ()
+		{
+			return true;
+		}
+
+		public void RemoveFromSuperview ()
+		{
+			Superview?.subviews.Remove (this);
+			Superview = null;
+		}
 		public virtual bool IsFlipped => false;
 
 		public void AddSubview (NSView aView)
@@ -45,6 +75,7 @@ namespace AppKit
 		public void SetFrameSize (CGSize newSize)
 		{
 			Frame = new CGRect (Frame.X, Frame.Y, newSize.Width, newSize.Height);
+			NSNotificationCenter.DefaultCenter.PostNotificationName (FrameChangedNotification, this);
 		}
 
 		public CGSize SizeThatFits (CGSize size)
@@ -64,6 +95,21 @@ namespace AppKit
 		}
 
 		public string StringValue { get; set; } = "";
+		public bool Enabled { get; set; } = true;
+		public NSFont Font { get; set; }
+
+		/// <summary>The control's action: the user clicked it, or ended an edit in it.</summary>
+		public event System.EventHandler Activated;
+
+		public void PerformClick (NSObject sender)
+		{
+			Activated?.Invoke (this, System.EventArgs.Empty);
+		}
+
+		public override bool AcceptsFirstResponder ()
+		{
+			return Enabled;
+		}
 	}
 
 	public class NSButton : NSControl
@@ -75,6 +121,15 @@ namespace AppKit
 
 	public class NSTextField : NSControl
 	{
+		public NSTextField ()
+		{
+		}
+
+		public string PlaceholderString { get; set; }
+		public bool DrawsBackground { get; set; }
+		public NSColor BackgroundColor { get; set; }
+		public NSColor TextColor { get; set; }
+
 		public NSTextField (CGRect frameRect) : base (frameRect)
 		{
 		}

@@ -77,7 +77,33 @@ namespace AppKit
 		public bool AutorecalculatesKeyViewLoop { get; set; }
 		public NSWindowDelegate Delegate { get; set; }
 		public NSViewController ContentViewController { get; set; }
-		public NSView ContentView { get; set; }
+		public NSView ContentView {
+			get => contentView;
+			set {
+				if (contentView != null) {
+					contentView.window = null;
+				}
+				contentView = value;
+				if (value != null) {
+					value.window = this;
+				}
+			}
+		}
+		NSView contentView;
+
+		public NSView FirstResponder { get; private set; }
+
+		public bool MakeFirstResponder (NSView responder)
+		{
+			if (FirstResponder != null && FirstResponder != responder && !FirstResponder.ResignFirstResponder ()) {
+				return false;
+			}
+			if (responder != null && !responder.BecomeFirstResponder ()) {
+				return false;
+			}
+			FirstResponder = responder;
+			return true;
+		}
 		public Func<NSObject, bool> WindowShouldClose { get; set; }
 
 		public event EventHandler WillClose;

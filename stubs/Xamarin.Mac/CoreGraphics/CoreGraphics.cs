@@ -14,6 +14,18 @@ namespace CoreGraphics
 		}
 	}
 
+	public struct CGPoint
+	{
+		public nfloat X;
+		public nfloat Y;
+
+		public CGPoint (nfloat x, nfloat y)
+		{
+			X = x;
+			Y = y;
+		}
+	}
+
 	public struct CGRect
 	{
 		public static readonly CGRect Empty = new CGRect ();
@@ -31,7 +43,12 @@ namespace CoreGraphics
 			Height = height;
 		}
 
+		public CGRect (CGPoint location, CGSize size) : this (location.X, location.Y, size.Width, size.Height)
+		{
+		}
+
 		public CGSize Size => new CGSize (Width, Height);
+		public CGPoint Location => new CGPoint (X, Y);
 		public nfloat Bottom => Y + Height;
 
 		public void Inflate (nfloat x, nfloat y)

@@ -30,6 +30,20 @@ namespace Foundation
 
 	public class NSNotification : NSObject
 	{
+		public NSString Name { get; internal set; }
+		public NSObject Object { get; internal set; }
+	}
+
+	public class NSString : NSObject
+	{
+		readonly string value;
+
+		public NSString (string value)
+		{
+			this.value = value;
+		}
+
+		public override string ToString () => value;
 	}
 
 	public class NSDictionary : NSObject
@@ -57,6 +71,13 @@ namespace Foundation
 		{
 			System.IO.File.WriteAllBytes (file, bytes);
 			return true;
+		}
+
+		public static NSData FromStream (System.IO.Stream stream)
+		{
+			var copy = new System.IO.MemoryStream ();
+			stream.CopyTo (copy);
+			return new NSData (copy.ToArray ());
 		}
 
 		public byte[] ToArray ()

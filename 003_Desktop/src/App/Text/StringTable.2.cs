@@ -995,5 +995,35 @@ return Entries[1066] ?? DecodeString(1066, 20952, 0);        }
         public static string aA()
         {
 return Entries[1067] ?? DecodeString(1067, 20952, 0);        }
+        public static string SentinelLinkTitle()
+        {
+return Entries[1068] ?? DecodeString(1068, 20952, 0);        }
+        public static string SentinelLinkMessage()
+        {
+return Entries[1069] ?? DecodeString(1069, 20952, 0);        }
+        public static string CopyLinkButton()
+        {
+return Entries[1070] ?? DecodeString(1070, 20952, 0);        }
+        public static string ExternalLinkPrefix()
+        {
+return Entries[1071] ?? DecodeString(1071, 20952, 0);        }
+        public static string HostedControlMissingError()
+        {
+return Entries[1072] ?? DecodeString(1072, 20952, 0);        }
+        public static string TitleAttribute()
+        {
+return Entries[1073] ?? DecodeString(1073, 20952, 0);        }
+        public static string TextInputType()
+        {
+return Entries[1074] ?? DecodeString(1074, 20952, 0);        }
+        public static string ValueAttribute()
+        {
+return Entries[1075] ?? DecodeString(1075, 20952, 0);        }
+        public static string ValueAttributeKey()
+        {
+return Entries[1076] ?? DecodeString(1076, 20952, 0);        }
+        public static string CheckedAttribute()
+        {
+return Entries[1077] ?? DecodeString(1077, 20952, 0);        }
     }
 }

@@ -21,7 +21,7 @@ namespace App.Text
         /// its bytes are never read. Replacing the whole array drops every cached text, so each
         /// getter decodes again on its next call.
         /// </summary>
-        internal static string[] Entries = new string[1068];
+        internal static string[] Entries = new string[1078];
 
         /// <summary>
         /// Decodes one text and stores it in its slot. The index must be the same slot the calling

@@ -9,8 +9,8 @@ using LiteHtmlSharp;
 using LiteHtmlSharp.CoreGraphics;
 using LiteHtmlSharp.Mac;
 using AngleSharp.Dom;
-using AngleSharp.Dom.Css;
-using AngleSharp.Dom.Html;
+using AngleSharp.Css.Dom;
+using AngleSharp.Html.Dom;
 using Seldevel.ScriptedDOMPage;
 using App.Text;
 using Common;
@@ -91,13 +91,13 @@ namespace App.Windows
         /// </summary>
         private async void testMagnetoConfigReturn (string httpAddress)
         {
-            var testResult = await CloudConnectAppDelegate.Client.TestMagnetoConfiguration (httpAddress);
+            var testResult = await CloudConnectAppDelegate.PingServer.TestMagnetoConfiguration (httpAddress);
             Alerts.ShowMessage (testResult);
         }
         private async void testSentinelConfigReturn ()
         {
             try {
-                var testResult = await CloudConnectAppDelegate.Client.TestSentinelConfiguration ();
+                var testResult = await CloudConnectAppDelegate.PingServer.TestSentinelConfiguration ();
                 Alerts.ShowMessage (testResult);
             } catch (Exception ex) {
                 ErrorLogger.Instance.LogException (ex);
@@ -106,7 +106,7 @@ namespace App.Windows
         private async void sentinelLinkReturn ()
         {
             try {
-                var httpAddress = await CloudConnectAppDelegate.Client.GetAutoSentinelConfigLink ();
+                var httpAddress = await CloudConnectAppDelegate.PingServer.GetAutoSentinelConfigLink ();
                 // The link is copied to the clipboard only when the alert is accepted; any failure
                 // in fetching or showing is logged.
                 var httpAnswering = await LinkAlert.ShowAsync (StringTable.SentinelLinkTitle (), StringTable.SentinelLinkMessage (), StringTable.CopyLinkButton (), null, httpAddress);
@@ -312,7 +312,7 @@ namespace App.Windows
             var optOutFontSize = d2d.DefaultFontSize;
             var optOutFontFamily = d2d.DefaultFontName;
             var optOutDefaultColor = d2d.DefaultFontColor;
-            var optOutStyle = element.HtmlElement.Style;
+            var optOutStyle = element.HtmlElement.GetStyle ();
             ((NSControl)target).Font = NSFont.FromFontName (optOutFontFamily, optOutFontSize);
             target.SetFontColor (optOutDefaultColor);
         }
@@ -451,7 +451,7 @@ namespace App.Windows
             };
             element.SelectedIndexChanged += (sender) =>
             {
-                nsPopup.SelectIndex (element.SelectedOptionIndex);
+                nsPopup.SelectOption (element.SelectedOptionIndex);
             };
             // Filled at creation only when options already exist; later lists arrive through
             // OptionsChanged.
