@@ -2,10 +2,12 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using AngleSharp.Html.Dom;
 using App.Windows;
 using AppKit;
 using Controls;
+using DataAccess;
 using CoreGraphics;
 using Desktop;
 using SystemConfiguration;
@@ -98,6 +100,35 @@ namespace Seldevel.Tests
 			monitor.RemoveChangedHandler(handler);
 			DynamicStore.NotifyChange();
 			Assert.False(changed.IsSet);
+		}
+
+		[Fact]
+		public async Task PageSyncRoundOnATemporarySqliteFile()
+		{
+			var folder = Directory.CreateTempSubdirectory("pagesync").FullName;
+			var database = Path.Combine(folder, "pages.db");
+			var started = 0;
+
+			// With no page awaiting sync a round ends before it starts.
+			var idle = new PageSynchronizer(folder, database, (page, token) => Task.CompletedTask, false);
+			idle.BJV += () => started++;
+			await idle.Start();
+			Assert.Equal(0, started);
+			Assert.False(File.Exists(database));
+
+			// A round opens the page database, reads the pages awaiting sync and waits its minute
+			// before taking them through; stopping it ends the wait.
+			using var startedOnce = new ManualResetEventSlim();
+			var completed = false;
+			var sync = new PageSynchronizer(folder, database, (page, token) => Task.CompletedTask, true);
+			sync.BJV += () => startedOnce.Set();
+			sync.BJW += () => completed = true;
+			var round = sync.Start();
+			Assert.True(startedOnce.Wait(Patience));
+			sync.Stop();
+			await round.WaitAsync(Patience);
+			Assert.True(File.Exists(database));
+			Assert.False(completed);
 		}
 	}
 }

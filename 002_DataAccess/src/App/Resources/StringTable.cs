@@ -24,7 +24,7 @@ namespace App.Resources
         /// NullReferenceException on the first call, and an array that is too short throws
         /// IndexOutOfRangeException for the getters past its end.
         /// </summary>
-        internal static string[] DecodedCache = new string[374];
+        internal static string[] DecodedCache = new string[378];
 
         /// <summary>
         /// This is the decode step shared by every getter. The index argument is the cache slot,
@@ -1960,6 +1960,26 @@ namespace App.Resources
             // DecodedCache grown to at least 375 slots, and index 374 used both for the cache read
             // and for the DecodeAndCache argument in the new getter.
             return DecodedCache[373] ?? DecodeAndCache(373, 15849, 11);
+        }
+
+        public static string DecodedText435()
+        {
+            return DecodedCache[374] ?? DecodeAndCache(374, 15860, 0);
+        }
+
+        public static string DecodedText436()
+        {
+            return DecodedCache[375] ?? DecodeAndCache(375, 15860, 0);
+        }
+
+        public static string DecodedText681()
+        {
+            return DecodedCache[376] ?? DecodeAndCache(376, 15860, 0);
+        }
+
+        public static string DD()
+        {
+            return DecodedCache[377] ?? DecodeAndCache(377, 15860, 0);
         }
     }
 }

@@ -1,0 +1,38 @@
+using Microsoft.Data.Sqlite;
+
+namespace f
+{
+    /// <summary>
+    /// A prepared single-value query of the page database: c() is its page id parameter, d() runs
+    /// it and answers the value (null when the page has no row).
+    /// </summary>
+    public abstract class PageVersionQuery
+    {
+        private SqliteCommand command;
+
+        protected abstract string Sql { get; }
+
+        internal void Prepare(SqliteConnection connection)
+        {
+            command = connection.CreateCommand();
+            command.CommandText = Sql;
+            command.Parameters.Add("$id", SqliteType.Integer);
+        }
+
+        public SqliteParameter c() => command.Parameters[0];
+
+        public object d() => command.ExecuteScalar();
+    }
+
+    /// <summary>The page's local version: changes made here not yet sent.</summary>
+    public class fS : PageVersionQuery
+    {
+        protected override string Sql => "SELECT LocalVersion FROM PageVersion WHERE PageId = $id";
+    }
+
+    /// <summary>The page's remote version: changes made elsewhere not yet taken in.</summary>
+    public class fs : PageVersionQuery
+    {
+        protected override string Sql => "SELECT RemoteVersion FROM PageVersion WHERE PageId = $id";
+    }
+}
