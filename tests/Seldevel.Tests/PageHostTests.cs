@@ -95,7 +95,7 @@ namespace Seldevel.Tests
 			DynamicStore.NotifyChange();
 			Assert.True(changed.Wait(Patience));
 
-			// A removed handler hears of no later change; after Dispose the store is off the run loop.
+			// A removed handler hears of no later change.
 			changed.Reset();
 			monitor.RemoveChangedHandler(handler);
 			DynamicStore.NotifyChange();

@@ -4,7 +4,7 @@ namespace f
 {
     /// <summary>
     /// A prepared single-value query of the page database: c() is its page id parameter, d() runs
-    /// it and answers the value (null when the page has no row).
+    /// it once, answers the value (null when the page has no row) and closes its connection.
     /// </summary>
     public abstract class PageVersionQuery
     {
@@ -21,7 +21,12 @@ namespace f
 
         public SqliteParameter c() => command.Parameters[0];
 
-        public object d() => command.ExecuteScalar();
+        public object d()
+        {
+            using (command.Connection)
+            using (command)
+                return command.ExecuteScalar();
+        }
     }
 
     /// <summary>The page's local version: changes made here not yet sent.</summary>
