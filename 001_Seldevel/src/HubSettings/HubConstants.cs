@@ -12,7 +12,7 @@ namespace HubSettings
     {
         internal static byte[] EncodedBytes = new byte[0];
 
-        internal static string[] DecodedCache = new string[72];
+        internal static string[] DecodedCache = new string[74];
 
         private static string DecodeAndCache(int index, int offset, int length)
         {
@@ -93,5 +93,7 @@ namespace HubSettings
         public static string EmailSendToPerformText() { return DecodedCache[69] ?? DecodeAndCache(69, 0, 0); }
         public static string TestResultProperty() { return DecodedCache[70] ?? DecodeAndCache(70, 0, 0); }
         public static string TestResultCompleted() { return DecodedCache[71] ?? DecodeAndCache(71, 0, 0); }
+        public static string MagnetoConfigUrlInvalidMessage() { return DecodedCache[72] ?? DecodeAndCache(72, 0, 0); }
+        public static string MagnetoNotAuthorizedMessage() { return DecodedCache[73] ?? DecodeAndCache(73, 0, 0); }
     }
 }
