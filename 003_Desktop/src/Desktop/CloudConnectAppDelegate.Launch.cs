@@ -92,12 +92,6 @@ namespace Desktop
 			}
 		}
 
-		/// <summary>Brings up Cloud Connect: its agent list is fetched again from the hub.</summary>
-		public void ShowCloudConnectWindow()
-		{
-			FireAndForget.Run(UpdateSentinelsListAsync(), ErrorLogger.Instance.LogException);
-		}
-
 		/// <summary>Keeps a window's frame on the screen: it shrinks to fit and moves inside.</summary>
 		public static SeldevelRect ConstrainToScreen(SeldevelRect rect)
 		{

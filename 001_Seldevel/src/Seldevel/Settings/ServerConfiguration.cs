@@ -75,5 +75,6 @@ namespace Seldevel.Settings
         public WebServerSettings WebServerSettings { get; set; } = new WebServerSettings();
         public bool FlexMigrationEnabled { get; set; }
         public string LastSquadGuid { get; set; }
+        public Server.EmailSettings EmailSettings { get; set; } = new Server.EmailSettings();
     }
 }

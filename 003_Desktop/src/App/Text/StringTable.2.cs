@@ -944,5 +944,86 @@ return Entries[1049] ?? DecodeString(1049, 20952, 0);        }
         public static string K()
         {
 return Entries[1050] ?? DecodeString(1050, 20952, 0);        }
+        public static string S()
+        {
+return Entries[1051] ?? DecodeString(1051, 20952, 0);        }
+        public static string s()
+        {
+return Entries[1052] ?? DecodeString(1052, 20952, 0);        }
+        public static string T()
+        {
+return Entries[1053] ?? DecodeString(1053, 20952, 0);        }
+        public static string t()
+        {
+return Entries[1054] ?? DecodeString(1054, 20952, 0);        }
+        public static string U()
+        {
+return Entries[1055] ?? DecodeString(1055, 20952, 0);        }
+        public static string u()
+        {
+return Entries[1056] ?? DecodeString(1056, 20952, 0);        }
+        public static string V()
+        {
+return Entries[1057] ?? DecodeString(1057, 20952, 0);        }
+        public static string v()
+        {
+return Entries[1058] ?? DecodeString(1058, 20952, 0);        }
+        public static string W()
+        {
+return Entries[1059] ?? DecodeString(1059, 20952, 0);        }
+        public static string w()
+        {
+return Entries[1060] ?? DecodeString(1060, 20952, 0);        }
+        public static string X()
+        {
+return Entries[1061] ?? DecodeString(1061, 20952, 0);        }
+        public static string x()
+        {
+return Entries[1062] ?? DecodeString(1062, 20952, 0);        }
+        public static string Y()
+        {
+return Entries[1063] ?? DecodeString(1063, 20952, 0);        }
+        public static string y()
+        {
+return Entries[1064] ?? DecodeString(1064, 20952, 0);        }
+        public static string Z()
+        {
+return Entries[1065] ?? DecodeString(1065, 20952, 0);        }
+        public static string z()
+        {
+return Entries[1066] ?? DecodeString(1066, 20952, 0);        }
+        public static string aA()
+        {
+return Entries[1067] ?? DecodeString(1067, 20952, 0);        }
+        public static string SentinelLinkTitle()
+        {
+return Entries[1068] ?? DecodeString(1068, 20952, 0);        }
+        public static string SentinelLinkMessage()
+        {
+return Entries[1069] ?? DecodeString(1069, 20952, 0);        }
+        public static string CopyLinkButton()
+        {
+return Entries[1070] ?? DecodeString(1070, 20952, 0);        }
+        public static string ExternalLinkPrefix()
+        {
+return Entries[1071] ?? DecodeString(1071, 20952, 0);        }
+        public static string HostedControlMissingError()
+        {
+return Entries[1072] ?? DecodeString(1072, 20952, 0);        }
+        public static string TitleAttribute()
+        {
+return Entries[1073] ?? DecodeString(1073, 20952, 0);        }
+        public static string TextInputType()
+        {
+return Entries[1074] ?? DecodeString(1074, 20952, 0);        }
+        public static string ValueAttribute()
+        {
+return Entries[1075] ?? DecodeString(1075, 20952, 0);        }
+        public static string ValueAttributeKey()
+        {
+return Entries[1076] ?? DecodeString(1076, 20952, 0);        }
+        public static string CheckedAttribute()
+        {
+return Entries[1077] ?? DecodeString(1077, 20952, 0);        }
     }
 }
