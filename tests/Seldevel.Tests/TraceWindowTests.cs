@@ -106,6 +106,20 @@ namespace Seldevel.Tests
 		}
 
 		[Fact]
+		public async Task FreeModeKeepsHostsOtherThanTheTargetOutOfTheTimeGraph()
+		{
+			await TraceLoopbackAsync();
+			var other = window.ViewModel.Collector.LocalHost;
+			NSApplication.PresetAnswers.Enqueue(null);
+
+			await window.TimeGraphView.AddHostAsync(other, window.ViewModel.TargetName);
+
+			Assert.NotNull(window.Window.AttachedSheet);
+			Assert.DoesNotContain(window.TimeGraphView.GetRows(), row => row.Host.HostID == other.HostID);
+			Assert.Contains(window.TimeGraphView.GetRows(), row => row.Host.HostID == window.ViewModel.TargetHost.HostID);
+		}
+
+		[Fact]
 		public async Task StopPausesTheTraceAndStartAndRefreshRestartIt()
 		{
 			await TraceLoopbackAsync();
