@@ -18,6 +18,14 @@ using Xunit;
 
 namespace Seldevel.Tests
 {
+    static class TestSetup
+    {
+        /// <summary>Whatever a test leaves running keeps its settings in a temporary folder, not the user's.</summary>
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void KeepSettingsInTemp() =>
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Path.GetTempPath(), "seldevel-tests-" + Guid.NewGuid().ToString("N")));
+    }
+
     public class AppCoreTests
     {
         [Fact]
