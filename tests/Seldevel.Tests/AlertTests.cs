@@ -19,42 +19,23 @@ using Xunit;
 
 namespace Seldevel.Tests
 {
-    public class AlertTests : IDisposable
+    public class AlertTests : PingServerTest
     {
-        private static readonly TimeSpan Patience = TimeSpan.FromSeconds(60);
-        private readonly string folder = Path.Combine(Path.GetTempPath(), "seldevel-alerts-" + Guid.NewGuid().ToString("N"));
-        private readonly SettingStorage storage;
-        private readonly MagHubRemoteService server;
         private readonly SmtpListener smtp = new SmtpListener();
 
-        public AlertTests()
+        protected override void Configure(SettingStorage storage)
         {
-            Environment.SetEnvironmentVariable(SettingStorage.SettingsFolderVariable, folder);
-            storage = new SettingStorage();
-            var settings = storage.GetServerSettings();
-            settings.EmailSettings.SmtpServer = "127.0.0.1";
-            settings.EmailSettings.SmtpPort = smtp.Port;
-            settings.EmailSettings.FromAddress = "seldevel@localhost";
-            storage.SaveServerSettings(settings);
-            server = new MagHubRemoteService(storage, new LicenseService());
+            var serverSettings = storage.GetServerSettings();
+            serverSettings.EmailSettings.SmtpServer = "127.0.0.1";
+            serverSettings.EmailSettings.SmtpPort = smtp.Port;
+            serverSettings.EmailSettings.FromAddress = "seldevel@localhost";
+            storage.SaveServerSettings(serverSettings);
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             smtp.Dispose();
-            server.Dispose();
-            Environment.SetEnvironmentVariable(SettingStorage.SettingsFolderVariable, null);
-            Directory.Delete(folder, true);
-        }
-
-        private static async Task WaitUntilAsync(Func<Task<bool>> condition)
-        {
-            var until = DateTime.UtcNow + Patience;
-            while (!await condition())
-            {
-                Assert.True(DateTime.UtcNow < until, "condition not met in time");
-                await Task.Delay(200);
-            }
+            base.Dispose();
         }
 
         private async Task<SendEmail> TracedActionAsync()
@@ -66,7 +47,7 @@ namespace Seldevel.Tests
             {
                 PingServer = server,
                 LicenseService = new LicenseService(),
-                AlertSystem = new AlertSystem(storage),
+                AlertSystem = new AlertSystem(settings),
                 Alert = new Alert { Name = "loopback watch" },
                 Collector = collector,
                 Host = collector.TargetHost,

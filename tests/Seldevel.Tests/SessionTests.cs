@@ -17,35 +17,8 @@ using Xunit;
 
 namespace Seldevel.Tests
 {
-    public class SessionTests : IDisposable
+    public class SessionTests : PingServerTest
     {
-        private static readonly TimeSpan Patience = TimeSpan.FromSeconds(60);
-        private readonly string folder = Path.Combine(Path.GetTempPath(), "seldevel-sessions-" + Guid.NewGuid().ToString("N"));
-        private readonly MagHubRemoteService server;
-
-        public SessionTests()
-        {
-            Environment.SetEnvironmentVariable(SettingStorage.SettingsFolderVariable, folder);
-            server = new MagHubRemoteService(new SettingStorage(), new LicenseService());
-        }
-
-        public void Dispose()
-        {
-            server.Dispose();
-            Environment.SetEnvironmentVariable(SettingStorage.SettingsFolderVariable, null);
-            Directory.Delete(folder, true);
-        }
-
-        private static async Task WaitUntilAsync(Func<Task<bool>> condition)
-        {
-            var until = DateTime.UtcNow + Patience;
-            while (!await condition())
-            {
-                Assert.True(DateTime.UtcNow < until, "condition not met in time");
-                await Task.Delay(200);
-            }
-        }
-
         private async Task<HostCollector> TraceAsync(int samples)
         {
             var id = await server.CreateNewTraceAsync("127.0.0.1", IPAddress.Loopback, "", null, TimeSpan.FromSeconds(1), null, true);
