@@ -94,15 +94,6 @@ namespace App.Remoting
 					}
 				}
 			}
-			else
-			{
-				// Without a session store the target still goes to the collector.
-				await collector.SetTargetAsync(hostName, address, targetName);
-				if (mode != CollectorMode.Magneto && string.IsNullOrEmpty(targetName))
-				{
-					collector.HostRegistry.BeginResolveDnsName(GetConfigurationSource(), collector.GetHost());
-				}
-			}
 			if (start)
 			{
 				await collector.StartAsync();
