@@ -113,6 +113,16 @@ namespace MagHubShared.SessionSyncState
         public long LastSampleSetID { get; set; }
     }
 
+    /// <summary>The Magneto's side of a session's sync: the last item of each kind it holds.</summary>
+    public class MagnetoSessionSyncState : ISessionSyncState
+    {
+        public long LastRouteID { get; set; }
+        public long LastCommentUpdateID { get; set; }
+        public long LastExceptionBundleID { get; set; }
+        public long LastHostUpdateID { get; set; }
+        public long LastSampleSetID { get; set; }
+    }
+
     public class CerebroSessionSyncRequest
     {
         public long SessionID { get; set; }

@@ -24,3 +24,23 @@ namespace Remoting
         public IClientTransport Transport { get; protected set; }
     }
 }
+
+namespace Remoting
+{
+    public enum ConstructType
+    {
+        TypeToServer = 0
+    }
+
+    /// <summary>Marks a type that remote calls carry; in-process it only labels the type.</summary>
+    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Interface)]
+    public class ConstructClassAttribute : Attribute
+    {
+        public ConstructClassAttribute(ConstructType type)
+        {
+            Type = type;
+        }
+
+        public ConstructType Type { get; }
+    }
+}

@@ -12,7 +12,7 @@ namespace HubSettings
     {
         internal static byte[] EncodedBytes = new byte[0];
 
-        internal static string[] DecodedCache = new string[69];
+        internal static string[] DecodedCache = new string[70];
 
         private static string DecodeAndCache(int index, int offset, int length)
         {
@@ -90,5 +90,6 @@ namespace HubSettings
         public static string pV() { return DecodedCache[66] ?? DecodeAndCache(66, 0, 0); }
         public static string pv() { return DecodedCache[67] ?? DecodeAndCache(67, 0, 0); }
         public static string pW() { return DecodedCache[68] ?? DecodeAndCache(68, 0, 0); }
+        public static string GS() { return DecodedCache[69] ?? DecodeAndCache(69, 0, 0); }
     }
 }
