@@ -304,6 +304,13 @@ namespace MagHubShared
 
 namespace MagHubShared.Data_Transfer_Objects
 {
+    /// <summary>A device of a sentinel's local network.</summary>
+    public class LndDeviceInfo
+    {
+        public string IPAddress { get; set; }
+        public string Name { get; set; }
+    }
+
     public class SentinelInfo
     {
         public string SentinelID { get; set; }

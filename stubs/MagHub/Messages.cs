@@ -45,7 +45,7 @@ namespace MagHubShared.Messaging.Messages.HubMessages
     public class SentinelDeletedMessage { public long SentinelID { get; set; } }
     public class BetaEndedMessage { }
     public class SidekickTargetLookupMessage { public string SpecialName { get; set; } }
-    public class SidekickTargetLookupResultMessage { public string SpecialName { get; set; } }
+    public class SidekickTargetLookupResultMessage { public string SpecialName { get; set; } public MagHubShared.Data_Transfer_Objects.LndDeviceInfo[] LndDevices { get; set; } }
 }
 
 namespace MagHubShared.Messaging.Messages.SentinelMessages

@@ -16,6 +16,8 @@ using Xunit;
 
 namespace Seldevel.Tests
 {
+	using Alerts = Desktop.Alerts;
+
 	public class DesktopTests
 	{
 		static readonly TimeSpan Patience = TimeSpan.FromSeconds(30);

@@ -12,7 +12,7 @@ namespace HubSettings
     {
         internal static byte[] EncodedBytes = new byte[0];
 
-        internal static string[] DecodedCache = new string[70];
+        internal static string[] DecodedCache = new string[72];
 
         private static string DecodeAndCache(int index, int offset, int length)
         {
@@ -91,5 +91,7 @@ namespace HubSettings
         public static string pv() { return DecodedCache[67] ?? DecodeAndCache(67, 0, 0); }
         public static string pW() { return DecodedCache[68] ?? DecodeAndCache(68, 0, 0); }
         public static string GS() { return DecodedCache[69] ?? DecodeAndCache(69, 0, 0); }
+        public static string Cm() { return DecodedCache[70] ?? DecodeAndCache(70, 0, 0); }
+        public static string gz() { return DecodedCache[71] ?? DecodeAndCache(71, 0, 0); }
     }
 }

@@ -20,7 +20,7 @@ namespace App.Remoting
     {
         public async Task<string[]> GetDeviceIdsAsync()
         {
-            return await this.aKJ.B();
+            return await this.connection.B();
         }
 
         private async Task<IEnumerable<DiscoveredDeviceInfoDTO>> DiscoverDevicesAsync()

@@ -46,6 +46,8 @@ namespace App.Remoting
             sessionManager = new Bs();
             Host = new cw();
             configurationSource = new DnsResolver();
+            connection = new BI();
+            connectionFactory = () => connection;
             collectorPool = new CollectorPool(settings);
             licenseProvider = licenseService.GetLicense;
             licenseModeProvider = () => licenseService.GetLicense().Status;

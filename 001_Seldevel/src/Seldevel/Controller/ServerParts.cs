@@ -71,6 +71,14 @@ namespace Seldevel.Controller
                 return Enumerable.Empty<DiscoveredDeviceInfoDTO>();
             }
         }
+
+        /// <summary>The IDs of this machine's network devices: the hardware addresses of the interfaces that are up.</summary>
+        public Task<string[]> B()
+        {
+            return Task.FromResult(System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces()
+                .Where(n => n.OperationalStatus == System.Net.NetworkInformation.OperationalStatus.Up)
+                .Select(n => n.GetPhysicalAddress().ToString()).Where(id => id.Length > 0).Distinct().ToArray());
+        }
     }
 
     /// <summary>Imports a file into a collector, reporting progress; gives the session name.</summary>

@@ -1,0 +1,7 @@
+namespace Seldevel.Alerts
+{
+    /// <summary>An alert action or event that a client hands to the ping server.</summary>
+    public interface IClientAlertActionEventArgs
+    {
+    }
+}
