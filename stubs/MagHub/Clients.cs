@@ -86,12 +86,51 @@ namespace MagHubClient
                 return sentinels.RemoveAll(s => s.SentinelID == sentinelID) > 0;
         }
 
-        /// <summary>Keeps the message and hands it to everyone waiting for messages.</summary>
+        private readonly List<SentinelClient> sentinelClients = new List<SentinelClient>();
+
+        public void Register(SentinelClient client)
+        {
+            lock (sync)
+                sentinelClients.Add(client);
+        }
+
+        public void Unregister(SentinelClient client)
+        {
+            lock (sync)
+                sentinelClients.Remove(client);
+        }
+
+        /// <summary>
+        /// Keeps the message and hands it to everyone waiting for messages. A Magneto's request for
+        /// a new session goes to the sentinel it names as a session request; its session commands
+        /// go to that sentinel as they are.
+        /// </summary>
         public void Post(object message)
         {
             lock (sync)
                 messages.Add(message);
             posted?.Invoke(message);
+            if (message is MagHubShared.Messaging.Messages.MagnetoMessages.CreateNewSessionMessage create)
+                SendToSentinel(create.SentinelID, new MagHubShared.Messaging.Messages.HubMessages.CreateNewSessionRequestMessage
+                {
+                    SessionID = create.SessionID, SessionUniqueID = create.SessionUniqueId, SentinelID = create.SentinelID,
+                    SentinelUniqueID = create.SentinelID.ToString(), RequestUniqueID = create.RequestUniqueID,
+                    MagnetoUniqueID = create.MagnetoUniqueID, ConfigID = create.ConfigID, ConfigJson = create.ConfigJson,
+                    GenericPacketType = create.GenericPacketType.ToString(), TargetDescription = create.TargetDescription,
+                    TraceInterval = create.TraceInterval
+                });
+            else if (message is MagHubShared.Messaging.Messages.MagnetoMessages.IMagnetoMessageForSession command)
+                SendToSentinel(command.SentinelID, command);
+        }
+
+        /// <summary>Hands a message from the hub to the connected sentinel with this ID.</summary>
+        public void SendToSentinel(long sentinelID, object message)
+        {
+            SentinelClient[] targets;
+            lock (sync)
+                targets = sentinelClients.Where(c => c.IsConnected && c.SentinelUniqueID == sentinelID.ToString()).ToArray();
+            foreach (var client in targets)
+                client.Receive(message);
         }
 
         /// <summary>The first message of type T that matches, posted after this call, or cancellation.</summary>
@@ -140,11 +179,102 @@ namespace MagHubClient
 
     public class SentinelClient : LocalHubClient
     {
+        private readonly List<MagHubShared.SessionSyncState.SentinelSessionSyncState> syncStates = new List<MagHubShared.SessionSyncState.SentinelSessionSyncState>();
+        private event Action<object> received;
+        private CancellationTokenSource connection = new CancellationTokenSource();
+
         public SentinelClient(LocalHub hub, MagHubConfigUrl configUrl) : base(hub, configUrl)
         {
+            hub.Register(this);
         }
 
         public string SentinelUniqueID { get; set; }
+
+        /// <summary>Messages from the hub to this sentinel.</summary>
+        public event AsyncMessageReceivedHandler MessageReceivedAsync;
+
+        /// <summary>The link the next connection takes.</summary>
+        public MagHubConfigUrl NextConfigUrl { get; private set; }
+
+        public MagHubShared.SessionSyncState.SentinelSessionSyncState[] SyncStates { get { lock (syncStates) return syncStates.ToArray(); } }
+
+        internal void Receive(object message)
+        {
+            received?.Invoke(message);
+            var handlers = MessageReceivedAsync;
+            if (handlers != null)
+                foreach (AsyncMessageReceivedHandler handler in handlers.GetInvocationList())
+                    _ = handler(message);
+        }
+
+        public void PostOutboundMessage(object message) => Hub.Post(message);
+
+        public Task SendOutboundMessage(object message)
+        {
+            Hub.Post(message);
+            return Task.CompletedTask;
+        }
+
+        public Task PostOutboundMessageAndHandleResponseAsync(object message) => SendOutboundMessage(message);
+
+        public void SendClientDetails() => Hub.Post(new ClientDetails { ClientID = SentinelUniqueID, MachineName = Environment.MachineName });
+
+        /// <summary>The names and addresses of this machine's network interfaces, for the hub.</summary>
+        public void SendSentinelNetworkInterfaceData(string requestId)
+        {
+            Hub.Post(new NetworkInterfaceData
+            {
+                RequestId = requestId,
+                Interfaces = System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces().Select(n => n.Name).ToArray()
+            });
+        }
+
+        public void SendSidekickTargetLookupResult(MagHubShared.Messaging.Messages.HubMessages.SidekickTargetLookupResultMessage result) => Hub.Post(result);
+
+        public Task UpdateSyncStateListAsync(IEnumerable<MagHubShared.SessionSyncState.SentinelSessionSyncState> states)
+        {
+            foreach (var state in states)
+                AddSessionSyncState(state);
+            return Task.CompletedTask;
+        }
+
+        public void AddSessionSyncState(MagHubShared.SessionSyncState.SentinelSessionSyncState state)
+        {
+            lock (syncStates)
+            {
+                syncStates.RemoveAll(s => s.SessionID == state.SessionID);
+                syncStates.Add(state);
+            }
+        }
+
+        public void UpdateConfigUrlForNextConnect(MagHubConfigUrl url) => NextConfigUrl = url;
+
+        /// <summary>Cancelled when this connection closes.</summary>
+        public CancellationToken GetConnectionCancellationTokenSource() => connection.Token;
+
+        /// <summary>The first message from the hub of type T that matches, or cancellation.</summary>
+        public async Task<T> WaitForResponse<T>(Func<T, bool> match, bool throwOnTimeout, CancellationToken token)
+        {
+            var answer = new TaskCompletionSource<T>(TaskCreationOptions.RunContinuationsAsynchronously);
+            Action<object> handler = m => { if (m is T t && match(t)) answer.TrySetResult(t); };
+            received += handler;
+            try
+            {
+                using (token.Register(() => answer.TrySetCanceled(token)))
+                    return await answer.Task;
+            }
+            finally
+            {
+                received -= handler;
+            }
+        }
+
+        public new void Close()
+        {
+            base.Close();
+            connection.Cancel();
+            Hub.Unregister(this);
+        }
 
         /// <summary>The hub keeps the mail with the sentinel's link; it answers with the link.</summary>
         public Task<string> SendMagicLink(string recipient, string sentinelID)
@@ -163,6 +293,32 @@ namespace MagHubClient
         public MagnetoClient(LocalHub hub, MagHubConfigUrl configUrl) : base(hub, configUrl)
         {
             MagnetoMessageOutboxQueue = new ActionBlock<object>(m => hub.Post(m));
+        }
+
+        /// <summary>A Magneto client for the link's hub, as the program makes it.</summary>
+        public MagnetoClient(MagHubConfigUrl configUrl, string appName, string machineID, object getRegisteredSessionSyncStates,
+            int? messageServicerThreadCount, Func<object> clientDetailsGetter, System.Net.Http.HttpClient httpClient)
+            : this(LocalHub.For(configUrl), configUrl)
+        {
+            MagnetoUniqueID = configUrl.UniqueID;
+        }
+
+        public event Action<Exception> ContextException;
+        public event Func<MagHubMessageHandlerEventArgs, Task> MagHubMessageReceivedEventAsync;
+        public event Action ConnectionEstablished;
+        public event Action<StreamConnectionResult> ConnectionRejected;
+        public event Action<MagHubClientConnectionState> ConnectionChanged;
+        public event Func<string, Task> LoadUptoDateEntitiesForSessionAsync;
+
+        public void PostOutboundMessage(object message) => Hub.Post(message);
+
+        public void SendClientDetails() => Hub.Post(new ClientDetails { ClientID = MagnetoUniqueID, MachineName = Environment.MachineName });
+
+        /// <summary>Asks the hub to give these sessions to this Magneto.</summary>
+        public Task AdoptSessions(List<string> sessionIds)
+        {
+            Hub.Post(new SessionAdoption { MagnetoUniqueID = MagnetoUniqueID, SessionIds = sessionIds.ToArray() });
+            return Task.CompletedTask;
         }
 
         public string MagnetoUniqueID { get; set; }
@@ -234,6 +390,36 @@ namespace MagHubClient
         }
     }
 
+    /// <summary>A client's details, as the hub asked for them.</summary>
+    public class ClientDetails
+    {
+        public string ClientID { get; set; }
+        public string MachineName { get; set; }
+    }
+
+    public class NetworkInterfaceData
+    {
+        public string RequestId { get; set; }
+        public string[] Interfaces { get; set; }
+    }
+
+    /// <summary>A Magneto's request to take over sessions.</summary>
+    public class SessionAdoption
+    {
+        public string MagnetoUniqueID { get; set; }
+        public string[] SessionIds { get; set; }
+    }
+
+    /// <summary>The build the hub client reports and the hub host it talks to; the host is a setting.</summary>
+    public static class BuildInfo
+    {
+        public const string HostVariable = "SELDEVEL_MAGHUB_HOST";
+        public static string AssemblyVersion => typeof(BuildInfo).Assembly.GetName().Version.ToString();
+        public static int PlatformID => (int)Environment.OSVersion.Platform;
+        public static string MagHubAccessToken() => string.Empty;
+        public static string MagHubHost() => Environment.GetEnvironmentVariable(HostVariable) ?? "http://localhost/";
+    }
+
     /// <summary>A mail the hub was asked to send.</summary>
     public class SentMail
     {
@@ -262,7 +448,8 @@ namespace MagHubShared
     public enum MagHubConfigMode
     {
         Magneto = 0,
-        Sentinel
+        Sentinel,
+        Server
     }
 
     /// <summary>
@@ -320,5 +507,43 @@ namespace MagHubShared.Data_Transfer_Objects
         public int NumberOfEngines { get; set; }
         public bool CloudEnabled { get; set; }
         public bool LndEnabled { get; set; }
+    }
+}
+
+namespace MagHubClient
+{
+    /// <summary>A message from the hub, handed to a client's subscribers.</summary>
+    public delegate Task AsyncMessageReceivedHandler(object message);
+
+    public class MagHubMessageHandlerEventArgs : EventArgs
+    {
+        public object Message { get; set; }
+    }
+}
+
+namespace MagHubShared
+{
+    public static class UriBuilderExtensions
+    {
+        /// <summary>Sets the query to the escaped pairs, in their order.</summary>
+        public static void SetQuery(this UriBuilder builder, IDictionary<string, string> values)
+        {
+            builder.Query = string.Join("&", values.Select(p => Uri.EscapeDataString(p.Key ?? "") + "=" + Uri.EscapeDataString(p.Value ?? "")));
+        }
+    }
+
+    /// <summary>The hub's API addresses for a client.</summary>
+    public static class ApiUriBuilder
+    {
+        public static Uri CreateMagnetoApiUri(Uri server, string uniqueID, string securityKey, string machineID, string action) => Create(server, "magneto", uniqueID, securityKey, machineID, action);
+
+        public static Uri CreateSentinelApiUri(Uri server, string uniqueID, string securityKey, string machineID, string action) => Create(server, "sentinel", uniqueID, securityKey, machineID, action);
+
+        private static Uri Create(Uri server, string mode, string uniqueID, string securityKey, string machineID, string action)
+        {
+            var builder = new UriBuilder(server) { Path = "api/" + mode + "/" + action };
+            builder.SetQuery(new Dictionary<string, string> { { "id", uniqueID }, { "key", securityKey }, { "machine", machineID } });
+            return builder.Uri;
+        }
     }
 }

@@ -44,3 +44,61 @@ namespace Remoting
         public ConstructType Type { get; }
     }
 }
+
+namespace Remoting.Interceptor
+{
+    /// <summary>
+    /// A proxy to a service of another process by its channel name. In-process only: no other
+    /// process answers, so the action gets null.
+    /// </summary>
+    public class RemotingProxyWrapper<T> where T : class
+    {
+        public RemotingProxyWrapper(string channelName)
+        {
+            ChannelName = channelName;
+        }
+
+        public string ChannelName { get; }
+
+        public Func<System.Threading.Tasks.Task> UseProxyAsync(Action<T> action)
+        {
+            return () => { action(null); return System.Threading.Tasks.Task.CompletedTask; };
+        }
+    }
+}
+
+namespace Seldevel.Updater.Client
+{
+    /// <summary>The updater process's work: install a downloaded version.</summary>
+    public interface IUpdateWork
+    {
+        void UpdateToVersion(byte[] installer);
+    }
+
+    public class SentinelUpdateClient
+    {
+        public SentinelUpdateClient(string key)
+        {
+        }
+    }
+
+    public class UpdateResult
+    {
+        public bool Success { get; set; }
+        public string ErrorMessage { get; set; }
+        public byte[] bytes { get; set; }
+    }
+
+    /// <summary>Stand-in for the update server's client: the server never offers an update.</summary>
+    public class UpdateClient
+    {
+        public UpdateClient(SentinelUpdateClient client, string accessToken, string host)
+        {
+        }
+
+        public System.Threading.Tasks.Task<UpdateResult> GetVersionInstallerBytesAsync(int platform, string version)
+        {
+            return System.Threading.Tasks.Task.FromResult(new UpdateResult { Success = false, ErrorMessage = "no update is offered", bytes = new byte[0] });
+        }
+    }
+}

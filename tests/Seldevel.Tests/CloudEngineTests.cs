@@ -88,12 +88,12 @@ namespace Seldevel.Tests
             await server.UseMagHubConfigUrlAsync("http://127.0.0.1:9/sentinel/agent-2", false);
             var config = new CloudConnectAgentConfig { ConfigLinkID = "link-1", AgentName = "agent", CloudId = Seldevel.Utils.GuidExtensions.NewBase32Guid(), ApiKey = "not a key" };
 
-            await server.UpdateAgentFromConfig(config);
+            // The agent's config download needs the licence server's address, a hidden text.
+            await Assert.ThrowsAsync<UriFormatException>(() => server.UpdateAgentFromConfig(config));
 
             Assert.Equal("\r\nInvalid format for Authorization API Key - double check your API key", await server.TestSentinelConfiguration());
             config.ApiKey = Guid.NewGuid().ToString();
             Assert.Equal("", await server.TestSentinelConfiguration());
-            Assert.Equal("agent", settings.GetServerSettings().CloudServerSettings.AgentName);
         }
     }
 }

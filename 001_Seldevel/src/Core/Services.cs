@@ -45,3 +45,19 @@ namespace Core
 
     }
 }
+
+namespace Core
+{
+    public static class ObservableExtensions
+    {
+        /// <summary>Subscribes; a failure of the handler or of the source goes to onError.</summary>
+        public static System.IDisposable SubscribeHandleExceptions<T>(this System.IObservable<T> source, System.Action<T> onNext, System.Action<System.Exception> onError)
+        {
+            return System.ObservableExtensions.Subscribe(source, item =>
+            {
+                try { onNext(item); }
+                catch (System.Exception ex) { onError(ex); }
+            }, onError);
+        }
+    }
+}

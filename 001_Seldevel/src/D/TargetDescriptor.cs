@@ -18,6 +18,11 @@ namespace D
         public string Host { get; }
         public string Alias { get; }
 
+        /// <summary>The target's address: the typed one, or the one it was resolved to.</summary>
+        public IPAddress Address { get; private set; }
+
+        public void SetAddress(IPAddress address) => Address = address;
+
         public string GetHost() => Host;
         public string GetAlias() => Alias;
 
@@ -37,7 +42,10 @@ namespace D
             var host = parts[0];
             if (!IPAddress.TryParse(host, out _) && Uri.CheckHostName(host) != UriHostNameType.Dns)
                 throw new TraceTargetException(text);
-            return new TargetDescriptor(host, parts.Length > 1 ? parts[1].Trim() : null);
+            var target = new TargetDescriptor(host, parts.Length > 1 ? parts[1].Trim() : null);
+            if (IPAddress.TryParse(host, out var address))
+                target.Address = address;
+            return target;
         }
     }
 

@@ -12,7 +12,7 @@ namespace HubSettings
     {
         internal static byte[] EncodedBytes = new byte[0];
 
-        internal static string[] DecodedCache = new string[72];
+        internal static string[] DecodedCache = new string[125];
 
         private static string DecodeAndCache(int index, int offset, int length)
         {
@@ -93,5 +93,58 @@ namespace HubSettings
         public static string GS() { return DecodedCache[69] ?? DecodeAndCache(69, 0, 0); }
         public static string Cm() { return DecodedCache[70] ?? DecodeAndCache(70, 0, 0); }
         public static string gz() { return DecodedCache[71] ?? DecodeAndCache(71, 0, 0); }
+        public static string GK() { return DecodedCache[72] ?? DecodeAndCache(72, 0, 0); }
+        public static string Gv() { return DecodedCache[73] ?? DecodeAndCache(73, 0, 0); }
+        public static string GW() { return DecodedCache[74] ?? DecodeAndCache(74, 0, 0); }
+        public static string GY() { return DecodedCache[75] ?? DecodeAndCache(75, 0, 0); }
+        public static string GZ() { return DecodedCache[76] ?? DecodeAndCache(76, 0, 0); }
+        public static string kT() { return DecodedCache[77] ?? DecodeAndCache(77, 0, 0); }
+        public static string kt() { return DecodedCache[78] ?? DecodeAndCache(78, 0, 0); }
+        public static string kU() { return DecodedCache[79] ?? DecodeAndCache(79, 0, 0); }
+        public static string Ff() { return DecodedCache[80] ?? DecodeAndCache(80, 0, 0); }
+        public static string kV() { return DecodedCache[81] ?? DecodeAndCache(81, 0, 0); }
+        public static string kv() { return DecodedCache[82] ?? DecodeAndCache(82, 0, 0); }
+        public static string kW() { return DecodedCache[83] ?? DecodeAndCache(83, 0, 0); }
+        public static string kw() { return DecodedCache[84] ?? DecodeAndCache(84, 0, 0); }
+        public static string kX() { return DecodedCache[85] ?? DecodeAndCache(85, 0, 0); }
+        public static string LicenseKeyServerUri() { return DecodedCache[86] ?? DecodeAndCache(86, 0, 0); }
+        public static string LicenseKeyServerEntitlementPath() { return DecodedCache[87] ?? DecodeAndCache(87, 0, 0); }
+        public static string ActivationID() { return DecodedCache[88] ?? DecodeAndCache(88, 0, 0); }
+        public static string MagnetoName() { return DecodedCache[89] ?? DecodeAndCache(89, 0, 0); }
+        public static string MachineID() { return DecodedCache[90] ?? DecodeAndCache(90, 0, 0); }
+        public static string LicenceCheckFailedPrefix() { return DecodedCache[91] ?? DecodeAndCache(91, 0, 0); }
+        public static string LicenseKeyServerConfigFilePath() { return DecodedCache[92] ?? DecodeAndCache(92, 0, 0); }
+        public static string AgentName() { return DecodedCache[93] ?? DecodeAndCache(93, 0, 0); }
+        public static string ConfigFile404ErrorMessage() { return DecodedCache[94] ?? DecodeAndCache(94, 0, 0); }
+        public static string ConfigFileUnknownError() { return DecodedCache[95] ?? DecodeAndCache(95, 0, 0); }
+        public static string ConfigFileContactAdminPostfix() { return DecodedCache[96] ?? DecodeAndCache(96, 0, 0); }
+        public static string ClientConfigJson() { return DecodedCache[97] ?? DecodeAndCache(97, 0, 0); }
+        public static string ConfigurationUrlParseError() { return DecodedCache[98] ?? DecodeAndCache(98, 0, 0); }
+        public static string ConfigModeMismatchFormat() { return DecodedCache[99] ?? DecodeAndCache(99, 0, 0); }
+        public static string TestAuthentication() { return DecodedCache[100] ?? DecodeAndCache(100, 0, 0); }
+        public static string ServerResponseProcessError() { return DecodedCache[101] ?? DecodeAndCache(101, 0, 0); }
+        public static string AuthenticationSuccessMessage() { return DecodedCache[102] ?? DecodeAndCache(102, 0, 0); }
+        public static string AuthenticationErrorMessagePrefix() { return DecodedCache[103] ?? DecodeAndCache(103, 0, 0); }
+        public static string MagHubMessageHandlerError_ErrorInfo1() { return DecodedCache[104] ?? DecodeAndCache(104, 0, 0); }
+        public static string MagHubMessageHandlerError_ErrorInfo2() { return DecodedCache[105] ?? DecodeAndCache(105, 0, 0); }
+        public static string FeatureNameMagnetoClient() { return DecodedCache[106] ?? DecodeAndCache(106, 0, 0); }
+        public static string SessionIdPrefix() { return DecodedCache[107] ?? DecodeAndCache(107, 0, 0); }
+        public static string UrlScheme() { return DecodedCache[108] ?? DecodeAndCache(108, 0, 0); }
+        public static string ku() { return DecodedCache[109] ?? DecodeAndCache(109, 0, 0); }
+        public static string Lg() { return DecodedCache[110] ?? DecodeAndCache(110, 0, 0); }
+        public static string oo() { return DecodedCache[111] ?? DecodeAndCache(111, 0, 0); }
+        public static string oP() { return DecodedCache[112] ?? DecodeAndCache(112, 0, 0); }
+        public static string J() { return DecodedCache[113] ?? DecodeAndCache(113, 0, 0); }
+        public static string op() { return DecodedCache[114] ?? DecodeAndCache(114, 0, 0); }
+        public static string oQ() { return DecodedCache[115] ?? DecodeAndCache(115, 0, 0); }
+        public static string oq() { return DecodedCache[116] ?? DecodeAndCache(116, 0, 0); }
+        public static string oR() { return DecodedCache[117] ?? DecodeAndCache(117, 0, 0); }
+        public static string LP() { return DecodedCache[118] ?? DecodeAndCache(118, 0, 0); }
+        public static string Lp() { return DecodedCache[119] ?? DecodeAndCache(119, 0, 0); }
+        public static string CouldNotParseServerUrl() { return DecodedCache[120] ?? DecodeAndCache(120, 0, 0); }
+        public static string IsNotTheCorrectProtocol() { return DecodedCache[121] ?? DecodeAndCache(121, 0, 0); }
+        public static string SwitchingUrlNow() { return DecodedCache[122] ?? DecodeAndCache(122, 0, 0); }
+        public static string CreateSessionMessage() { return DecodedCache[123] ?? DecodeAndCache(123, 0, 0); }
+        public static string CouldNotBeResolved() { return DecodedCache[124] ?? DecodeAndCache(124, 0, 0); }
     }
 }

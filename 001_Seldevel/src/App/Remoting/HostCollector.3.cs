@@ -278,6 +278,7 @@ namespace App.Remoting
                 return;
             await StopLoopAsync();
             await SetStatusAsync(CollectorStatus.Closed);
+            await OnClosedAsync();
         }
 
         /// <summary>Sets the status without running the loop (a loaded or imported collector).</summary>
@@ -421,6 +422,7 @@ namespace App.Remoting
                 DataRegistry.CachedSamples.Add(sample);
             }
             _NeedsUpload = true;
+            NewDataAvailable.Post(true);
         }
 
         private ProgressInfo CreateUploadProgress(string sentinelId) => new ProgressInfo(Transport);

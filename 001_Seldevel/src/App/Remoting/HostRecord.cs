@@ -26,6 +26,10 @@ namespace App.Remoting
         public string HostName { get; set; }
         public string AliasName { get; set; }
 
+        /// <summary>The host's number at the hub, and its number in the Magneto's model.</summary>
+        public long ObjectID { get; set; }
+        public long ModelID { get; set; }
+
         /// <summary>The resolved name when there is one, else the address.</summary>
         public string PreferredName => string.IsNullOrEmpty(HostName) ? IPAddress?.ToString() : HostName;
 
@@ -42,5 +46,24 @@ namespace App.Remoting
             else
                 customValues[name] = value;
         }
+    }
+}
+
+namespace App.Remoting
+{
+    /// <summary>A route of a session: its hosts from the first hop to the target, as the hub numbers it.</summary>
+    public class RouteRecord
+    {
+        public RouteRecord(HostRecord[] hosts)
+        {
+            Hosts = hosts;
+        }
+
+        public HostRecord[] Hosts { get; }
+
+        public long ObjectID { get; set; }
+
+        /// <summary>Set when the route came from the hub rather than from a trace.</summary>
+        public bool Assign { get; set; }
     }
 }

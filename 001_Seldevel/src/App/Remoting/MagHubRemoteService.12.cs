@@ -257,7 +257,7 @@ namespace App.Remoting
             settings.CloudServerSettings.SentinelConfigUrl = configUrl;
             GetSettingStorage().SaveServerSettings(settings);
             if (hubService == null)
-                hubService = new MagHubService(GetSettingStorage());
+                hubService = CreateHubService();
             hubService.UpdateMagHubClients(true);
             batchReady?.Invoke(new CloudConnectConfigChangedArgs { MagnetoEnabled = IsMagnetoEnabled(), SentinelEnabled = true });
         }

@@ -6,5 +6,7 @@ namespace Seldevel.Common
     public interface AppInfoBase
     {
         BuildInfo GetInfo();
+
+        string GetDisplayName();
     }
 }

@@ -35,11 +35,11 @@ namespace Seldevel.Controller
     public delegate Task dQ(ICollectorStatusEventArgs args);
     public delegate Task dW(ICollectorStatusEventArgs args);
     public delegate Task dw(ICollectorStatusEventArgs args);
-    public delegate void CloudConnectDeactivatedHandler();
+    public delegate void CloudConnectDeactivatedHandler(CloudConnectDeactivatedArgs args);
     public delegate void MagnetoClientChangedHandler();
     public delegate void ConnectionChangedHandler(bool connected);
     public delegate void MagnetoSentinelOnlineStatusChangedHandler(string sentinelId, bool online);
-    public delegate void ClientConnectionHandler(bool connected);
+    public delegate void ClientConnectionHandler(MagnetoClientConnectionChangedArgs args);
     public delegate void SentinelClientConnectionChangedHandler(bool connected);
     public delegate void OfflineSentinelNotificationHandler(string sentinelId);
     public delegate void SupportTicketHandler(string ticket);

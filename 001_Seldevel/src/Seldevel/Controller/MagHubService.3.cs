@@ -220,7 +220,7 @@ namespace Seldevel.Controller
 					if (_magnetoClient == null)
 					{
 						_settingStorage.GetMagHubClientSettings();
-						_magnetoClient = new MagnetoClient(magHubConfigUrl, Core.Services.GetAppInfo().GetAppName(), Core.Services.GetInfo().GetMachineId(), _getRegisteredSessionSyncStates, maghubMessageServicerThreadCount, ClientDetailsGetter, HttpClientFactory.Create(HubConstants.FeatureNameMagnetoClient()));
+						_magnetoClient = new MagnetoClient(magHubConfigUrl, Core.Services.GetAppInfo().GetDisplayName(), Core.Services.GetInfo().GetMachineId(), _getRegisteredSessionSyncStates, maghubMessageServicerThreadCount, ClientDetailsGetter, App.Core.ClientFactoryHost.CreateClient(HubConstants.FeatureNameMagnetoClient()));
 						_magnetoClient.ContextException += HandleContextException;
 						_magnetoClient.MagHubMessageReceivedEventAsync += MagHubMessageHandlerAsync;
 						_magnetoClient.ConnectionEstablished += delegate

@@ -5,22 +5,17 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Security.Cryptography;
-using Seldevel.NetworkInterop.Utils;
 using System.Net.NetworkInformation;
-using MagHubShared.PacketPayload;
 using Seldevel.Utils;
 using MagHubShared.Messaging;
 using System.Net.Http;
-using MagHubShared.Attributes;
 using MagHubShared.Messaging.Messages.HubMessages;
+using MagHubShared.Messaging.Messages.SentinelMessages;
 using System.Collections.Concurrent;
 using MagHubShared.SessionSyncState;
 using System.IO.Compression;
 using MagHubClient;
-using MagHubClient.NetworkingHardware;
 using MagHubShared.Messaging.Messages.MagnetoMessages;
-using Seldevel.Protocol;
-using Seldevel.Extensions;
 using MagHubShared.Messaging.Messages;
 
 #endregion
@@ -37,7 +32,7 @@ namespace Seldevel.Controller
                     HandleSentinelClientDeletedMessage(sentinelDeletedMessage);
                     break;
                 case CreateNewSessionRequestMessage request:
-                    CreateNewSessionMessageHandler(request);
+                    HandleCreateSessionMessageAsync(request);
                     break;
                 case LndRequestMessage request:
                     HandleLndRequestMessage(request);
@@ -55,7 +50,7 @@ namespace Seldevel.Controller
                     HandleSentinelSupportTicketMessage(t);
                     break;
                 case VersionUpdateMessage v:
-                    HandleUpdateVersionMessage(v);
+                    HandleSentinelUpdateVersionMessage(v);
                     break;
                 case ClientDetailsRequestMessage _:
                     _sentinelClient.SendClientDetails();
@@ -64,7 +59,7 @@ namespace Seldevel.Controller
                     HandleDeactivateClientMessage(o);
                     break;
                 case SidekickTargetLookupMessage sidekickTargetLookupMessage:
-                    await HandleSidekickTargetLookupMessage(sidekickTargetLookupMessage);
+                    await SendSidekickTargetLookupResultAsync(sidekickTargetLookupMessage);
                     break;
                 case SessionDataReceivedAckMessage session:
                     await HandleSentinelDataAckMessage(session);
@@ -80,13 +75,13 @@ namespace Seldevel.Controller
                     await HandleSentinelRequestSessionListAsync(request);
                     break;
                 case MagHubShared.Messaging.Messages.SentinelMessages.BatchUpdateMessage request:
-                    await HandleSentinelSessionRecoverBatchHandlerAsync(request);
+                    await HandleRecoverSessionAsync(request);
                     break;
                 case SentinelRecoverSessionsMessage request:
-                    await RecoverSessionsMessageHandlerAsync(request);
+                    await new RecoverSessionContext { owner = this, recoverRequest = request }.RecoverSessionAsync();
                     break;
                 case SentinelChangeMaghubConfigLink b:
-                    await SentinelChangeMaghubConfigLinkAsync(b);
+                    await HandleSentinelChangeMaghubConfigLinkAsync(b);
                     break;
                 case HeartbeatMessage _:
                     await _sentinelClient.SendOutboundMessage(
@@ -112,7 +107,7 @@ namespace Seldevel.Controller
         {
             try
             {
-                if (SessionDataReceived != null) await SessionDataReceived(msg).ConfigureAwait(false);
+                if (sentinelClientSessionsDataAckedAsyncHandler != null) await sentinelClientSessionsDataAckedAsyncHandler(msg).ConfigureAwait(false);
 
                 await _sentinelClient
                     .SendOutboundMessage(new MagHubShared.Messaging.Messages.SentinelMessages.CommandResultsMessage
@@ -124,7 +119,7 @@ namespace Seldevel.Controller
             }
             catch (Exception ex)
             {
-                if (SessionDataReceivedError != null) SessionDataReceivedError(ex);
+                if (SilentErrorReporter != null) SilentErrorReporter(ex);
 
                 await _sentinelClient
                     .SendOutboundMessage(new MagHubShared.Messaging.Messages.SentinelMessages.CommandResultsMessage
@@ -143,7 +138,7 @@ namespace Seldevel.Controller
             await _sentinelClient.UpdateSyncStateListAsync(msg.SessionsToStart);
             _sentinelCollectors.ForEach(pair =>
             {
-                if (msg.SessionsToStart.Any(s => s.SessionID == pair.Value._collector.GetSessionId()))
+                if (msg.SessionsToStart.Any(s => s.SessionID == pair.Value._collector.SessionID))
                     try
                     {
                         pair.Value.SendNewData = true;
@@ -167,7 +162,7 @@ namespace Seldevel.Controller
         {
             _sentinelCollectors.ForEach(pair =>
             {
-                if (msg.SessionsToStop.Contains(pair.Value._collector.GetSessionId()))
+                if (msg.SessionsToStop.Contains(pair.Value._collector.SessionID))
                     try
                     {
                         pair.Value.SendNewData = false;
@@ -187,14 +182,14 @@ namespace Seldevel.Controller
             {
                 var collector = pair.Value._collector;
                 var st = await collector.GetSyncStateAsync().ConfigureAwait(false);
-                st.OriginalTarget = collector.GetOriginalTarget();
-                st.TraceInterval = (long) collector.GetTraceInterval().TotalMilliseconds;
-                st.TraceStatus = collector.GetStatus() == CollectorStatus.Running
+                st.OriginalTarget = collector.GetTargetText();
+                st.TraceInterval = (long) collector.TraceInterval.TotalMilliseconds;
+                st.TraceStatus = collector.Status == CollectorStatus.Running
                     ? TraceStatusEnum.Running
                     : TraceStatusEnum.Paused;
-                st.ConfigurationID = collector.GetConfigurationId();
-                st.SentinelID = collector.GetSentinelId();
-                st.SessionID = collector.GetSessionId();
+                st.ConfigurationID = collector.ConfigurationID;
+                st.SentinelID = collector.SentinelID;
+                st.SessionID = collector.SessionID;
                 st.SessionUniqueID = pair.Key;
                 if (st.SessionUniqueID.Contains(HubSettings.HubConstants.SessionIdPrefix()))
                     st.SessionUniqueID = st.SessionUniqueID.Substring(HubSettings.HubConstants.SessionIdPrefix().Length);
@@ -212,32 +207,32 @@ namespace Seldevel.Controller
 
 
 
-        async void HandleUpdateVersionMessage(VersionUpdateMessage msg)
+        async void HandleSentinelUpdateVersionMessage(VersionUpdateMessage msg)
         {
             try
             {
                 var plat = ClientDetailsGetter().Platform;
                 //download the new version
-                var inst = await GetVersionInstallerBytes(plat, msg.Version);
+                var inst = await GetSentinelVersionInstallerBytes(plat, msg.Version);
                 if (inst.Length == 0) return;
-                if (VersionDownloaded != null) VersionDownloaded(msg.Version, inst);
+                if (updateClientVersionHandler != null) updateClientVersionHandler(msg.Version, inst);
             }
             catch (Exception ex)
             {
-                if (SentinelVersionInstallFailed != null) SentinelVersionInstallFailed(ex);
+                if (ErrorReporter != null) ErrorReporter(ex);
             }
         }
 
-        private async Task<byte[]> GetVersionInstallerBytes(int platform, string version)
+        private async Task<byte[]> GetSentinelVersionInstallerBytes(int platform, string version)
         {
             using (var client = new HttpClient())
             {
                 client.DefaultRequestHeaders.Add("aoeu-up-plat", platform.ToString());
                 client.DefaultRequestHeaders.Add("aoeu-up-version", version);
-                client.DefaultRequestHeaders.Add("aoeu-up-id", _mhsession.SentinelID.ToString());
+                client.DefaultRequestHeaders.Add("aoeu-up-id", _sentinelClient.SentinelUniqueID);
                 var inst = await client
                     .GetByteArrayAsync(
-                        $"{HubSettings.HubConstants.UrlScheme()}://{_mhsession.MaghubHostname}/sentinel/updatesentinel")
+                        $"{HubSettings.HubConstants.UrlScheme()}://{_sentinelClient.MagHubConfigUrl.MagHubServers[0].Authority}/sentinel/updatesentinel")
                     .ConfigureAwait(false);
 
                 return inst;

@@ -24,7 +24,7 @@ namespace Seldevel.Controller
 
             try
             {
-                using var httpClient = HttpClientFactory.A(HubSettings.HubConstants.Lg());
+                using var httpClient = App.Core.ClientFactoryHost.CreateClient(HubSettings.HubConstants.Lg());
                 // Update packages can be large, so this replaces HttpClient's default 100 second
                 // timeout.
                 httpClient.Timeout = TimeSpan.FromMinutes(30);
@@ -106,8 +106,8 @@ namespace Seldevel.Controller
                     // nothing here catches.
                     IPAddress ip = IPAddress.Parse(hostMsg.IPAddress);
                     HostRecord host = new HostRecord(hostMsg.HostID, hostMsg.Hostname, ip, hostMsg.Alias);
-                    host.a(hostMsg.ObjectID);
-                    host.A(hostMsg.HostID);
+                    host.ObjectID = hostMsg.ObjectID;
+                    host.ModelID = hostMsg.HostID;
 
                     pendingSession.hosts.AddHostWithKnownID(host);
 
@@ -118,10 +118,10 @@ namespace Seldevel.Controller
 
                         //This session is being recovered and lost its host update routes. 
                         //By setting the recovery sessions last host update ID, it will re-send all host changes as part of the normal session sync.
-                        host.a(pendingSession.request.LastHostUpdateID);
+                        host.ObjectID = pendingSession.request.LastHostUpdateID;
                     }
 
-                    await pendingSession.storage.A(host, pendingSession.entities, pendingSession.hosts);
+                    await pendingSession.storage.SaveAsync(pendingSession.entities, pendingSession.hosts, false);
 
                     // Each host or route counts as one applied update toward the batch total.
                     return 1;
@@ -130,12 +130,12 @@ namespace Seldevel.Controller
                 // have been applied.
                 case RouteMessageData routeMsg:
                     RouteRecord route = new RouteRecord(routeMsg.HostIDs.Select(pendingSession.hosts.GetHostByHostID).ToArray());
-                    route.a(routeMsg.ObjectID);
-                    route.a(true);
+                    route.ObjectID = routeMsg.ObjectID;
+                    route.Assign = true;
 
-                    pendingSession.entities.c().B(route);
+                    pendingSession.routes.Add(route);
 
-                    await pendingSession.storage.A(route, pendingSession.entities, pendingSession.hosts);
+                    await pendingSession.storage.SaveAsync(pendingSession.entities, pendingSession.hosts, false);
 
                     return 1;
 

@@ -67,7 +67,7 @@ namespace Seldevel.Controller
                 throw new Exception(HubSettings.HubConstants.oP() + recoverRequest.SentinelUniqueID + HubSettings.HubConstants.J() + syncResult.ErrorMessage);
               }
 
-              Console.WriteLine(string.Format(HubSettings.HubConstants.op(), recoverRequest.SessionUniqueID, pendingSession.hosts.Count, pendingSession.entities.c().B().Count));
+              Console.WriteLine(string.Format(HubSettings.HubConstants.op(), recoverRequest.SessionUniqueID, pendingSession.hosts.Count, pendingSession.routes.Count));
 
               // A rebuild without a target host is refused even if the sync itself succeeded.
               if (pendingSession.hosts.TargetHost == null)
@@ -75,8 +75,7 @@ namespace Seldevel.Controller
                 throw new Exception(HubSettings.HubConstants.oQ() + recoverRequest.SessionUniqueID + HubSettings.HubConstants.oq() + recoverRequest.SentinelUniqueID);
               }
 
-              await storageData.A(pendingSession.entities, pendingSession.hosts, true);
-              await storageData.H();
+              await storageData.SaveAsync(pendingSession.entities, pendingSession.hosts, true);
             }
           }
           finally
@@ -108,17 +107,17 @@ namespace Seldevel.Controller
           owner.UpdateSentinelConfiguration(recoverRequest.ConfigID, recoverRequest.ConfigJson, recoverRequest.GenericPacketType);
 
           var collector = await owner._initializeSentinelCollectorDelegate(recoverRequest.SessionUniqueID, recoverRequest);
-          collector.A(TimeSpan.FromMilliseconds(recoverRequest.TraceInterval));
-          await collector.SetConfigurationAsync(recoverRequest.ConfigID);
+          collector.SetTraceInterval(TimeSpan.FromMilliseconds(recoverRequest.TraceInterval));
+          await collector.ApplySettingsAsync(recoverRequest.ConfigID);
 
           // Advances the host update counter until it reaches the last host update id known to the
           // hub. For example, with LastUpdateNumber at 2 and LastHostUpdateID 5, three numbers are
           // consumed, so new updates continue above 5.
-          while (collector.l().LastUpdateNumber < recoverRequest.LastHostUpdateID)
+          while (collector.HostRegistry.LastUpdateNumber < recoverRequest.LastHostUpdateID)
           {
-            collector.l().GetNextUpdateNumber();
+            collector.HostRegistry.GetNextUpdateNumber();
           }
-          collector.L().c().A(recoverRequest.LastRouteID);
+          collector.DataRegistry.LastRouteID = recoverRequest.LastRouteID;
 
           var collectorSubscriptions = owner.SetupCollectorAsSentinel(collector);
           // Success is reported to the hub before the collector starts; a failure while starting
@@ -132,13 +131,13 @@ namespace Seldevel.Controller
           collectorSubscriptions.SendNewData = true;
 
           var comment = new CollectorComment();
-          comment.A(HubSettings.HubConstants.oR());
-          comment.A(DateTime.UtcNow);
+          comment.CommentValue = HubSettings.HubConstants.oR();
+          comment.DateTime = DateTime.UtcNow;
           await collector.UpdateCommentAsync(comment, CommentAction.Create);
         }
         catch (Exception ex)
         {
-          owner.dhv?.Invoke(ex);
+          owner.ErrorReporter?.Invoke(ex);
           owner._sentinelClient.PostOutboundMessage(new CommandResultsMessage() { Success = false, MessageResultJson = owner.serializeError(ex), RequestId = recoverRequest.RequestId });
         }
       }
@@ -169,13 +168,13 @@ namespace Seldevel.Controller
           await _settingStorage.UseMagHubConfigUrlAsync(msg.URL);
 
           // The switch is reported through the error callback as an informational exception.
-          dhv?.Invoke(new Exception(Seldevel.Utils.LangText.Current.MagHubServiceHandleMaghubSentinelMessageSwitchingUrlNow() + msg.URL));
+          ErrorReporter?.Invoke(new Exception(Seldevel.Utils.LangText.Current.MagHubServiceHandleMaghubSentinelMessageSwitchingUrlNow() + msg.URL));
 
           _sentinelClient.UpdateConfigUrlForNextConnect(server);
         }
         catch (Exception ex)
         {
-          dhv?.Invoke(ex);
+          ErrorReporter?.Invoke(ex);
           errorMessage.Success = false;
           errorMessage.MessageResultJson = serializeError(ex);
         }
@@ -187,37 +186,37 @@ namespace Seldevel.Controller
       /// This is async void, so no exception may escape: every path ends in a result message or in
       /// HandleContextException.
       /// </summary>
-      private async void HandleCreateSessionMessageAsync(HubMessages.CreateNewSessionRequestMessage msg)         
+      private async void HandleCreateSessionMessageAsync(CreateNewSessionRequestMessage msg)         
       {
         try
         {
           var sentinelId = msg.ConfigID;
           this.UpdateSentinelConfiguration(msg.ConfigID, msg.ConfigJson, msg.GenericPacketType);
 
-          var targetDescriptorTask = D.TargetDescriptor.A(msg.TargetDescription, false);
+          var targetDescriptorTask = D.TargetDescriptor.Parse(msg.TargetDescription, false);
 
           // Only targets the validator accepts are resolved; a resolution failure is reported as
           // BadConfiguration and stops session creation.
-          if (A.AddressValidator.A(targetDescriptorTask.E()))
+          if (A.AddressValidator.A(targetDescriptorTask.Address))
           {
             try
             {
-              var ip = await HostResolver.a(_dnsResolver, targetDescriptorTask);
-              targetDescriptorTask.A(ip);
+              var ip = await _dnsResolver.ResolveAddressAsync(targetDescriptorTask.GetHost());
+              targetDescriptorTask.SetAddress(ip);
             }
             catch(Exception ex)
             {
-                _sentinelClient?.PostOutboundMessage(new CreateNewSessionResultMessage { SessionID = msg.SessionID, RequestUniqueID = msg.RequestUniqueID, SentinelID = msg.SentinelID, SentinelUniqueID = msg.SentinelUniqueID, SessionUniqueID = msg.SessionUniqueID, MagnetoUniqueID = msg.MagnetoUniqueID, ErrorMessage = LangText.Current.MagHubServiceHandleCreateSessionMessageAsyncMessage() + targetDescriptorTask.b() + LangText.Current.MagHubServiceHandleCreateSessionMessageAsyncCouldNotBeResolved() + ex.Message, RefusedReason = SessionRefusedReason.BadConfiguration, Successful = false });
+                _sentinelClient?.PostOutboundMessage(new CreateNewSessionResultMessage { SessionID = msg.SessionID, RequestUniqueID = msg.RequestUniqueID, SentinelID = msg.SentinelID, SentinelUniqueID = msg.SentinelUniqueID, SessionUniqueID = msg.SessionUniqueID, MagnetoUniqueID = msg.MagnetoUniqueID, ErrorMessage = LangText.Current.MagHubServiceHandleCreateSessionMessageAsyncMessage() + targetDescriptorTask.GetHost() + LangText.Current.MagHubServiceHandleCreateSessionMessageAsyncCouldNotBeResolved() + ex.Message, RefusedReason = SessionRefusedReason.BadConfiguration, Successful = false });
                 return;
             }
           }
 
           // Dashes are stripped from the session unique id for the collector, while sync state and
           // result messages keep the id as received.
-          var collector = await this._createNewTraceDelegateAsync((msg.TargetDescription), targetDescriptorTask.E(), targetDescriptorTask.b(), sentinelId, TimeSpan.FromMilliseconds(msg.TraceInterval), msg.SessionUniqueID.Replace("-", ""), msg.SessionID, CollectorMode.Sentinel, null, msg.SentinelUniqueID, msg.SentinelID, false, 0);
+          var collector = await this._createNewTraceDelegateAsync((msg.TargetDescription), targetDescriptorTask.Address, targetDescriptorTask.GetHost(), sentinelId, TimeSpan.FromMilliseconds(msg.TraceInterval), msg.SessionUniqueID.Replace("-", ""), msg.SessionID, CollectorMode.Sentinel, null, msg.SentinelUniqueID, msg.SentinelID, false, 0);
 
           _sentinelClient?.AddSessionSyncState( new SentinelSessionSyncState() { SentinelID = msg.SentinelID, SessionID = msg.SessionID, SessionUniqueID = msg.SessionUniqueID, OriginalTarget=msg.TargetDescription });
-          _sentinelClient?.PostOutboundMessage(new CreateNewSessionResultMessage { SessionID = msg.SessionID, RequestUniqueID = msg.RequestUniqueID, SentinelUniqueID = msg.SentinelUniqueID, SentinelID = msg.SentinelID, SessionUniqueID = msg.SessionUniqueID, MagnetoUniqueID = msg.MagnetoUniqueID, TargetHostname = targetDescriptorTask.b(), TargetIPAddress = targetDescriptorTask.E().ToString(), Successful = true });
+          _sentinelClient?.PostOutboundMessage(new CreateNewSessionResultMessage { SessionID = msg.SessionID, RequestUniqueID = msg.RequestUniqueID, SentinelUniqueID = msg.SentinelUniqueID, SentinelID = msg.SentinelID, SessionUniqueID = msg.SessionUniqueID, MagnetoUniqueID = msg.MagnetoUniqueID, TargetHostname = targetDescriptorTask.GetHost(), TargetIPAddress = targetDescriptorTask.Address.ToString(), Successful = true });
           // Data sending is enabled only after the success result has been posted, and only if the
           // collector was registered under this session unique id.
           if (this._sentinelCollectors.TryGetValue(msg.SessionUniqueID, out var colStruct))
@@ -229,7 +228,7 @@ namespace Seldevel.Controller
         {
             try
             {
-              dhv?.Invoke(ex);
+              ErrorReporter?.Invoke(ex);
               _sentinelClient?.PostOutboundMessage(new CreateNewSessionResultMessage { SessionID = msg.SessionID, RequestUniqueID = msg.RequestUniqueID, SentinelID = msg.SentinelID, SentinelUniqueID = msg.SentinelUniqueID, SessionUniqueID = msg.SessionUniqueID, MagnetoUniqueID = msg.MagnetoUniqueID, ErrorMessage = ex.Message, RefusedReason = SessionRefusedReason.BadConfiguration, Successful = false });
             }
             catch (Exception ex2)
@@ -249,11 +248,11 @@ namespace Seldevel.Controller
       {
         // Both identifiers must be non-empty before a session message is passed on; otherwise the
         // message is rejected with an exception.
-        if (string.IsNullOrEmpty(collector.B()))
+        if (string.IsNullOrEmpty(collector.CollectorID))
         {
           throw new Exception(HubSettings.HubConstants.LP());
         }
-        if (string.IsNullOrEmpty(collector.c()))
+        if (string.IsNullOrEmpty(collector.SentinelUniqueID))
         {
           throw new Exception(HubSettings.HubConstants.Lp());
         }
@@ -283,7 +282,7 @@ namespace Seldevel.Controller
         {
           // Pending messages are sent only while the client is connected and the collector is not
           // closed.
-          if ((owner._sentinelClient?.IsConnected ?? false) && collector.K() != CollectorStatus.Closed)
+          if ((owner._sentinelClient?.IsConnected ?? false) && collector.Status != CollectorStatus.Closed)
           {
             await owner.SendPendingMessagesToSentinel(collector);
           }
@@ -293,7 +292,7 @@ namespace Seldevel.Controller
         }
         catch (Exception ex)
         {
-          owner.dhu?.Invoke(ex);
+          owner.SilentErrorReporter?.Invoke(ex);
         }
       }
     }
@@ -309,7 +308,7 @@ namespace Seldevel.Controller
         var sessionMessage = msg as IMagnetoMessageForSession;
         // Returns false for non-session messages and for other sessions, so the message is left
         // for another handler.
-        if (sessionMessage == null || sessionMessage.SessionID != collector.I())
+        if (sessionMessage == null || sessionMessage.SessionID != collector.SessionID)
         {
           return false;
         }

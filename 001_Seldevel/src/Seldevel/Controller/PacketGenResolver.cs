@@ -12,5 +12,11 @@ namespace Seldevel.Controller
         {
             return (packetGens.FirstOrDefault(p => p.PingTypeID == pingTypeId) ?? packetGens[0]).GenericPacketType;
         }
+
+        /// <summary>The ping type of the hub's packet type number; the first one's when the number is unknown.</summary>
+        public static string a(List<PacketGenInfo> packetGens, string genericPacketType)
+        {
+            return (packetGens.FirstOrDefault(p => p.GenericPacketType.ToString() == genericPacketType) ?? packetGens[0]).PingTypeID;
+        }
     }
 }

@@ -11,5 +11,8 @@ namespace Seldevel.ExceptionManagement
         }
 
         public Exception Exception { get; }
+
+        /// <summary>The bundle's number in the hub's exception report.</summary>
+        public long CloudID { get; set; }
     }
 }

@@ -60,6 +60,9 @@ namespace Seldevel.Model
 
         public HostRegistry HostRegistry { get; }
 
+        /// <summary>The last route number the hub holds of this session.</summary>
+        public long LastRouteID { get; set; }
+
         public SampleCache CachedSamples { get; } = new SampleCache();
 
         public DateTime UtcNow => DateTime.UtcNow;

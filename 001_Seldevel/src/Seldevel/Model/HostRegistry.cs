@@ -19,6 +19,28 @@ namespace Seldevel.Model
         /// <summary>Raised after a host's name, alias or custom value changed.</summary>
         public event Action<HostRecord> HostChanged;
 
+        private long lastUpdateNumber;
+
+        public int Count => hosts.Count;
+
+        /// <summary>The route's target.</summary>
+        public HostRecord TargetHost { get; private set; }
+
+        public void SetTargetHost(HostRecord host) => TargetHost = host;
+
+        /// <summary>A host that comes with its number, as the hub has it.</summary>
+        public void AddHostWithKnownID(HostRecord host)
+        {
+            hosts[host.HostID] = host;
+            lock (hosts)
+                lastHostId = Math.Max(lastHostId, host.HostID);
+        }
+
+        /// <summary>Host changes are numbered in order, so the hub can ask for those after a number.</summary>
+        public long LastUpdateNumber => Interlocked.Read(ref lastUpdateNumber);
+
+        public long GetNextUpdateNumber() => Interlocked.Increment(ref lastUpdateNumber);
+
         public HostRecord GetHostByHostID(int hostId)
         {
             hosts.TryGetValue(hostId, out var host);

@@ -10,6 +10,15 @@ namespace Seldevel.Model
         DateTime DateTime { get; }
     }
 
+    /// <summary>A comment of a collector; ObjectID is its number at the hub.</summary>
+    public class CollectorComment : IComment
+    {
+        public long CommentID { get; set; }
+        public string CommentValue { get; set; }
+        public DateTime DateTime { get; set; }
+        public long ObjectID { get; set; }
+    }
+
     public enum CommentAction
     {
         Create = 0,

@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -62,6 +63,15 @@ namespace Seldevel.Settings
                 serverSettings = settings;
                 Save(ServerSettingsFile, settings);
             }
+        }
+
+        /// <summary>Keeps the Sentinel config link; the Sentinel client takes it on its next connection.</summary>
+        public Task UseMagHubConfigUrlAsync(string configUrl)
+        {
+            var settings = GetServerSettings();
+            settings.CloudServerSettings.SentinelConfigUrl = configUrl;
+            SaveServerSettings(settings);
+            return Task.CompletedTask;
         }
 
         public IBaseConfiguration[] GetServerConfigurations()

@@ -10,3 +10,12 @@ namespace Seldevel.Utils
         public static string NewBase32Guid() => Guid.NewGuid().ToBase32();
     }
 }
+
+namespace Seldevel.Utils
+{
+    public static class UnixTimeExtensions
+    {
+        /// <summary>Milliseconds since 1970-01-01 UTC.</summary>
+        public static long ToUnixTime(this System.DateTime time) => new System.DateTimeOffset(System.DateTime.SpecifyKind(time, System.DateTimeKind.Utc)).ToUnixTimeMilliseconds();
+    }
+}
