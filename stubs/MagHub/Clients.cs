@@ -100,16 +100,30 @@ namespace MagHubClient
                 sentinelClients.Remove(client);
         }
 
-        /// <summary>
-        /// Keeps the message and hands it to everyone waiting for messages. A Magneto's request for
-        /// a new session goes to the sentinel it names as a session request; its session commands
-        /// go to that sentinel as they are.
-        /// </summary>
+        private readonly List<MagnetoClient> magnetoClients = new List<MagnetoClient>();
+
+        public void Register(MagnetoClient client)
+        {
+            lock (sync)
+                magnetoClients.Add(client);
+        }
+
+        /// <summary>Keeps the message and hands it to everyone waiting for messages.</summary>
         public void Post(object message)
         {
             lock (sync)
                 messages.Add(message);
             posted?.Invoke(message);
+        }
+
+        /// <summary>
+        /// A Magneto's message: kept like any other; a request for a new session goes to the
+        /// sentinel it names as a session request, and its session commands go to that sentinel
+        /// as they are.
+        /// </summary>
+        public void PostFromMagneto(object message)
+        {
+            Post(message);
             if (message is MagHubShared.Messaging.Messages.MagnetoMessages.CreateNewSessionMessage create)
                 SendToSentinel(create.SentinelID, new MagHubShared.Messaging.Messages.HubMessages.CreateNewSessionRequestMessage
                 {
@@ -121,6 +135,16 @@ namespace MagHubClient
                 });
             else if (message is MagHubShared.Messaging.Messages.MagnetoMessages.IMagnetoMessageForSession command)
                 SendToSentinel(command.SentinelID, command);
+        }
+
+        /// <summary>Hands a message from the hub to the connected Magnetos.</summary>
+        public void SendToMagneto(object message)
+        {
+            MagnetoClient[] targets;
+            lock (sync)
+                targets = magnetoClients.Where(c => c.IsConnected).ToArray();
+            foreach (var client in targets)
+                client.Receive(message);
         }
 
         /// <summary>Hands a message from the hub to the connected sentinel with this ID.</summary>
@@ -292,7 +316,16 @@ namespace MagHubClient
     {
         public MagnetoClient(LocalHub hub, MagHubConfigUrl configUrl) : base(hub, configUrl)
         {
-            MagnetoMessageOutboxQueue = new ActionBlock<object>(m => hub.Post(m));
+            MagnetoMessageOutboxQueue = new ActionBlock<object>(m => hub.PostFromMagneto(m));
+            hub.Register(this);
+        }
+
+        internal void Receive(object message)
+        {
+            var handlers = MagHubMessageReceivedEventAsync;
+            if (handlers != null)
+                foreach (Func<MagHubMessageHandlerEventArgs, Task> handler in handlers.GetInvocationList())
+                    _ = handler(new MagHubMessageHandlerEventArgs { Message = message });
         }
 
         /// <summary>A Magneto client for the link's hub, as the program makes it.</summary>
@@ -310,7 +343,7 @@ namespace MagHubClient
         public event Action<MagHubClientConnectionState> ConnectionChanged;
         public event Func<string, Task> LoadUptoDateEntitiesForSessionAsync;
 
-        public void PostOutboundMessage(object message) => Hub.Post(message);
+        public void PostOutboundMessage(object message) => Hub.PostFromMagneto(message);
 
         public void SendClientDetails() => Hub.Post(new ClientDetails { ClientID = MagnetoUniqueID, MachineName = Environment.MachineName });
 
@@ -380,7 +413,7 @@ namespace MagHubClient
         public async Task<T> SendMessageWithExpectedResponse<T>(CancellationToken token, object message, Func<T, bool> match, bool throwOnTimeout)
         {
             var answer = Hub.WaitForAsync(match, token);
-            Hub.Post(message);
+            Hub.PostFromMagneto(message);
             return await answer;
         }
 

@@ -411,7 +411,7 @@ namespace App.Remoting
                 if (client.Mode == CollectorMode.Sentinel)
                 {
                     activeCollectors.TryRemove(e.CollectorID, out removed);
-                    await migrationRunner.GetSquadPersistence().RemoveSquadSessionAsync(client.CollectorID, squadCache.DbID);
+                    await migrationRunner.GetSquadPersistence().RemoveSquadSessionAsync(client.CollectorID, currentSquad.DbID);
                 }
                 else
                 {

@@ -42,9 +42,9 @@ namespace App.Remoting
             {
                 // A Sentinel collector takes its squad from the cache, so a missing cache fails
                 // loudly instead of storing a record with no squad.
-                if (squadCache == null)
+                if (currentSquad == null)
                     throw new Exception(HubSettings.HubConstants.pR() + collector.CollectorID + HubSettings.HubConstants.pr());
-                squadDbId = squadCache.DbID;
+                squadDbId = currentSquad.DbID;
             }
             else
             {

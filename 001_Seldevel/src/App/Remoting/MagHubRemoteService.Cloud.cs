@@ -18,10 +18,25 @@ namespace App.Remoting
         /// <summary>The cloud link, made as the server's: the Sentinel side makes its traces and recovers its sessions here.</summary>
         private MagHubService CreateHubService()
         {
-            var service = new MagHubService(GetSettingStorage(), CreateCollectorAsync, GetIPFromTarget, RecoverSessionStorageAsync, InitializeRecoveredCollectorAsync, CollectorPool.gE);
+            MagHubService service = null;
+            service = new MagHubService(GetSettingStorage(), async (hostName, address, targetName, configuration, traceInterval, sessionUniqueId, sessionId, mode, magnetoUniqueId, configId, sentinelId, start, requestId) =>
+            {
+                var collector = await CreateCollectorAsync(hostName, address, targetName, configuration, traceInterval, sessionUniqueId, sessionId, mode, magnetoUniqueId, configId, sentinelId, start, requestId);
+                if (mode == CollectorMode.Sentinel)
+                    service.SetupCollectorAsSentinel(collector);
+                return collector;
+            }, GetIPFromTarget, RecoverSessionStorageAsync, InitializeRecoveredCollectorAsync, CollectorPool.gE);
+            service.ClientDetailsGetter = () => new ClientInfo();
             service.SetCollectorLookup(sessionId => collectors.Values.Concat(activeCollectors.Values).FirstOrDefault(c => c.SessionID == sessionId));
             service.ContextException += OnNonFatalError;
             return service;
+        }
+
+        /// <summary>This machine, as the hub asks about it.</summary>
+        private class ClientInfo : IClientInfo
+        {
+            public string MachineName => Environment.MachineName;
+            public int Platform => MagHubClient.BuildInfo.PlatformID;
         }
 
         /// <summary>The stored session a recovered Sentinel session is rebuilt into; none without the session store.</summary>

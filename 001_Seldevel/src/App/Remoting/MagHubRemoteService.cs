@@ -40,7 +40,6 @@ namespace App.Remoting
         private readonly CollectorPool collectorPool;
         private SessionEntry sessionState;
         private ISquad currentSquad;
-        private ISquad squadCache;
         public Dc primaryLink;
         public Dc backupLink;
         public readonly cw Host;
