@@ -271,6 +271,18 @@ namespace MagHubClient
             }
         }
 
+        /// <summary>What the hub holds of the session; a new session starts with nothing held.</summary>
+        public MagHubShared.SessionSyncState.SentinelSessionSyncState GetSyncStateForSession(long sessionId)
+        {
+            lock (syncStates)
+            {
+                var state = syncStates.FirstOrDefault(s => s.SessionID == sessionId);
+                if (state == null)
+                    syncStates.Add(state = new MagHubShared.SessionSyncState.SentinelSessionSyncState { SessionID = sessionId });
+                return state;
+            }
+        }
+
         public void UpdateConfigUrlForNextConnect(MagHubConfigUrl url) => NextConfigUrl = url;
 
         /// <summary>Cancelled when this connection closes.</summary>

@@ -12,7 +12,7 @@ namespace HubSettings
     {
         internal static byte[] EncodedBytes = new byte[0];
 
-        internal static string[] DecodedCache = new string[125];
+        internal static string[] DecodedCache = new string[147];
 
         private static string DecodeAndCache(int index, int offset, int length)
         {
@@ -146,5 +146,27 @@ namespace HubSettings
         public static string SwitchingUrlNow() { return DecodedCache[122] ?? DecodeAndCache(122, 0, 0); }
         public static string CreateSessionMessage() { return DecodedCache[123] ?? DecodeAndCache(123, 0, 0); }
         public static string CouldNotBeResolved() { return DecodedCache[124] ?? DecodeAndCache(124, 0, 0); }
+        public static string LQ() { return DecodedCache[125] ?? DecodeAndCache(125, 0, 0); }
+        public static string Lq() { return DecodedCache[126] ?? DecodeAndCache(126, 0, 0); }
+        public static string LR() { return DecodedCache[127] ?? DecodeAndCache(127, 0, 0); }
+        public static string Ls() { return DecodedCache[128] ?? DecodeAndCache(128, 0, 0); }
+        public static string LT() { return DecodedCache[129] ?? DecodeAndCache(129, 0, 0); }
+        public static string Lt() { return DecodedCache[130] ?? DecodeAndCache(130, 0, 0); }
+        public static string LU() { return DecodedCache[131] ?? DecodeAndCache(131, 0, 0); }
+        public static string Lu() { return DecodedCache[132] ?? DecodeAndCache(132, 0, 0); }
+        public static string LV() { return DecodedCache[133] ?? DecodeAndCache(133, 0, 0); }
+        public static string Lv() { return DecodedCache[134] ?? DecodeAndCache(134, 0, 0); }
+        public static string LW() { return DecodedCache[135] ?? DecodeAndCache(135, 0, 0); }
+        public static string Lw() { return DecodedCache[136] ?? DecodeAndCache(136, 0, 0); }
+        public static string LX() { return DecodedCache[137] ?? DecodeAndCache(137, 0, 0); }
+        public static string Lx() { return DecodedCache[138] ?? DecodeAndCache(138, 0, 0); }
+        public static string LY() { return DecodedCache[139] ?? DecodeAndCache(139, 0, 0); }
+        public static string Ly() { return DecodedCache[140] ?? DecodeAndCache(140, 0, 0); }
+        public static string LZ() { return DecodedCache[141] ?? DecodeAndCache(141, 0, 0); }
+        public static string Lz() { return DecodedCache[142] ?? DecodeAndCache(142, 0, 0); }
+        public static string lA() { return DecodedCache[143] ?? DecodeAndCache(143, 0, 0); }
+        public static string Lm() { return DecodedCache[144] ?? DecodeAndCache(144, 0, 0); }
+        public static string la() { return DecodedCache[145] ?? DecodeAndCache(145, 0, 0); }
+        public static string lB() { return DecodedCache[146] ?? DecodeAndCache(146, 0, 0); }
     }
 }

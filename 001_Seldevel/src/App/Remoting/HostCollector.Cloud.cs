@@ -42,6 +42,9 @@ namespace App.Remoting
                 await handler(this, false);
         }
 
+        /// <summary>An exception of this collector that came from elsewhere, such as the hub.</summary>
+        public void ReportException(Exception ex) => CollectorException?.Invoke(ex);
+
         /// <summary>Keeps an exception bundle until it can go to the hub.</summary>
         public void StoreExceptionBundle(ExceptionBundle bundle)
         {
@@ -49,19 +52,66 @@ namespace App.Remoting
                 exceptionBundles.Add(bundle);
         }
 
-        /// <summary>How far this collector's data goes: sample sets, hosts and exception bundles held.</summary>
+        private SentinelSessionSyncState syncFloor = new SentinelSessionSyncState();
+
+        /// <summary>
+        /// How far this collector's data goes: a sample set counts by its time's ticks, a host by
+        /// its number, the route as number 1; never below what the hub is known to hold.
+        /// </summary>
         public Task<SentinelSessionSyncState> GetSyncStateAsync()
         {
             var samples = DataRegistry.CachedSamples;
             long lastBundle;
             lock (exceptionBundles)
                 lastBundle = exceptionBundles.Count == 0 ? 0 : exceptionBundles.Max(b => b.CloudID);
+            long lastComment;
+            lock (comments)
+                lastComment = comments.Count == 0 ? 0 : comments.Max(c => c.CommentID);
+            var floor = syncFloor;
             return Task.FromResult(new SentinelSessionSyncState
             {
-                LastSampleSetID = samples.Count == 0 ? 0 : samples.Last().SampleTime.Ticks,
-                LastHostUpdateID = HostRegistry.GetHosts().Count(),
-                LastExceptionBundleID = lastBundle
+                LastSampleSetID = Math.Max(floor.LastSampleSetID, samples.Count == 0 ? 0 : samples.Last().SampleTime.Ticks),
+                LastHostUpdateID = Math.Max(floor.LastHostUpdateID, HostRegistry.GetHosts().Select(h => (long)h.HostID).DefaultIfEmpty(0).Max()),
+                LastRouteID = Math.Max(floor.LastRouteID, _Route.Count == 0 ? 0 : 1),
+                LastCommentUpdateID = Math.Max(floor.LastCommentUpdateID, lastComment),
+                LastExceptionBundleID = Math.Max(floor.LastExceptionBundleID, lastBundle)
             });
+        }
+
+        /// <summary>The hub holds this much of the session: the collector's counters go on from there.</summary>
+        public Task ApplySyncStateAsync(SentinelSessionSyncState hubState)
+        {
+            syncFloor = hubState;
+            return Task.CompletedTask;
+        }
+
+        public Task<IEnumerable<ExceptionBundle>> GetExceptionBundlesAsync()
+        {
+            lock (exceptionBundles)
+                return Task.FromResult<IEnumerable<ExceptionBundle>>(exceptionBundles.ToArray());
+        }
+
+        /// <summary>The route, numbered 1, when its number is after "after" and up to "upTo".</summary>
+        public Task<RouteRecord[]> GetRoutesAsync(long after, long upTo, int batchSize)
+        {
+            var routes = new List<RouteRecord>();
+            if (_Route.Count > 0 && after < 1 && upTo >= 1)
+                routes.Add(new RouteRecord(_Route.Select(hop => hop.Host).ToArray()) { ObjectID = 1 });
+            return Task.FromResult(routes.Take(batchSize).ToArray());
+        }
+
+        /// <summary>The sample sets whose time's ticks are after "after" and up to "upTo", oldest first.</summary>
+        public Task<Seldevel.Model.SampleSetRecord[]> GetSampleSetsAsync(long after, long upTo, int batchSize)
+        {
+            var from = new DateTime(Math.Min(after + 1, DateTime.MaxValue.Ticks));
+            var to = new DateTime(Math.Min(upTo, DateTime.MaxValue.Ticks));
+            return Task.FromResult(DataRegistry.CachedSamples.GetRange(from, to).Take(batchSize).ToArray());
+        }
+
+        public Task<Seldevel.Model.CollectorComment[]> GetCommentsAfterAsync(long commentId)
+        {
+            lock (comments)
+                return Task.FromResult(comments.Where(c => c.CommentID > commentId).ToArray());
         }
     }
 }

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using System.Collections.Concurrent;
 using System.Net;
 using Seldevel.Model;
@@ -20,11 +22,19 @@ namespace App.Remoting
             AliasName = alias;
         }
 
-        public int HostID { get; }
+        public int HostID { get; set; }
         public string HostKey => HostID.ToString();
         public IPAddress IPAddress { get; set; }
         public string HostName { get; set; }
         public string AliasName { get; set; }
+
+        /// <summary>Sets the address; false when it changed.</summary>
+        public bool SetIPAddress(IPAddress address)
+        {
+            var same = Equals(IPAddress, address);
+            IPAddress = address;
+            return same;
+        }
 
         /// <summary>The host's number at the hub, and its number in the Magneto's model.</summary>
         public long ObjectID { get; set; }
@@ -61,7 +71,12 @@ namespace App.Remoting
 
         public HostRecord[] Hosts { get; }
 
+        /// <summary>The hosts by their place on the route.</summary>
+        public IEnumerable<KeyValuePair<int, HostRecord>> AllHosts => Hosts.Select((host, index) => new KeyValuePair<int, HostRecord>(index, host));
+
         public long ObjectID { get; set; }
+
+        public long RouteID { get; set; }
 
         /// <summary>Set when the route came from the hub rather than from a trace.</summary>
         public bool Assign { get; set; }

@@ -1,7 +1,5 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
-using System.Net;
 using App.Remoting;
 using MagHubShared.Messaging.Messages.SentinelMessages;
 using Seldevel.ExceptionManagement;
@@ -31,16 +29,14 @@ namespace Seldevel.Controller
             };
         }
 
-        /// <summary>A received sample set over the hosts in host order.</summary>
-        public static SampleSetRecord ToSampleSet(this SampleSetMessageData data, IList<HostRecord> hosts)
+        public static RouteMessageData ToRouteUpdate(this RouteRecord route)
         {
-            var sampleSet = new SampleSetRecord(DateTimeOffset.FromUnixTimeMilliseconds(data.SampleSetDateTime).UtcDateTime);
-            var latencies = new float[(data.Latencies?.Length ?? 0) / 4];
-            if (latencies.Length > 0)
-                Buffer.BlockCopy(data.Latencies, 0, latencies, 0, latencies.Length * 4);
-            for (int i = 0; i < latencies.Length && i < hosts.Count; i++)
-                sampleSet.ReplyTimes[hosts[i].HostID] = latencies[i];
-            return sampleSet;
+            return new RouteMessageData { ObjectID = route.ObjectID, HostIDs = route.Hosts.Select(h => h.HostID).ToArray() };
+        }
+
+        public static CommentMessageData ToCommentUpdate(this CollectorComment comment)
+        {
+            return new CommentMessageData { ObjectID = comment.ObjectID, CommentID = comment.CommentID, CommentValue = comment.CommentValue, DateTime = new DateTimeOffset(DateTime.SpecifyKind(comment.DateTime, DateTimeKind.Utc)).ToUnixTimeMilliseconds() };
         }
 
         public static ExceptionBundleMessageData ToExceptionBundleUpdate(this ExceptionBundle bundle)

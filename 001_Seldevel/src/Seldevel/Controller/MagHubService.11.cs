@@ -25,6 +25,8 @@ namespace Seldevel.Controller
         private readonly Dictionary<long, PendingSession> sessionsPendingRebuild = new Dictionary<long, PendingSession>();
         private readonly ConcurrentDictionary<string, CollectorBatch> collectorBatchData = new ConcurrentDictionary<string, CollectorBatch>();
         private CancellationTokenSource debounceCancel = new CancellationTokenSource();
+        private long LastBatchNotifyDone;
+        private Func<string, Task> sessionClosedAsyncCallback;
 
         /// <summary>
         /// The ping server's cloud link: the Sentinel side makes traces, looks up targets and

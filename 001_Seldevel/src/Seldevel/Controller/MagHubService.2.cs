@@ -331,7 +331,7 @@ namespace Seldevel.Controller
 			{
 				// Session messages are checked before batches. Any other message type throws
 				// NotSupportedException out of the event handler.
-				if (sentinelReceivedMsg is IMagnetoMessageForSession)
+				if (sentinelReceivedMsg is IMagnetoMessageForSession && ((IMagnetoMessageForSession)sentinelReceivedMsg).SessionID == cltr.SessionID)
 				{
 					await MaghubToSentinelMessageHandlerAsync(cltr, (IMagnetoMessageForSession)sentinelReceivedMsg);
 				}
@@ -384,22 +384,17 @@ namespace Seldevel.Controller
 				localSyncState.LastExceptionBundleID < hubSyncState.LastExceptionBundleID;
 		}
 
-		private async Task SendBatchAsync(BatchUpdateMessage msg)
+		private async Task PostBatchAsMagnetoAsync(BatchUpdateMessage msg)
 		{
 			_magnetoClient.PostOutboundMessage(msg);
 		}
 
 		/// <summary>
-		/// The collector's sync state, as far as its data goes, is kept with the Sentinel client,
-		/// so the hub's list of this sentinel's sessions reads it.
+		/// What the hub lacks of the collector's data goes to the hub.
 		/// </summary>
 		private async Task SendPendingMessagesToSentinel(HostCollector cltr)
 		{
-			var state = await cltr.GetSyncStateAsync();
-			state.SessionID = cltr.SessionID;
-			state.SentinelID = cltr.SentinelID;
-			state.SessionUniqueID = cltr.CollectorID;
-			_sentinelClient?.AddSessionSyncState(state);
+			await SynchronizeDataWithHubAsync(cltr);
 		}
 
 		#region session record recovery handler 
@@ -408,24 +403,17 @@ namespace Seldevel.Controller
 		{
 			// this is broken out because we need to code the initial collector BELOW, as a common point between Collector0 or Collector1..n
 			await this.SendPendingMessagesToSentinel(cltr);
+			await this.MagnetoMessageSessionHandlerAsync(msg, cltr);
 			await this.SentinelClient.PostOutboundMessageAndHandleResponseAsync(msg);
 		}
 
 
 		/// <summary>
-		/// A RouteToSessionLink issue with a real local session ID never processes the batch.
-		/// Adoption is requested only when the collector has no current session or a different one.
+		/// A batch the hub sent for one of this Magneto's sessions goes into its collector.
 		/// </summary>
 		private async Task MaghubToMagnetoMessageHandlerAsync(HostCollector cltr, BatchUpdateMessage msg)
 		{
-			foreach (var host in msg.HostUpdates ?? new HostMessageData[0])
-			{
-				var record = cltr.HostRegistry.GetOrAdd(System.Net.IPAddress.Parse(host.IPAddress), host.Hostname);
-				if (!string.IsNullOrEmpty(host.Alias))
-					await cltr.HostRegistry.SetAliasNameAsync(record, host.Alias);
-			}
-			var hosts = cltr.HostRegistry.GetHosts().ToArray();
-			cltr.AddSamples((msg.NewSampleSets ?? new SampleSetMessageData[0]).Select(ss => ss.ToSampleSet(hosts)));
+			await MagnetoMessageDataHandlerAsync(cltr, msg);
 		}
 
 		#endregion
@@ -439,7 +427,7 @@ namespace Seldevel.Controller
 
 		private async Task endBatchHandlingAsync(long recordsProcessed)
 		{
-			await postBatchAsync();
+			await postBatchDebouncedAsync();
 		}
 
 
@@ -447,7 +435,7 @@ namespace Seldevel.Controller
 		/// Debounce: beginBatchHandling cancels the token made here. A cancelled 150 ms wait, or
 		/// any failure while notifying, ends the call silently with nothing posted.
 		/// </summary>
-		private async Task postBatchAsync()
+		private async Task postBatchDebouncedAsync()
 		{
 			try
 			{
@@ -477,22 +465,7 @@ namespace Seldevel.Controller
 		/// </summary>
 		public async Task NotifyBatchAsync(CollectorBatch collectorBatch)
 		{
-			var cltr = collectorBatch.cltr;
-			var newSampleSets = cltr.DataRegistry.CachedSamples.GetRange(collectorBatch.lastSentSampleTime.AddTicks(1), DateTime.MaxValue);
-			if (newSampleSets.Count == 0 && !collectorBatch.hasRouteChange)
-				return;
-			var msg = new BatchUpdateMessage
-			{
-				SessionID = cltr.SessionID,
-				HostUpdates = cltr.HostRegistry.GetHosts().Select(h => h.ToHostUpdate()).ToArray(),
-				NewSampleSets = newSampleSets.Select(ss => ss.ToSampleSetUpdate(cltr.TraceInterval)).ToArray()
-			};
-			await _sentinelClient.SendOutboundMessage(msg);
-			if (newSampleSets.Count > 0)
-				collectorBatch.lastSentSampleTime = newSampleSets.Last().SampleTime;
-			collectorBatch.hasRouteChange = false;
-
-			await SendPendingMessagesToSentinel(cltr);
+			await SendPendingMessagesToSentinel(collectorBatch.cltr);
 		}
 
 
@@ -503,7 +476,6 @@ namespace Seldevel.Controller
 			public bool hasRouteChange;
 			public ConcurrentDictionary<HostRecord, DateTime> hostsWithData = new ConcurrentDictionary<HostRecord, DateTime>();
 			public SampleSetRecord mostRecentSampleSet;
-			public DateTime lastSentSampleTime;
 
 		}
 

@@ -7,15 +7,9 @@ using Core;
 using Progress;
 using App.Remoting;
 using Seldevel.ExceptionManagement;
-using Seldevel.Interfaces;
-using Seldevel.Controller.Events;
-using MagHubClient.TransportClients.Communication;
 using MagHubShared;
-using MagHubShared.EnterpriseDataAccess.Entities;
-using MagHubShared.EnterpriseDataAccess.Managers;
 using MagHubShared.Messaging.Messages.MagnetoMessages;
 using MagHubShared.Messaging.Messages.SentinelMessages;
-using MagHubShared.Messaging.Messages.LocalLogon;
 using MagHubShared.SessionSyncState;
 
 namespace Seldevel.Controller
@@ -28,7 +22,7 @@ namespace Seldevel.Controller
       {
         // The null-conditional yields null for a missing message, and a long never equals null, so
         // no collector closes.
-        if (scAndSub.Value._collector.I() == closeMsg?.SessionID)
+        if (scAndSub.Value._collector.SessionID == closeMsg?.SessionID)
         {
           await scAndSub.Value._collector.CloseAsync(false);
         }
@@ -36,17 +30,13 @@ namespace Seldevel.Controller
     }
     private async Task<IEnumerable<ExceptionBundle>> GetExceptionBundlesAfterCloudIDAsync(HostCollector cltr, long cloudID)
     {
-      IEnumerable<ExceptionBundle> allEbs = await cltr.h().i();
+      IEnumerable<ExceptionBundle> allEbs = await cltr.GetExceptionBundlesAsync();
       List<ExceptionBundle> ebsFiltered = new List<ExceptionBundle>();
 
       if (allEbs.Any())
       {
         ebsFiltered = allEbs.Where(x => x.CloudID > cloudID).ToList();
       }
-
-      // Called after the filter has been materialized with ToList, since the filtered list is
-      // returned afterwards.
-      await cltr.h().J();
 
       return ebsFiltered;
     }
@@ -66,14 +56,14 @@ namespace Seldevel.Controller
     private async Task SynchronizeDataWithHubAsync(HostCollector cltr)
     {
       // A closed collector is not synchronized at all.
-      if (cltr.K() == CollectorStatus.Closed)
+      if (cltr.Status == CollectorStatus.Closed)
       {
         return;
       }
 
-      long sessionId = cltr.I();
+      long sessionId = cltr.SessionID;
 
-      var sentinelSyncState = await cltr.q();
+      var sentinelSyncState = await cltr.GetSyncStateAsync();
 
       var clientSyncState = _sentinelClient.GetSyncStateForSession(sessionId);
 
@@ -81,8 +71,8 @@ namespace Seldevel.Controller
       // state and read again before any comparison.
       if (IsHubSyncStateAheadOfLocalSyncState(sentinelSyncState, clientSyncState))
       {
-        await cltr.A(clientSyncState);
-        sentinelSyncState = await cltr.q();
+        await cltr.ApplySyncStateAsync(clientSyncState);
+        sentinelSyncState = await cltr.GetSyncStateAsync();
       }
 
       long hubExceptionBundleId, exceptionBundleId;
@@ -93,7 +83,7 @@ namespace Seldevel.Controller
 
       // Both states are snapshotted in one locked step, so every section below works from one
       // consistent set of bounds even if the hub keeps advancing.
-      using (await cltr.L().A(HubSettings.HubConstants.LR()))
+      using (await cltr.DataRegistry.AcquireDisposableLockAsync(HubSettings.HubConstants.LR()))
       {
         hubExceptionBundleId = sentinelSyncState.LastExceptionBundleID;
         exceptionBundleId = clientSyncState.LastExceptionBundleID;
@@ -117,7 +107,7 @@ namespace Seldevel.Controller
 
         foreach (var ebx in hubExpb)
         {
-          var ebMsgData = MessageMapper.A(ebx);
+          var ebMsgData = ebx.ToExceptionBundleUpdate();
 
           // Any bundle whose ID is above the snapshot taken under the lock is skipped, so nothing
           // past the recorded hub position is sent.
@@ -142,14 +132,14 @@ namespace Seldevel.Controller
 
       if (hubHostId > hostId) // hub has host records
       {
-        var hosts = cltr.l().GetHostsCopyAfterUpdateNumber(hostId);
+        var hosts = cltr.HostRegistry.GetHostsCopyAfterUpdateNumber(hostId);
 
         if(hosts.Length != 0)
         {
           await SendBatchAsync(new BatchUpdateMessage()
           {
             SessionID = sessionId,
-            HostUpdates = hosts.Select(h => MessageMapper.A(h)).ToArray(),
+            HostUpdates = hosts.Select(h => h.ToHostUpdate()).ToArray(),
           });
         }
 
@@ -160,7 +150,7 @@ namespace Seldevel.Controller
       {
         while (true)
         {
-          var routesBatch = await cltr.A(routeId, hubRouteId, batchSize: 50);
+          var routesBatch = await cltr.GetRoutesAsync(routeId, hubRouteId, batchSize: 50);
 
           if (!routesBatch.Any())
             break;
@@ -168,13 +158,13 @@ namespace Seldevel.Controller
           await SendBatchAsync(new BatchUpdateMessage()
           {
             SessionID = sessionId,
-            NewRoutes = routesBatch.Select(r => MessageMapper.A(r)).ToArray()
+            NewRoutes = routesBatch.Select(r => r.ToRouteUpdate()).ToArray()
           });
 
           // Only the highest route ID actually returned is taken as the next lower bound, so each
           // round starts after the last route sent. The loop ends when a batch is empty or the
           // bound reaches the hub's last route ID.
-          clientSyncState.LastRouteID = routeId = routesBatch.Max(r => r.a());
+          clientSyncState.LastRouteID = routeId = routesBatch.Max(r => r.ObjectID);
           if (routeId >= hubRouteId)
             break;
         }
@@ -188,7 +178,7 @@ namespace Seldevel.Controller
         {
           // Batch bounds are read from the sync states rather than the local copies. The lower
           // bound moves forward because LastSampleSetID is advanced after every batch.
-          var sampssBatch = await cltr.A(clientSyncState.LastSampleSetID, sentinelSyncState.LastSampleSetID, batchSize: 50);
+          var sampssBatch = await cltr.GetSampleSetsAsync(clientSyncState.LastSampleSetID, sentinelSyncState.LastSampleSetID, batchSize: 50);
 
           if (!sampssBatch.Any())
             break;
@@ -196,10 +186,10 @@ namespace Seldevel.Controller
           await SendBatchAsync(new BatchUpdateMessage()
           {
             SessionID = sessionId,
-            NewSampleSets = sampssBatch.Select(ss => MessageMapper.A(ss)).ToArray()
+            NewSampleSets = sampssBatch.Select(ss => ss.ToSampleSetUpdate(cltr.TraceInterval)).ToArray()
           });
 
-          clientSyncState.LastSampleSetID = sampleSetId = sampssBatch.Max(ss => ss.a());
+          clientSyncState.LastSampleSetID = sampleSetId = sampssBatch.Max(ss => ss.SampleTime.Ticks);
           if (sampleSetId >= hubSampleSetId)
             break;
         }
@@ -211,14 +201,14 @@ namespace Seldevel.Controller
       {
         // Comments are capped at the snapshot upper bound, so updates added after the snapshot
         // wait for the next sync.
-        var cmts = (await cltr.a(commentUpdateId)).Where((c) => c.A() <= commentUpdateIdUpperBound);
+        var cmts = (await cltr.GetCommentsAfterAsync(commentUpdateId)).Where((c) => c.CommentID <= commentUpdateIdUpperBound);
         if (cmts.Count() > 0)
         {
           // fill batch object and send out
           await SendBatchAsync(new BatchUpdateMessage()
           {
             SessionID = sessionId,
-            CommentUpdates = cmts.Select(c => MessageMapper.A(c)).ToArray()
+            CommentUpdates = cmts.Select(c => c.ToCommentUpdate()).ToArray()
           });
         }
         // The client comment position is set to the upper bound even when no comments were sent.

@@ -28,7 +28,7 @@ namespace Seldevel.Controller
             }
             if( msg is StartMessage)
             {
-                var cs = cltr.K();
+                var cs = cltr.Status;
                 if ( cs == CollectorStatus.AdminPaused ) // don't let remote start the collector from administrative pause
                     return;
                 await cltr.StartAsync();
@@ -36,7 +36,7 @@ namespace Seldevel.Controller
             }
             if( msg is PauseMessage) // don't pause if it's already in a "paused" state
             {
-                var cs = cltr.K();
+                var cs = cltr.Status;
                 // Paused and AdminPaused both count as already paused.
                 if (cs == CollectorStatus.Paused || cs == CollectorStatus.AdminPaused)
                     return;
@@ -49,8 +49,8 @@ namespace Seldevel.Controller
                 // We just pass the Configuration straight to the Sentinel.
                 if ((m = (msg as SetSettingsMessage)) != null)
                 {
-                    UpdateSentinelConfiguration(m.ConfigID, m.ConfigJson, m.GenericPacketType);
-                    await cltr.SetConfigurationAsync(m.ConfigID);
+                    UpdateSentinelConfiguration(m.ConfigID, m.ConfigJson, m.GenericPacketType.ToString());
+                    await cltr.ApplySettingsAsync(m.ConfigID);
                     return;
                 }
             }
@@ -106,87 +106,6 @@ namespace Seldevel.Controller
             {
                 var batch = bd.Value;
                 await NotifyBatchAsync(batch);
-            }
-        }
-
-        private async Task ProcessBatch(CollectorBatch collectorBatch)
-        {
-            var cltr = collectorBatch.cltr;
-            var mostRecentSampleSet = collectorBatch.mostRecentSampleSet;
-            // A null sample set gives a null tree here, and the block below is skipped.
-            var mostRecentTree = mostRecentSampleSet?.B();
-            if (mostRecentSampleSet != null && mostRecentTree != null)
-            {
-                // this forces a snapshot of the hostsWithData dictionary
-                // because a busy system will continuiously produce more of these
-                // which would throw a wrench in this for loop for the given host we're
-                // iterating if we didn't break the dependency
-                var _hostsWithData = collectorBatch.hostsWithData.ToArray();
-
-                // Start by sending route data to update devices which are not part of the most recent route
-                // This needs to be done because these hosts may not have replied to a trace later in the trace sequence
-                foreach (var hostData in _hostsWithData)
-                {
-                    // Hosts that are in our copy of the mRST are handled below
-                    if (mostRecentTree.C().GetHosts().FirstOrDefault(h => h.HostID == hostData.Key.HostID) != null)
-                        continue;
-
-                    // This ns value represents the NEXT trace that will be sent from it
-                    DateTime ns = hostData.Value;
-
-                    SampleSetRecord lastRoute;
-                    // The lookup runs inside the scope returned by A, which is disposed before any
-                    // event is built.
-                    using (var trap = await cltr.L().A("ProcessBatch.hostsVisited"))
-                    {
-                        // A host with no record keyed by its next trace time gets no event.
-                        if (!cltr.L().D().TryGetValue(ns, out lastRoute))
-                            continue;
-                    }
-
-                    // Don't create new values by accident
-                    ushort index;
-                    // The index is used only when the prior record's tree reports the host.
-                    if(lastRoute != null)
-                        if (lastRoute.B().A(hostData.Key.HostID, out index))
-                        {
-                            // No need to worry about host types and local/non-local sprinkling
-                            // of the result set here, since that doesn't make sense in a context other than
-                            // a commanded trace. We're just solely moving evidence from the prior SampleSet into
-                            // the current event to add context, so we use the time and set index of mostRecentSampleSet
-                            // and the samples of the prior one
-                            eg hostEvent =
-                                new eg(cltr.C(), hostData.Key.HostID, mostRecentSampleSet.d());
-                            // The samples come from the prior record, while the time and set index
-                            // come from mostRecentSampleSet.
-                            hostEvent.A( lastRoute.e()[index] );
-                            hostEvent.A(true);
-                            hostEvent.a((int)index);
-                            hostEvent.A((int[])null); // No Route needed because it's not a new route
-                            hostEvent.A(mostRecentSampleSet.E());
-                            hostEvent.aDh = cltr.B();
-                            await cltr.A(hostEvent);
-                        }
-                }
-
-                // Create a TraceResults object from the last route
-                var lastHostID = mostRecentTree.C().LastHost?.HostID ?? -1;
-                foreach (var kvp in mostRecentTree.C())
-                {
-                    // Simulated host data returned to the sentinel for this trace
-                    eg hostEvent = new eg(cltr.C(), kvp.Value.HostID, mostRecentSampleSet.d());
-                    // Samples are indexed by the tree key, the same value passed as the set index
-                    // two lines down.
-                    hostEvent.A(mostRecentSampleSet.e()[kvp.Key]);
-                    // Only the host matching the tree's LastHost is flagged true.
-                    hostEvent.A(kvp.Value.HostID == lastHostID);
-                    hostEvent.a((int)kvp.Key);
-                    // Conditionally provide new route data to the SampleSet
-                    hostEvent.A(collectorBatch.hasRouteChange ? mostRecentSampleSet.B().C().GetHostIDs() : null);
-                    hostEvent.A(mostRecentSampleSet.E());
-                    hostEvent.aDh = cltr.B();
-                    await cltr.A(hostEvent);
-                }
             }
         }
     }

@@ -20,7 +20,7 @@ namespace Seldevel.Controller
             bool topLevel)
         {
             long count = 0;
-            if (cltr.CollectionStatus == CollectorStatus.Closed)
+            if (cltr.Status == CollectorStatus.Closed)
                 return 1;
 
             if (topLevel)
@@ -34,7 +34,7 @@ namespace Seldevel.Controller
                         if (msg is HostMessageData hostMsgData)
                         {
                             var sw = Stopwatch.StartNew();
-                            var possiblyUpdatedHost = cltr.HostMgmt().GetHostByHostID(hostMsgData.HostID);
+                            var possiblyUpdatedHost = cltr.HostRegistry.GetHostByHostID(hostMsgData.HostID);
                             var deserializedHostIPAddress = IPAddress.Parse(hostMsgData.IPAddress);
                             if (possiblyUpdatedHost != null)
                             {
@@ -43,25 +43,23 @@ namespace Seldevel.Controller
                                 {
                                     possiblyUpdatedHost.ModelID = hostMsgData.HostID;
                                     if (possiblyUpdatedHost.HostID != 1)
-                                        Console.WriteLine(string.Format(HubSettings.HubConstants.Ls(), cltr.UUID,
+                                        Console.WriteLine(string.Format(HubSettings.HubConstants.Ls(), cltr.CollectorID,
                                             possiblyUpdatedHost.HostID, possiblyUpdatedHost));
                                 }
 
                                 if (hostMsgData.HostID == 1 &&
                                     possiblyUpdatedHost.SetIPAddress(deserializedHostIPAddress) == false)
-                                    await cltr.AddRouteEndpointByIPAsync(
-                                        deserializedHostIPAddress,
-                                        TargetDescriptor.FromRouteTypes(cltr.RouteTypes, false));
+                                    await cltr.AdjustRouteAsync(!cltr.FinalHopOnly, deserializedHostIPAddress);
 
-                                await cltr.HostMgmt().SetAliasNameAsync(possiblyUpdatedHost, hostMsgData.Alias);
-                                await cltr.HostMgmt().SetDnsHostNameAsync(possiblyUpdatedHost,
+                                await cltr.HostRegistry.SetAliasNameAsync(possiblyUpdatedHost, hostMsgData.Alias);
+                                cltr.HostRegistry.SetHostName(possiblyUpdatedHost,
                                     hostMsgData.Hostname);
 
                                 possiblyUpdatedHost.ObjectID = hostMsgData.ObjectID;
                                 possiblyUpdatedHost.HostID = hostMsgData.HostID;
                                 sw.Stop();
                                 if (sw.Elapsed.TotalMilliseconds > 150)
-                                    Console.WriteLine(string.Format(HubSettings.HubConstants.LT(), cltr.UUID,
+                                    Console.WriteLine(string.Format(HubSettings.HubConstants.LT(), cltr.CollectorID,
                                         sw.Elapsed.TotalMilliseconds, hostMsgData.HostID));
                             }
                             else
@@ -70,10 +68,10 @@ namespace Seldevel.Controller
                                     deserializedHostIPAddress, hostMsgData.Alias);
                                 newHost.ObjectID = hostMsgData.ObjectID;
                                 newHost.ModelID = hostMsgData.HostID;
-                                cltr.HostMgmt().AddHostWithKnownID(newHost);
+                                cltr.HostRegistry.AddHostWithKnownID(newHost);
                                 sw.Stop();
                                 if (sw.Elapsed.TotalMilliseconds > 150)
-                                    Console.WriteLine(string.Format(HubSettings.HubConstants.Lt(), cltr.UUID,
+                                    Console.WriteLine(string.Format(HubSettings.HubConstants.Lt(), cltr.CollectorID,
                                         sw.Elapsed.TotalMilliseconds, hostMsgData.HostID));
                             }
 
@@ -82,14 +80,14 @@ namespace Seldevel.Controller
                         else if (msg is RouteMessageData routeMsgData)
                         {
                             var newRoute = new RouteRecord(
-                                routeMsgData.HostIDs.Select(cltr.HostMgmt().GetHostByHostID).ToArray())
+                                routeMsgData.HostIDs.Select(cltr.HostRegistry.GetHostByHostID).ToArray())
                             {
                                 ObjectID = routeMsgData.ObjectID,
                                 Assign = true,
                                 RouteID = routeMsgData.ObjectID
                             };
-                            using (await cltr.TelemetryModelObject.LockAsync(HubSettings.HubConstants.LU()))
-                                cltr.TelemetryModelObject.Routes.Add(newRoute);
+                            using (await cltr.DataRegistry.AcquireDisposableLockAsync(HubSettings.HubConstants.LU()))
+                                cltr.DataRegistry.Routes.Add(newRoute);
 
                             var batch = getBatchForCollector(cltr);
                             batch.hasRouteChange = true;
@@ -99,17 +97,16 @@ namespace Seldevel.Controller
                         else if (msg is SampleSetMessageData sampleSetMsgData)
                         {
                             RouteRecord rModel;
-                            using (await cltr.TelemetryModelObject.LockAsync(HubSettings.HubConstants.Lu()))
+                            using (await cltr.DataRegistry.AcquireDisposableLockAsync(HubSettings.HubConstants.Lu()))
                             {
-                                rModel = cltr.TelemetryModelObject.Routes.TryGetValue(sampleSetMsgData.RouteID);
+                                rModel = cltr.DataRegistry.Routes.TryGetValue(sampleSetMsgData.RouteID);
 
                                 if (rModel == null)
                                 {
-                                    rModel = await cltr.RouteMgmt.AddRouteCustomAsync(cltr.TelemetryModelObject,
-                                        cltr.HostMgmt(), sampleSetMsgData.RouteID);
+                                    rModel = cltr.DataRegistry.Routes.AddCustom(cltr.HostRegistry, sampleSetMsgData.RouteID);
                                     if (rModel == null)
                                         throw new Exception(string.Format(HubSettings.HubConstants.LV(),
-                                            sampleSetMsgData.RouteID, cltr.RouteMgmt.RouteCount));
+                                            sampleSetMsgData.RouteID, cltr.DataRegistry.Routes.Count));
                                 }
                             }
 
@@ -135,7 +132,7 @@ namespace Seldevel.Controller
                                     if (i == recalculateSize - 1)
                                         precalculatedLatencies[i] = overrideLast;
                                     else
-                                        precalculatedLatencies[i] = FloatComparer.TimeoutValue;
+                                        precalculatedLatencies[i] = FloatComparer.NullPing;
                                 }
                             }
 
@@ -144,9 +141,9 @@ namespace Seldevel.Controller
                             sampleSet.Assign = true;
                             sampleSet.ObjectID = sampleSetMsgData.SampleSetDateTime;
 
-                            if (DateTime.UtcNow - sampleSet.DateOfTrace > TimeSpan.FromSeconds(1))
+                            if (DateTime.UtcNow - sampleSet.SampleTime > TimeSpan.FromSeconds(1))
                             {
-                                var uuid = cltr.UUID;
+                                var uuid = cltr.CollectorID;
                                 if (uuid == HubSettings.HubConstants.Lv()
                                     || uuid == HubSettings.HubConstants.LW()
                                     || uuid == HubSettings.HubConstants.Lw()
@@ -156,23 +153,22 @@ namespace Seldevel.Controller
                                     || uuid == HubSettings.HubConstants.Ly()
                                 )
                                     Console.WriteLine(string.Format(HubSettings.HubConstants.LZ(),
-                                        cltr.UUID, sampleSet.DateOfTrace));
+                                        cltr.CollectorID, sampleSet.SampleTime));
                             }
 
                             var hash = 0;
                             foreach (var path in rModel.AllHosts)
                                 sampleSet.Latencies[path.Key] = precalculatedLatencies[hash++];
                             {
-                                using (await cltr.TelemetryModelObject.LockAsync(HubSettings.HubConstants.Lz()))
-                                    if (!cltr.TelemetryModelObject.SampleSets.Add(sampleSet))
+                                using (await cltr.DataRegistry.AcquireDisposableLockAsync(HubSettings.HubConstants.Lz()))
+                                    if (!cltr.DataRegistry.CachedSamples.TryAdd(sampleSet))
                                         return count;
                             }
-                            await cltr.DbContext.AddSampleAsync(sampleSet.DateOfTrace);
 
                             var batch = getBatchForCollector(cltr);
                             batch.mostRecentSampleSet = sampleSet;
                             foreach (var host in sampleSet.Route.AllHosts)
-                                batch.hostsWithData[host.Value] = sampleSet.DateOfTrace;
+                                batch.hostsWithData[host.Value] = sampleSet.SampleTime;
 
                             count++;
                         }
@@ -197,7 +193,7 @@ namespace Seldevel.Controller
                             count++;
                             var exc = SerializedException.DeserializeFromString(exceptionBundleMsgData.ExceptionBundleJson, null);
                             exc.Data[HubSettings.HubConstants.lA()] = exceptionBundleMsgData.ObjectID;
-                            cltr.Exception(exc);
+                            cltr.ReportException(exc);
                         }
                         else if (msg is BatchUpdateMessage batchUpdateMsg)
                         {
@@ -226,7 +222,7 @@ namespace Seldevel.Controller
                 catch (Exception)
                 {
                     var tag = new Dictionary<string, object>();
-                    tag.Add(HubSettings.HubConstants.la(), cltr.UUID);
+                    tag.Add(HubSettings.HubConstants.la(), cltr.CollectorID);
                 }
             }
             finally

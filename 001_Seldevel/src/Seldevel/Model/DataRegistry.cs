@@ -6,6 +6,37 @@ using Nito.AsyncEx;
 
 namespace Seldevel.Model
 {
+    /// <summary>Routes by their number.</summary>
+    public class RouteList
+    {
+        private readonly Dictionary<long, App.Remoting.RouteRecord> routes = new Dictionary<long, App.Remoting.RouteRecord>();
+
+        public int Count { get { lock (routes) return routes.Count; } }
+
+        public void Add(App.Remoting.RouteRecord route)
+        {
+            lock (routes)
+                routes[route.RouteID] = route;
+        }
+
+        public App.Remoting.RouteRecord TryGetValue(long routeId)
+        {
+            lock (routes)
+                return routes.TryGetValue(routeId, out var route) ? route : null;
+        }
+
+        /// <summary>A route under this number over the known hosts in their order; null when there are none.</summary>
+        public App.Remoting.RouteRecord AddCustom(HostRegistry hosts, long routeId)
+        {
+            var known = hosts.GetHosts().ToArray();
+            if (known.Length == 0)
+                return null;
+            var route = new App.Remoting.RouteRecord(known) { RouteID = routeId, ObjectID = routeId };
+            Add(route);
+            return route;
+        }
+    }
+
     /// <summary>The sample sets of a collector in time order.</summary>
     public class SampleCache
     {
@@ -24,6 +55,18 @@ namespace Seldevel.Model
                 while (index > 0 && samples[index - 1].SampleTime > sample.SampleTime)
                     index--;
                 samples.Insert(index, sample);
+            }
+        }
+
+        /// <summary>Adds the set unless one of the same time is there; false then.</summary>
+        public bool TryAdd(SampleSetRecord sample)
+        {
+            lock (samples)
+            {
+                if (samples.Any(s => s.SampleTime == sample.SampleTime))
+                    return false;
+                Add(sample);
+                return true;
             }
         }
 
@@ -62,6 +105,9 @@ namespace Seldevel.Model
 
         /// <summary>The last route number the hub holds of this session.</summary>
         public long LastRouteID { get; set; }
+
+        /// <summary>The routes the hub sent, by number.</summary>
+        public RouteList Routes { get; } = new RouteList();
 
         public SampleCache CachedSamples { get; } = new SampleCache();
 

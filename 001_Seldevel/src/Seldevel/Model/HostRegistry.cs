@@ -47,6 +47,9 @@ namespace Seldevel.Model
             return host;
         }
 
+        /// <summary>The hosts numbered after this one.</summary>
+        public HostRecord[] GetHostsCopyAfterUpdateNumber(long updateNumber) => GetHosts().Where(h => h.HostID > updateNumber).ToArray();
+
         public IEnumerable<HostRecord> GetHosts() => hosts.Values.OrderBy(h => h.HostID).ToList();
 
         /// <summary>The host with this address, added when it is new.</summary>

@@ -25,6 +25,22 @@ namespace Seldevel.Model
             SampleTime = sampleTime;
         }
 
+        /// <summary>A set received for a route: its latencies are set by the host's place on the route.</summary>
+        public SampleSetRecord(bool isStartTrace, DateTime sampleTime, TimeSpan traceInterval, App.Remoting.RouteRecord route) : this(sampleTime)
+        {
+            IsStartTrace = isStartTrace;
+            TraceInterval = traceInterval;
+            Route = route;
+            Latencies = new RouteLatencies(this);
+        }
+
+        public bool IsStartTrace { get; }
+        public TimeSpan TraceInterval { get; }
+        public App.Remoting.RouteRecord Route { get; }
+        public RouteLatencies Latencies { get; }
+        public bool Assign { get; set; }
+        public long ObjectID { get; set; }
+
         public DateTime SampleTime { get; }
 
         public Dictionary<int, float> ReplyTimes { get; } = new Dictionary<int, float>();
@@ -39,6 +55,23 @@ namespace Seldevel.Model
     }
 
     /// <summary>A stored statistic item of one host over a period.</summary>
+    /// <summary>A received set's reply times by the host's place on its route.</summary>
+    public class RouteLatencies
+    {
+        private readonly SampleSetRecord sampleSet;
+
+        public RouteLatencies(SampleSetRecord sampleSet)
+        {
+            this.sampleSet = sampleSet;
+        }
+
+        public float this[int index]
+        {
+            get => sampleSet.ReplyTimes[sampleSet.Route.Hosts[index].HostID];
+            set => sampleSet.ReplyTimes[sampleSet.Route.Hosts[index].HostID] = value;
+        }
+    }
+
     public class SessionItem
     {
         public DateTime Start { get; set; }

@@ -17,5 +17,17 @@ namespace Seldevel.Utils
     {
         /// <summary>Milliseconds since 1970-01-01 UTC.</summary>
         public static long ToUnixTime(this System.DateTime time) => new System.DateTimeOffset(System.DateTime.SpecifyKind(time, System.DateTimeKind.Utc)).ToUnixTimeMilliseconds();
+
+        public static System.DateTime FromUnixTime(this long milliseconds) => System.DateTimeOffset.FromUnixTimeMilliseconds(milliseconds).UtcDateTime;
+    }
+
+    public static class SerializedException
+    {
+        /// <summary>An exception as its JSON tells it: its message and type name.</summary>
+        public static System.Exception DeserializeFromString(string json, object context)
+        {
+            var data = Newtonsoft.Json.Linq.JObject.Parse(json);
+            return new System.Exception((string)data["Message"] + " (" + (string)data["Type"] + ")");
+        }
     }
 }
