@@ -72,7 +72,7 @@ namespace Seldevel.Tests
         }
 
         [Fact]
-        public async Task HubSessionRequestCreatesASentinelTraceWhoseSyncStateTheHubReads()
+        public async Task HubSessionRequestMakesASentinelTraceThatSyncsItsDataToTheHubOnceStarted()
         {
             var hub = await JoinAsSentinelAsync(7);
             await server.StartNewSquad("agent");
@@ -96,6 +96,12 @@ namespace Seldevel.Tests
             Assert.Equal(5, state.SessionID);
             Assert.Equal("127.0.0.1", state.OriginalTarget);
             Assert.Equal(1000, state.TraceInterval);
+
+            hub.SendToSentinel(7, new StartMessage { SentinelID = 7, SessionID = 5 });
+
+            var batch = await WaitForAsync<BatchUpdateMessage>(hub, b => b.SessionID == 5 && b.NewSampleSets?.Length > 0);
+            Assert.Equal(CollectorStatus.Running, server.FindCollector("s1").Status);
+            Assert.Contains(hub.Messages.OfType<BatchUpdateMessage>(), b => b.SessionID == 5 && b.HostUpdates?.Any(h => h.IPAddress == "127.0.0.1") == true);
         }
 
         [Fact]
