@@ -12,7 +12,7 @@ namespace HubSettings
     {
         internal static byte[] EncodedBytes = new byte[0];
 
-        internal static string[] DecodedCache = new string[147];
+        internal static string[] DecodedCache = new string[152];
 
         private static string DecodeAndCache(int index, int offset, int length)
         {
@@ -168,5 +168,10 @@ namespace HubSettings
         public static string Lm() { return DecodedCache[144] ?? DecodeAndCache(144, 0, 0); }
         public static string la() { return DecodedCache[145] ?? DecodeAndCache(145, 0, 0); }
         public static string lB() { return DecodedCache[146] ?? DecodeAndCache(146, 0, 0); }
+        public static string EmailSendToPerformText() { return DecodedCache[147] ?? DecodeAndCache(147, 0, 0); }
+        public static string TestResultProperty() { return DecodedCache[148] ?? DecodeAndCache(148, 0, 0); }
+        public static string TestResultCompleted() { return DecodedCache[149] ?? DecodeAndCache(149, 0, 0); }
+        public static string MagnetoConfigUrlInvalidMessage() { return DecodedCache[150] ?? DecodeAndCache(150, 0, 0); }
+        public static string MagnetoNotAuthorizedMessage() { return DecodedCache[151] ?? DecodeAndCache(151, 0, 0); }
     }
 }

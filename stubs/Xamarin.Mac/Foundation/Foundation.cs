@@ -19,8 +19,31 @@ namespace Foundation
 		}
 	}
 
+	/// <summary>Names the Objective-C selector a method answers to.</summary>
+	[AttributeUsage (AttributeTargets.Method)]
+	public class ActionAttribute : Attribute
+	{
+		public ActionAttribute (string selector)
+		{
+		}
+	}
+
 	public class NSNotification : NSObject
 	{
+		public NSString Name { get; internal set; }
+		public NSObject Object { get; internal set; }
+	}
+
+	public class NSString : NSObject
+	{
+		readonly string value;
+
+		public NSString (string value)
+		{
+			this.value = value;
+		}
+
+		public override string ToString () => value;
 	}
 
 	public class NSDictionary : NSObject
@@ -42,6 +65,19 @@ namespace Foundation
 		public NSData (byte[] bytes)
 		{
 			this.bytes = bytes;
+		}
+
+		public bool Save (string file, bool auxiliaryFile)
+		{
+			System.IO.File.WriteAllBytes (file, bytes);
+			return true;
+		}
+
+		public static NSData FromStream (System.IO.Stream stream)
+		{
+			var copy = new System.IO.MemoryStream ();
+			stream.CopyTo (copy);
+			return new NSData (copy.ToArray ());
 		}
 
 		public byte[] ToArray ()

@@ -4,6 +4,7 @@ using App.Remoting;
 using MagHubShared.Messaging.Messages.SentinelMessages;
 using Seldevel.ExceptionManagement;
 using Seldevel.Model;
+using Seldevel.Utils;
 
 namespace Seldevel.Controller
 {
@@ -15,7 +16,7 @@ namespace Seldevel.Controller
             return new HostMessageData { HostID = host.HostID, IPAddress = host.IPAddress?.ToString(), Hostname = host.HostName, Alias = host.AliasName };
         }
 
-        /// <summary>Reply times in host order, four bytes each; the set's time in Unix milliseconds.</summary>
+        /// <summary>Reply times in host order, four bytes each; the set's time in Unix seconds.</summary>
         public static SampleSetMessageData ToSampleSetUpdate(this SampleSetRecord sampleSet, TimeSpan traceInterval)
         {
             var latencies = sampleSet.ReplyTimes.OrderBy(r => r.Key).Select(r => r.Value).ToArray();
@@ -23,7 +24,7 @@ namespace Seldevel.Controller
             Buffer.BlockCopy(latencies, 0, bytes, 0, bytes.Length);
             return new SampleSetMessageData
             {
-                SampleSetDateTime = new DateTimeOffset(DateTime.SpecifyKind(sampleSet.SampleTime, DateTimeKind.Utc)).ToUnixTimeMilliseconds(),
+                SampleSetDateTime = sampleSet.SampleTime.ToUnixTime(),
                 TraceInterval = (uint)Math.Ceiling(traceInterval.TotalMilliseconds),
                 Latencies = bytes
             };
@@ -36,7 +37,7 @@ namespace Seldevel.Controller
 
         public static CommentMessageData ToCommentUpdate(this CollectorComment comment)
         {
-            return new CommentMessageData { ObjectID = comment.ObjectID, CommentID = comment.CommentID, CommentValue = comment.CommentValue, DateTime = new DateTimeOffset(DateTime.SpecifyKind(comment.DateTime, DateTimeKind.Utc)).ToUnixTimeMilliseconds() };
+            return new CommentMessageData { ObjectID = comment.ObjectID, CommentID = comment.CommentID, CommentValue = comment.CommentValue, DateTime = comment.DateTime.ToUnixTime() };
         }
 
         public static ExceptionBundleMessageData ToExceptionBundleUpdate(this ExceptionBundle bundle)

@@ -13,14 +13,6 @@ namespace Seldevel.Utils
 
 namespace Seldevel.Utils
 {
-    public static class UnixTimeExtensions
-    {
-        /// <summary>Milliseconds since 1970-01-01 UTC.</summary>
-        public static long ToUnixTime(this System.DateTime time) => new System.DateTimeOffset(System.DateTime.SpecifyKind(time, System.DateTimeKind.Utc)).ToUnixTimeMilliseconds();
-
-        public static System.DateTime FromUnixTime(this long milliseconds) => System.DateTimeOffset.FromUnixTimeMilliseconds(milliseconds).UtcDateTime;
-    }
-
     public static class SerializedException
     {
         /// <summary>An exception as its JSON tells it: its message and type name.</summary>
