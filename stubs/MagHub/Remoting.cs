@@ -4,8 +4,17 @@ using System;
 
 namespace Remoting
 {
+    public enum ConnectionState
+    {
+        Connected = 0,
+        Disconnected,
+        Unloaded
+    }
+
     public interface IClientTransport
     {
+        /// <summary>The transport's connection changed; Unloaded means the other side went away.</summary>
+        event Action<IClientTransport, ConnectionState> ConnectionChangedEvent;
     }
 
     public abstract class RemotableBase : IDisposable

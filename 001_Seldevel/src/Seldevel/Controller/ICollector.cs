@@ -71,6 +71,7 @@ namespace Seldevel.Controller
         Task<ICollector> GetCollectorByIDAsync(string collectorId);
         Task<string> GetCollectorIDBySessionIDAsync(string sessionId);
         Task<bool> IsMagnetoEnabledAsync();
+        bool IsMagnetoEnabled();
         Task<byte[]> SavePP2Async(string collectorId, DateTime start, DateTime end, int maxScatter,
             Seldevel.Licensing.LicenseStatusMode licensingLevel, CancellationToken token = default);
     }

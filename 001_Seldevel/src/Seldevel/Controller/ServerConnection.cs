@@ -6,6 +6,7 @@ using Core;
 using Remoting;
 using Seldevel.Licensing;
 using Seldevel.Alerts;
+using Seldevel.Settings;
 
 namespace Seldevel.Controller
 {
@@ -81,15 +82,15 @@ namespace Seldevel.Controller
 
         #endregion
 
-        #region public ColumnDefs TargetColumnDefs;
+        #region public CSettings TargetColumnDefs;
 
-        public ColumnDefs TargetColumnDefs;
+        public CSettings TargetColumnDefs;
 
         #endregion
 
-        #region public ColumnDefs SummaryColumnDefs;
+        #region public CSettings SummaryColumnDefs;
 
-        public ColumnDefs SummaryColumnDefs;
+        public CSettings SummaryColumnDefs;
 
         #endregion
 
@@ -111,7 +112,7 @@ namespace Seldevel.Controller
         {
             // Each read calls GetCurrent() again, so LicenseService must be set before License is
             // read.
-            get { return LicenseService.GetCurrent(); }
+            get { return LicenseService.GetLicense(); }
         }
 
         #endregion
@@ -197,15 +198,15 @@ namespace Seldevel.Controller
                 //Build these column definitions one time on the background thread for better performance.
                 //NOTE: If the license changed (effective mode changed), we need to wipe out these rules
                 //because they need to be rebuilt.
-                this.TargetColumnDefs = ColumnDefsFactory.Build(GridType.SingleTarget, this.License.EffectiveMode, magnetoIsEnabled: false, targetListPreferences: null); //For single target, we don't display Target ID, so pass "false" for magnetoIsEnabled...
+                this.TargetColumnDefs = CSettings.A(GridType.SingleTarget, this.License.Status, magnetoEnabled: false, targetListPreferences: null); //For single target, we don't display Target ID, so pass "false" for magnetoIsEnabled...
                 // Each column set gets the same AllStatDefs instance.
-                this.TargetColumnDefs.AllStatDefs = this.AllStatDefs;
+                this.TargetColumnDefs.CsM = this.AllStatDefs;
 
-                this.SummaryColumnDefs = ColumnDefsFactory.Build(GridType.Summary, this.License.EffectiveMode, magnetoIsEnabled, targetListPreferences: null);
-                this.SummaryColumnDefs.AllStatDefs = this.AllStatDefs;
+                this.SummaryColumnDefs = CSettings.A(GridType.Summary, this.License.Status, magnetoIsEnabled, targetListPreferences: null);
+                this.SummaryColumnDefs.CsM = this.AllStatDefs;
 
                 //NOTE: This must be run on the UI thread.
-                ColumnDefsFactory.RunOnUiThread(ResetColumnDefs);
+                CSettings.RunOnUiThread(ResetColumnDefs);
             }
         }
 
@@ -225,11 +226,11 @@ namespace Seldevel.Controller
 
             //NOTE: If the license changed (effective mode changed), we need to wipe out these rules
             //because they need to be rebuilt.
-            this.TargetColumnDefs = ColumnDefsFactory.Build(GridType.SingleTarget, this.License.EffectiveMode, magnetoIsEnabled, targetListPreferences: null);
-            this.TargetColumnDefs.AllStatDefs = this.AllStatDefs;
+            this.TargetColumnDefs = CSettings.A(GridType.SingleTarget, this.License.Status, magnetoIsEnabled, targetListPreferences: null);
+            this.TargetColumnDefs.CsM = this.AllStatDefs;
 
-            this.SummaryColumnDefs = ColumnDefsFactory.Build(GridType.Summary, this.License.EffectiveMode, magnetoIsEnabled, targetListPreferences: null);
-            this.SummaryColumnDefs.AllStatDefs = this.AllStatDefs;
+            this.SummaryColumnDefs = CSettings.A(GridType.Summary, this.License.Status, magnetoIsEnabled, targetListPreferences: null);
+            this.SummaryColumnDefs.CsM = this.AllStatDefs;
         }
 
         #endregion

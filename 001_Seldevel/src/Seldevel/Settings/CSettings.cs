@@ -16,6 +16,11 @@ namespace Seldevel.Settings
         public bool MagnetoEnabled { get; private set; }
         public HostStatDefList CsM { get; set; }
 
+        /// <summary>Runs an action on the program's UI thread; the program that has one sets the runner.</summary>
+        public static System.Action<System.Action> UiThreadRunner = action => action();
+
+        public static void RunOnUiThread(System.Action action) => UiThreadRunner(action);
+
         public static CSettings A(GridType gridType, LicenseStatusMode mode, bool magnetoEnabled, object targetListPreferences)
         {
             return new CSettings { GridType = gridType, Mode = mode, MagnetoEnabled = magnetoEnabled, CsM = new HostStatDefList(null) };
