@@ -137,6 +137,32 @@ namespace MagHubClient
                 SendToSentinel(command.SentinelID, command);
         }
 
+        /// <summary>
+        /// A sentinel's message: kept like any other. A request for a session's missing data is
+        /// answered with the hosts and routes the hub holds of that session, then the sync's end.
+        /// </summary>
+        public void PostFromSentinel(SentinelClient client, object message)
+        {
+            Post(message);
+            if (message is MagHubShared.Messaging.Messages.SentinelMessages.GetMissingSessionDataMessage request)
+            {
+                var held = Messages.OfType<MagHubShared.Messaging.Messages.SentinelMessages.BatchUpdateMessage>().Where(b => b.SessionID == request.SessionID).ToArray();
+                var data = new MagHubShared.Messaging.Messages.SentinelMessages.BatchUpdateMessage
+                {
+                    SessionID = request.SessionID,
+                    HostUpdates = held.SelectMany(b => b.HostUpdates ?? new MagHubShared.Messaging.Messages.SentinelMessages.HostMessageData[0])
+                        .Where(h => h.HostID > request.StartingHostUpdateId).GroupBy(h => h.HostID).Select(g => g.Last()).ToArray(),
+                    NewRoutes = held.SelectMany(b => b.NewRoutes ?? new MagHubShared.Messaging.Messages.SentinelMessages.RouteMessageData[0])
+                        .Where(r => r.ObjectID > request.StartingRouteUpdateId).GroupBy(r => r.ObjectID).Select(g => g.Last()).ToArray()
+                };
+                Task.Run(async () =>
+                {
+                    await client.Receive(data);
+                    await client.Receive(new MagHubShared.Messaging.Messages.SentinelMessages.SessionSyncCompletedMessage { SyncRequestID = request.RequestId, Successful = true });
+                });
+            }
+        }
+
         /// <summary>Hands a message from the hub to the connected Magnetos.</summary>
         public void SendToMagneto(object message)
         {
@@ -154,7 +180,7 @@ namespace MagHubClient
             lock (sync)
                 targets = sentinelClients.Where(c => c.IsConnected && c.SentinelUniqueID == sentinelID.ToString()).ToArray();
             foreach (var client in targets)
-                client.Receive(message);
+                _ = client.Receive(message);
         }
 
         /// <summary>The first message of type T that matches, posted after this call, or cancellation.</summary>
@@ -222,20 +248,25 @@ namespace MagHubClient
 
         public MagHubShared.SessionSyncState.SentinelSessionSyncState[] SyncStates { get { lock (syncStates) return syncStates.ToArray(); } }
 
-        internal void Receive(object message)
+        private readonly List<object> backlog = new List<object>();
+
+        /// <summary>Hands a message from the hub to this sentinel's handlers; done when they are.</summary>
+        internal Task Receive(object message)
         {
+            lock (backlog)
+                backlog.Add(message);
             received?.Invoke(message);
             var handlers = MessageReceivedAsync;
-            if (handlers != null)
-                foreach (AsyncMessageReceivedHandler handler in handlers.GetInvocationList())
-                    _ = handler(message);
+            if (handlers == null)
+                return Task.CompletedTask;
+            return Task.WhenAll(handlers.GetInvocationList().Cast<AsyncMessageReceivedHandler>().Select(handler => handler(message)));
         }
 
-        public void PostOutboundMessage(object message) => Hub.Post(message);
+        public void PostOutboundMessage(object message) => Hub.PostFromSentinel(this, message);
 
         public Task SendOutboundMessage(object message)
         {
-            Hub.Post(message);
+            Hub.PostFromSentinel(this, message);
             return Task.CompletedTask;
         }
 
@@ -288,12 +319,15 @@ namespace MagHubClient
         /// <summary>Cancelled when this connection closes.</summary>
         public CancellationToken GetConnectionCancellationTokenSource() => connection.Token;
 
-        /// <summary>The first message from the hub of type T that matches, or cancellation.</summary>
+        /// <summary>The first message from the hub of type T that matches, already received or to come, or cancellation.</summary>
         public async Task<T> WaitForResponse<T>(Func<T, bool> match, bool throwOnTimeout, CancellationToken token)
         {
             var answer = new TaskCompletionSource<T>(TaskCreationOptions.RunContinuationsAsynchronously);
             Action<object> handler = m => { if (m is T t && match(t)) answer.TrySetResult(t); };
             received += handler;
+            lock (backlog)
+                foreach (var earlier in backlog)
+                    handler(earlier);
             try
             {
                 using (token.Register(() => answer.TrySetCanceled(token)))

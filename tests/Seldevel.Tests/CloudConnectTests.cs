@@ -105,6 +105,29 @@ namespace Seldevel.Tests
         }
 
         [Fact]
+        public async Task SentinelRecoversALostSessionFromTheHubsCopyAndRunsIt()
+        {
+            var hub = await JoinAsSentinelAsync(8);
+            await server.StartNewSquad("agent");
+            var config = settings.GetServerConfiguration(null);
+            hub.Post(new BatchUpdateMessage { SessionID = 11, HostUpdates = new[] { new HostMessageData { HostID = 1, ObjectID = 1, IPAddress = "127.0.0.1", Hostname = "localhost" } } });
+
+            hub.SendToSentinel(8, new SentinelRecoverSessionsMessage
+            {
+                RequestId = "rec-1", SessionID = 11, SessionUniqueID = "r11", SentinelID = 8, SentinelUniqueID = "8", OriginalTarget = "127.0.0.1",
+                ConfigID = config.ID, ConfigJson = config.Serialize(), GenericPacketType = "0", TraceInterval = 1000, LastHostUpdateID = 3
+            });
+
+            var result = await WaitForAsync<CommandResultsMessage>(hub, r => r.RequestId == "rec-1");
+            Assert.True(result.Success, result.MessageResultJson);
+            var collector = server.FindCollector("r11");
+            Assert.Equal(11, collector.SessionID);
+            Assert.True(collector.HostRegistry.LastUpdateNumber >= 3);
+            await WaitForAsync<BatchUpdateMessage>(hub, b => b.SessionID == 11 && b.NewSampleSets?.Length > 0);
+            Assert.Single(collector.GetComments());
+        }
+
+        [Fact]
         public async Task MagnetoPostsSupportTicketsAndAdoptionsAndDeclinesAnUpdateTheServerDoesNotOffer()
         {
             await JoinAsSentinelAsync(9);
