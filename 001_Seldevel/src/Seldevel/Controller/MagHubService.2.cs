@@ -278,8 +278,7 @@ namespace Seldevel.Controller
 
 			/// <summary>
 			/// Every exception takes a new CloudID. It is sent at once when the client is
-			/// connected. Otherwise it is stored with the collector under that ID, and this thread
-			/// blocks until the store completes.
+			/// connected. Otherwise it is stored with the collector under that ID, for the next sync.
 			/// </summary>
 			internal void OnContextException(Exception ex)
 			{
@@ -329,8 +328,8 @@ namespace Seldevel.Controller
 			AsyncMessageReceivedHandler magnetoToSentinelMessageRouter = null;
 			magnetoToSentinelMessageRouter = async (sentinelReceivedMsg) =>
 			{
-				// Session messages are checked before batches. Any other message type throws
-				// NotSupportedException out of the event handler.
+				// Session messages of this collector's session are checked before batches. Any other
+				// message throws NotSupportedException out of the event handler.
 				if (sentinelReceivedMsg is IMagnetoMessageForSession && ((IMagnetoMessageForSession)sentinelReceivedMsg).SessionID == cltr.SessionID)
 				{
 					await MaghubToSentinelMessageHandlerAsync(cltr, (IMagnetoMessageForSession)sentinelReceivedMsg);
@@ -460,8 +459,7 @@ namespace Seldevel.Controller
 		}
 
 		/// <summary>
-		/// Nothing is sent while the collector has a recovery session ID, because the recovery path
-		/// produces its own message then.
+		/// The collector's new data goes to the hub as far as the hub lacks it.
 		/// </summary>
 		public async Task NotifyBatchAsync(CollectorBatch collectorBatch)
 		{
