@@ -157,8 +157,9 @@ namespace MagHubClient
                 };
                 Task.Run(async () =>
                 {
-                    await client.Receive(data);
-                    await client.Receive(new MagHubShared.Messaging.Messages.SentinelMessages.SessionSyncCompletedMessage { SyncRequestID = request.RequestId, Successful = true });
+                    // A handler's failure is the sentinel's own; the sync still ends.
+                    await client.Receive(data).ContinueWith(t => t.Exception);
+                    await client.Receive(new MagHubShared.Messaging.Messages.SentinelMessages.SessionSyncCompletedMessage { SyncRequestID = request.RequestId, Successful = true }).ContinueWith(t => t.Exception);
                 });
             }
         }
