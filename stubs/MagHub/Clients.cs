@@ -86,12 +86,102 @@ namespace MagHubClient
                 return sentinels.RemoveAll(s => s.SentinelID == sentinelID) > 0;
         }
 
+        private readonly List<SentinelClient> sentinelClients = new List<SentinelClient>();
+
+        public void Register(SentinelClient client)
+        {
+            lock (sync)
+                sentinelClients.Add(client);
+        }
+
+        public void Unregister(SentinelClient client)
+        {
+            lock (sync)
+                sentinelClients.Remove(client);
+        }
+
+        private readonly List<MagnetoClient> magnetoClients = new List<MagnetoClient>();
+
+        public void Register(MagnetoClient client)
+        {
+            lock (sync)
+                magnetoClients.Add(client);
+        }
+
         /// <summary>Keeps the message and hands it to everyone waiting for messages.</summary>
         public void Post(object message)
         {
             lock (sync)
                 messages.Add(message);
             posted?.Invoke(message);
+        }
+
+        /// <summary>
+        /// A Magneto's message: kept like any other; a request for a new session goes to the
+        /// sentinel it names as a session request, and its session commands go to that sentinel
+        /// as they are.
+        /// </summary>
+        public void PostFromMagneto(object message)
+        {
+            Post(message);
+            if (message is MagHubShared.Messaging.Messages.MagnetoMessages.CreateNewSessionMessage create)
+                SendToSentinel(create.SentinelID, new MagHubShared.Messaging.Messages.HubMessages.CreateNewSessionRequestMessage
+                {
+                    SessionID = create.SessionID, SessionUniqueID = create.SessionUniqueId, SentinelID = create.SentinelID,
+                    SentinelUniqueID = create.SentinelID.ToString(), RequestUniqueID = create.RequestUniqueID,
+                    MagnetoUniqueID = create.MagnetoUniqueID, ConfigID = create.ConfigID, ConfigJson = create.ConfigJson,
+                    GenericPacketType = create.GenericPacketType.ToString(), TargetDescription = create.TargetDescription,
+                    TraceInterval = create.TraceInterval
+                });
+            else if (message is MagHubShared.Messaging.Messages.MagnetoMessages.IMagnetoMessageForSession command)
+                SendToSentinel(command.SentinelID, command);
+        }
+
+        /// <summary>
+        /// A sentinel's message: kept like any other. A request for a session's missing data is
+        /// answered with the hosts and routes the hub holds of that session, then the sync's end.
+        /// </summary>
+        public void PostFromSentinel(SentinelClient client, object message)
+        {
+            Post(message);
+            if (message is MagHubShared.Messaging.Messages.SentinelMessages.GetMissingSessionDataMessage request)
+            {
+                var held = Messages.OfType<MagHubShared.Messaging.Messages.SentinelMessages.BatchUpdateMessage>().Where(b => b.SessionID == request.SessionID).ToArray();
+                var data = new MagHubShared.Messaging.Messages.SentinelMessages.BatchUpdateMessage
+                {
+                    SessionID = request.SessionID,
+                    HostUpdates = held.SelectMany(b => b.HostUpdates ?? new MagHubShared.Messaging.Messages.SentinelMessages.HostMessageData[0])
+                        .Where(h => h.HostID > request.StartingHostUpdateId).GroupBy(h => h.HostID).Select(g => g.Last()).ToArray(),
+                    NewRoutes = held.SelectMany(b => b.NewRoutes ?? new MagHubShared.Messaging.Messages.SentinelMessages.RouteMessageData[0])
+                        .Where(r => r.ObjectID > request.StartingRouteUpdateId).GroupBy(r => r.ObjectID).Select(g => g.Last()).ToArray()
+                };
+                Task.Run(async () =>
+                {
+                    // A handler's failure is the sentinel's own; the sync still ends.
+                    await client.Receive(data).ContinueWith(t => t.Exception);
+                    await client.Receive(new MagHubShared.Messaging.Messages.SentinelMessages.SessionSyncCompletedMessage { SyncRequestID = request.RequestId, Successful = true }).ContinueWith(t => t.Exception);
+                });
+            }
+        }
+
+        /// <summary>Hands a message from the hub to the connected Magnetos.</summary>
+        public void SendToMagneto(object message)
+        {
+            MagnetoClient[] targets;
+            lock (sync)
+                targets = magnetoClients.Where(c => c.IsConnected).ToArray();
+            foreach (var client in targets)
+                client.Receive(message);
+        }
+
+        /// <summary>Hands a message from the hub to the connected sentinel with this ID.</summary>
+        public void SendToSentinel(long sentinelID, object message)
+        {
+            SentinelClient[] targets;
+            lock (sync)
+                targets = sentinelClients.Where(c => c.IsConnected && c.SentinelUniqueID == sentinelID.ToString()).ToArray();
+            foreach (var client in targets)
+                _ = client.Receive(message);
         }
 
         /// <summary>The first message of type T that matches, posted after this call, or cancellation.</summary>
@@ -140,11 +230,122 @@ namespace MagHubClient
 
     public class SentinelClient : LocalHubClient
     {
+        private readonly List<MagHubShared.SessionSyncState.SentinelSessionSyncState> syncStates = new List<MagHubShared.SessionSyncState.SentinelSessionSyncState>();
+        private event Action<object> received;
+        private CancellationTokenSource connection = new CancellationTokenSource();
+
         public SentinelClient(LocalHub hub, MagHubConfigUrl configUrl) : base(hub, configUrl)
         {
+            hub.Register(this);
         }
 
         public string SentinelUniqueID { get; set; }
+
+        /// <summary>Messages from the hub to this sentinel.</summary>
+        public event AsyncMessageReceivedHandler MessageReceivedAsync;
+
+        /// <summary>The link the next connection takes.</summary>
+        public MagHubConfigUrl NextConfigUrl { get; private set; }
+
+        public MagHubShared.SessionSyncState.SentinelSessionSyncState[] SyncStates { get { lock (syncStates) return syncStates.ToArray(); } }
+
+        private readonly List<object> backlog = new List<object>();
+
+        /// <summary>Hands a message from the hub to this sentinel's handlers; done when they are.</summary>
+        internal Task Receive(object message)
+        {
+            lock (backlog)
+                backlog.Add(message);
+            received?.Invoke(message);
+            var handlers = MessageReceivedAsync;
+            if (handlers == null)
+                return Task.CompletedTask;
+            return Task.WhenAll(handlers.GetInvocationList().Cast<AsyncMessageReceivedHandler>().Select(handler => handler(message)));
+        }
+
+        public void PostOutboundMessage(object message) => Hub.PostFromSentinel(this, message);
+
+        public Task SendOutboundMessage(object message)
+        {
+            Hub.PostFromSentinel(this, message);
+            return Task.CompletedTask;
+        }
+
+        public Task PostOutboundMessageAndHandleResponseAsync(object message) => SendOutboundMessage(message);
+
+        public void SendClientDetails() => Hub.Post(new ClientDetails { ClientID = SentinelUniqueID, MachineName = Environment.MachineName });
+
+        /// <summary>The names and addresses of this machine's network interfaces, for the hub.</summary>
+        public void SendSentinelNetworkInterfaceData(string requestId)
+        {
+            Hub.Post(new NetworkInterfaceData
+            {
+                RequestId = requestId,
+                Interfaces = System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces().Select(n => n.Name).ToArray()
+            });
+        }
+
+        public void SendSidekickTargetLookupResult(MagHubShared.Messaging.Messages.HubMessages.SidekickTargetLookupResultMessage result) => Hub.Post(result);
+
+        public Task UpdateSyncStateListAsync(IEnumerable<MagHubShared.SessionSyncState.SentinelSessionSyncState> states)
+        {
+            foreach (var state in states)
+                AddSessionSyncState(state);
+            return Task.CompletedTask;
+        }
+
+        public void AddSessionSyncState(MagHubShared.SessionSyncState.SentinelSessionSyncState state)
+        {
+            lock (syncStates)
+            {
+                syncStates.RemoveAll(s => s.SessionID == state.SessionID);
+                syncStates.Add(state);
+            }
+        }
+
+        /// <summary>What the hub holds of the session; a new session starts with nothing held.</summary>
+        public MagHubShared.SessionSyncState.SentinelSessionSyncState GetSyncStateForSession(long sessionId)
+        {
+            lock (syncStates)
+            {
+                var state = syncStates.FirstOrDefault(s => s.SessionID == sessionId);
+                if (state == null)
+                    syncStates.Add(state = new MagHubShared.SessionSyncState.SentinelSessionSyncState { SessionID = sessionId });
+                return state;
+            }
+        }
+
+        public void UpdateConfigUrlForNextConnect(MagHubConfigUrl url) => NextConfigUrl = url;
+
+        /// <summary>Cancelled when this connection closes.</summary>
+        public CancellationToken GetConnectionCancellationTokenSource() => connection.Token;
+
+        /// <summary>The first message from the hub of type T that matches, already received or to come, or cancellation.</summary>
+        public async Task<T> WaitForResponse<T>(Func<T, bool> match, bool throwOnTimeout, CancellationToken token)
+        {
+            var answer = new TaskCompletionSource<T>(TaskCreationOptions.RunContinuationsAsynchronously);
+            Action<object> handler = m => { if (m is T t && match(t)) answer.TrySetResult(t); };
+            received += handler;
+            lock (backlog)
+                foreach (var earlier in backlog)
+                    handler(earlier);
+            try
+            {
+                using (token.Register(() => answer.TrySetCanceled(token)))
+                    return await answer.Task;
+            }
+            finally
+            {
+                received -= handler;
+            }
+        }
+
+        public new void Close()
+        {
+            base.Close();
+            connection.Cancel();
+            Hub.Unregister(this);
+        }
 
         /// <summary>The hub keeps the mail with the sentinel's link; it answers with the link.</summary>
         public Task<string> SendMagicLink(string recipient, string sentinelID)
@@ -162,7 +363,42 @@ namespace MagHubClient
     {
         public MagnetoClient(LocalHub hub, MagHubConfigUrl configUrl) : base(hub, configUrl)
         {
-            MagnetoMessageOutboxQueue = new ActionBlock<object>(m => hub.Post(m));
+            MagnetoMessageOutboxQueue = new ActionBlock<object>(m => hub.PostFromMagneto(m));
+            hub.Register(this);
+        }
+
+        internal void Receive(object message)
+        {
+            var handlers = MagHubMessageReceivedEventAsync;
+            if (handlers != null)
+                foreach (Func<MagHubMessageHandlerEventArgs, Task> handler in handlers.GetInvocationList())
+                    _ = handler(new MagHubMessageHandlerEventArgs { Message = message });
+        }
+
+        /// <summary>A Magneto client for the link's hub, as the program makes it.</summary>
+        public MagnetoClient(MagHubConfigUrl configUrl, string appName, string machineID, object getRegisteredSessionSyncStates,
+            int? messageServicerThreadCount, Func<object> clientDetailsGetter, System.Net.Http.HttpClient httpClient)
+            : this(LocalHub.For(configUrl), configUrl)
+        {
+            MagnetoUniqueID = configUrl.UniqueID;
+        }
+
+        public event Action<Exception> ContextException;
+        public event Func<MagHubMessageHandlerEventArgs, Task> MagHubMessageReceivedEventAsync;
+        public event Action ConnectionEstablished;
+        public event Action<StreamConnectionResult> ConnectionRejected;
+        public event Action<MagHubClientConnectionState> ConnectionChanged;
+        public event Func<string, Task> LoadUptoDateEntitiesForSessionAsync;
+
+        public void PostOutboundMessage(object message) => Hub.PostFromMagneto(message);
+
+        public void SendClientDetails() => Hub.Post(new ClientDetails { ClientID = MagnetoUniqueID, MachineName = Environment.MachineName });
+
+        /// <summary>Asks the hub to give these sessions to this Magneto.</summary>
+        public Task AdoptSessions(List<string> sessionIds)
+        {
+            Hub.Post(new SessionAdoption { MagnetoUniqueID = MagnetoUniqueID, SessionIds = sessionIds.ToArray() });
+            return Task.CompletedTask;
         }
 
         public string MagnetoUniqueID { get; set; }
@@ -224,7 +460,7 @@ namespace MagHubClient
         public async Task<T> SendMessageWithExpectedResponse<T>(CancellationToken token, object message, Func<T, bool> match, bool throwOnTimeout)
         {
             var answer = Hub.WaitForAsync(match, token);
-            Hub.Post(message);
+            Hub.PostFromMagneto(message);
             return await answer;
         }
 
@@ -232,6 +468,36 @@ namespace MagHubClient
         {
             return Hub.FindSentinel(sentinelID) ?? throw new InvalidOperationException("Unknown sentinel " + sentinelID);
         }
+    }
+
+    /// <summary>A client's details, as the hub asked for them.</summary>
+    public class ClientDetails
+    {
+        public string ClientID { get; set; }
+        public string MachineName { get; set; }
+    }
+
+    public class NetworkInterfaceData
+    {
+        public string RequestId { get; set; }
+        public string[] Interfaces { get; set; }
+    }
+
+    /// <summary>A Magneto's request to take over sessions.</summary>
+    public class SessionAdoption
+    {
+        public string MagnetoUniqueID { get; set; }
+        public string[] SessionIds { get; set; }
+    }
+
+    /// <summary>The build the hub client reports and the hub host it talks to; the host is a setting.</summary>
+    public static class BuildInfo
+    {
+        public const string HostVariable = "SELDEVEL_MAGHUB_HOST";
+        public static string AssemblyVersion => typeof(BuildInfo).Assembly.GetName().Version.ToString();
+        public static int PlatformID => (int)Environment.OSVersion.Platform;
+        public static string MagHubAccessToken() => string.Empty;
+        public static string MagHubHost() => Environment.GetEnvironmentVariable(HostVariable) ?? "http://localhost/";
     }
 
     /// <summary>A mail the hub was asked to send.</summary>
@@ -262,7 +528,8 @@ namespace MagHubShared
     public enum MagHubConfigMode
     {
         Magneto = 0,
-        Sentinel
+        Sentinel,
+        Server
     }
 
     /// <summary>
@@ -304,6 +571,13 @@ namespace MagHubShared
 
 namespace MagHubShared.Data_Transfer_Objects
 {
+    /// <summary>A device of a sentinel's local network.</summary>
+    public class LndDeviceInfo
+    {
+        public string IPAddress { get; set; }
+        public string Name { get; set; }
+    }
+
     public class SentinelInfo
     {
         public string SentinelID { get; set; }
@@ -313,5 +587,43 @@ namespace MagHubShared.Data_Transfer_Objects
         public int NumberOfEngines { get; set; }
         public bool CloudEnabled { get; set; }
         public bool LndEnabled { get; set; }
+    }
+}
+
+namespace MagHubClient
+{
+    /// <summary>A message from the hub, handed to a client's subscribers.</summary>
+    public delegate Task AsyncMessageReceivedHandler(object message);
+
+    public class MagHubMessageHandlerEventArgs : EventArgs
+    {
+        public object Message { get; set; }
+    }
+}
+
+namespace MagHubShared
+{
+    public static class UriBuilderExtensions
+    {
+        /// <summary>Sets the query to the escaped pairs, in their order.</summary>
+        public static void SetQuery(this UriBuilder builder, IDictionary<string, string> values)
+        {
+            builder.Query = string.Join("&", values.Select(p => Uri.EscapeDataString(p.Key ?? "") + "=" + Uri.EscapeDataString(p.Value ?? "")));
+        }
+    }
+
+    /// <summary>The hub's API addresses for a client.</summary>
+    public static class ApiUriBuilder
+    {
+        public static Uri CreateMagnetoApiUri(Uri server, string uniqueID, string securityKey, string machineID, string action) => Create(server, "magneto", uniqueID, securityKey, machineID, action);
+
+        public static Uri CreateSentinelApiUri(Uri server, string uniqueID, string securityKey, string machineID, string action) => Create(server, "sentinel", uniqueID, securityKey, machineID, action);
+
+        private static Uri Create(Uri server, string mode, string uniqueID, string securityKey, string machineID, string action)
+        {
+            var builder = new UriBuilder(server) { Path = "api/" + mode + "/" + action };
+            builder.SetQuery(new Dictionary<string, string> { { "id", uniqueID }, { "key", securityKey }, { "machine", machineID } });
+            return builder.Uri;
+        }
     }
 }

@@ -46,6 +46,8 @@ namespace App.Remoting
             sessionManager = new Bs();
             Host = new cw();
             configurationSource = new DnsResolver();
+            connection = new BI();
+            connectionFactory = () => connection;
             collectorPool = new CollectorPool(settings);
             licenseProvider = licenseService.GetLicense;
             licenseModeProvider = () => licenseService.GetLicense().Status;
@@ -255,7 +257,7 @@ namespace App.Remoting
             settings.CloudServerSettings.SentinelConfigUrl = configUrl;
             GetSettingStorage().SaveServerSettings(settings);
             if (hubService == null)
-                hubService = new MagHubService(GetSettingStorage());
+                hubService = CreateHubService();
             hubService.UpdateMagHubClients(true);
             batchReady?.Invoke(new CloudConnectConfigChangedArgs { MagnetoEnabled = IsMagnetoEnabled(), SentinelEnabled = true });
         }
@@ -409,7 +411,7 @@ namespace App.Remoting
                 if (client.Mode == CollectorMode.Sentinel)
                 {
                     activeCollectors.TryRemove(e.CollectorID, out removed);
-                    await migrationRunner.GetSquadPersistence().RemoveSquadSessionAsync(client.CollectorID, squadCache.DbID);
+                    await migrationRunner.GetSquadPersistence().RemoveSquadSessionAsync(client.CollectorID, currentSquad.DbID);
                 }
                 else
                 {
