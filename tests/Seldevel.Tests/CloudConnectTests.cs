@@ -17,27 +17,9 @@ using Xunit;
 namespace Seldevel.Tests
 {
     /// <summary>Cloud Connect through the ping server and its hub link, as the program creates them.</summary>
-    public class CloudConnectTests : IDisposable
+    public class CloudConnectTests : PingServerTest
     {
-        private static readonly TimeSpan Patience = TimeSpan.FromSeconds(30);
-        private readonly string folder = Path.Combine(Path.GetTempPath(), "seldevel-cc-" + Guid.NewGuid().ToString("N"));
         private readonly string hubServer = "http://127.0.0.1:" + new Random().Next(10000, 60000) + "/";
-        private readonly SettingStorage settings;
-        private readonly MagHubRemoteService server;
-
-        public CloudConnectTests()
-        {
-            Environment.SetEnvironmentVariable(SettingStorage.SettingsFolderVariable, folder);
-            settings = new SettingStorage();
-            server = new MagHubRemoteService(settings, new LicenseService());
-        }
-
-        public void Dispose()
-        {
-            server.Dispose();
-            Environment.SetEnvironmentVariable(SettingStorage.SettingsFolderVariable, null);
-            Directory.Delete(folder, true);
-        }
 
         private async Task<LocalHub> JoinAsSentinelAsync(long sentinelId)
         {

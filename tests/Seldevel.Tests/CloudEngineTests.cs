@@ -13,26 +13,8 @@ using Xunit;
 namespace Seldevel.Tests
 {
     /// <summary>The ping server's settings and Cloud Connect side, as the program creates the server.</summary>
-    public class CloudEngineTests : IDisposable
+    public class CloudEngineTests : PingServerTest
     {
-        private readonly string folder = Path.Combine(Path.GetTempPath(), "seldevel-cloud-" + Guid.NewGuid().ToString("N"));
-        private readonly SettingStorage settings;
-        private readonly MagHubRemoteService server;
-
-        public CloudEngineTests()
-        {
-            Environment.SetEnvironmentVariable(SettingStorage.SettingsFolderVariable, folder);
-            settings = new SettingStorage();
-            server = new MagHubRemoteService(settings, new LicenseService());
-        }
-
-        public void Dispose()
-        {
-            server.Dispose();
-            Environment.SetEnvironmentVariable(SettingStorage.SettingsFolderVariable, null);
-            Directory.Delete(folder, true);
-        }
-
         [Fact]
         public async Task ApplySettingsTakesTheNewDefaultIntoServerAndCollectors()
         {
