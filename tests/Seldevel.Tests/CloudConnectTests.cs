@@ -100,6 +100,7 @@ namespace Seldevel.Tests
             hub.SendToSentinel(7, new StartMessage { SentinelID = 7, SessionID = 5 });
 
             var batch = await WaitForAsync<BatchUpdateMessage>(hub, b => b.SessionID == 5 && b.NewSampleSets?.Length > 0);
+            Assert.Contains(batch.NewSampleSets, s => s.RouteID == 1 && s.TraceInterval == 1000 && s.Latencies.Length == 4);
             Assert.Equal(CollectorStatus.Running, server.FindCollector("s1").Status);
             Assert.Contains(hub.Messages.OfType<BatchUpdateMessage>(), b => b.SessionID == 5 && b.HostUpdates?.Any(h => h.IPAddress == "127.0.0.1") == true);
         }

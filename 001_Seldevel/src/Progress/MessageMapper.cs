@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using MagHubShared.Messaging.Messages.SentinelMessages;
 using App.Remoting;
+using Seldevel.Model;
 using Seldevel.Utils;
 using Core;
 using Newtonsoft.Json;
@@ -17,7 +18,7 @@ namespace Progress
         {
             return new HostMessageData
             {
-                ObjectID = host.GetObjectID(),
+                ObjectID = host.ObjectID,
                 HostID = host.HostID,
                 IPAddress = host.IPAddress.ToString(),
                 Hostname = host.HostName,
@@ -38,8 +39,8 @@ namespace Progress
         {
             return new RouteMessageData
             {
-                ObjectID = route.GetObjectID(),
-                HostIDs = route.GetHosts().GetHostIDs(),
+                ObjectID = route.ObjectID,
+                HostIDs = route.Hosts.Select(h => h.HostID).ToArray(),
             };
         }
 
@@ -48,18 +49,18 @@ namespace Progress
             // Latencies are packed as raw bytes, four per value, in the machine's native byte
             // order. For example, 3 latencies give a 12-byte array, and an empty set gives an
             // empty array.
-            var latencies = sampleSet.GetLatencies().Values.ToArray();
+            var latencies = sampleSet.Latencies.Values.ToArray();
             var latenciesBytes = new byte[latencies.Length * 4];
             Buffer.BlockCopy(latencies, 0, latenciesBytes, 0, latenciesBytes.Length);
 
             return new SampleSetMessageData
             {
-                ObjectID = sampleSet.GetObjectID(),
-                SampleSetDateTime = sampleSet.GetSampleSetDateTime().ToUnixTime(),
-                IsStartTrace = sampleSet.GetIsStartTrace(),
+                ObjectID = sampleSet.ObjectID,
+                SampleSetDateTime = sampleSet.SampleTime.ToUnixTime(),
+                IsStartTrace = sampleSet.IsStartTrace,
                 Latencies = latenciesBytes,
-                RouteID = sampleSet.GetRoute().GetObjectID(),
-                TraceInterval = (uint)Math.Ceiling(sampleSet.GetTraceInterval().TotalMilliseconds),
+                RouteID = sampleSet.Route.ObjectID,
+                TraceInterval = (uint)Math.Ceiling(sampleSet.TraceInterval.TotalMilliseconds),
             };
         }
 
@@ -67,10 +68,10 @@ namespace Progress
         {
             return new CommentMessageData
             {
-                CommentID = comment.GetCommentID(),
-                CommentValue = comment.GetCommentValue(),
-                DateTime = comment.GetDateTime().ToUnixTime(),
-                ObjectID = comment.GetObjectID(),
+                CommentID = comment.CommentID,
+                CommentValue = comment.CommentValue,
+                DateTime = comment.DateTime.ToUnixTime(),
+                ObjectID = comment.ObjectID,
             };
         }
     }

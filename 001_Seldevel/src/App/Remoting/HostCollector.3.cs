@@ -389,13 +389,13 @@ namespace App.Remoting
                 _Route = route;
         }
 
-        /// <summary>Pings every hop of the route at once and keeps the round as one sample set.</summary>
+        /// <summary>Pings every hop of the route at once and keeps the round as one sample set, with the route (numbered 1) and interval.</summary>
         private async Task PingRouteAsync(CancellationToken token)
         {
             List<(HostRecord Host, ushort Ttl)> route;
             lock (_RunSync)
                 route = _Route;
-            var sample = new SampleSetRecord(DateTime.UtcNow);
+            var sample = new SampleSetRecord(DataRegistry.CachedSamples.Count == 0, DateTime.UtcNow, _TraceInterval, new RouteRecord(route.Select(hop => hop.Host).ToArray()) { ObjectID = 1 });
             var replies = await Task.WhenAll(route.Select(async hop =>
             {
                 try

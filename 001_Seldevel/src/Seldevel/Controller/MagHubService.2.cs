@@ -288,7 +288,7 @@ namespace Seldevel.Controller
 					var exceptionBundle = _magHubService.CreateBundleFromException(ex);
 					exceptionBundle.CloudID = _magHubService.GetNextSentinelExceptionBundleID();
 					if (_magHubService._sentinelClient.IsConnected)
-						_magHubService._sentinelClient?.SendOutboundMessage(new BatchUpdateMessage { SessionID = _collector.SessionID, ExceptionBundles = new[] { exceptionBundle.ToExceptionBundleUpdate() } });
+						_magHubService._sentinelClient?.SendOutboundMessage(new BatchUpdateMessage { SessionID = _collector.SessionID, ExceptionBundles = new[] { exceptionBundle.ToExceptionBundleMessageData() } });
 					else
 						_collector.StoreExceptionBundle(exceptionBundle);
 				}

@@ -107,7 +107,7 @@ namespace Seldevel.Controller
 
         foreach (var ebx in hubExpb)
         {
-          var ebMsgData = ebx.ToExceptionBundleUpdate();
+          var ebMsgData = ebx.ToExceptionBundleMessageData();
 
           // Any bundle whose ID is above the snapshot taken under the lock is skipped, so nothing
           // past the recorded hub position is sent.
@@ -139,7 +139,7 @@ namespace Seldevel.Controller
           await SendBatchAsync(new BatchUpdateMessage()
           {
             SessionID = sessionId,
-            HostUpdates = hosts.Select(h => h.ToHostUpdate()).ToArray(),
+            HostUpdates = hosts.Select(h => h.ToHostMessageData()).ToArray(),
           });
         }
 
@@ -158,7 +158,7 @@ namespace Seldevel.Controller
           await SendBatchAsync(new BatchUpdateMessage()
           {
             SessionID = sessionId,
-            NewRoutes = routesBatch.Select(r => r.ToRouteUpdate()).ToArray()
+            NewRoutes = routesBatch.Select(r => r.ToRouteMessageData()).ToArray()
           });
 
           // Only the highest route ID actually returned is taken as the next lower bound, so each
@@ -186,7 +186,7 @@ namespace Seldevel.Controller
           await SendBatchAsync(new BatchUpdateMessage()
           {
             SessionID = sessionId,
-            NewSampleSets = sampssBatch.Select(ss => ss.ToSampleSetUpdate(cltr.TraceInterval)).ToArray()
+            NewSampleSets = sampssBatch.Select(ss => ss.ToSampleSetMessageData()).ToArray()
           });
 
           clientSyncState.LastSampleSetID = sampleSetId = sampssBatch.Max(ss => ss.SampleTime.Ticks);
@@ -208,7 +208,7 @@ namespace Seldevel.Controller
           await SendBatchAsync(new BatchUpdateMessage()
           {
             SessionID = sessionId,
-            CommentUpdates = cmts.Select(c => c.ToCommentUpdate()).ToArray()
+            CommentUpdates = cmts.Select(c => c.ToCommentMessageData()).ToArray()
           });
         }
         // The client comment position is set to the upper bound even when no comments were sent.

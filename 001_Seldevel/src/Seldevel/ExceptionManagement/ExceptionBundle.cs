@@ -14,5 +14,11 @@ namespace Seldevel.ExceptionManagement
 
         /// <summary>The bundle's number in the hub's exception report.</summary>
         public long CloudID { get; set; }
+
+        /// <summary>The bundle as JSON: its exception's message and type name, and its number.</summary>
+        public string ToJson(Newtonsoft.Json.Formatting formatting)
+        {
+            return Newtonsoft.Json.JsonConvert.SerializeObject(new { Exception.Message, Type = Exception.GetType().FullName, CloudID }, formatting);
+        }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using App.Remoting;
 
 namespace Seldevel.Model
@@ -70,6 +71,9 @@ namespace Seldevel.Model
             get => sampleSet.ReplyTimes[sampleSet.Route.Hosts[index].HostID];
             set => sampleSet.ReplyTimes[sampleSet.Route.Hosts[index].HostID] = value;
         }
+
+        /// <summary>The reply times in route order.</summary>
+        public IEnumerable<float> Values => sampleSet.Route.Hosts.Select(host => sampleSet.ReplyTimes[host.HostID]);
     }
 
     public class SessionItem
