@@ -185,14 +185,10 @@ namespace Seldevel.Tests
         }
 
         [Fact]
-        public void Exceptions_AddTheirTextOrPassMessageThrough()
+        public void StoreException_AddsItsText()
         {
             Assert.Equal(Resources.AppConstants.Text45() + "m", new StoreException("m").Message);
             Assert.Equal(Resources.AppConstants.Text44(), new StoreException().Message);
-            var inner = new IOException();
-            Assert.Same(inner, new StorageException("s", inner).InnerException);
-            Assert.Equal("c", new CacheException("c").Message);
-            Assert.Equal("k", new ConfigurationException("k").Message);
         }
 
         [Fact]

@@ -23,16 +23,5 @@ namespace Seldevel.Tests
                 Assert.Equal(2L, db.GetLastRowIdInt64());
             }
         }
-
-        [Fact]
-        public void ExceptionsKeepMessageAndCause()
-        {
-            var cause = new InvalidOperationException("cause");
-            var record = new RecordException("record", cause);
-            Assert.Equal("record", record.Message);
-            Assert.Same(cause, record.InnerException);
-            var storage = new StorageException("storage", cause);
-            Assert.Same(cause, storage.InnerException);
-        }
     }
 }

@@ -117,9 +117,9 @@ namespace Seldevel.Tests
 		[Fact]
 		public void ClipboardKeepsTheCopiedText()
 		{
-			ClipboardHelper.CopyToClipboard("10.0.0.1");
+			ClipboardHelper.CopyToClipboard("127.0.0.1");
 			ClipboardHelper.CopyToClipboard(null);
-			Assert.Equal("10.0.0.1", NSPasteboard.GeneralPasteboard.GetStringForType(StringTable.aB()));
+			Assert.Equal("127.0.0.1", NSPasteboard.GeneralPasteboard.GetStringForType(StringTable.aB()));
 		}
 
 		class Dialog : BetterModalController

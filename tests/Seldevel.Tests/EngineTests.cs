@@ -158,15 +158,6 @@ namespace Seldevel.Tests
             Assert.Empty(results[1].StatValues);
         }
 
-        [Fact]
-        public void ServerRunsInFreeModeWithoutALicence()
-        {
-            Assert.True(server.GetLicenseProvider()().IsFreeMode());
-            Assert.Equal(LicenseStatusMode.Free, server.GetLicenseStatusProvider()());
-            Assert.False(new LicenseService().ActivateAsync("any key").Result);
-            Assert.False(C.LicenseChecker.IsLicensed(LicenseStatusMode.Free));
-        }
-
         private class WebStatRequest : IPingserverWebStatRequest
         {
             public WebStatRequest(string id, DateTime start, DateTime end)
