@@ -163,7 +163,6 @@ namespace Seldevel.Tests
         {
             Assert.True(server.GetLicenseProvider()().IsFreeMode());
             Assert.Equal(LicenseStatusMode.Free, server.GetLicenseStatusProvider()());
-            Assert.False(new LicenseService().ActivateAsync("any key").Result);
             Assert.False(C.LicenseChecker.IsLicensed(LicenseStatusMode.Free));
         }
 

@@ -15,11 +15,11 @@ namespace Desktop
             this.licenseService = licenseService;
         }
 
-        public ILicense GetLicense() => licenseService.GetLicense();
+        public ILicense GetLicense() => licenseService.GetCurrent();
 
         public bool IsFreeMode() => GetLicense().IsFreeMode();
 
-        public bool IsProMode() => GetLicense().Status == LicenseStatusMode.Professional;
+        public bool IsProMode() => GetLicense().EffectiveMode == LicenseStatusMode.Professional;
 
         /// <summary>Every edition traces; free mode limits which hosts and files.</summary>
         public bool CanStartTrace() => true;

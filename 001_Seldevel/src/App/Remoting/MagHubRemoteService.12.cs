@@ -49,8 +49,8 @@ namespace App.Remoting
             connection = new BI();
             connectionFactory = () => connection;
             collectorPool = new CollectorPool(settings);
-            licenseProvider = licenseService.GetLicense;
-            licenseModeProvider = () => licenseService.GetLicense().Status;
+            licenseProvider = licenseService.GetCurrent;
+            licenseModeProvider = () => licenseService.GetCurrent().EffectiveMode;
             var configuration = settings.GetServerConfiguration(null);
             SetAddress(configuration.ID);
             SetTimeout(configuration.Engine.TraceInterval);

@@ -112,7 +112,7 @@ namespace Seldevel.Controller
         {
             // Each read calls GetCurrent() again, so LicenseService must be set before License is
             // read.
-            get { return LicenseService.GetLicense(); }
+            get { return LicenseService.GetCurrent(); }
         }
 
         #endregion
@@ -198,11 +198,11 @@ namespace Seldevel.Controller
                 //Build these column definitions one time on the background thread for better performance.
                 //NOTE: If the license changed (effective mode changed), we need to wipe out these rules
                 //because they need to be rebuilt.
-                this.TargetColumnDefs = CSettings.A(GridType.SingleTarget, this.License.Status, magnetoEnabled: false, targetListPreferences: null); //For single target, we don't display Target ID, so pass "false" for magnetoIsEnabled...
+                this.TargetColumnDefs = CSettings.A(GridType.SingleTarget, this.License.EffectiveMode, magnetoEnabled: false, targetListPreferences: null); //For single target, we don't display Target ID, so pass "false" for magnetoIsEnabled...
                 // Each column set gets the same AllStatDefs instance.
                 this.TargetColumnDefs.CsM = this.AllStatDefs;
 
-                this.SummaryColumnDefs = CSettings.A(GridType.Summary, this.License.Status, magnetoIsEnabled, targetListPreferences: null);
+                this.SummaryColumnDefs = CSettings.A(GridType.Summary, this.License.EffectiveMode, magnetoIsEnabled, targetListPreferences: null);
                 this.SummaryColumnDefs.CsM = this.AllStatDefs;
 
                 //NOTE: This must be run on the UI thread.
@@ -226,10 +226,10 @@ namespace Seldevel.Controller
 
             //NOTE: If the license changed (effective mode changed), we need to wipe out these rules
             //because they need to be rebuilt.
-            this.TargetColumnDefs = CSettings.A(GridType.SingleTarget, this.License.Status, magnetoIsEnabled, targetListPreferences: null);
+            this.TargetColumnDefs = CSettings.A(GridType.SingleTarget, this.License.EffectiveMode, magnetoIsEnabled, targetListPreferences: null);
             this.TargetColumnDefs.CsM = this.AllStatDefs;
 
-            this.SummaryColumnDefs = CSettings.A(GridType.Summary, this.License.Status, magnetoIsEnabled, targetListPreferences: null);
+            this.SummaryColumnDefs = CSettings.A(GridType.Summary, this.License.EffectiveMode, magnetoIsEnabled, targetListPreferences: null);
             this.SummaryColumnDefs.CsM = this.AllStatDefs;
         }
 

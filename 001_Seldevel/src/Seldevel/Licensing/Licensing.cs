@@ -1,5 +1,3 @@
-using System.Threading.Tasks;
-
 namespace Seldevel.Licensing
 {
     public enum LicenseStatusMode
@@ -13,40 +11,33 @@ namespace Seldevel.Licensing
 
     public interface ILicense
     {
-        LicenseStatusMode Status { get; }
+        LicenseStatusMode EffectiveMode { get; }
         bool IsFreeMode();
         bool IsCloudConnectEnabled();
     }
 
     public interface ILicenseService
     {
-        ILicense GetLicense();
-        /// <summary>Activates a key against the licence server.</summary>
-        Task<bool> ActivateAsync(string key);
+        ILicense GetCurrent();
     }
 
     public class License : ILicense
     {
         public License(LicenseStatusMode status)
         {
-            Status = status;
+            EffectiveMode = status;
         }
 
-        public LicenseStatusMode Status { get; }
-        public bool IsFreeMode() => Status == LicenseStatusMode.Free;
-        public bool IsCloudConnectEnabled() => Status == LicenseStatusMode.Professional;
+        public LicenseStatusMode EffectiveMode { get; }
+        public bool IsFreeMode() => EffectiveMode == LicenseStatusMode.Free;
+        public bool IsCloudConnectEnabled() => EffectiveMode == LicenseStatusMode.Professional;
     }
 
-    /// <summary>
-    /// The program's licence: free mode until a key is activated. Activation goes to the licence
-    /// server, which these machines lack, so it is refused and free mode stays.
-    /// </summary>
+    /// <summary>The program's licence: free mode, as nothing activates one on these machines.</summary>
     public class LicenseService : ILicenseService
     {
         private ILicense license = new License(LicenseStatusMode.Free);
 
-        public ILicense GetLicense() => license;
-
-        public Task<bool> ActivateAsync(string key) => Task.FromResult(false);
+        public ILicense GetCurrent() => license;
     }
 }

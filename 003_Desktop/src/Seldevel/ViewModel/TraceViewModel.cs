@@ -180,7 +180,7 @@ namespace Seldevel.ViewModel
         /// <summary>Writes the session file: at most maxSampleSets sample sets (-1 all) of the range (all when start is default).</summary>
         public async Task SaveStreamAsync(Stream stream, int maxSampleSets, DateTime start, DateTime end)
         {
-            byte[] data = await pingServer.SavePP2Async(Collector.CollectorID, start, end, maxSampleSets, editionProvider.GetCurrent().GetLicense().Status);
+            byte[] data = await pingServer.SavePP2Async(Collector.CollectorID, start, end, maxSampleSets, editionProvider.GetCurrent().GetLicense().EffectiveMode);
             await stream.WriteAsync(data, 0, data.Length);
         }
 

@@ -267,7 +267,7 @@ namespace Seldevel.Alerts.Actions
 
                 // Machine info is kept in the export only in free mode. In every other mode it is
                 // blanked.
-                if (!licenseService.GetLicense().IsFreeMode())
+                if (!licenseService.GetCurrent().IsFreeMode())
                     machineInfo = string.Empty;
 
                 // A value of -1 is passed when the token gives no "samples" parameter.
@@ -286,7 +286,7 @@ namespace Seldevel.Alerts.Actions
                 // The export window ends at the collector's latest data time, not at the current
                 // clock. With "of_last" set to 60 minutes, it covers the hour before the last
                 // sample.
-                var data = await pingServer.SavePP2Async(templateDataSource.Collector.CollectorID, targetInfo.End - ofLast, targetInfo.End, numSamples, licenseService.GetLicense().Status);
+                var data = await pingServer.SavePP2Async(templateDataSource.Collector.CollectorID, targetInfo.End - ofLast, targetInfo.End, numSamples, licenseService.GetCurrent().EffectiveMode);
                 var memStream = new System.IO.MemoryStream(data);
                 // The stream is rewound so the SMTP layer reads the export from its first byte.
                 memStream.Position = 0;
@@ -306,7 +306,7 @@ namespace Seldevel.Alerts.Actions
             IHostStatDef[] defs = pingServer.GetAllHostStatDefs();
             bool isMagnetoEnabled = await pingServer.IsMagnetoEnabledAsync();
             var hsSelections = new HostStatDefList(defs);
-            var config = CSettings.A(GridType.SingleTarget, licenseService.GetLicense().Status, isMagnetoEnabled, null);
+            var config = CSettings.A(GridType.SingleTarget, licenseService.GetCurrent().EffectiveMode, isMagnetoEnabled, null);
             config.CsM = hsSelections;
 
             var ds = DisplaySettings.GetDefaults();
