@@ -73,8 +73,8 @@ namespace Seldevel.Model
                 return;
             Task.Run(async () =>
             {
-                var name = await resolver.ResolveNameAsync(host.IPAddress);
-                if (!string.IsNullOrEmpty(name))
+                var name = await HostNameResolver.ResolveHostNameAsync(resolver.Client, host.IPAddress);
+                if (!string.IsNullOrEmpty(name) && name != host.IPAddress.ToString())
                     SetHostName(host, name);
             });
         }
