@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using DataAccess;
 using Microsoft.Data.Sqlite;
 
 namespace Seldevel.Persistence
@@ -174,11 +175,7 @@ namespace Seldevel.Persistence
                     {
                         command.ExecuteNonQuery();
                     }
-                    using (var last = connection.CreateCommand())
-                    {
-                        last.CommandText = "SELECT last_insert_rowid()";
-                        return (long)last.ExecuteScalar();
-                    }
+                    return connection.GetLastRowIdInt64();
                 }
                 catch (SqliteException ex)
                 {
