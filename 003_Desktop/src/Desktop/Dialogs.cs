@@ -1,6 +1,7 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
+using App.Extensions;
 using AppKit;
 using LocalizationResources;
 using Seldevel.ImportExport;
@@ -10,17 +11,7 @@ namespace Desktop
     public static class FireAndForget
     {
         /// <summary>Runs the task without waiting; a fault goes to the handler.</summary>
-        public static async void Run(Task task, Action<Exception> onError)
-        {
-            try
-            {
-                await task;
-            }
-            catch (Exception ex)
-            {
-                onError(ex);
-            }
-        }
+        public static async void Run(Task task, Action<Exception> onError) => await task.SilenceOnError(onError);
     }
 
     public static class ExceptionFilter
