@@ -40,7 +40,6 @@ namespace Import
     {
         public string SquadGuid { get; set; }
         public string SquadDescription { get; set; }
-        public List<string> SessionIDs { get; set; } = new List<string>();
 
         public static WorkspaceState FromJson(string json) => JsonConvert.DeserializeObject<WorkspaceState>(json);
     }

@@ -32,8 +32,6 @@ namespace F
             this.font = font;
         }
 
-        public static bool IsRendering => rendering;
-
         /// <summary>Marks the start and end of an image export on this thread.</summary>
         public static void A(bool isRendering) => rendering = isRendering;
 

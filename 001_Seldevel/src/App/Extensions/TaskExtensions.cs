@@ -17,11 +17,5 @@ namespace App.Extensions
                 onError?.Invoke(ex);
             }
         }
-
-        /// <summary>True when one of the key's segments (split at ':', '/' or '.') equals the segment.</summary>
-        public static bool ContainsSegment(this string key, string segment)
-        {
-            return key != null && Array.IndexOf(key.Split(':', '/', '.'), segment) >= 0;
-        }
     }
 }

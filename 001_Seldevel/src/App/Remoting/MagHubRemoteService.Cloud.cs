@@ -59,10 +59,6 @@ namespace App.Remoting
         private Func<IClientAlertActionEventArgs, Task> akh;
         private Func<IClientAlertActionEventArgs, Task> akI;
 
-        public event Func<IClientAlertActionEventArgs, Task> AlertActionRequested { add => akh += value; remove => akh -= value; }
-
-        public event Func<IClientAlertActionEventArgs, Task> AlertEventRaised { add => akI += value; remove => akI -= value; }
-
         private BI akP() => connectionFactory();
 
         /// <summary>A device not among the known addresses.</summary>

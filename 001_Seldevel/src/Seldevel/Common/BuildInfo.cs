@@ -9,13 +9,11 @@ namespace Seldevel.Common
     {
         private readonly string version;
         private readonly string machineId;
-        private readonly DateTime date;
 
         public BuildInfo(string version, string machineId, DateTime date)
         {
             this.version = version;
             this.machineId = machineId;
-            this.date = date;
         }
 
         public string GetVersion()

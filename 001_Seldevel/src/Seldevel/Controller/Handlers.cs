@@ -6,7 +6,6 @@ namespace Seldevel.Controller
 {
     public delegate Task ConfigurationChangedHandler(IConfigurationChangedArgs args);
     public delegate Task TraceIntervalChangedHandler(ITraceIntervalChangedArgs args);
-    public delegate Task FinalHopOnlyChangedHandler(IFinalHopOnlyChangedArgs args);
     /// <summary>A collector's status changed.</summary>
     public delegate Task CollectorStatusHandler(ICollectorStatusEventArgs args);
     /// <summary>A fault the server reports to its listeners.</summary>

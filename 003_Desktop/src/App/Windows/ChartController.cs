@@ -91,9 +91,6 @@ namespace App.Windows
 			base.Close();
 		}
 
-		/// <summary>Opens a file in this window, asking first where the window's trace would be replaced.</summary>
-		public Task OpenFileAsync(string path) => ConfirmAndOpenFileAsync(path);
-
 		/// <summary>Opens the session file the user chooses in the open panel; a cancelled panel opens nothing.</summary>
 		public async Task OpenFileFromPanelAsync()
 		{
@@ -304,7 +301,5 @@ namespace App.Windows
 	public class GraphPanel : NSView
 	{
 		public event Action<string, int> HostSelected;
-
-		public void SelectHost(string name, int hostId) => HostSelected?.Invoke(name, hostId);
 	}
 }
