@@ -56,12 +56,6 @@ namespace LiteHtmlSharp
 			Size = size;
 			DocumentSizeKnown?.Invoke (size);
 		}
-
-		/// <summary>What a click on a link in the page reports.</summary>
-		public void ClickAnchor (string url)
-		{
-			AnchorClicked?.Invoke (url);
-		}
 	}
 }
 

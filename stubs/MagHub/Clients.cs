@@ -244,9 +244,6 @@ namespace MagHubClient
         /// <summary>Messages from the hub to this sentinel.</summary>
         public event AsyncMessageReceivedHandler MessageReceivedAsync;
 
-        /// <summary>The link the next connection takes.</summary>
-        public MagHubConfigUrl NextConfigUrl { get; private set; }
-
         public MagHubShared.SessionSyncState.SentinelSessionSyncState[] SyncStates { get { lock (syncStates) return syncStates.ToArray(); } }
 
         private readonly List<object> backlog = new List<object>();
@@ -315,7 +312,7 @@ namespace MagHubClient
             }
         }
 
-        public void UpdateConfigUrlForNextConnect(MagHubConfigUrl url) => NextConfigUrl = url;
+        public void UpdateConfigUrlForNextConnect(MagHubConfigUrl url) { }
 
         /// <summary>Cancelled when this connection closes.</summary>
         public CancellationToken GetConnectionCancellationTokenSource() => connection.Token;

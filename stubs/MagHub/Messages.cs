@@ -35,14 +35,7 @@ namespace MagHubShared.Messaging.Messages.MagnetoMessages
     public class StartMessage : IMagnetoMessageForSession { public long SentinelID { get; set; } public long SessionID { get; set; } }
     public class PauseMessage : IMagnetoMessageForSession { public long SentinelID { get; set; } public long SessionID { get; set; } }
 
-    /// <summary>A session closes; MagnetoSessionID names the Magneto's stored session, if any.</summary>
-    public class CloseMessage : IMagnetoMessageForSession
-    {
-        public long SentinelID { get; set; }
-        public long SessionID { get; set; }
-        public string MagnetoSessionID { get; set; }
-        public long MagnetoSessionDisplayID { get; set; }
-    }
+    public class CloseMessage : IMagnetoMessageForSession { public long SentinelID { get; set; } public long SessionID { get; set; } }
 
     /// <summary>A Magneto asks the hub to open a support ticket for a sentinel.</summary>
     public class SentinelSupportTicketMessage
@@ -98,12 +91,11 @@ namespace MagHubShared.Messaging.Messages.HubMessages
     public class ClientDetailsRequestMessage { }
     public class HeartbeatMessage { }
     public class NetworkInterfaceDataRequest { public string RequestId { get; set; } }
-    public class SidekickLookupCompleteMessage { public string LookupID { get; set; } public string Target { get; set; } }
+    public class SidekickLookupCompleteMessage { public string Target { get; set; } }
 
     /// <summary>The hub hands a Magneto's new session request to the sentinel that should run it.</summary>
     public class CreateNewSessionRequestMessage
     {
-        public string ReplyGuid { get; set; }
         public long SessionID { get; set; }
         public string SessionUniqueID { get; set; }
         public long SentinelID { get; set; }
@@ -116,14 +108,13 @@ namespace MagHubShared.Messaging.Messages.HubMessages
         public string TargetDescription { get; set; }
         public uint TraceInterval { get; set; }
     }
-    public class CreateNewSessionResponseMessage { public string ReplyGuid { get; set; } public bool Success { get; set; } public string ErrorMessage { get; set; } }
+    public class CreateNewSessionResponseMessage { public bool Success { get; set; } public string ErrorMessage { get; set; } }
     public class SentinelChangeMaghubConfigLink { public string URL { get; set; } public string RequestId { get; set; } }
     public class SessionAdoptionRequestMessage
     {
-        public string ReplyGuid { get; set; }
         public System.Collections.Generic.List<long> SessionIds { get; } = new System.Collections.Generic.List<long>();
     }
-    public class SidekickTargetLookupMessage { public string SpecialName { get; set; } public string Target { get; set; } public string LookupID { get; set; } }
+    public class SidekickTargetLookupMessage { public string SpecialName { get; set; } public string Target { get; set; } }
     public class SidekickTargetLookupResultMessage { public string SpecialName { get; set; } public MagHubShared.Data_Transfer_Objects.LndDeviceInfo[] LndDevices { get; set; } }
 }
 

@@ -19,11 +19,8 @@ namespace Remoting
 
     public abstract class RemotableBase : IDisposable
     {
-        public bool IsDisposed { get; private set; }
-
         public virtual void Dispose()
         {
-            IsDisposed = true;
         }
     }
 
@@ -64,10 +61,7 @@ namespace Remoting.Interceptor
     {
         public RemotingProxyWrapper(string channelName)
         {
-            ChannelName = channelName;
         }
-
-        public string ChannelName { get; }
 
         public Func<System.Threading.Tasks.Task> UseProxyAsync(Action<T> action)
         {

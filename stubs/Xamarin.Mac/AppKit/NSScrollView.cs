@@ -112,11 +112,6 @@ namespace AppKit
 			}, false));
 			return timer;
 		}
-
-		public void Invalidate ()
-		{
-			IsValid = false;
-		}
 	}
 
 	public class NSWorkspace : NSObject
