@@ -337,7 +337,7 @@ namespace App.Remoting
                     if (persistPings)
                         await RemoveCollectorAsync(collector);
 
-                    // Stored samples are loaded only when the session has an I() value. Worker
+                    // Stored samples are loaded only when the session has a GetKey() value. Worker
                     // startup happens only when no samples come back.
                     List<SampleSetRecord> samples = context.session.GetKey() == null ? null : context.session.LoadSamples();
                     if (samples != null)
@@ -350,7 +350,7 @@ namespace App.Remoting
                         await sessionState.UpdateAsync(collector, collector.GetHost(), 0);
 
                     // The flag is false only when the license is Professional and the session's
-                    // e() is true.
+                    // IsFinalHopOnly() is true.
                     await collector.AdjustRouteAsync(GetLicenseStatusProvider().Invoke() != LicenseStatusMode.Professional || !context.session.IsFinalHopOnly(), null);
 
                     return collector;

@@ -6,23 +6,20 @@ namespace App.Resources
     internal partial class StringTable
     {
         /// <summary>
-        /// This is the single block that every getter slices, and it holds the fixed texts of the
-        /// storage component. The slices are laid end to end in getter order, so each offset equals
+        /// This is the single block that every getter slices, for the fixed texts of the storage
+        /// component; here it is blank (zero bytes), so the texts read blank. The slices are laid end to end in getter order, so each offset equals
         /// the previous offset plus the previous length. For example, GetString0 covers bytes 0 to
         /// 19 and GetString1 starts at 20. If one text changes its byte length, the offset of every
         /// later getter has to shift by the same amount. The last slice ends at 15849 + 11 = 15860,
-        /// so the array must hold at least 15860 bytes. It has to be assigned before the first
-        /// getter whose slot is still empty runs.
+        /// so the array must hold at least 15860 bytes.
         /// </summary>
         internal static byte[] EncodedBytes = new byte[15860];
 
         /// <summary>
         /// There is one slot per getter, indexed by the number in the getter's name. The highest
-        /// number is 373, so the array needs at least 374 elements. A null slot means the text has
+        /// slot is 377, so the array needs at least 378 elements. A null slot means the text has
         /// not been decoded yet, and any non-null value is returned as it stands. Every getter
-        /// reads this array before it touches EncodedBytes. A null array therefore throws
-        /// NullReferenceException on the first call, and an array that is too short throws
-        /// IndexOutOfRangeException for the getters past its end.
+        /// reads this array before it touches EncodedBytes.
         /// </summary>
         internal static string[] DecodedCache = new string[378];
 
@@ -1955,10 +1952,8 @@ namespace App.Resources
 
         public static string GetString373()
         {
-            // This is the last slice, covering bytes 15849 to 15859. A text added after it would
-            // need three changes: its bytes appended to EncodedBytes from offset 15860,
-            // DecodedCache grown to at least 375 slots, and index 374 used both for the cache read
-            // and for the DecodeAndCache argument in the new getter.
+            // This is the last slice with bytes, covering 15849 to 15859; the getters after it
+            // read empty slices at 15860, on slots 374 to 377.
             return DecodedCache[373] ?? DecodeAndCache(373, 15849, 11);
         }
 

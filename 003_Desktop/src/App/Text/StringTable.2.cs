@@ -845,8 +845,7 @@ return Entries[1016] ?? DecodeString(1016, 20899, 30);        }
 return Entries[1017] ?? DecodeString(1017, 20929, 14);        }
         public static string LocalizedText1018()
         {
-// This is the highest slot read here, so Entries must accept index 1018 or the lookup throws
-// before any decoding happens. The range this entry covers ends at 20943 + 9 = 20952.
+// The range this entry covers ends at 20943 + 9 = 20952.
 return Entries[1018] ?? DecodeString(1018, 20943, 9);        }
         public static string r()
         {

@@ -8,17 +8,16 @@ namespace App.Text
     {
         /// <summary>
         /// Every text lives in this one block as UTF-8 bytes, packed end to end with no separators
-        /// or length prefixes. Only the offset and length pairs in the getters mark where one text
-        /// stops and the next begins. The block must be assigned before the first getter runs, or
-        /// decoding throws a NullReferenceException. It must also hold at least 6024 bytes, since
-        /// the last entry starts at 6010 and runs 14 bytes (6010 + 14 = 6024).
+        /// or length prefixes; here the block is blank (zero bytes), so the texts read blank. Only
+        /// the offset and length pairs in the getters mark where one text stops and the next
+        /// begins. It must hold at least 20952 bytes, since the last entry with bytes starts at
+        /// 20943 and runs 9 bytes (20943 + 9 = 20952).
         /// </summary>
         internal static byte[] EncodedData = new byte[20952];
         /// <summary>
         /// Cache of decoded texts, one slot per getter number. A null slot means the text has not
-        /// been decoded yet. The array must exist with at least 375 slots (numbers 0 through 374)
-        /// before any getter is called. A slot that already holds a string is returned as is, and
-        /// its bytes are never read. Replacing the whole array drops every cached text, so each
+        /// been decoded yet. The array must have at least 1078 slots (numbers 0 through 1077). A
+        /// slot that already holds a string is returned as is, and its bytes are never read. Replacing the whole array drops every cached text, so each
         /// getter decodes again on its next call.
         /// </summary>
         internal static string[] Entries = new string[1078];
