@@ -45,7 +45,7 @@ namespace App.Sessions
         Action<Exception> _exceptionHandler;
         DateTimeRange _targetInfo;
 
-        public EB(IPingServer pingServer, ILicenseService licenseService, DisplaySettings displaySettings, GeneralSettings generalSettings, CSettings config, Action<Action, string> dispatch)
+        public EB(IPingServer pingServer, ILicenseService licenseService, DisplaySettings displaySettings, GeneralSettings generalSettings, ColumnDefs config, Action<Action, string> dispatch)
         {
             _pingServer = pingServer;
             LicenseService = licenseService;
@@ -58,7 +58,7 @@ namespace App.Sessions
 
         public ILicenseService LicenseService { get; }
         public DisplaySettings DisplaySettings { get; }
-        public CSettings Config { get; }
+        public ColumnDefs Config { get; }
         public ICollector Collector { get; private set; }
         public TimeWindow CG { get; } = new TimeWindow();
 
@@ -85,6 +85,6 @@ namespace App.Sessions
         /// <summary>The trace graph of the route.</summary>
         public aU j() => new aU(this);
 
-        internal int[] StatDefIds() => Config.CsM.Defs.Select(d => d.ID).ToArray();
+        internal int[] StatDefIds() => Config.AllStatDefs.Defs.Select(d => d.ID).ToArray();
     }
 }

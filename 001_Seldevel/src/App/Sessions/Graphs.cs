@@ -3,7 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using NGraphics;
 using Seldevel.Model;
-using Seldevel.Settings;
+using Seldevel.Controller;
 
 namespace App.Sessions
 {
@@ -84,7 +84,7 @@ namespace App.Sessions
         public double A() => HeaderHeight + RowHeight * (_traceGraph?.Hosts.Length ?? 0);
 
         /// <summary>Both graphs on one canvas, made by the callback in the size they need together.</summary>
-        public async Task A(double width, double timeGraphHeight, CSettings config, object style, Func<double, double, IImageCanvas> createCanvas, Action<string, object[]> log)
+        public async Task A(double width, double timeGraphHeight, ColumnDefs config, object style, Func<double, double, IImageCanvas> createCanvas, Action<string, object[]> log)
         {
             var traceHeight = A();
             var canvas = createCanvas(width, traceHeight + timeGraphHeight);
@@ -99,7 +99,7 @@ namespace App.Sessions
         }
 
         /// <summary>Draws the trace graph's rows. The canvas keeps no drawing, so only its scale is set.</summary>
-        public void A(IImageCanvas canvas, Size size, CSettings config, object style)
+        public void A(IImageCanvas canvas, Size size, ColumnDefs config, object style)
         {
             canvas.Scale(1);
         }

@@ -6,7 +6,6 @@ using Core;
 using Remoting;
 using Seldevel.Licensing;
 using Seldevel.Alerts;
-using Seldevel.Settings;
 
 namespace Seldevel.Controller
 {
@@ -82,15 +81,15 @@ namespace Seldevel.Controller
 
         #endregion
 
-        #region public CSettings TargetColumnDefs;
+        #region public ColumnDefs TargetColumnDefs;
 
-        public CSettings TargetColumnDefs;
+        public ColumnDefs TargetColumnDefs;
 
         #endregion
 
-        #region public CSettings SummaryColumnDefs;
+        #region public ColumnDefs SummaryColumnDefs;
 
-        public CSettings SummaryColumnDefs;
+        public ColumnDefs SummaryColumnDefs;
 
         #endregion
 
@@ -198,15 +197,15 @@ namespace Seldevel.Controller
                 //Build these column definitions one time on the background thread for better performance.
                 //NOTE: If the license changed (effective mode changed), we need to wipe out these rules
                 //because they need to be rebuilt.
-                this.TargetColumnDefs = CSettings.A(GridType.SingleTarget, this.License.EffectiveMode, magnetoEnabled: false, targetListPreferences: null); //For single target, we don't display Target ID, so pass "false" for magnetoIsEnabled...
+                this.TargetColumnDefs = ColumnDefsFactory.Build(GridType.SingleTarget, this.License.EffectiveMode, magnetoIsEnabled: false, targetListPreferences: null); //For single target, we don't display Target ID, so pass "false" for magnetoIsEnabled...
                 // Each column set gets the same AllStatDefs instance.
-                this.TargetColumnDefs.CsM = this.AllStatDefs;
+                this.TargetColumnDefs.AllStatDefs = this.AllStatDefs;
 
-                this.SummaryColumnDefs = CSettings.A(GridType.Summary, this.License.EffectiveMode, magnetoIsEnabled, targetListPreferences: null);
-                this.SummaryColumnDefs.CsM = this.AllStatDefs;
+                this.SummaryColumnDefs = ColumnDefsFactory.Build(GridType.Summary, this.License.EffectiveMode, magnetoIsEnabled, targetListPreferences: null);
+                this.SummaryColumnDefs.AllStatDefs = this.AllStatDefs;
 
                 //NOTE: This must be run on the UI thread.
-                CSettings.RunOnUiThread(ResetColumnDefs);
+                ColumnDefsFactory.RunOnUiThread(ResetColumnDefs);
             }
         }
 
@@ -226,11 +225,11 @@ namespace Seldevel.Controller
 
             //NOTE: If the license changed (effective mode changed), we need to wipe out these rules
             //because they need to be rebuilt.
-            this.TargetColumnDefs = CSettings.A(GridType.SingleTarget, this.License.EffectiveMode, magnetoIsEnabled, targetListPreferences: null);
-            this.TargetColumnDefs.CsM = this.AllStatDefs;
+            this.TargetColumnDefs = ColumnDefsFactory.Build(GridType.SingleTarget, this.License.EffectiveMode, magnetoIsEnabled, targetListPreferences: null);
+            this.TargetColumnDefs.AllStatDefs = this.AllStatDefs;
 
-            this.SummaryColumnDefs = CSettings.A(GridType.Summary, this.License.EffectiveMode, magnetoIsEnabled, targetListPreferences: null);
-            this.SummaryColumnDefs.CsM = this.AllStatDefs;
+            this.SummaryColumnDefs = ColumnDefsFactory.Build(GridType.Summary, this.License.EffectiveMode, magnetoIsEnabled, targetListPreferences: null);
+            this.SummaryColumnDefs.AllStatDefs = this.AllStatDefs;
         }
 
         #endregion

@@ -306,8 +306,8 @@ namespace Seldevel.Alerts.Actions
             IHostStatDef[] defs = pingServer.GetAllHostStatDefs();
             bool isMagnetoEnabled = await pingServer.IsMagnetoEnabledAsync();
             var hsSelections = new HostStatDefList(defs);
-            var config = CSettings.A(GridType.SingleTarget, licenseService.GetCurrent().EffectiveMode, isMagnetoEnabled, null);
-            config.CsM = hsSelections;
+            var config = ColumnDefsFactory.Build(GridType.SingleTarget, licenseService.GetCurrent().EffectiveMode, isMagnetoEnabled, null);
+            config.AllStatDefs = hsSelections;
 
             var ds = DisplaySettings.GetDefaults();
             var traceVM = new EB(pingServer, licenseService, ds, new GeneralSettings(), config, (a, t) => a());
