@@ -64,6 +64,18 @@ namespace Controls
 	{
 		public Action<IHostedControl> Gained;
 		public Action<IHostedControl> Lost;
+
+		public bool Gain (IHostedControl control)
+		{
+			Gained?.Invoke (control);
+			return true;
+		}
+
+		public bool Lose (IHostedControl control)
+		{
+			Lost?.Invoke (control);
+			return true;
+		}
 	}
 
 	public class SingleLineTextField : NSTextField, IHostedControl
@@ -74,17 +86,9 @@ namespace Controls
 		public void GainedFocus (Action<IHostedControl> handler) => focus.Gained = handler;
 		public void LostFocus (Action<IHostedControl> handler) => focus.Lost = handler;
 
-		public override bool BecomeFirstResponder ()
-		{
-			focus.Gained?.Invoke (this);
-			return true;
-		}
+		public override bool BecomeFirstResponder () => focus.Gain (this);
 
-		public override bool ResignFirstResponder ()
-		{
-			focus.Lost?.Invoke (this);
-			return true;
-		}
+		public override bool ResignFirstResponder () => focus.Lose (this);
 
 		/// <summary>The user's edit of the text ends.</summary>
 		public void OnTextEdited (Action<SingleLineTextField> handler)
@@ -107,17 +111,9 @@ namespace Controls
 		public void GainedFocus (Action<IHostedControl> handler) => focus.Gained = handler;
 		public void LostFocus (Action<IHostedControl> handler) => focus.Lost = handler;
 
-		public override bool BecomeFirstResponder ()
-		{
-			focus.Gained?.Invoke (this);
-			return true;
-		}
+		public override bool BecomeFirstResponder () => focus.Gain (this);
 
-		public override bool ResignFirstResponder ()
-		{
-			focus.Lost?.Invoke (this);
-			return true;
-		}
+		public override bool ResignFirstResponder () => focus.Lose (this);
 
 		public void OnTextEdited (Action<MultiLineTextField> handler)
 		{
@@ -167,17 +163,9 @@ namespace Controls
 			valueChanged += () => handler ((T)this);
 		}
 
-		public override bool BecomeFirstResponder ()
-		{
-			focus.Gained?.Invoke (this);
-			return true;
-		}
+		public override bool BecomeFirstResponder () => focus.Gain (this);
 
-		public override bool ResignFirstResponder ()
-		{
-			focus.Lost?.Invoke (this);
-			return true;
-		}
+		public override bool ResignFirstResponder () => focus.Lose (this);
 	}
 
 	public class CheckBoxControl : CheckableButton
@@ -234,17 +222,9 @@ namespace Controls
 			Activated += (sender, e) => handler (this);
 		}
 
-		public override bool BecomeFirstResponder ()
-		{
-			focus.Gained?.Invoke (this);
-			return true;
-		}
+		public override bool BecomeFirstResponder () => focus.Gain (this);
 
-		public override bool ResignFirstResponder ()
-		{
-			focus.Lost?.Invoke (this);
-			return true;
-		}
+		public override bool ResignFirstResponder () => focus.Lose (this);
 	}
 
 	/// <summary>A pop-up list of options, editable as a combo box where the page allows typing.</summary>
@@ -284,17 +264,9 @@ namespace Controls
 			Activated += (sender, e) => handler (this);
 		}
 
-		public override bool BecomeFirstResponder ()
-		{
-			focus.Gained?.Invoke (this);
-			return true;
-		}
+		public override bool BecomeFirstResponder () => focus.Gain (this);
 
-		public override bool ResignFirstResponder ()
-		{
-			focus.Lost?.Invoke (this);
-			return true;
-		}
+		public override bool ResignFirstResponder () => focus.Lose (this);
 	}
 
 	public class SliderControl : NSSlider, IHostedControl
@@ -310,16 +282,8 @@ namespace Controls
 			Activated += (sender, e) => handler (this);
 		}
 
-		public override bool BecomeFirstResponder ()
-		{
-			focus.Gained?.Invoke (this);
-			return true;
-		}
+		public override bool BecomeFirstResponder () => focus.Gain (this);
 
-		public override bool ResignFirstResponder ()
-		{
-			focus.Lost?.Invoke (this);
-			return true;
-		}
+		public override bool ResignFirstResponder () => focus.Lose (this);
 	}
 }
