@@ -259,6 +259,13 @@ namespace Controls
 			}
 		}
 
+		/// <summary>The user's choice of an option.</summary>
+		public void ChooseOption (int index)
+		{
+			SelectOption (index);
+			SelectionChanged?.Invoke (this, EventArgs.Empty);
+		}
+
 		public void OnTextEdited (Action<PopupControl> handler)
 		{
 			Activated += (sender, e) => handler (this);

@@ -47,6 +47,8 @@ namespace LocalizationResources
 
 		public static string CloudConnectReplaceConfigMessage => "Replace the current Cloud Connect configuration with the one in this link?";
 
+		public static string CloudConnectWindowTitle => "Cloud Connect";
+
 		public static string ThisComputerSentinel => "This Computer";
 
 		public static string ManageSentinelsItem => "Manage Agents...";

@@ -1,6 +1,6 @@
 // Stand-in for AppKit's NSAlert (Xamarin.Mac), which these machines lack: the user takes the
 // default (first) button unless a test preset an answer in NSApplication.PresetAnswers, and waits
-// on a sheet that shows progress.
+// on a sheet that shows progress. A modal alert's message is written to the console.
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -68,6 +68,7 @@ namespace AppKit
 
 		public nint RunModal ()
 		{
+			System.Console.WriteLine ("[AppKit] alert: " + MessageText);
 			return NSApplication.Answer (DefaultResponse) ?? DefaultResponse;
 		}
 

@@ -7,6 +7,8 @@ using AngleSharp.Html;
 using AngleSharp.Html.Dom;
 using AngleSharp.Html.Parser;
 using Common;
+using Jint;
+using Jint.Runtime.Interop;
 using LiteHtmlSharp;
 using Scripting;
 using Sessions;
@@ -17,6 +19,7 @@ namespace Seldevel.ScriptedDOMPage
 	/// Keeps the page's DOM: a page set here is parsed, handed to the renderer's container, and
 	/// each form input in it becomes a ControlHtmlElement that the control-created handler lays a
 	/// native control over (on the main thread). A new page or a refresh removes the old inputs.
+	/// The page's scripts run against its DOM first.
 	/// </summary>
 	public class HtmlPageController
 	{
@@ -84,7 +87,8 @@ namespace Seldevel.ScriptedDOMPage
 				}
 				elements.Clear ();
 				Document = new HtmlParser (new HtmlParserOptions (), context).ParseDocument (html ?? string.Empty);
-				container.RenderHtml (Document.DocumentElement.OuterHtml);
+				RunScripts ();
+				Render ();
 				var tagIdent = 0;
 				foreach (var element in Document.All.OfType<IHtmlElement> ().ToArray ()) {
 					var control = CreateControlElement (element, ++tagIdent);
@@ -94,6 +98,51 @@ namespace Seldevel.ScriptedDOMPage
 					}
 				}
 			});
+		}
+
+		private void Render ()
+		{
+			container.RenderHtml (Document.DocumentElement.OuterHtml);
+		}
+
+		/// <summary>
+		/// Runs the page's scripts in one engine that holds the page's document, the script types
+		/// given to this controller (by their names) and the host object. DOM members are named as
+		/// a page writes them (getElementById).
+		/// </summary>
+		private void RunScripts ()
+		{
+			var engine = new Engine (options => options.SetTypeResolver (new TypeResolver { MemberNameComparer = StringComparer.OrdinalIgnoreCase }));
+			engine.SetValue ("document", Document);
+			engine.SetValue ("host", new ScriptHost (this));
+			foreach (var type in scriptTypes) {
+				engine.SetValue (type.Name, TypeReference.CreateTypeReference (engine, type));
+			}
+			foreach (var script in Document.Scripts) {
+				engine.Execute (script.Text);
+			}
+		}
+
+		/// <summary>What a page's script asks of the program, as <c>host.name()</c>.</summary>
+		private sealed class ScriptHost
+		{
+			private readonly HtmlPageController controller;
+
+			public ScriptHost (HtmlPageController controller)
+			{
+				this.controller = controller;
+			}
+
+			public void TestMagnetoConfig (string httpAddress) => controller.testMagnetoConfig?.Invoke (httpAddress);
+
+			public void TestSentinelConfig () => controller.testSentinelConfig?.Invoke ();
+
+			public void RequestSentinelLink () => controller.SentinelLinkRequested?.Invoke ();
+
+			public void ShowSettings () => controller.ShowSettingsRequested?.Invoke ();
+
+			/// <summary>Draws the page again after the script changed it.</summary>
+			public void Render () => controller.Render ();
 		}
 
 		private ControlHtmlElement CreateControlElement (IHtmlElement element, int tagIdent)
