@@ -152,7 +152,8 @@ namespace Seldevel.Tests
 			host.SetHtml("<html><body><select><option>one</option><option selected>two</option></select></body></html>");
 
 			var popup = Assert.IsType<PopupControl>(Assert.Single(scrollView.DocumentView.Subviews));
-			popup.ChooseOption(0);
+			popup.SelectOption(0);
+			popup.PerformClick(null);
 
 			Assert.Equal(0, ((IHtmlSelectElement)host.Controller.Document.QuerySelector("select")).SelectedIndex);
 			Assert.Equal("one", popup.StringValue);

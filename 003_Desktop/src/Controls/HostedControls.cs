@@ -239,6 +239,12 @@ namespace Controls
 
 		public event EventHandler SelectionChanged;
 
+		/// <summary>The pop-up's action, sent when the user picks an option, reports the new choice.</summary>
+		public PopupControl ()
+		{
+			Activated += (sender, e) => SelectionChanged?.Invoke (this, EventArgs.Empty);
+		}
+
 		public void GainedFocus (Action<IHostedControl> handler) => focus.Gained = handler;
 		public void LostFocus (Action<IHostedControl> handler) => focus.Lost = handler;
 
@@ -257,13 +263,6 @@ namespace Controls
 			if (SelectedIndex >= 0) {
 				StringValue = options [index].Text;
 			}
-		}
-
-		/// <summary>The user's choice of an option.</summary>
-		public void ChooseOption (int index)
-		{
-			SelectOption (index);
-			SelectionChanged?.Invoke (this, EventArgs.Empty);
 		}
 
 		public void OnTextEdited (Action<PopupControl> handler)
