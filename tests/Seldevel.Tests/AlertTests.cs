@@ -78,6 +78,20 @@ namespace Seldevel.Tests
             Assert.Contains("Content-ID: <timegraph-" + id + ".png>", mail);
             Assert.Contains("image/png", mail);
             Assert.DoesNotContain("failed", mail);
+            // The data tag, attached as a file, leaves nothing in the HTML body; the image is shown inline.
+            var html = HtmlBody(smtp.Messages.Single());
+            Assert.Equal("cid:timegraph-" + id + ".png", Regex.Match(html, "cid:[^\"]*").Value);
+            Assert.Single(Regex.Matches(html, "cid:"));
+            // The text body ends with the target's statistics over the trace's history, by name.
+            var history = JObject.Parse(Regex.Match(mail, "\\{\"[^\\r\\n]*\\}").Value);
+            Assert.True((int)history["Count"] >= 1);
+        }
+
+        /// <summary>The HTML body of a mail as it was received: it goes out base64-encoded.</summary>
+        private static string HtmlBody(string mail)
+        {
+            var base64 = Regex.Match(mail, "text/html.*\\s+Content-Transfer-Encoding: base64\\s+([A-Za-z0-9+/=\\s]+?)\\s+--").Groups[1].Value;
+            return Encoding.UTF8.GetString(Convert.FromBase64String(Regex.Replace(base64, "\\s", "")));
         }
 
         [Fact]
@@ -121,19 +135,22 @@ namespace Seldevel.Tests
         }
 
         [Fact]
-        public async Task MailsWithinTheMaximumFrequencyAreHeldBack()
+        public async Task MailsWithinTheMaximumFrequencyAreHeldBackAndCountedOnTheNextMail()
         {
             var action = await TracedActionAsync();
             action.MaxEmailFrequency = 3600;
-            action.EmailBodyTemplate = "{{AlertName}}";
+            action.EmailBodyTemplate = "failed {{ConditionFailedCount}}";
             await action.SendEmailAsync();
             await action.SendEmailAsync();
-            await NextMailAsync();
+            await action.SendEmailAsync();
+            Assert.Contains("failed 0", await NextMailAsync());
 
-            action.MaxEmailFrequency = 0;
+            // A window that has passed by the next send: that mail goes out and reports the two held back.
+            action.MaxEmailFrequency = 1e-6;
             await action.SendEmailAsync();
-            await NextMailAsync(2);
-            Assert.Equal(2, smtp.Messages.Count);
+            Assert.Contains("failed 2", await NextMailAsync(2));
+            await action.SendEmailAsync();
+            Assert.Contains("failed 0", await NextMailAsync(3));
         }
 
         [Fact]

@@ -19,7 +19,7 @@ using Xunit;
 namespace Seldevel.Tests
 {
 	/// <summary>The trace window as the launch opens it, over the real ping server, under the AppKit stand-in.</summary>
-	public class TraceWindowTests : IDisposable
+	public partial class TraceWindowTests : IDisposable
 	{
 		static readonly TimeSpan Patience = TimeSpan.FromSeconds(60);
 		readonly string folder = Path.Combine(Path.GetTempPath(), "seldevel-window-" + Guid.NewGuid().ToString("N"));
@@ -227,50 +227,6 @@ namespace Seldevel.Tests
 			Assert.Equal(TimeGraphModel.TimeGraphFocusMode.AutomaticRealTime, window.ViewModel.TimeGraph.FocusMode);
 			Assert.Equal(TimeSpan.FromMinutes(2), window.ViewModel.TimeGraph.PreferredPeriod);
 			Assert.False(window.TraceGridTable.GetColumnDisplayStates()[Strings.HostColumnTitle]);
-		}
-
-		string SavedFile() => Directory.GetFiles(folder).SingleOrDefault();
-
-		[Fact]
-		public async Task SessionIsSavedAsASessionFile()
-		{
-			await TraceLoopbackAsync();
-
-			await window.SaveSessionFileAsync(true);
-
-			using (var file = File.OpenRead(SavedFile()))
-			{
-				var session = C.SessionFile.Read(file);
-				Assert.NotNull(session);
-			}
-		}
-
-		[Fact]
-		public async Task TraceIsExportedAsText()
-		{
-			await TraceLoopbackAsync();
-
-			window.ExportTextFile();
-
-			await WaitUntilAsync(() => SavedFile() != null && File.ReadAllLines(SavedFile()).Length >= 2);
-		}
-
-		[Fact]
-		public async Task WindowIsExportedAsAPngImage()
-		{
-			await TraceLoopbackAsync();
-
-			await ImageExportHelper.ExportWindowImageAsync(window);
-
-			byte[] png = File.ReadAllBytes(SavedFile());
-			Assert.Equal(new byte[] { 137, 80, 78, 71 }, png.Take(4));
-			Assert.Equal((int)window.Window.ContentView.Bounds.Width, png[16] << 24 | png[17] << 16 | png[18] << 8 | png[19]);
-
-			// The chart image (the one mailed) is drawn at twice the window's width.
-			var chart = new MemoryStream();
-			await ImageExportHelper.ExportChartPngAsync(window, chart);
-			png = chart.ToArray();
-			Assert.Equal(2 * (int)window.Window.ContentView.Frame.Width, png[16] << 24 | png[17] << 16 | png[18] << 8 | png[19]);
 		}
 
 		[Fact]

@@ -93,6 +93,10 @@ namespace GridRows
          TitleBar.SessionButton.Menu.ClosePanelItem.Activated += OnClosePanelSelected;
          TitleBar.SessionButton.Menu.CloseWindowItem.Activated += OnCloseWindowSelected;
          TitleBar.SessionButton.View.ModeToggleRequested += ToggleSessionMode;
+         TitleBar.ActionsButton.Menu.SaveItem.Activated += (sender, e) => FireAndForget.Run(SaveSessionFileAsync(true), ErrorLogger.Instance.LogException);
+         TitleBar.ActionsButton.Menu.ExportItem.Activated += (sender, e) => ExportTextFile();
+         TitleBar.ActionsButton.Menu.EmailItem.Activated += (sender, e) => EmailCollectedData();
+         TitleBar.ActionsButton.Menu.ImageItem.Activated += (sender, e) => FireAndForget.Run(ImageExportHelper.ExportWindowImageAsync(this), ErrorLogger.Instance.LogException);
 
          UpdateWindowTitle();
 
@@ -990,6 +994,7 @@ namespace GridRows
             TitleBar.ActionsButton.Menu.SaveItem.Enabled = true;
             TitleBar.ActionsButton.Menu.ExportItem.Enabled = true;
             TitleBar.ActionsButton.Menu.EmailItem.Enabled = true;
+            TitleBar.ActionsButton.Menu.ImageItem.Enabled = true;
             TitleBar.SetInterval(ViewModel.RefreshInterval);
 
             RefreshToolbar();

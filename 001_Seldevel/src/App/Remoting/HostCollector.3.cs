@@ -144,12 +144,16 @@ namespace App.Remoting
 
         public SessionData Session { get; private set; }
 
-        /// <summary>Joins the stored session; its configuration applies to the collector.</summary>
+        /// <summary>Joins the stored session; its configuration applies to the collector, which keeps the interval it was given.</summary>
         public async Task AttachSessionAsync(SessionData session)
         {
             Session = session;
             if (!string.IsNullOrEmpty(session.ConfigID) && session.ConfigID != ConfigurationID)
+            {
+                var interval = _TraceInterval;
                 await ApplySettingsAsync(session.ConfigID);
+                await SetTraceIntervalAsync(interval);
+            }
         }
 
         public Task<TimeSpan> GetTraceIntervalAsync() => Task.FromResult(_TraceInterval);

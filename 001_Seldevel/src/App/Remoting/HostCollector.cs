@@ -46,6 +46,9 @@ namespace App.Remoting
             if (string.IsNullOrEmpty (_EngineSettings.PingTypeID))
                 _EngineSettings.PingTypeID = PingType.All[0].ID;
 
+            // The configuration's interval applies as a changed interval does.
+            await SetTraceIntervalAsync (_EngineSettings.TraceInterval);
+
             // The hub is told only once the collector is initialized and running in Magneto mode.
             // The message is posted to a queue, not awaited.
             if (Status != CollectorStatus.Uninitialized && _Mode == CollectorMode.Magneto)

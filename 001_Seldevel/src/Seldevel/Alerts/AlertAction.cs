@@ -1,6 +1,8 @@
 using System;
 using System.Globalization;
+using System.Linq;
 using System.Reflection;
+using System.Text;
 using System.Threading.Tasks;
 using Mustache;
 using Seldevel.Controller;
@@ -119,20 +121,30 @@ namespace Seldevel.Alerts
             };
         }
 
+        /// <summary>The host's statistics over the trace's whole history, as the JSON of their values by name.</summary>
+        static async Task<string> GetHistoryDataAsync(ICollector collector, IHost host)
+        {
+            var range = await collector.GetDataTemporalsAsync();
+            var stats = await collector.GetTraceStatsByHostIDsAsync(new[] { host.HostID }, range.Start, range.End, null);
+            return Encoding.UTF8.GetString(stats.Stats.Single().StatValues);
+        }
+
         /// <summary>
-        /// Renders a template against a data source (the default one when none is given). With
-        /// allowParsingFailure, a template that fails to render is returned as it is.
+        /// Renders a template against a data source (the default one when none is given), its
+        /// history data filled. With allowParsingFailure, a template that fails to render is
+        /// returned as it is.
         /// </summary>
-        protected Task<string> RenderTemplateAsync(string template, AlertTemplateDataSource dataSource, FormatCompiler formatCompiler, bool allowParsingFailure = false)
+        protected async Task<string> RenderTemplateAsync(string template, AlertTemplateDataSource dataSource, FormatCompiler formatCompiler, bool allowParsingFailure = false)
         {
             var source = dataSource ?? CreateDefaultTemplateDataSource();
+            source.HistoryData ??= await GetHistoryDataAsync(source.Collector, source.Host);
             try
             {
-                return Task.FromResult((formatCompiler ?? new FormatCompiler()).Compile(template).Render(source));
+                return (formatCompiler ?? new FormatCompiler()).Compile(template).Render(source);
             }
             catch (Exception) when (allowParsingFailure)
             {
-                return Task.FromResult(template);
+                return template;
             }
         }
     }

@@ -33,7 +33,7 @@ namespace Seldevel.Licensing
         public bool IsCloudConnectEnabled() => EffectiveMode == LicenseStatusMode.Professional;
     }
 
-    /// <summary>The program's licence: free mode, as nothing activates one on these machines.</summary>
+    /// <summary>The program's licence: there is no activation path, so the licence is free mode.</summary>
     public class LicenseService : ILicenseService
     {
         private ILicense license = new License(LicenseStatusMode.Free);

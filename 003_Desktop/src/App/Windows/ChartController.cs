@@ -262,6 +262,7 @@ namespace App.Windows
 		public NSMenuItem SaveItem { get; } = new NSMenuItem(string.Empty) { Enabled = false };
 		public NSMenuItem ExportItem { get; } = new NSMenuItem(string.Empty) { Enabled = false };
 		public NSMenuItem EmailItem { get; } = new NSMenuItem(string.Empty) { Enabled = false };
+		public NSMenuItem ImageItem { get; } = new NSMenuItem(string.Empty) { Enabled = false };
 		public NSMenuItem CopyItem { get; } = new NSMenuItem(string.Empty) { Enabled = false };
 		public NSMenuItem OpenItem { get; } = new NSMenuItem(string.Empty);
 	}
@@ -301,5 +302,8 @@ namespace App.Windows
 	public class GraphPanel : NSView
 	{
 		public event Action<string, int> HostSelected;
+
+		/// <summary>The user picks a host in the panel.</summary>
+		public void SelectHost(string name, int hostId) => HostSelected?.Invoke(name, hostId);
 	}
 }

@@ -161,12 +161,6 @@ namespace Seldevel.Alerts.Actions
                 return;
             }
             
-            // After a send passes the throttle, the counter is cleared here, before the templates
-            // are rendered. The data source only receives the count when it is above zero, so it
-            // is not reported when it is zero.
-            if (MaxEmailFrequency > 0)
-                ConditionFailedCount = 0;
-
             var templateDataSource = CreateDefaultTemplateDataSource();
             var cfg = AlertConditionConfig ?? Alert.Condition.GetConfig();
 
@@ -174,7 +168,13 @@ namespace Seldevel.Alerts.Actions
             // add failure count to the data source
             if (ConditionFailedCount > 0)
                 alertTemplateDataSource.ConditionFailedCount = ConditionFailedCount;
-            
+
+            // After a send passes the throttle, the counter is cleared here, before the templates
+            // are rendered. The data source only receives the count when it is above zero, so it
+            // is not reported when it is zero.
+            if (MaxEmailFrequency > 0)
+                ConditionFailedCount = 0;
+
             var subject = await RenderTemplateAsync(EmailSubjectTemplate, null, null, true);
             // collect attachments while rendering the bodies with mustache
             var attachmentFormatCompiler = CreateAttachmentFormatCompiler(true, (token) => attachTokens.Add(token));
