@@ -284,12 +284,29 @@ namespace MagHubClient
 
         public void SendSidekickTargetLookupResult(MagHubShared.Messaging.Messages.HubMessages.SidekickTargetLookupResultMessage result) => Hub.Post(result);
 
+        /// <summary>Raised when the hub's list of the sessions to sync has been taken.</summary>
+        public event Func<MagHubShared.SessionSyncState.SentinelSessionSyncState[], Task> SyncStatesUpdatedAsync;
+
         public Task UpdateSyncStateListAsync(IEnumerable<MagHubShared.SessionSyncState.SentinelSessionSyncState> states)
         {
-            foreach (var state in states)
+            var updated = states.ToArray();
+            foreach (var state in updated)
                 AddSessionSyncState(state);
-            return Task.CompletedTask;
+            return SyncStatesUpdatedAsync?.Invoke(updated) ?? Task.CompletedTask;
         }
+
+        /// <summary>Tells the hub which session sync states this sentinel holds.</summary>
+        public Task PingSyncStatesAsync(IEnumerable<MagHubShared.SessionSyncState.SentinelSessionSyncState> states) => SendOutboundMessage(states.ToArray());
+
+        /// <summary>The report of a closed session, for the hub to keep.</summary>
+        public Task SendNewSessionReportAsync(MagHubShared.Messaging.Messages.MagnetoMessages.CloseMessage closeMsg) =>
+            SendOutboundMessage(new SessionReport { SessionID = closeMsg.SessionID, SentinelUniqueID = SentinelUniqueID });
+
+        /// <summary>This client's account settings.</summary>
+        public SentinelClientSettings Settings { get; } = new SentinelClientSettings();
+
+        /// <summary>Runs a call on the hub's session service for sentinels.</summary>
+        public Func<Func<SentinelHubSessionService, Task>, Task> BuildSentinelHubSessionServiceProxy() => call => call(new SentinelHubSessionService(this));
 
         public void AddSessionSyncState(MagHubShared.SessionSyncState.SentinelSessionSyncState state)
         {
@@ -465,6 +482,38 @@ namespace MagHubClient
         {
             return Hub.FindSentinel(sentinelID) ?? throw new InvalidOperationException("Unknown sentinel " + sentinelID);
         }
+    }
+
+    public class SentinelClientSettings
+    {
+        /// <summary>The Magneto account this sentinel reports to; none while the hub has named none.</summary>
+        public string MagnetoUniqueID { get; set; }
+    }
+
+    /// <summary>The hub's session service for sentinels: the hub keeps what it is asked.</summary>
+    public class SentinelHubSessionService
+    {
+        private readonly SentinelClient client;
+
+        internal SentinelHubSessionService(SentinelClient client) => this.client = client;
+
+        /// <summary>Asks the hub to start the recovery of a Magneto's session again.</summary>
+        public Task RebootSessionRecovery(string magnetoUniqueID, long magnetoSessionDisplayID) =>
+            client.SendOutboundMessage(new SessionRecoveryReboot { MagnetoUniqueID = magnetoUniqueID, MagnetoSessionDisplayID = magnetoSessionDisplayID });
+    }
+
+    /// <summary>A sentinel's report of a session the hub closed.</summary>
+    public class SessionReport
+    {
+        public long SessionID { get; set; }
+        public string SentinelUniqueID { get; set; }
+    }
+
+    /// <summary>A sentinel's request that the recovery of a Magneto's session start again.</summary>
+    public class SessionRecoveryReboot
+    {
+        public string MagnetoUniqueID { get; set; }
+        public long MagnetoSessionDisplayID { get; set; }
     }
 
     /// <summary>A client's details, as the hub asked for them.</summary>

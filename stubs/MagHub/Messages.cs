@@ -35,7 +35,24 @@ namespace MagHubShared.Messaging.Messages.MagnetoMessages
     public class StartMessage : IMagnetoMessageForSession { public long SentinelID { get; set; } public long SessionID { get; set; } }
     public class PauseMessage : IMagnetoMessageForSession { public long SentinelID { get; set; } public long SessionID { get; set; } }
 
-    public class CloseMessage : IMagnetoMessageForSession { public long SentinelID { get; set; } public long SessionID { get; set; } }
+    /// <summary>The hub closes a session; the Magneto's own session key and number come with it.</summary>
+    public class CloseMessage : IMagnetoMessageForSession
+    {
+        public long SentinelID { get; set; }
+        public long SessionID { get; set; }
+        public string MagnetoSessionID { get; set; }
+        public int MagnetoSessionDisplayID { get; set; }
+    }
+
+    /// <summary>A Magneto's answer to a speed test request: the streaming speed class it found.</summary>
+    public class SpeedTestMessageResponse { public string Description { get; set; } public string ReplyGuid { get; set; } }
+
+    /// <summary>A Magneto's review of the wireless networks a scan found.</summary>
+    public class NetworkReview
+    {
+        public NetworkReview(System.Collections.Generic.List<SpeedTest.WlanScanResult> results) { Results = results; }
+        public System.Collections.Generic.List<SpeedTest.WlanScanResult> Results { get; }
+    }
 
     /// <summary>A Magneto asks the hub to open a support ticket for a sentinel.</summary>
     public class SentinelSupportTicketMessage
@@ -243,4 +260,50 @@ namespace MagHubShared.SessionSyncState
     {
         public long SessionID { get; set; }
     }
+}
+
+namespace SpeedTest
+{
+    public enum TrackingProtocol { None = 0, NetFlix }
+
+    public enum StreamingQuality
+    {
+        [System.ComponentModel.Description("unknown")] Unknown = 0,
+        [System.ComponentModel.Description("standard definition")] StandardDefinition,
+        [System.ComponentModel.Description("high definition")] HighDefinition,
+        [System.ComponentModel.Description("ultra high definition")] UltraHighDefinition
+    }
+
+    public static class StreamingQualityExtensions
+    {
+        /// <summary>The quality's description, else its name.</summary>
+        public static string GetDescription(this StreamingQuality quality)
+        {
+            var field = typeof(StreamingQuality).GetField(quality.ToString());
+            var description = field == null ? null : (System.ComponentModel.DescriptionAttribute)System.Attribute.GetCustomAttribute(field, typeof(System.ComponentModel.DescriptionAttribute));
+            return description?.Description ?? quality.ToString();
+        }
+    }
+
+    /// <summary>One probe's result: its ping type, and for a streaming probe the service and quality.</summary>
+    public class PingResult
+    {
+        public string ID { get; set; }
+        public TrackingProtocol TrackingProtocol { get; set; }
+        public StreamingQuality StreamingQuality { get; set; }
+    }
+
+    /// <summary>The results of one request, with the ID its answer goes to.</summary>
+    public class PingResponse
+    {
+        public string ReplyGuid { get; set; }
+        public PingResult[] PingResults { get; set; }
+    }
+
+    /// <summary>The results a sentinel relays through the hub, request by request.</summary>
+    public class PingResultGroup : System.Collections.Generic.List<PingResponse> { }
+
+    public class WlanScanResult { }
+
+    public class WlanScanGroup { public System.Collections.Generic.List<WlanScanResult> WlanScanResults { get; set; } = new System.Collections.Generic.List<WlanScanResult>(); }
 }

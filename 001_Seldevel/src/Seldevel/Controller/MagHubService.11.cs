@@ -27,6 +27,8 @@ namespace Seldevel.Controller
         private CancellationTokenSource debounceCancel = new CancellationTokenSource();
         private long LastBatchNotifyDone;
         private Func<string, Task> sessionClosedAsyncCallback;
+        /// <summary>Set when the last sync start the hub sent failed here.</summary>
+        private bool debugConnectionState;
 
         /// <summary>
         /// The ping server's cloud link: the Sentinel side makes traces, looks up targets and
@@ -103,6 +105,7 @@ namespace Seldevel.Controller
             {
                 _sentinelClient = new SentinelClient(LocalHub.For(url), url) { SentinelUniqueID = url.UniqueID };
                 _sentinelClient.MessageReceivedAsync += HandleMessageAsync;
+                _sentinelClient.SyncStatesUpdatedAsync += SentinelClient_SyncStatesUpdatedAsync;
                 _sentinelClient.StartConnectionMaintainer();
             }
         }

@@ -26,6 +26,7 @@ using Seldevel.Model;
 using Seldevel.Updater.Client;
 using Remoting.Interceptor;
 using Seldevel.Persistence;
+using Seldevel.Utils;
 using A;
 using App.Events;
 using App.Remoting;
@@ -368,6 +369,67 @@ namespace Seldevel.Controller
 		}
 
 		/// <summary>
+		/// A session the hub closed: its collectors close, the hub gets the session report, empty
+		/// capture files of the Magneto's session go, and a stored session made for the closed
+		/// session is deleted and the hub asked to start its recovery again. Every failure here is
+		/// reported through HandleContextException and never rethrown.
+		/// </summary>
+		private async Task OnSentinelSessionClosedAsync(CloseMessage closeMsg)
+		{
+			try
+			{
+				await ClearCollectorForAllOpenSentinelCollectorsAsync(closeMsg);
+
+				var sessionMsg = _settingStorage.GetSettingBool(MagneticsSettingsKey.MinimizeCollectorsSetting) ?
+					"IN EFFECT (sending ONLY The Hub session report) during session ID: " + closeMsg.SessionID :
+					"DISABLED (sending complete New Session report) during session ID: " + closeMsg.SessionID;
+				if (_settingStorage.ExceptionLoggingEnabled)
+					HandleContextException(new Exception("NewSession mode is: " + sessionMsg,
+						new Exception("Important functions will likely be unavailable when in this state")));
+
+				// handles comments and ...
+				await _sentinelClient.SendNewSessionReportAsync(closeMsg);
+
+
+				if (closeMsg.MagnetoSessionID != null)
+				{
+					try
+					{
+					// remove the files that have zero length ...
+					var magnetoCapturePath = _settingStorage.GetPathsSettings().CapturedDataPath;
+					// Empty .svl files whose name begins with the session ID are removed from all
+					// subfolders. Any error while doing so is ignored.
+					new DirectoryInfo(magnetoCapturePath).EnumerateFiles(closeMsg.MagnetoSessionID + "*.svl", SearchOption.AllDirectories)
+						.Where(fi => fi.Length <= 0).ForEach(fi => fi.Delete());
+					} catch { } ///don't care if it doesn't succeed
+
+					// only delete if it's an internal recovery 
+					using (var entities = new MigrationRunner(_settingStorage.Folder))
+					{
+						var defaultSession = await entities.LoadSessionAsync(closeMsg.MagnetoSessionID, false);
+						// The session is deleted, and the hub asked to reboot recovery, only when
+						// it was stored for the closed session ID.
+						if ((defaultSession != null) && defaultSession.CloudSessionID == closeMsg.SessionID)
+						{
+							await entities.DeleteSessionAsync(defaultSession.SessionID);
+							var hubSentinelSessionService = _sentinelClient.BuildSentinelHubSessionServiceProxy();
+							await hubSentinelSessionService((s) => s.RebootSessionRecovery(_sentinelClient.Settings.MagnetoUniqueID, (long)closeMsg.MagnetoSessionDisplayID));
+						}
+					}
+				}
+				else
+				{
+						HandleContextException(new Exception("Session sync management: closeMsg.MagnetoSessionID was null"));
+				}
+
+			}
+			catch (Exception ex)
+			{
+				HandleContextException(ex);
+			}
+		}
+
+		/// <summary>
 		/// True if the hub is ahead on any one of the six counters, even when the local side is
 		/// ahead on the others. Local route 10 and hub route 12 give true. Equal counters give
 		/// false.
@@ -459,10 +521,12 @@ namespace Seldevel.Controller
 		}
 
 		/// <summary>
-		/// The collector's new data goes to the hub as far as the hub lacks it.
+		/// The batch's newest data goes into its collector host by host, then the collector's new
+		/// data goes to the hub as far as the hub lacks it.
 		/// </summary>
 		public async Task NotifyBatchAsync(CollectorBatch collectorBatch)
 		{
+			await ProcessBatch(collectorBatch);
 			await SendPendingMessagesToSentinel(collectorBatch.cltr);
 		}
 
@@ -546,6 +610,39 @@ namespace Seldevel.Controller
 			{
 				State = (int)state
 			});
+		}
+
+		/// <summary>
+		/// The hub started syncing sessions: the connection is reported up and the sync states are
+		/// pinged back to the hub. A failure sets debugConnectionState and is only reported.
+		/// </summary>
+		private async Task SentinelClient_SyncStatesUpdatedAsync(SentinelSessionSyncState[] syncStates)
+		{
+			debugConnectionState = false;
+			try
+			{
+				// Connected is reported before the ping. A failure sets debugConnectionState and
+				// is only reported.
+				magnetoClientConnectionChangedHandler?.Invoke(new MagnetoClientConnectionChangedArgs()
+				{
+					State = (int)MagHubClientConnectionState.Connected
+				});
+				// Null entries are skipped so only real states are pinged.
+				var states = syncStates.Where(st => st != null).ToList();
+
+				await _sentinelClient.PingSyncStatesAsync(states);
+
+				if (_settingStorage.GetSettingBool(MagneticsSettingsKey.SentinelSyncDebugging))
+				{
+					HandleContextException(new Exception("start sync states",
+						new Exception(String.Join(Environment.NewLine, states.Select(ss => "session " + ss.SessionID + " routeID: " + ss.LastRouteID)))));
+				}
+			}
+			catch(Exception ex)
+			{
+				debugConnectionState = true;
+				HandleContextException(ex);
+			}
 		}
 
 		private async Task<string> GetSentinelHostsAsync(string linkUsedOnDifferentMachine)

@@ -189,6 +189,11 @@ namespace Seldevel.Controller
 				{
 					HandleMagHubNotificationMessage(notificationMessage);
 				}
+				else if (message is IEnumerable<SpeedTest.PingResultGroup> || message is SpeedTest.WlanScanGroup[])
+				{
+					// A sentinel's streaming results or WLAN scans, relayed for this Magneto's answer.
+					await MagnetoMessageDataHandlerAsync(null, message, false);
+				}
 			}
 			catch (Exception ex)
 			{

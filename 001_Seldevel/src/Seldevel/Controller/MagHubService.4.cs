@@ -80,6 +80,9 @@ namespace Seldevel.Controller
                 case SentinelRecoverSessionsMessage request:
                     await new RecoverSessionContext { owner = this, recoverRequest = request }.RecoverSessionAsync();
                     break;
+                case CloseMessage closeMsg:
+                    await OnSentinelSessionClosedAsync(closeMsg);
+                    break;
                 case SentinelChangeMaghubConfigLink b:
                     await HandleSentinelChangeMaghubConfigLinkAsync(b);
                     break;

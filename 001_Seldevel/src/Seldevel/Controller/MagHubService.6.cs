@@ -10,6 +10,7 @@ using MagHubShared.Messaging.Messages.MagnetoMessages;
 using MagHubShared.Messaging.Messages.SentinelMessages;
 using MagHubShared.SessionSyncState;
 using Seldevel.Model;
+using Seldevel.Persistence;
 using Seldevel.Utils;
 using App.Remoting;
 using Import;
@@ -76,6 +77,8 @@ namespace Seldevel.Controller
               }
 
               await storageData.SaveAsync(pendingSession.entities, pendingSession.hosts, true);
+              // The rebuilt session stays in the local store, as every Sentinel session does.
+              await storageData.SetPersistenceModeAsync(SessionPersistenceMode.PersistLocally);
             }
           }
           finally

@@ -108,5 +108,86 @@ namespace Seldevel.Controller
                 await NotifyBatchAsync(batch);
             }
         }
+
+        private async Task ProcessBatch(CollectorBatch collectorBatch)
+        {
+            var cltr = collectorBatch.cltr;
+            var mostRecentSampleSet = collectorBatch.mostRecentSampleSet;
+            // A null sample set gives a null tree here, and the block below is skipped.
+            var mostRecentTree = mostRecentSampleSet?.Route;
+            if (mostRecentSampleSet != null && mostRecentTree != null)
+            {
+                // this forces a snapshot of the hostsWithData dictionary
+                // because a busy system will continuiously produce more of these
+                // which would throw a wrench in this for loop for the given host we're
+                // iterating if we didn't break the dependency
+                var _hostsWithData = collectorBatch.hostsWithData.ToArray();
+
+                // Start by sending route data to update devices which are not part of the most recent route
+                // This needs to be done because these hosts may not have replied to a trace later in the trace sequence
+                foreach (var hostData in _hostsWithData)
+                {
+                    // Hosts that are in our copy of the mRST are handled below
+                    if (mostRecentTree.Hosts.FirstOrDefault(h => h.HostID == hostData.Key.HostID) != null)
+                        continue;
+
+                    // This ns value represents the NEXT trace that will be sent from it
+                    DateTime ns = hostData.Value;
+
+                    SampleSetRecord lastRoute;
+                    // The lookup runs inside the scope of the store's lock, which is released before
+                    // any event is built.
+                    using (var trap = await cltr.DataRegistry.AcquireDisposableLockAsync("ProcessBatch.hostsVisited"))
+                    {
+                        // A host with no record keyed by its next trace time gets no event.
+                        if (!cltr.DataRegistry.CachedSamples.TryGetValue(ns, out lastRoute))
+                            continue;
+                    }
+
+                    // Don't create new values by accident
+                    int index;
+                    // The index is used only when the prior record's route holds the host.
+                    if(lastRoute != null)
+                        if ((index = Array.FindIndex(lastRoute.Route.Hosts, h => h.HostID == hostData.Key.HostID)) >= 0)
+                        {
+                            // No need to worry about host types and local/non-local sprinkling
+                            // of the result set here, since that doesn't make sense in a context other than
+                            // a commanded trace. We're just solely moving evidence from the prior SampleSet into
+                            // the current event to add context, so we use the time and set index of mostRecentSampleSet
+                            // and the samples of the prior one
+                            eg hostEvent =
+                                new eg(cltr.CollectorID, hostData.Key.HostID, mostRecentSampleSet.SampleTime);
+                            // The samples come from the prior record, while the time and set index
+                            // come from mostRecentSampleSet.
+                            hostEvent.A( lastRoute.Latencies[index] );
+                            hostEvent.A(true);
+                            hostEvent.a((int)index);
+                            hostEvent.A((int[])null); // No Route needed because it's not a new route
+                            hostEvent.A(mostRecentSampleSet.TraceInterval);
+                            hostEvent.aDh = cltr.SessionKey;
+                            await cltr.A(hostEvent);
+                        }
+                }
+
+                // Create a TraceResults object from the last route
+                var lastHostID = mostRecentTree.Hosts.LastOrDefault()?.HostID ?? -1;
+                foreach (var kvp in mostRecentTree.AllHosts)
+                {
+                    // Simulated host data returned to the sentinel for this trace
+                    eg hostEvent = new eg(cltr.CollectorID, kvp.Value.HostID, mostRecentSampleSet.SampleTime);
+                    // Samples are indexed by the route place, the same value passed as the set index
+                    // two lines down.
+                    hostEvent.A(mostRecentSampleSet.Latencies[kvp.Key]);
+                    // Only the host matching the route's last host is flagged true.
+                    hostEvent.A(kvp.Value.HostID == lastHostID);
+                    hostEvent.a((int)kvp.Key);
+                    // Conditionally provide new route data to the SampleSet
+                    hostEvent.A(collectorBatch.hasRouteChange ? mostRecentSampleSet.Route.Hosts.Select(h => h.HostID).ToArray() : null);
+                    hostEvent.A(mostRecentSampleSet.TraceInterval);
+                    hostEvent.aDh = cltr.SessionKey;
+                    await cltr.A(hostEvent);
+                }
+            }
+        }
     }
 }

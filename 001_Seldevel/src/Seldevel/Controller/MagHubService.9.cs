@@ -3,6 +3,8 @@ using C;
 using Core;
 using D;
 using MagHubShared.Messaging.Messages.SentinelMessages;
+using MagHubShared.Messaging.Messages.MagnetoMessages;
+using SpeedTest;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -20,6 +22,39 @@ namespace Seldevel.Controller
             bool topLevel)
         {
             long count = 0;
+            var senderClient = _magnetoClient;
+
+            var pingResultGroups = msg as IEnumerable<PingResultGroup> ?? new PingResultGroup[0];
+            // This matches only an actual WlanScanGroup array, not other sequences.
+            var wlanScanGroups = msg as WlanScanGroup[] ?? new WlanScanGroup[0];
+            
+            // Streaming ping results and WLAN scans are answered directly and return -1 before
+            // any collector is touched.
+            if(pingResultGroups.Any() &&  
+                pingResultGroups.SelectMany(prg => prg).SelectMany(pr => pr.PingResults).Any(pr => pr.ID == PacketGenerator.PacketGenInfo.StreamingPingID))
+            {
+                var streamingPingGroup = pingResultGroups.SelectMany(prg => prg).Where(pr => pr.PingResults.Any(streamingRes => streamingRes.ID == PacketGenerator.PacketGenInfo.StreamingPingID)).ToArray();
+                var mostRecentQualityResponse = streamingPingGroup.SelectMany(stream => stream.PingResults).Where(res => res.TrackingProtocol == TrackingProtocol.NetFlix).LastOrDefault();
+                // Uses the last NetFlix result, while the reply goes to the first streaming
+                // group's ReplyGuid.
+                var description = mostRecentQualityResponse != null ? "Your current speed classification is: " + mostRecentQualityResponse.StreamingQuality.GetDescription() : "No streaming data captured in this time window. Please wait and try again";
+                var speedResponse = new SpeedTestMessageResponse()
+                {
+                     Description = description,
+                     ReplyGuid = streamingPingGroup.FirstOrDefault().ReplyGuid
+                };
+                senderClient.PostOutboundMessage(speedResponse);
+                return -1;
+            }
+
+
+            if(wlanScanGroups.Any(wlg => wlg.WlanScanResults.Any()))
+            {
+                var review = new NetworkReview(wlanScanGroups.Select(wlg => wlg.WlanScanResults).Last());
+                senderClient.PostOutboundMessage(review);
+                return -1;
+            }
+
             if (cltr.Status == CollectorStatus.Closed)
                 return 1;
 
@@ -164,6 +199,8 @@ namespace Seldevel.Controller
                                     if (!cltr.DataRegistry.CachedSamples.TryAdd(sampleSet))
                                         return count;
                             }
+                            // The collector's stored session keeps the new set.
+                            await cltr.Session.SaveAsync(cltr.DataRegistry, cltr.HostRegistry, false);
 
                             var batch = getBatchForCollector(cltr);
                             batch.mostRecentSampleSet = sampleSet;

@@ -70,6 +70,14 @@ namespace Seldevel.Model
             }
         }
 
+        /// <summary>The set of this time; false when there is none.</summary>
+        public bool TryGetValue(DateTime sampleTime, out SampleSetRecord sample)
+        {
+            lock (samples)
+                sample = samples.FirstOrDefault(s => s.SampleTime == sampleTime);
+            return sample != null;
+        }
+
         /// <summary>The sample sets from one time to another, both included.</summary>
         public List<SampleSetRecord> GetRange(DateTime from, DateTime to)
         {

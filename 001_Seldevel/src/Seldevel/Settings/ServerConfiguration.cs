@@ -76,5 +76,24 @@ namespace Seldevel.Settings
         public bool FlexMigrationEnabled { get; set; }
         public string LastSquadGuid { get; set; }
         public Server.EmailSettings EmailSettings { get; set; } = new Server.EmailSettings();
+        /// <summary>Cloud link exceptions that are only informative are reported too.</summary>
+        public bool ExceptionLoggingEnabled { get; set; }
+        public System.Collections.Generic.Dictionary<MagneticsSettingsKey, bool> CloudSwitches { get; set; } = new System.Collections.Generic.Dictionary<MagneticsSettingsKey, bool>();
+    }
+
+    /// <summary>The cloud link's on/off settings.</summary>
+    public enum MagneticsSettingsKey
+    {
+        /// <summary>A closed Sentinel session sends only the hub's session report.</summary>
+        MinimizeCollectorsSetting,
+        /// <summary>The sync states the hub starts are reported, for debugging.</summary>
+        SentinelSyncDebugging
+    }
+
+    /// <summary>Where the program keeps its files.</summary>
+    public class PathsSettings
+    {
+        /// <summary>The folder of captured data files (*.svl).</summary>
+        public string CapturedDataPath { get; set; }
     }
 }

@@ -74,6 +74,14 @@ namespace Seldevel.Settings
             return Task.CompletedTask;
         }
 
+        /// <summary>A cloud link switch; off until it is set.</summary>
+        public bool GetSettingBool(MagneticsSettingsKey key) => GetServerSettings().CloudSwitches.TryGetValue(key, out var on) && on;
+
+        public bool ExceptionLoggingEnabled => GetServerSettings().ExceptionLoggingEnabled;
+
+        /// <summary>The program's folders: captured data in the settings folder's Captures folder.</summary>
+        public PathsSettings GetPathsSettings() => new PathsSettings { CapturedDataPath = Path.Combine(Folder, "Captures") };
+
         public IBaseConfiguration[] GetServerConfigurations()
         {
             lock (sync)
