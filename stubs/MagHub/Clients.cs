@@ -118,8 +118,8 @@ namespace MagHubClient
 
         /// <summary>
         /// A Magneto's message: kept like any other; a request for a new session goes to the
-        /// sentinel it names as a session request, and its session commands go to that sentinel
-        /// as they are.
+        /// sentinel it names as a session request, and its session commands and LND requests and
+        /// stops go to that sentinel as they are.
         /// </summary>
         public void PostFromMagneto(object message)
         {
@@ -135,6 +135,10 @@ namespace MagHubClient
                 });
             else if (message is MagHubShared.Messaging.Messages.MagnetoMessages.IMagnetoMessageForSession command)
                 SendToSentinel(command.SentinelID, command);
+            else if (message is MagHubShared.Messaging.Messages.SentinelMessages.LndRequestMessage lndRequest)
+                SendToSentinel(lndRequest.SentinelID, lndRequest);
+            else if (message is MagHubShared.Messaging.Messages.SentinelMessages.LndStopMessage lndStop)
+                SendToSentinel(lndStop.SentinelID, lndStop);
         }
 
         /// <summary>
@@ -404,6 +408,10 @@ namespace MagHubClient
         public ITargetBlock<object> MagnetoMessageOutboxQueue { get; }
 
         public Task<SentinelInfo[]> GetClusterSentinels() => Task.FromResult(Hub.Sentinels);
+
+        /// <summary>The sessions this Magneto asked the hub for, as it asked for them.</summary>
+        public Task<MagHubShared.Messaging.Messages.MagnetoMessages.CreateNewSessionMessage[]> GetRemoteCollectorStatesAsync() =>
+            Task.FromResult(Hub.Messages.OfType<MagHubShared.Messaging.Messages.MagnetoMessages.CreateNewSessionMessage>().Where(m => m.MagnetoUniqueID == MagnetoUniqueID).ToArray());
 
         public Task<SentinelInfo> CreateSentinel(string name) => Task.FromResult(Hub.AddSentinel(name));
 

@@ -132,8 +132,9 @@ namespace Seldevel.Tests
             int hostId = collector.TargetHost.HostID;
             Assert.Equal("lab rack", collector.GetHost(hostId).AliasName);
 
-            await collector.SetHostAliasAsync(hostId, "gateway");
-            await collector.InitializeCustomValueAsync(hostId, "site", "north");
+            var host = (HostRecord)collector.GetHost(hostId);
+            await collector.HostRegistry.SetAliasNameAsync(host, "gateway");
+            await collector.HostRegistry.SetCustomValueAsync(host, "site", "north");
 
             Assert.Equal("gateway", collector.GetHost(hostId).AliasName);
             Assert.Equal("north", collector.GetHost(hostId).GetProperty("site"));

@@ -12,7 +12,7 @@ namespace HubSettings
     {
         internal static byte[] EncodedBytes = new byte[0];
 
-        internal static string[] DecodedCache = new string[152];
+        internal static string[] DecodedCache = new string[153];
 
         private static string DecodeAndCache(int index, int offset, int length)
         {
@@ -173,5 +173,6 @@ namespace HubSettings
         public static string TestResultCompleted() { return DecodedCache[149] ?? DecodeAndCache(149, 0, 0); }
         public static string MagnetoConfigUrlInvalidMessage() { return DecodedCache[150] ?? DecodeAndCache(150, 0, 0); }
         public static string MagnetoNotAuthorizedMessage() { return DecodedCache[151] ?? DecodeAndCache(151, 0, 0); }
+        public static string PersistLockName() { return DecodedCache[152] ?? DecodeAndCache(152, 0, 0); }
     }
 }

@@ -48,6 +48,17 @@ namespace App.Events
         public CollectorStatus NewStatus { get; set; }
     }
 
+    /// <summary>A licence notice about a collector, raised as a status event; its status stays as it was.</summary>
+    public class LicenseStatusEventArgs : CollectorStatusEventArgs
+    {
+        public LicenseStatusEventArgs(string message)
+        {
+            Message = message;
+        }
+
+        public string Message { get; }
+    }
+
     public class SettingsChangedEventArgs
     {
     }

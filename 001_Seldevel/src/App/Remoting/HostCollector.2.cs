@@ -25,14 +25,14 @@ namespace App.Remoting
             this.HostRegistry.BeginResolveDnsName(this.DnsResolver, host);
         }
 
-        public async Task SetHostAliasAsync(int op,
+        private async Task SetHostAliasAsync(int op,
             string paramaliasName)
         {
             HostRecord host = (HostRecord)this.GetHost(op);
             await this.HostRegistry.SetAliasNameAsync(host, paramaliasName);
         }
 
-        public async Task InitializeCustomValueAsync(int op,
+        private async Task InitializeCustomValueAsync(int op,
             string name, string value)
         {
             await this.HostRegistry.SetCustomValueAsync((HostRecord)this.GetHost(op),

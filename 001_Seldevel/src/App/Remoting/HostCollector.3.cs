@@ -69,6 +69,7 @@ namespace App.Remoting
             Aggregator = new Aggregator();
             LocalHost = new HostRecord(0, Dns.GetHostName(), IPAddress.Loopback, null);
             DataStartDate = DateTime.UtcNow;
+            DataEndDate = DataStartDate;
             _TraceInterval = _EngineSettings.TraceInterval;
         }
 
@@ -223,7 +224,7 @@ namespace App.Remoting
             return Task.FromResult(new DateTimeRange
             {
                 Start = first?.SampleTime ?? DataStartDate,
-                End = last?.SampleTime ?? DataStartDate
+                End = last?.SampleTime ?? DataEndDate
             });
         }
 

@@ -19,6 +19,24 @@ namespace App.Remoting
                 _Route = hosts.Select(h => (h, (ushort)0)).ToList();
         }
 
+        private CollectorHistory history;
+
+        /// <summary>What the collector took in before its session was stored.</summary>
+        public CollectorHistory GetHistory() => history ?? (history = new CollectorHistory(this));
+
+        /// <summary>The time of the first sample set of imported data; statistics start there.</summary>
+        public void SetFirstSampleTime(DateTime time) => DataStartDate = time;
+
+        /// <summary>The time of the last sample set of imported data.</summary>
+        public void SetLastSampleTime(DateTime time) => DataEndDate = time;
+
+        public DateTime DataEndDate { get; private set; }
+
+        /// <summary>A temporary collector shows data that is not kept: its stored record was discarded.</summary>
+        public bool IsTemporary { get; private set; }
+
+        public void SetTemporary(bool temporary) => IsTemporary = temporary;
+
         /// <summary>The text the target was typed as.</summary>
         public string GetTargetText() => _TargetName;
 
@@ -61,6 +79,37 @@ namespace App.Remoting
                     await writer.WriteLineAsync(sample.SampleTime.ToString(string.IsNullOrEmpty(timeFormat) ? "u" : timeFormat, CultureInfo.InvariantCulture) + "," + string.Join(",", cells));
                 }
             }
+        }
+    }
+
+    /// <summary>
+    /// What a collector took in before its session is stored: the bare name it was imported under
+    /// and the configuration it traced with, which the stored session takes. Discarding it drops
+    /// the stored record, so the data is shown but not kept.
+    /// </summary>
+    public class CollectorHistory
+    {
+        private readonly HostCollector collector;
+
+        internal CollectorHistory(HostCollector collector)
+        {
+            this.collector = collector;
+        }
+
+        public string Name { get; private set; }
+
+        public void SetName(string name) => Name = name;
+
+        public string GetSettings() => collector.ConfigurationID;
+
+        public void Discard() => collector.Session?.Discard();
+
+        /// <summary>Checks that the stored session holds the store's sample sets; throws when it does not.</summary>
+        public Task CheckPersistedAsync(Seldevel.Model.DataRegistry store, Seldevel.Model.HostRegistry hosts, Progress.ProgressInfo progress)
+        {
+            if (store.CachedSamples.Count > 0 && collector.Session?.LoadData() == null)
+                throw new Seldevel.Persistence.LookupException(collector.CollectorID);
+            return Task.CompletedTask;
         }
     }
 }

@@ -50,6 +50,24 @@ namespace App.Remoting
         }
 
         /// <summary>
+        /// The trace is made on the Sentinel whose slot ID (hex, as GetSentinels lists it) is
+        /// collectorId: RunTrace asks the hub for it with the default configuration and the sample
+        /// period as its interval. The returned id is the one RunTrace gives.
+        /// </summary>
+        public async Task<string> CreateNewTraceOnSentinel(string host, string collectorId, string sessionId, TimeSpan duration,
+            long samplePeriodMs, string startingPingDestination, bool isFlex,
+            string localPingDestination = "", long localPingPeriodMs = 0)
+        {
+            var ret = await RunTrace(sessionId, null, host, TimeSpan.FromMilliseconds(samplePeriodMs), null, 0, Convert.ToInt64(collectorId, 16), null);
+
+            // The adoption handler is optional here and is skipped when absent.
+            // LoadSessionsForAdoption throws instead.
+            AdoptionHandler?.Invoke(new[] { sessionId });
+
+            return ret;
+        }
+
+        /// <summary>
         /// This throws when no adoption handler is installed.
         /// </summary>
         public Task LoadSessionsForAdoption(IEnumerable<string> sessionIds)
@@ -58,13 +76,131 @@ namespace App.Remoting
             return AdoptionHandler(sessionIds);
         }
 
+        private bool CanAcceptSession(uint sessionCount, bool isSentinel)
+        {
+            bool canAccept = true;
+            return canAccept;
+        }
+
         #endregion
 
         #region MAHUB
 
+        /// <summary>
+        /// Local sessions come first, followed by the Magneto's. When the Magneto is disabled,
+        /// only the local array is returned.
+        /// </summary>
+        public async Task<ISessionSnapshot[]> GetAllStoredSessionsAsync()
+        {
+            ISessionSnapshot[] ret = await migrationRunner.ListSessionsAsync();
+            var magnetoSessions = await LoadStoredSessionsAsync();
+
+            if (magnetoSessions != null)
+            {
+                // A Magneto session the store already lists is not listed twice.
+                magnetoSessions = magnetoSessions.Where(m => ret.All(r => r.SessionID != m.SessionID)).ToArray();
+                int count = ret.Length + magnetoSessions.Length;
+                var all = new ISessionSnapshot[count];
+                ret.CopyTo(all, 0);
+                magnetoSessions.CopyTo(all, ret.Length);
+                return all;
+            }
+
+            return ret;
+        }
+
+        /// <summary>
+        /// The sessions the hub holds of this Magneto: each the store lacks is stored, with the
+        /// samples of its collector here when one runs; those with a collector are returned.
+        /// </summary>
+        private async Task<ISessionSnapshot[]> LoadStoredSessionsAsync()
+        {
+            if (IsMagnetoEnabled() == false)
+                return null;
+
+            var remoteCollectorsState = await hubService.MagnetoClient.GetRemoteCollectorStatesAsync().ConfigureAwait(false);
+
+            // The states are walked in reverse and dropped ones are set to null in place. Entries
+            // with a blank session id are skipped.
+            for (int i = remoteCollectorsState.Length - 1; i >= 0; --i)
+            {
+                var s = remoteCollectorsState[i];
+                if (string.IsNullOrWhiteSpace(s.SessionUniqueId))
+                    continue;
+                var collector = FindCollector(s.SessionUniqueId);
+                var doesSessionSnapshotExist = await migrationRunner.LoadSessionAsync(s.SessionUniqueId, false) != null;
+                // A session is stored only when the store has none under its id. Existing stored
+                // sessions are never overwritten here.
+                if (doesSessionSnapshotExist == false)
+                {
+                    var getSessionSnapshot = await migrationRunner.CreateSessionAsync(s.SessionUniqueId, s.TargetDescription, s.MagnetoUniqueID, s.ConfigID,
+                        s.SentinelID, s.SessionID, CollectorMode.PersistAndStream, false, false, 0);
+                    if (collector != null)
+                    {
+                        // The samples give the session's start and end times.
+                        await getSessionSnapshot.SaveAsync(collector.DataRegistry, collector.HostRegistry, true);
+                    }
+                }
+
+                // A state with no collector here is dropped from the result only after its
+                // session has been stored.
+                if (collector == null)
+                    remoteCollectorsState[i] = null;
+            }
+            var list = new List<ISessionSnapshot>();
+            foreach (var remoteState in remoteCollectorsState)
+            {
+                var snapshot = remoteState == null ? null : await migrationRunner.LoadSessionAsync(remoteState.SessionUniqueId, false);
+                if (snapshot != null)
+                {
+                    list.Add(snapshot);
+                }
+            }
+
+            return list.ToArray();
+
+        }
+
+        public async Task<bool> HasStoredSessionsAsync()
+        {
+            // The Magneto's sessions are consulted only when nothing was found locally.
+            var ret = (await migrationRunner.ListSessionsAsync()).Length > 0;
+
+            if (ret == false && IsMagnetoEnabled())
+            {
+                var magnetoSessions = await LoadStoredSessionsAsync();
+                if (magnetoSessions != null)
+                    ret = magnetoSessions.Length > 0;
+            }
+
+            return ret;
+        }
+
         #endregion
 
         #region Collector Stuff
+
+        /// <summary>The settings a form shows for an id: the configuration of that id (the default one for an unknown id).</summary>
+        public IBaseConfiguration GetSettingMetaUI(string id)
+        {
+            if (GetSettingStorage() != null)
+            {
+                IBaseConfiguration settingMeta = GetSettingStorage().GetServerConfiguration(id);
+                return settingMeta;
+            }
+
+            return null;
+        }
+
+        /// <summary>Keeps a configuration as a form saved it; the running collectors are paused after.</summary>
+        public async Task SaveMetaSettingsAsync(ServerConfiguration newSettings)
+        {
+            // first, remove all settings loaded from file...
+            GetSettingStorage().Reload();
+            GetSettingStorage().SaveServerConfiguration(newSettings);
+
+            await RefreshSettingsAsync();
+        }
 
         private async Task RefreshSettingsAsync()
         {
@@ -143,6 +279,25 @@ namespace App.Remoting
             await DeleteSentinel(sentinelUUID);
         }
 
+        /// <summary>
+        /// Starts network discovery on the Sentinel for the session, through an LND request the
+        /// Sentinel accepts: lndOn asks for ARP, autoPilot for the subnet ping, zeroconf for
+        /// Zeroconf and interfaceImpervious for SSDP.
+        /// </summary>
+        public async Task<bool> StartLndOnSentinel(long sentinelId, string sessionId,
+            bool lndOn, bool autoPilot, bool zeroconf, bool interfaceImpervious)
+        {
+            var ret = await SendLndRequestAsync(sentinelId, sessionId,
+                lndOn, interfaceImpervious, autoPilot, zeroconf);
+            return ret;
+        }
+
+        public async Task<bool> StopLndOnSentinel(long sentinelId, string sessionId)
+        {
+            var ret = await SendLndStopAsync(sentinelId, sessionId);
+            return ret;
+        }
+
         public bool GetDisplayCloudConnectPage()
         {
             return GetSettingStorage().GetServerSettings().WebServerSettings.DisplayCloudConnectPage;
@@ -217,6 +372,9 @@ namespace App.Remoting
         #endregion
 
         private bool IsAgentConfigured => _cloudConnectAgentConfig != null;
+
+        /// <summary>The last licence notice raised for a new trace.</summary>
+        private string aLicensingServerError;
 
         /// <summary>A Cloud ID is a GUID in Base32.</summary>
         private static bool IsValidCidFormat(string cloudId)

@@ -148,7 +148,7 @@ namespace App.Remoting
             // The live collector is closed before its stored session is deleted and recreated as
             // an Offline session.
             if (collector != null) await collector.CloseAsync(false);
-            await migrationRunner.DeleteSessionAsync(sessionId);
+            await DeleteSessionAsync(sessionId);
             var session = await migrationRunner.CreateSessionAsync(sessionId, configId, HubSettings.HubConstants.F(), origin, startTime, endTime, CollectorMode.Offline, false, false, 0L);
             await session.SetPersistenceModeAsync(SessionPersistenceMode.PersistLocally);
             return session;

@@ -16,6 +16,7 @@ using App.Core;
 using Seldevel.Model;
 
 using App.Events;
+using Seldevel.Licensing;
 
 namespace App.Remoting
 {
@@ -23,6 +24,34 @@ namespace App.Remoting
 	{
 		public async Task<HostCollector> CreateCollectorAsync(string hostName, IPAddress address, string targetName, string configuration, TimeSpan traceInterval, string sessionUniqueId, long sessionId, CollectorMode mode, string magnetoUniqueId, string configId, long sentinelId, bool start, long requestId)
 		{
+			// A collector running under the same ID aborts creation before any stored session is
+			// deleted or any collector is stopped.
+			if (!string.IsNullOrEmpty(sessionUniqueId))
+			{
+				foreach (var runningId in GetRunningCollectorsIDs())
+				{
+					if (runningId.Equals(sessionUniqueId))
+						throw new Exception("Another trace is already running on this collector.");
+				}
+
+				if (mode == CollectorMode.Diagnostic)
+				{
+					// Re-creating a diagnostic collector for the same session is refused when Sentinel
+					// is enabled. Otherwise the old collector is stopped so the new one can take its
+					// key.
+					if (ContainsCollectorKey(collectorId: sessionUniqueId))
+					{
+						if (IsSentinelClientEnabled())
+						{
+							throw new Exception("Sentinel sessions are limited to one at a time on this Sentinel instance.");
+						}
+
+						StopCollector(sessionUniqueId);
+					}
+				}
+			}
+			if (!CanAcceptSession((uint)(collectors.Count + activeCollectors.Count), mode == CollectorMode.Sentinel))
+				throw new Exception("No further sessions can be accepted.");
 			// Special target names are resolved only in the default mode. If discovery finds no
 			// device, the original name and address are kept.
 			if (mode == default(CollectorMode) && SidekickSpecialNameLookupOptions.IsSidekickTarget(targetName))
@@ -46,7 +75,7 @@ namespace App.Remoting
 			// and only when persistence is initialized.
 			if (!string.IsNullOrEmpty(sessionUniqueId) && IsPersistenceInitialized() && (mode == default(CollectorMode) || mode == CollectorMode.Sentinel))
 			{
-				await migrationRunner.DeleteSessionAsync(sessionUniqueId);
+				await DeleteSessionAsync(sessionUniqueId);
 			}
 			HostCollector collector = await StartCollectorAsync(mode, sessionUniqueId, sessionId, magnetoUniqueId, configId, sentinelId, null);
 			if (configuration != null)
@@ -97,6 +126,37 @@ namespace App.Remoting
 			if (start)
 			{
 				await collector.StartAsync();
+			}
+			// Outside agent mode a licence notice follows the start.
+			if (IsSentinelClientEnabled() == false)
+			{
+				ILicense ls = null;
+
+				// Outside agent mode every create waits a fixed 7 seconds before the licensing
+				// refresh, so this method returns no sooner than that.
+				await Task.Delay(7000);
+
+				// A failed licensing refresh leaves ls null, and both notification branches below
+				// are skipped.
+				try {
+					ls = GetLicenseProvider()();
+				}
+				catch (Exception) { }
+
+				// The upsell notice takes priority over the trial notice, so at most one is
+				// raised.
+				if (ls != null && ls.IsFreeMode())
+				{
+					aLicensingServerError = $"A {ls.EffectiveMode} licence " + "(limited to stored session history)";
+					await OnCollectorStatusChangedAsync(new LicenseStatusEventArgs($"\"{aLicensingServerError}\"") { CollectorID = collector.CollectorID, OldStatus = collector.Status, NewStatus = collector.Status },
+						collector).ConfigureAwait(false);
+				}
+				else if (ls != null && ls.EffectiveMode == LicenseStatusMode.Trial)
+				{
+					aLicensingServerError = $"A {ls.EffectiveMode} licence";
+					await OnCollectorStatusChangedAsync(new LicenseStatusEventArgs($"\"{aLicensingServerError}\"") { CollectorID = collector.CollectorID, OldStatus = collector.Status, NewStatus = collector.Status },
+						collector).ConfigureAwait(false);
+				}
 			}
 			await RemoveCollectorAsync(collector);
 			if (mode != CollectorMode.Sentinel && sessionState != null)

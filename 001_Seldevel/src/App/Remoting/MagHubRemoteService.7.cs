@@ -103,6 +103,7 @@ namespace App.Remoting
                             hostName = collector.GetHost().IPAddress.ToString();
                     }
 
+                    collector.GetHistory().SetName(hostName);
                     collector.SetDisplayName(hostName);
                     // The alias is appended only after the history and display name take the bare
                     // host name, so only the session name carries it, for example the host name,
@@ -119,6 +120,13 @@ namespace App.Remoting
                             collector.GetHost().AliasName = alias;
                     }
 
+                    // First() and Last() give nothing when the store holds no sample sets, so the
+                    // handler must import at least one set. The keys give the time span of the
+                    // session.
+                    collector.SetFirstSampleTime(collector.DataRegistry.CachedSamples.First().SampleTime);
+                    collector.SetLastSampleTime(collector.DataRegistry.CachedSamples.Last().SampleTime);
+                    // The session is stored under the collector's ID, which is preferredId when one
+                    // was given: the store keeps no session without an ID.
                     var session = await migrationRunner.CreateSessionAsync(
                         id,
                         hostName,
@@ -130,17 +138,24 @@ namespace App.Remoting
                         false,
                         !isTransient,
                         timeoutTicks);
+                    session.ApplySettings(collector.GetHistory().GetSettings());
                     collector.SetSessionKey(session.GetKey());
                     await collector.AttachSessionAsync(session);
-                    // Without persistence the collector stays registered and its samples are not
-                    // stored.
-                    if (persistSession && IsPersistenceInitialized())
+                    // Without persistence the collector stays registered as a temporary collector
+                    // and its history is discarded.
+                    if (!persistSession || !IsPersistenceInitialized())
+                    {
+                        collector.GetHistory().Discard();
+                        collector.SetTemporary(true);
+                    }
+                    else
                     {
                         await session.SaveAsync(collector.DataRegistry, collector.HostRegistry, true);
                         await session.SetPersistenceModeAsync(SessionPersistenceMode.AdHoc);
                         var dnsMode = (DynamicDnsMode) GetSettingStorage().GetServerSettings().DynamicDnsSettings.UpdateMode;
                         await session.SetDynamicDnsModeAsync(dnsMode);
                         progress.UpdateProgress(0.0f, HubConstants.PersistCheckMessage());
+                        await collector.GetHistory().CheckPersistedAsync(collector.DataRegistry, collector.HostRegistry, progress);
                         // Cancellation is read from the progress token source, not from
                         // cancelToken. A session that was already saved is deleted before the
                         // throw so no partial session remains.
@@ -159,9 +174,12 @@ namespace App.Remoting
                             throw new OperationCanceledException();
                         }
 
-                        // The collector lock is still held here, so the persisted collector is
-                        // handed to the session manager under it.
-                        await sessionManager.AddAsync(collector);
+                        using (await collector.DataRegistry.AcquireDisposableLockAsync(HubConstants.PersistLockName(), Array.Empty<object>()))
+                        {
+                            await sessionManager.AddAsync(collector);
+                        }
+                        // A persisted collector is handed to the session manager under the persist
+                        // lock and then leaves the live collectors.
                         await RemoveCollectorAsync(collector);
                     }
 

@@ -75,19 +75,9 @@ namespace App.Remoting
         #endregion
 
         #region Stored sessions
-        public async Task<ISessionSnapshot[]> GetAllStoredSessionsAsync()
-        {
-            return await migrationRunner.ListSessionsAsync();
-        }
-
         public async Task<ISessionSnapshot> GetStoredSessionSnapshotAsync(string sessionId)
         {
             return await migrationRunner.LoadSessionAsync(sessionId, false);
-        }
-
-        public async Task<bool> HasStoredSessionsAsync()
-        {
-            return (await migrationRunner.ListSessionsAsync()).Length > 0;
         }
 
         public async Task IncrementAdHocLoadCyclesAsync(int sucessfullyLoadedCount, bool success = true)

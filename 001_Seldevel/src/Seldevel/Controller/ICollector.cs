@@ -28,8 +28,6 @@ namespace Seldevel.Controller
         Task<DateTimeRange> GetDataTemporalsAsync();
         Task SetTraceIntervalAsync(TimeSpan interval);
         Task ApplySettingsAsync(string configurationId);
-        Task SetHostAliasAsync(int hostId, string aliasName);
-        Task InitializeCustomValueAsync(int hostId, string name, string value);
         Task StartAsync();
         Task PauseAsync();
         Task CloseAsync(bool deleteSession);

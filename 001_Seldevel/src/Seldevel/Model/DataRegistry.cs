@@ -113,10 +113,41 @@ namespace Seldevel.Model
 
         public DateTime UtcNow => DateTime.UtcNow;
 
-        /// <summary>Takes the store's lock; the name and values only describe the holder.</summary>
-        public async Task<IDisposable> AcquireDisposableLockAsync(string name, params object[] args)
+        /// <summary>
+        /// Takes the store's lock; the name and values only describe the holder. A holder that
+        /// takes it again inside its hold (the import's persist step) gets it at once; the lock
+        /// is released with the outer hold.
+        /// </summary>
+        public Task<IDisposable> AcquireDisposableLockAsync(string name, params object[] args)
         {
-            return await storeLock.LockAsync();
+            var held = currentHold.Value;
+            if (held != null && held.Handle != null && !held.Released)
+                return Task.FromResult<IDisposable>(new Hold { Released = true });
+            var hold = new Hold();
+            currentHold.Value = hold;
+            return TakeAsync(hold);
+        }
+
+        private readonly System.Threading.AsyncLocal<Hold> currentHold = new System.Threading.AsyncLocal<Hold>();
+
+        private async Task<IDisposable> TakeAsync(Hold hold)
+        {
+            hold.Handle = await storeLock.LockAsync();
+            return hold;
+        }
+
+        private sealed class Hold : IDisposable
+        {
+            public IDisposable Handle;
+            public bool Released;
+
+            public void Dispose()
+            {
+                if (Released)
+                    return;
+                Released = true;
+                Handle.Dispose();
+            }
         }
     }
 

@@ -58,6 +58,16 @@ namespace Seldevel.Persistence
             store.UpdateSession(SessionID, "TraceTag", tag);
         }
 
+        /// <summary>Takes the settings of the collector's history: the configuration it traced with.</summary>
+        public void ApplySettings(string configId)
+        {
+            ConfigID = configId;
+            store.UpdateSession(SessionID, "ConfigID", configId);
+        }
+
+        /// <summary>Drops the stored record: the session is not kept.</summary>
+        public void Discard() => store.DeleteSessionAsync(SessionID);
+
         public Task SetPersistenceModeAsync(SessionPersistenceMode mode)
         {
             PersistenceMode = mode;
