@@ -78,6 +78,24 @@ namespace App.Remoting
             });
         }
 
+        /// <summary>
+        /// Takes a host's result: a route that comes with it becomes the collector's route, and the
+        /// result joins the collector's sample set of its time, at its place on the route.
+        /// </summary>
+        internal async Task A(Seldevel.Controller.eg hostEvent)
+        {
+            if (hostEvent.RouteHostIDs != null)
+                SetImportedRoute(hostEvent.RouteHostIDs.Select(HostRegistry.GetHostByHostID).Where(host => host != null));
+            using (await DataRegistry.AcquireDisposableLockAsync(nameof(Seldevel.Controller.eg), hostEvent.HostID))
+            {
+                if (DataRegistry.CachedSamples.TryGetValue(hostEvent.SampleTime, out var sampleSet))
+                {
+                    sampleSet.ReplyTimes[hostEvent.HostID] = hostEvent.ReplyTime;
+                    sampleSet.Hops.Add(hostEvent.HostID, (ushort)(hostEvent.RouteIndex + 1));
+                }
+            }
+        }
+
         /// <summary>The hub holds this much of the session: the collector's counters go on from there.</summary>
         public Task ApplySyncStateAsync(SentinelSessionSyncState hubState)
         {

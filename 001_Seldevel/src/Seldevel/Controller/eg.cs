@@ -1,7 +1,4 @@
 using System;
-using System.Linq;
-using System.Threading.Tasks;
-using App.Remoting;
 
 namespace Seldevel.Controller
 {
@@ -34,27 +31,5 @@ namespace Seldevel.Controller
         public void a(int routeIndex) => RouteIndex = routeIndex;
         public void A(int[] routeHostIds) => RouteHostIDs = routeHostIds;
         public void A(TimeSpan traceInterval) => TraceInterval = traceInterval;
-    }
-
-    /// <summary>The collector's side of a host result from the hub.</summary>
-    internal static class HostEvents
-    {
-        /// <summary>
-        /// The collector takes a host's result: a route that comes with it becomes the collector's
-        /// route, and the result joins the collector's sample set of its time, at its place on the route.
-        /// </summary>
-        internal static async Task A(this HostCollector collector, eg hostEvent)
-        {
-            if (hostEvent.RouteHostIDs != null)
-                collector.SetImportedRoute(hostEvent.RouteHostIDs.Select(collector.HostRegistry.GetHostByHostID).Where(host => host != null));
-            using (await collector.DataRegistry.AcquireDisposableLockAsync(nameof(HostEvents), hostEvent.HostID))
-            {
-                if (collector.DataRegistry.CachedSamples.TryGetValue(hostEvent.SampleTime, out var sampleSet))
-                {
-                    sampleSet.ReplyTimes[hostEvent.HostID] = hostEvent.ReplyTime;
-                    sampleSet.Hops.Add(hostEvent.HostID, (ushort)(hostEvent.RouteIndex + 1));
-                }
-            }
-        }
     }
 }
