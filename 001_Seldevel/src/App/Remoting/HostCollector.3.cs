@@ -66,7 +66,7 @@ namespace App.Remoting
             SentinelID = sentinelId;
             HostRegistry = new HostRegistry();
             DataRegistry = new DataRegistry(HostRegistry);
-            Aggregator = new Aggregator();
+            Aggregator = new Aggregator(DataRegistry, () => _EngineSettings.AggregationBucketSize);
             LocalHost = new HostRecord(0, Dns.GetHostName(), IPAddress.Loopback, null);
             DataStartDate = DateTime.UtcNow;
             DataEndDate = DataStartDate;
@@ -282,6 +282,11 @@ namespace App.Remoting
             if (Status == CollectorStatus.Closed)
                 return;
             await StopLoopAsync();
+            // An ad-hoc session is not kept once it closes; a kept one takes what the collector holds.
+            if (deleteSession || Session?.PersistenceMode == SessionPersistenceMode.AdHoc)
+                GetHistory().Discard();
+            else if (Session != null)
+                await Session.SaveAsync(DataRegistry, HostRegistry, false);
             await SetStatusAsync(CollectorStatus.Closed);
             await OnClosedAsync();
         }
@@ -436,7 +441,7 @@ namespace App.Remoting
 
         private void OnUploadFaulted(Exception ex) => CollectorException?.Invoke(ex);
 
-        /// <summary>Builds the aggregation buckets of the stored samples; this store keeps none, so only progress is told.</summary>
+        /// <summary>Builds the aggregation buckets of the stored samples, then tells the progress it is done.</summary>
         public async Task ProcessSampleSetAggregationAsync(ProgressInfo progress)
         {
             foreach (var bucket in Aggregator.Cache.GetRange(DataStartDate, DataRegistry.UtcNow))

@@ -107,7 +107,7 @@ namespace App.Remoting
         /// <summary>Checks that the stored session holds the store's sample sets; throws when it does not.</summary>
         public Task CheckPersistedAsync(Seldevel.Model.DataRegistry store, Seldevel.Model.HostRegistry hosts, Progress.ProgressInfo progress)
         {
-            if (store.CachedSamples.Count > 0 && collector.Session?.LoadData() == null)
+            if (store.CachedSamples.Count > (collector.Session?.LoadSamples()?.Count ?? 0))
                 throw new Seldevel.Persistence.LookupException(collector.CollectorID);
             return Task.CompletedTask;
         }

@@ -14,6 +14,9 @@ namespace App.Remoting
     {
         private readonly ConcurrentDictionary<string, string> customValues = new ConcurrentDictionary<string, string>();
 
+        /// <summary>The custom values by name, as the session store keeps them.</summary>
+        internal ConcurrentDictionary<string, string> CustomValues => customValues;
+
         public HostRecord(int hostId, string hostName, IPAddress address, string alias)
         {
             HostID = hostId;

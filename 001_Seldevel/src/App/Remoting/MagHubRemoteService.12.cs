@@ -43,6 +43,7 @@ namespace App.Remoting
             localSettings = settings;
             currentSettings = settings;
             migrationRunner = new MigrationRunner(settings.Folder);
+            sessionState = new SessionEntry(() => allTargetSummary);
             sessionManager = new Bs();
             Host = new cw();
             configurationSource = new DnsResolver();
@@ -298,8 +299,10 @@ namespace App.Remoting
             {
                 var context = new LoaderContext();
 
+                // A collector of the session that is still open, stopped or running, is the one
+                // given: a session never has two.
                 HostCollector collector;
-                if (stoppedCollectors.TryGetValue(collectorId, out collector))
+                if (stoppedCollectors.TryGetValue(collectorId, out collector) || (collector = FindCollector(collectorId)) != null)
                     return collector;
 
                 // Repository and lookup failures are reported and treated as "no saved session",
@@ -333,12 +336,15 @@ namespace App.Remoting
 
                     collector = await StartCollectorAsync(context.session.Mode, context.session.SessionID, context.session.CloudSessionID, context.session.MagnetoUniqueID, context.session.ConfigID, context.session.SentinelID, context.RunAsync);
                     collector.SetSessionKey(context.session.GetKey());
+                    await collector.AttachSessionAsync(context.session);
+                    stoppedCollectors[collectorId] = collector;
 
                     if (persistPings)
                         await RemoveCollectorAsync(collector);
 
                     // Stored samples are loaded only when the session has a GetKey() value. Worker
                     // startup happens only when no samples come back.
+                    context.session.LoadHosts(collector.HostRegistry);
                     List<SampleSetRecord> samples = context.session.GetKey() == null ? null : context.session.LoadSamples();
                     if (samples != null)
                         collector.AddSamples(samples);
@@ -426,6 +432,9 @@ namespace App.Remoting
             }
             else
             {
+                // A collector that runs again is no longer a stopped one.
+                if (e.NewStatus == CollectorStatus.Running)
+                    stoppedCollectors.TryRemove(client.CollectorID, out removed);
                 await RemoveCollectorAsync(client);
             }
 

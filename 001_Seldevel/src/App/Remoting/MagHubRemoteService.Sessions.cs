@@ -191,12 +191,18 @@ namespace App.Remoting
 
         private Task<HostCollector> GetSessionById(string sessionId) => GetCollectorByIDAsync(sessionId);
 
-        private void OnSummaryChanged(SummaryCollection summary)
-        {
-        }
+        /// <summary>A summary took a host: its sessions stay in the store.</summary>
+        private void OnSummaryChanged(SummaryCollection summary) => OnSessionsToReconfigureChanged(summary);
 
+        /// <summary>
+        /// The summary's sessions are kept locally, as a squad's imported sessions are, so the
+        /// squad still reconfigures them and the summary's stored entries still find them when it
+        /// opens again.
+        /// </summary>
         private void OnSessionsToReconfigureChanged(SummaryCollection summary)
         {
+            foreach (var collector in summary.GetEntries().Select(entry => entry.Collector).Distinct())
+                global::A.AsyncTaskRunner.Observe(collector.SetPersistenceModeAsync(SessionPersistenceMode.PersistLocally), OnNonFatalError);
         }
         #endregion
     }

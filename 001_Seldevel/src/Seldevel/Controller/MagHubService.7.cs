@@ -38,6 +38,11 @@ namespace Seldevel.Controller
         ebsFiltered = allEbs.Where(x => x.CloudID > cloudID).ToList();
       }
 
+      // Called after the filter has been materialized with ToList, since the filtered list is
+      // returned afterwards.
+      // The storage is the collector's stored session: it keeps what the collector holds.
+      await cltr.Session.SaveAsync(cltr.DataRegistry, cltr.HostRegistry, false);
+
       return ebsFiltered;
     }
 

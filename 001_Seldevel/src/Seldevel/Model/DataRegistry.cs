@@ -159,25 +159,64 @@ namespace Seldevel.Model
         }
     }
 
-    /// <summary>Aggregation buckets kept by the store; this in-memory store keeps none.</summary>
+    /// <summary>
+    /// The aggregation buckets of a store: one for each whole period of the bucket size that holds
+    /// sample sets, with each host's figures over it once it is aggregated.
+    /// </summary>
     public class AggregateCache
     {
-        public bool CachesAggregations => false;
+        private readonly DataRegistry registry;
+        private readonly Func<TimeSpan> bucketSize;
+        private readonly System.Collections.Concurrent.ConcurrentDictionary<(DateTime, TimeSpan), AggregateBucket> buckets = new System.Collections.Concurrent.ConcurrentDictionary<(DateTime, TimeSpan), AggregateBucket>();
 
-        public IEnumerable<AggregateBucket> GetRange(DateTime from, DateTime to) => Enumerable.Empty<AggregateBucket>();
+        public AggregateCache(DataRegistry registry, Func<TimeSpan> bucketSize)
+        {
+            this.registry = registry;
+            this.bucketSize = bucketSize;
+        }
 
+        public bool CachesAggregations => true;
+
+        /// <summary>The buckets whose whole period lies in the range and holds sample sets, oldest first.</summary>
+        public IEnumerable<AggregateBucket> GetRange(DateTime from, DateTime to)
+        {
+            var size = bucketSize();
+            return registry.CachedSamples.GetRange(from, to).Select(s => s.SampleTime.FloorToWholePeriod(size)).Distinct()
+                .Select(start => buckets.GetOrAdd((start, size), key => new AggregateBucket { Start = start, End = start + size }))
+                .Where(bucket => bucket.Start >= from && bucket.End.AddTicks(-1) <= to).ToList();
+        }
+
+        /// <summary>The host's figures of each aggregated bucket in the range, oldest first.</summary>
         public Task<List<SessionItem>> GetItemsAsync(string hostKey, DateTime from, DateTime to, System.Threading.CancellationToken cancelToken)
         {
-            return Task.FromResult(new List<SessionItem>());
+            return Task.FromResult(GetRange(from, to).Select(bucket => bucket.Hosts.TryGetValue(hostKey, out var record) ? record : null)
+                .Where(record => record != null).ToList<SessionItem>());
         }
     }
 
-    /// <summary>Sums sample sets into the ping figures of one host.</summary>
+    /// <summary>Sums sample sets into the ping figures of one host, and the store's buckets into the cache.</summary>
     public class Aggregator
     {
-        public AggregateCache Cache { get; } = new AggregateCache();
+        private readonly DataRegistry registry;
 
-        public Task EnsureAggregatedAsync(AggregateBucket bucket) => Task.CompletedTask;
+        public Aggregator(DataRegistry registry, Func<TimeSpan> bucketSize)
+        {
+            this.registry = registry;
+            Cache = new AggregateCache(registry, bucketSize);
+        }
+
+        public AggregateCache Cache { get; }
+
+        /// <summary>Sums the bucket's sample sets for each host; the bucket is final once a later sample set is in the store.</summary>
+        public Task EnsureAggregatedAsync(AggregateBucket bucket)
+        {
+            var samples = registry.CachedSamples.GetRange(bucket.Start, bucket.End.AddTicks(-1));
+            foreach (var host in registry.HostRegistry.GetHosts())
+                bucket.Hosts[host.HostKey] = Aggregate(samples, host, bucket.Start);
+            bucket.IsValid = true;
+            bucket.IsFinal = registry.CachedSamples.Last()?.SampleTime >= bucket.End;
+            return Task.CompletedTask;
+        }
 
         public PingSampleRecord Aggregate(IEnumerable<SampleSetRecord> samples, App.Remoting.HostRecord host, DateTime start)
         {

@@ -104,5 +104,7 @@ namespace Seldevel.Model
     {
         public bool IsFinal { get; set; }
         public bool? IsValid { get; set; }
+        /// <summary>Each host's figures over the bucket, by host key.</summary>
+        internal System.Collections.Concurrent.ConcurrentDictionary<string, PingSampleRecord> Hosts { get; } = new System.Collections.Concurrent.ConcurrentDictionary<string, PingSampleRecord>();
     }
 }

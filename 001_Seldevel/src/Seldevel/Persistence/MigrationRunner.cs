@@ -9,15 +9,17 @@ using Microsoft.Data.Sqlite;
 namespace Seldevel.Persistence
 {
     /// <summary>
-    /// The local session store: one SQLite file in the settings folder holding stored sessions,
-    /// squads and their summaries. The schema is laid when the runner is made.
+    /// The local session store: one SQLite file in the settings folder holding stored sessions with
+    /// their hosts and sample sets, squads and their summaries. The schema is laid when the runner is made.
     /// </summary>
     public class MigrationRunner : IDisposable
     {
         private const string Schema =
             "CREATE TABLE IF NOT EXISTS Sessions (SessionID TEXT PRIMARY KEY, HostName TEXT, Name TEXT, MagnetoUniqueID TEXT, ConfigID TEXT, " +
             "SentinelID INTEGER, CloudSessionID INTEGER, Mode INTEGER, AllHops INTEGER, Persist INTEGER, RequestID INTEGER, " +
-            "PersistenceMode INTEGER, DnsMode INTEGER, TraceTag TEXT, Created INTEGER, Data BLOB);" +
+            "PersistenceMode INTEGER, DnsMode INTEGER, TraceTag TEXT, Created INTEGER);" +
+            "CREATE TABLE IF NOT EXISTS SessionHosts (SessionID TEXT, HostID INTEGER, IPAddress TEXT, HostName TEXT, AliasName TEXT, CustomValues TEXT, PRIMARY KEY (SessionID, HostID));" +
+            "CREATE TABLE IF NOT EXISTS SessionSampleSets (SessionID TEXT, Ticks INTEGER, ReplyTimes TEXT, PRIMARY KEY (SessionID, Ticks));" +
             "CREATE TABLE IF NOT EXISTS Squads (DbID INTEGER PRIMARY KEY AUTOINCREMENT, Guid TEXT, Description TEXT, Saved INTEGER);" +
             "CREATE TABLE IF NOT EXISTS SquadSessions (SquadDbID INTEGER, SessionID TEXT, ConfigID TEXT, TraceInterval INTEGER, RunningState INTEGER, PRIMARY KEY (SquadDbID, SessionID));" +
             "CREATE TABLE IF NOT EXISTS SquadSummaries (DbID INTEGER PRIMARY KEY AUTOINCREMENT, SquadDbID INTEGER, Guid TEXT, Description TEXT, IsAllTargets INTEGER);" +
@@ -116,7 +118,8 @@ namespace Seldevel.Persistence
 
         public Task DeleteSessionAsync(string sessionId)
         {
-            Execute("DELETE FROM Sessions WHERE SessionID = $id; DELETE FROM SquadSessions WHERE SessionID = $id; DELETE FROM SummaryEntries WHERE SessionID = $id", ("$id", sessionId));
+            Execute("DELETE FROM Sessions WHERE SessionID = $id; DELETE FROM SessionHosts WHERE SessionID = $id; DELETE FROM SessionSampleSets WHERE SessionID = $id; " +
+                "DELETE FROM SquadSessions WHERE SessionID = $id; DELETE FROM SummaryEntries WHERE SessionID = $id", ("$id", sessionId));
             return Task.CompletedTask;
         }
 
@@ -137,10 +140,15 @@ namespace Seldevel.Persistence
             Execute("UPDATE Sessions SET " + column + " = $value WHERE SessionID = $id", ("$value", value), ("$id", sessionId));
         }
 
-        internal byte[] ReadSessionData(string sessionId)
+        /// <summary>Runs the writes as one transaction.</summary>
+        internal void ExecuteAll(Action writes)
         {
-            var found = Query("SELECT Data FROM Sessions WHERE SessionID = $id", r => r.IsDBNull(0) ? null : (byte[])r[0], ("$id", sessionId));
-            return found.Count == 0 ? null : found[0];
+            lock (connection)
+                using (var transaction = connection.BeginTransaction())
+                {
+                    writes();
+                    transaction.Commit();
+                }
         }
 
         private SessionData ReadSession(SqliteDataReader r)

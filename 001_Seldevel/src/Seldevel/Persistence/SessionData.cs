@@ -1,5 +1,3 @@
-using System.Linq;
-using System.Text;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Seldevel.Model;
@@ -82,35 +80,57 @@ namespace Seldevel.Persistence
             return Task.CompletedTask;
         }
 
-        /// <summary>Keeps the session's samples, as session file bytes, with its record.</summary>
-        public Task SaveDataAsync(byte[] sessionFile)
-        {
-            store.UpdateSession(SessionID, "Data", sessionFile);
-            return Task.CompletedTask;
-        }
-
         /// <summary>The key the collector writes this session under.</summary>
         public string GetKey() => SessionID;
 
-        /// <summary>Keeps the collector's sample sets with the record (the reply times by host and time).</summary>
+        /// <summary>The time of the newest sample set written so far; a save that is not full writes from there.</summary>
+        private System.DateTime savedUpTo = System.DateTime.MinValue;
+
+        /// <summary>
+        /// Keeps the collector's hosts (address, names, alias, custom values) and its sample sets
+        /// (the reply times by host and time) with the record: all sets when full, else those from
+        /// the newest one written before. Nothing is kept once the record is gone.
+        /// </summary>
         public Task SaveAsync(DataRegistry samples, HostRegistry hosts, bool full)
         {
-            var sets = samples.CachedSamples.GetRange(System.DateTime.MinValue, System.DateTime.MaxValue)
-                .Select(s => new { s.SampleTime, s.ReplyTimes });
-            return SaveDataAsync(Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(sets)));
+            var sets = samples.CachedSamples.GetRange(full ? System.DateTime.MinValue : savedUpTo, System.DateTime.MaxValue);
+            store.ExecuteAll(() =>
+            {
+                foreach (var host in hosts.GetHosts())
+                    store.Execute("INSERT OR REPLACE INTO SessionHosts SELECT $id, $host, $address, $name, $alias, $values WHERE EXISTS (SELECT 1 FROM Sessions WHERE SessionID = $id)",
+                        ("$id", SessionID), ("$host", host.HostID), ("$address", host.IPAddress?.ToString()), ("$name", host.HostName), ("$alias", host.AliasName),
+                        ("$values", JsonConvert.SerializeObject(host.CustomValues)));
+                foreach (var set in sets)
+                    store.Execute("INSERT OR REPLACE INTO SessionSampleSets SELECT $id, $ticks, $times WHERE EXISTS (SELECT 1 FROM Sessions WHERE SessionID = $id)",
+                        ("$id", SessionID), ("$ticks", set.SampleTime.Ticks), ("$times", JsonConvert.SerializeObject(set.ReplyTimes)));
+            });
+            if (sets.Count > 0)
+                savedUpTo = sets[sets.Count - 1].SampleTime;
+            return Task.CompletedTask;
         }
 
-        /// <summary>The sample sets kept by SaveAsync; null when none were kept.</summary>
+        /// <summary>The sample sets kept by SaveAsync, oldest first; null when none were kept.</summary>
         public System.Collections.Generic.List<SampleSetRecord> LoadSamples()
         {
-            var data = LoadData();
-            if (data == null)
-                return null;
-            var sets = JsonConvert.DeserializeObject<System.Collections.Generic.List<SampleSetRecord>>(Encoding.UTF8.GetString(data));
-            return sets;
+            var sets = store.Query("SELECT Ticks, ReplyTimes FROM SessionSampleSets WHERE SessionID = $id ORDER BY Ticks", r =>
+            {
+                var set = new SampleSetRecord(new System.DateTime(r.GetInt64(0), System.DateTimeKind.Utc));
+                JsonConvert.PopulateObject(r.GetString(1), set.ReplyTimes);
+                return set;
+            }, ("$id", SessionID));
+            return sets.Count == 0 ? null : sets;
         }
 
-        /// <summary>The session file bytes kept with the record, or null.</summary>
-        public byte[] LoadData() => store.ReadSessionData(SessionID);
+        /// <summary>Adds the hosts kept by SaveAsync to the registry, under their IDs.</summary>
+        public void LoadHosts(HostRegistry hosts)
+        {
+            store.Query("SELECT HostID, IPAddress, HostName, AliasName, CustomValues FROM SessionHosts WHERE SessionID = $id", r =>
+            {
+                var host = new App.Remoting.HostRecord(r.GetInt32(0), r.IsDBNull(2) ? null : r.GetString(2), r.IsDBNull(1) ? null : System.Net.IPAddress.Parse(r.GetString(1)), r.IsDBNull(3) ? null : r.GetString(3));
+                JsonConvert.PopulateObject(r.GetString(4), host.CustomValues);
+                hosts.AddHostWithKnownID(host);
+                return host;
+            }, ("$id", SessionID));
+        }
     }
 }

@@ -1,8 +1,8 @@
 namespace Seldevel.Persistence
 {
     /// <summary>
-    /// How a stored session is kept: AdHoc sessions live until they are saved to a file, the
-    /// others stay in the local session store.
+    /// How a stored session is kept: an AdHoc session leaves the local session store when it
+    /// closes (a file it was saved to keeps it), the others stay in the store.
     /// </summary>
     public enum SessionPersistenceMode
     {
