@@ -1,6 +1,7 @@
 // Stand-in for the maker's MagHubClient library: the hub clients the cloud link holds. They talk
 // to the in-process hub stand-in (LocalHub) instead of a hub server: it keeps the account's
-// sentinels, the sessions made on them and the messages posted to it.
+// sentinels, the sessions made on them and the messages posted to it, and hands each message on
+// to the client it is for.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -88,16 +89,40 @@ namespace MagHubClient
 
         private readonly List<SentinelClient> sentinelClients = new List<SentinelClient>();
 
+        /// <summary>
+        /// A sentinel connects: it joins the account's sentinels under its link's ID when that is
+        /// the hub's number for it, and the Magnetos hear that it is online.
+        /// </summary>
         public void Register(SentinelClient client)
         {
             lock (sync)
+            {
+                if (sentinelClients.Contains(client))
+                    return;
                 sentinelClients.Add(client);
+                if (long.TryParse(client.SentinelUniqueID, out var id) && FindSentinel(client.SentinelUniqueID) == null)
+                {
+                    sentinels.Add(new SentinelInfo { SentinelID = client.SentinelUniqueID, SentinelName = Environment.MachineName, CloudEnabled = true });
+                    lastSentinelID = Math.Max(lastSentinelID, id);
+                }
+            }
+            SendOnlineStatus(client, true);
         }
 
+        /// <summary>A sentinel disconnects: the Magnetos hear that it is offline.</summary>
         public void Unregister(SentinelClient client)
         {
+            bool removed;
             lock (sync)
-                sentinelClients.Remove(client);
+                removed = sentinelClients.Remove(client);
+            if (removed)
+                SendOnlineStatus(client, false);
+        }
+
+        private void SendOnlineStatus(SentinelClient client, bool online)
+        {
+            if (long.TryParse(client.SentinelUniqueID, out var id))
+                SendToMagneto(new MagHubShared.Messaging.Messages.HubMessages.ClientOnlineStatusChangeMessage { SentinelID = id, IsOnline = online });
         }
 
         private readonly List<MagnetoClient> magnetoClients = new List<MagnetoClient>();
@@ -118,8 +143,9 @@ namespace MagHubClient
 
         /// <summary>
         /// A Magneto's message: kept like any other; a request for a new session goes to the
-        /// sentinel it names as a session request, and its session commands and LND requests and
-        /// stops go to that sentinel as they are.
+        /// sentinel it names as a session request, its session commands, LND requests and stops
+        /// and support tickets go to that sentinel as they are, and a request to adopt sessions
+        /// goes to the sentinel that accepted each session as that session's appropriation.
         /// </summary>
         public void PostFromMagneto(object message)
         {
@@ -139,15 +165,42 @@ namespace MagHubClient
                 SendToSentinel(lndRequest.SentinelID, lndRequest);
             else if (message is MagHubShared.Messaging.Messages.SentinelMessages.LndStopMessage lndStop)
                 SendToSentinel(lndStop.SentinelID, lndStop);
+            else if (message is MagHubShared.Messaging.Messages.MagnetoMessages.SentinelSupportTicketMessage ticket)
+                SendToSentinel(ticket.SentinelID, ticket);
+            else if (message is SessionAdoption adoption)
+                foreach (var accepted in Messages.OfType<MagHubShared.Messaging.Messages.SentinelMessages.CreateNewSessionResultMessage>().Where(r => r.Successful && adoption.SessionIds.Contains(r.SessionUniqueID)))
+                    SendToSentinel(accepted.SentinelID, new MagHubShared.Messaging.Messages.SentinelMessages.AdminSessionAppropriationMessage { SentinelID = accepted.SentinelID, SessionID = accepted.SessionID });
+        }
+
+        /// <summary>The Magneto that asked for what a sentinel sends: a session's, an LND request's or the one the message names.</summary>
+        private string AskingMagneto(object message)
+        {
+            switch (message)
+            {
+                case MagHubShared.Messaging.Messages.SentinelMessages.BatchUpdateMessage batch:
+                    return Messages.OfType<MagHubShared.Messaging.Messages.MagnetoMessages.CreateNewSessionMessage>().LastOrDefault(m => m.SessionID == batch.SessionID)?.MagnetoUniqueID;
+                case MagHubShared.Messaging.Messages.SentinelMessages.LndDataMessage data:
+                    return Messages.OfType<MagHubShared.Messaging.Messages.SentinelMessages.LndRequestMessage>().LastOrDefault(m => m.RequestGuid == data.RequestGuid)?.MagnetoUniqueID;
+                case MagHubShared.Messaging.Messages.SentinelMessages.CreateNewSessionResultMessage result:
+                    return result.MagnetoUniqueID;
+                case MagHubShared.Messaging.Messages.SentinelMessages.LndRequestAcceptedMessage accepted:
+                    return accepted.MagnetoUniqueID;
+                default:
+                    return null;
+            }
         }
 
         /// <summary>
-        /// A sentinel's message: kept like any other. A request for a session's missing data is
-        /// answered with the hosts and routes the hub holds of that session, then the sync's end.
+        /// A sentinel's message: kept like any other; its batches and results go to the Magneto
+        /// that asked for them. A request for a session's missing data is answered with the hosts
+        /// and routes the hub holds of that session, then the sync's end.
         /// </summary>
         public void PostFromSentinel(SentinelClient client, object message)
         {
             Post(message);
+            var magneto = AskingMagneto(message);
+            if (magneto != null)
+                SendToMagneto(message, magneto);
             if (message is MagHubShared.Messaging.Messages.SentinelMessages.GetMissingSessionDataMessage request)
             {
                 var held = Messages.OfType<MagHubShared.Messaging.Messages.SentinelMessages.BatchUpdateMessage>().Where(b => b.SessionID == request.SessionID).ToArray();
@@ -168,12 +221,12 @@ namespace MagHubClient
             }
         }
 
-        /// <summary>Hands a message from the hub to the connected Magnetos.</summary>
-        public void SendToMagneto(object message)
+        /// <summary>Hands a message from the hub to the connected Magneto with this ID, or to every connected one for none.</summary>
+        public void SendToMagneto(object message, string magnetoUniqueID = null)
         {
             MagnetoClient[] targets;
             lock (sync)
-                targets = magnetoClients.Where(c => c.IsConnected).ToArray();
+                targets = magnetoClients.Where(c => c.IsConnected && (magnetoUniqueID == null || c.MagnetoUniqueID == magnetoUniqueID)).ToArray();
             foreach (var client in targets)
                 client.Receive(message);
         }
@@ -214,9 +267,9 @@ namespace MagHubClient
             MagHubConfigUrl = configUrl;
         }
 
-        public LocalHub Hub { get; }
+        public LocalHub Hub { get; protected set; }
 
-        public MagHubConfigUrl MagHubConfigUrl { get; }
+        public MagHubConfigUrl MagHubConfigUrl { get; protected set; }
 
         public MagHubClientConnectionState ConnectionState { get; private set; }
 
@@ -225,7 +278,7 @@ namespace MagHubClient
         public string LastConnectionErrorMessage { get; protected set; }
 
         /// <summary>The hub is in this process, so it is reached at once.</summary>
-        public void StartConnectionMaintainer() => ConnectionState = MagHubClientConnectionState.AUTHORIZED;
+        public virtual void StartConnectionMaintainer() => ConnectionState = MagHubClientConnectionState.AUTHORIZED;
 
         public void Close() => ConnectionState = MagHubClientConnectionState.Disconnected;
 
@@ -240,7 +293,22 @@ namespace MagHubClient
 
         public SentinelClient(LocalHub hub, MagHubConfigUrl configUrl) : base(hub, configUrl)
         {
-            hub.Register(this);
+            nextConfigUrl = configUrl;
+        }
+
+        /// <summary>Connects to the hub of the link kept for the next connect: that hub hears this sentinel is online.</summary>
+        public override void StartConnectionMaintainer()
+        {
+            if (nextConfigUrl != MagHubConfigUrl)
+            {
+                Hub.Unregister(this);
+                Hub = LocalHub.For(nextConfigUrl);
+                MagHubConfigUrl = nextConfigUrl;
+            }
+            base.StartConnectionMaintainer();
+            if (connection.IsCancellationRequested)
+                connection = new CancellationTokenSource();
+            Hub.Register(this);
         }
 
         public string SentinelUniqueID { get; set; }
@@ -333,7 +401,10 @@ namespace MagHubClient
             }
         }
 
-        public void UpdateConfigUrlForNextConnect(MagHubConfigUrl url) { }
+        private MagHubConfigUrl nextConfigUrl;
+
+        /// <summary>Keeps the link for the next connect; the connection goes on as it is.</summary>
+        public void UpdateConfigUrlForNextConnect(MagHubConfigUrl url) => nextConfigUrl = url;
 
         /// <summary>Cancelled when this connection closes.</summary>
         public CancellationToken GetConnectionCancellationTokenSource() => connection.Token;
@@ -415,7 +486,7 @@ namespace MagHubClient
         /// <summary>Asks the hub to give these sessions to this Magneto.</summary>
         public Task AdoptSessions(List<string> sessionIds)
         {
-            Hub.Post(new SessionAdoption { MagnetoUniqueID = MagnetoUniqueID, SessionIds = sessionIds.ToArray() });
+            Hub.PostFromMagneto(new SessionAdoption { MagnetoUniqueID = MagnetoUniqueID, SessionIds = sessionIds.ToArray() });
             return Task.CompletedTask;
         }
 

@@ -174,7 +174,8 @@ namespace MagHubShared.Messaging.Messages.SentinelMessages
         public string TargetIPAddress { get; set; }
         public string TargetHostname { get; set; }
     }
-    public class LndDataMessage { public string RequestGuid { get; set; } }
+    /// <summary>What a sentinel's network discovery found for an LND request.</summary>
+    public class LndDataMessage { public string RequestGuid { get; set; } public MagHubShared.Data_Transfer_Objects.LndDeviceInfo[] LndDevices { get; set; } }
     public class AdminSessionAppropriationMessage { public long SentinelID { get; set; } public long SessionID { get; set; } }
     public class CommandResultsMessage { public bool Success { get; set; } public string RequestId { get; set; } public string MessageResultJson { get; set; } }
     public class HeartbeatPongMessage { public long UnixTimestampInMS { get; set; } }

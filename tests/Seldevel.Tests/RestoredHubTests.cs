@@ -66,7 +66,7 @@ namespace Seldevel.Tests
             var (hub, collector) = await SentinelSessionAsync(12, 5, "b5");
             var latencies = new byte[8];
             Buffer.BlockCopy(new[] { 3f, 4f }, 0, latencies, 0, latencies.Length);
-            var time = DateTime.UtcNow.ToUnixTime();
+            var time = DateTime.UtcNow.ToUnixTimeMilliseconds();
 
             hub.SendToSentinel(12, new BatchUpdateMessage
             {

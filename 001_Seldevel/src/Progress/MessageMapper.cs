@@ -56,7 +56,7 @@ namespace Progress
             return new SampleSetMessageData
             {
                 ObjectID = sampleSet.ObjectID,
-                SampleSetDateTime = sampleSet.SampleTime.ToUnixTime(),
+                SampleSetDateTime = sampleSet.SampleTime.ToUnixTimeMilliseconds(),
                 IsStartTrace = sampleSet.IsStartTrace,
                 Latencies = latenciesBytes,
                 RouteID = sampleSet.Route.ObjectID,

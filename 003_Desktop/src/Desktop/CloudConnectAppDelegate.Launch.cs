@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 
 using AppKit;
 using Foundation;
@@ -46,8 +47,9 @@ namespace Desktop
 		}
 
 		/// <summary>
-		/// Creates the engine with its settings and licence (free mode until one is activated) and
-		/// opens a trace window.
+		/// Creates the engine with its settings and licence (free mode until one is activated),
+		/// opens its current squad and a trace window. Sessions the engine adopts open in trace
+		/// windows.
 		/// </summary>
 		public override void DidFinishLaunching(NSNotification notification)
 		{
@@ -63,8 +65,30 @@ namespace Desktop
 			Resolver = PingServer.GetConfigurationSource();
 			ClientSettings = new ClientSettings(Storage);
 			ConfigurationStore = new ConfigurationStore(Storage);
+			PingServer.AdoptionHandler = OpenAdoptedSessionsAsync;
+			try
+			{
+				PingServer.OpenCurrentSquadAsync(ApplicationName).GetAwaiter().GetResult();
+			}
+			catch (Exception ex)
+			{
+				ErrorLogger.Instance.LogException(ex);
+			}
 
 			OpenTraceWindow();
+		}
+
+		/// <summary>Each adopted session opens in a new trace window.</summary>
+		private async Task OpenAdoptedSessionsAsync(IEnumerable<string> sessionIds)
+		{
+			foreach (string sessionId in sessionIds)
+			{
+				var collector = await PingServer.GetCollectorByIDAsync(sessionId);
+				if (collector != null)
+				{
+					await OpenTraceWindow().ReloadCollectorAsync(collector);
+				}
+			}
 		}
 
 		/// <summary>Opens a new, empty trace window.</summary>

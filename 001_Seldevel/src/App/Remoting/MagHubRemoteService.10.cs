@@ -77,6 +77,18 @@ namespace App.Remoting
             return result;
         }
 
+        /// <summary>
+        /// Opens the squad the program works in: the one opened last, or a new one with this
+        /// description when there is none to open.
+        /// </summary>
+        public async Task<ISquad> OpenCurrentSquadAsync(string description)
+        {
+            var lastSquadGuid = GetSettingStorage().GetServerSettings().LastSquadGuid;
+            if (lastSquadGuid != null && (await OpenSquadAsync(lastSquadGuid)).Status != OpenSquadResultStatus.SquadNotFound)
+                return currentSquad;
+            return await StartNewSquad(description);
+        }
+
         private async Task<OpenSquadResult> openSquadAsync(string SquadDBGuid, bool isNewlyCreated)
         {
             // Reopening the current group returns AlreadyOpen without closing it, so its

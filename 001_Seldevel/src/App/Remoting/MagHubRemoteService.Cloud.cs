@@ -5,10 +5,12 @@ using System.Threading.Tasks;
 using System.Net;
 using MagHubShared.Data_Transfer_Objects;
 using MagHubShared.Messaging.Messages.HubMessages;
+using App.Events;
 using Seldevel.Persistence;
 using Seldevel.Alerts;
 using Seldevel.Controller;
 using Seldevel.NetworkDiscovery;
+using AsyncTaskRunner = A.AsyncTaskRunner;
 
 namespace App.Remoting
 {
@@ -27,9 +29,44 @@ namespace App.Remoting
                 return collector;
             }, GetIPFromTarget, RecoverSessionStorageAsync, InitializeRecoveredCollectorAsync, CollectorPool.gE);
             service.ClientDetailsGetter = () => new ClientInfo();
-            service.SetCollectorLookup(sessionId => collectors.Values.Concat(activeCollectors.Values).FirstOrDefault(c => c.SessionID == sessionId));
+            service.SetCollectorLookup(FindCollectorOfHubSession);
             service.ContextException += OnNonFatalError;
+            service.BundleFactory += ex => new Seldevel.ExceptionManagement.ExceptionBundle(ex);
+            // The hub's notices of its sentinels reach the program through the message-sent handlers.
+            service.SentinelOnlineStatusChanged += (sentinelId, online) => messageSent?.Invoke(sentinelId, online);
+            service.OfflineSentinelNotification += sentinelId => messageSent?.Invoke(sentinelId, false);
+            service.CloudConnectDeactivated += args => connectionChanged?.Invoke(args);
+            service.CloudConnectAccountUpdated += () => licenseChanged?.Invoke();
+            service.BetaEnded += msg => licenseChanged?.Invoke();
+            service.MagHubConfigUrlRequest += async configUrl =>
+            {
+                if (!MagHubShared.MagHubConfigUrl.TryParse(configUrl, out var url))
+                    throw new CloudConnectException(HubSettings.HubConstants.QE());
+                await service.SetupMagnetoClient(url, null, true);
+            };
+            service.SessionClosedAsync += sessionId => sessionClosed?.Invoke(new CollectorStatusEventArgs { CollectorID = sessionId, NewStatus = CollectorStatus.Closed }) ?? Task.CompletedTask;
+            service.LndRequest += request => AsyncTaskRunner.Observe(StartLndAsync(request.RequestGuid), OnNonFatalError);
+            // A session the hub hands to an administrator opens as an adopted session.
+            service.AdminSessionAppropriated += msg =>
+            {
+                var collector = FindCollectorOfHubSession(msg.SessionID);
+                if (collector != null)
+                    AsyncTaskRunner.Observe(LoadSessionsForAdoption(new[] { collector.CollectorID }), OnNonFatalError);
+            };
             return service;
+        }
+
+        /// <summary>The collector the hub knows under this session ID.</summary>
+        private HostCollector FindCollectorOfHubSession(long sessionId) => collectors.Values.Concat(activeCollectors.Values).FirstOrDefault(c => c.SessionID == sessionId);
+
+        /// <summary>
+        /// Network discovery for a session the hub asked for: the devices of this machine's
+        /// network, as the discovery link finds them, go to the hub as the session's LND data.
+        /// </summary>
+        private async Task StartLndAsync(string sessionId)
+        {
+            var devices = await akP().A(HubSettings.HubConstants.gz());
+            hubService.SentinelClient.PostOutboundMessage(new MagHubShared.Messaging.Messages.SentinelMessages.LndDataMessage { RequestGuid = sessionId, LndDevices = A(devices.ToArray()) });
         }
 
         /// <summary>This machine, as the hub asks about it.</summary>

@@ -62,7 +62,7 @@ namespace Seldevel.Controller
 
         private string serializeError(Exception ex) => JsonConvert.SerializeObject(new { ex.Message, Type = ex.GetType().FullName });
 
-        private ExceptionBundle CreateBundleFromException(Exception ex) => bundleFactory?.Invoke(ex) ?? new ExceptionBundle(ex);
+        private ExceptionBundle CreateBundleFromException(Exception ex) => bundleFactory(ex);
 
         private Task UseMagHubConfigUrlRequest(string configUrl) => magHubConfigUrlRequestHandler?.Invoke(configUrl) ?? Task.CompletedTask;
 
@@ -88,7 +88,8 @@ namespace Seldevel.Controller
 
         /// <summary>
         /// A Sentinel client for the stored Sentinel config link, connected to the hub it names;
-        /// none without one. A stored link that does not parse fails when throwOnFailure.
+        /// none without one. A client that was closed is replaced. A stored link that does not
+        /// parse fails when throwOnFailure.
         /// </summary>
         public void UpdateMagHubClients(bool throwOnFailure)
         {
@@ -96,7 +97,7 @@ namespace Seldevel.Controller
             MagHubConfigUrl url = null;
             if (cloud.IsSentinelClient && !MagHubConfigUrl.TryParse(cloud.SentinelConfigUrl, out url) && throwOnFailure)
                 throw new CloudConnectException(HubSettings.HubConstants.QE());
-            if (_sentinelClient != null && (url == null || _sentinelClient.MagHubConfigUrl.UniqueID != url.UniqueID || _sentinelClient.MagHubConfigUrl.MagHubServers[0] != url.MagHubServers[0]))
+            if (_sentinelClient != null && (url == null || !_sentinelClient.IsConnected || _sentinelClient.MagHubConfigUrl.UniqueID != url.UniqueID || _sentinelClient.MagHubConfigUrl.MagHubServers[0] != url.MagHubServers[0]))
             {
                 _sentinelClient.Close();
                 _sentinelClient = null;

@@ -329,13 +329,14 @@ namespace Seldevel.Controller
 			AsyncMessageReceivedHandler magnetoToSentinelMessageRouter = null;
 			magnetoToSentinelMessageRouter = async (sentinelReceivedMsg) =>
 			{
-				// Session messages of this collector's session are checked before batches. Any other
-				// message throws NotSupportedException out of the event handler.
+				// Session messages and batches of this collector's session are handled here, session
+				// messages first. Any other message throws NotSupportedException out of the event
+				// handler.
 				if (sentinelReceivedMsg is IMagnetoMessageForSession && ((IMagnetoMessageForSession)sentinelReceivedMsg).SessionID == cltr.SessionID)
 				{
 					await MaghubToSentinelMessageHandlerAsync(cltr, (IMagnetoMessageForSession)sentinelReceivedMsg);
 				}
-				else if (sentinelReceivedMsg is BatchUpdateMessage)
+				else if (sentinelReceivedMsg is BatchUpdateMessage && ((BatchUpdateMessage)sentinelReceivedMsg).SessionID == cltr.SessionID)
 				{
 					var batch = ((BatchUpdateMessage)sentinelReceivedMsg);
 					await MaghubToMagnetoMessageHandlerAsync(cltr, batch);
@@ -357,15 +358,15 @@ namespace Seldevel.Controller
 		/// The handler must come off MessageReceivedAsync before Dispose runs, because Dispose sets
 		/// _magnetoSessionCommandHandler to null and the unsubscribe would then remove nothing.
 		/// </summary>
-		private Task OnCollectorClosedAsync(HostCollector collector, bool allCollectorsClosing)
+		private async Task OnCollectorClosedAsync(HostCollector collector, bool allCollectorsClosing)
 		{
 			if (_sentinelCollectors.TryRemove(collector.CollectorID, out var sentinelCollectorDataAndSubscription))
 			{
 				/// take the registered MessageReceivedAsync subscription off ....
 				_sentinelClient.MessageReceivedAsync -= sentinelCollectorDataAndSubscription._magnetoSessionCommandHandler;
 				sentinelCollectorDataAndSubscription?.Dispose();
+				await MagHubSessionClosedAsync_Helper(collector.CollectorID);
 			}
-			return Task.CompletedTask;
 		}
 
 		/// <summary>

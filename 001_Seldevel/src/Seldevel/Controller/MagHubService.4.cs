@@ -90,7 +90,7 @@ namespace Seldevel.Controller
                     await _sentinelClient.SendOutboundMessage(
                         new MagHubShared.Messaging.Messages.SentinelMessages.HeartbeatPongMessage
                         {
-                            UnixTimestampInMS = DateTime.UtcNow.ToUnixTime()
+                            UnixTimestampInMS = DateTime.UtcNow.ToUnixTimeMilliseconds()
                         });
                     break;
                 case NetworkInterfaceDataRequest req:

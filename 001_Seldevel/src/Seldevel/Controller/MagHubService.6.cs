@@ -216,13 +216,14 @@ namespace Seldevel.Controller
 
           // Dashes are stripped from the session unique id for the collector, while sync state and
           // result messages keep the id as received.
-          var collector = await this._createNewTraceDelegateAsync((msg.TargetDescription), targetDescriptorTask.Address, targetDescriptorTask.GetHost(), sentinelId, TimeSpan.FromMilliseconds(msg.TraceInterval), msg.SessionUniqueID.Replace("-", ""), msg.SessionID, CollectorMode.Sentinel, null, msg.SentinelUniqueID, msg.SentinelID, false, 0);
+          var collectorKey = msg.SessionUniqueID.Replace("-", "");
+          var collector = await this._createNewTraceDelegateAsync((msg.TargetDescription), targetDescriptorTask.Address, targetDescriptorTask.GetHost(), sentinelId, TimeSpan.FromMilliseconds(msg.TraceInterval), collectorKey, msg.SessionID, CollectorMode.Sentinel, null, msg.SentinelUniqueID, msg.SentinelID, false, 0);
 
           _sentinelClient?.AddSessionSyncState( new SentinelSessionSyncState() { SentinelID = msg.SentinelID, SessionID = msg.SessionID, SessionUniqueID = msg.SessionUniqueID, OriginalTarget=msg.TargetDescription });
           _sentinelClient?.PostOutboundMessage(new CreateNewSessionResultMessage { SessionID = msg.SessionID, RequestUniqueID = msg.RequestUniqueID, SentinelUniqueID = msg.SentinelUniqueID, SentinelID = msg.SentinelID, SessionUniqueID = msg.SessionUniqueID, MagnetoUniqueID = msg.MagnetoUniqueID, TargetHostname = targetDescriptorTask.GetHost(), TargetIPAddress = targetDescriptorTask.Address.ToString(), Successful = true });
           // Data sending is enabled only after the success result has been posted, and only if the
-          // collector was registered under this session unique id.
-          if (this._sentinelCollectors.TryGetValue(msg.SessionUniqueID, out var colStruct))
+          // collector was registered under the key it was made with.
+          if (this._sentinelCollectors.TryGetValue(collectorKey, out var colStruct))
           {
             colStruct.SendNewData = true;
           }

@@ -172,7 +172,7 @@ namespace Seldevel.Controller
                             }
 
                             var sampleSet = new SampleSetRecord(sampleSetMsgData.IsStartTrace,
-                                sampleSetMsgData.SampleSetDateTime.FromUnixTime(), traceInterval, rModel);
+                                sampleSetMsgData.SampleSetDateTime.FromUnixTimeMilliseconds(), traceInterval, rModel);
                             sampleSet.Assign = true;
                             sampleSet.ObjectID = sampleSetMsgData.SampleSetDateTime;
 

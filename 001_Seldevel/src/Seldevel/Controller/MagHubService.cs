@@ -188,6 +188,71 @@ namespace Seldevel.Controller {
             remove => sentinelClientConnectionChangedHandler -= value;
         }
 
+        /// <summary>The hub's notice that a sentinel went offline or came online, by the hub's sentinel ID.</summary>
+        public event MagnetoSentinelOnlineStatusChangedHandler SentinelOnlineStatusChanged {
+            add => sentinelOnlineStatusChangedHandlers += value;
+            remove => sentinelOnlineStatusChangedHandlers -= value;
+        }
+
+        public event OfflineSentinelNotificationHandler OfflineSentinelNotification {
+            add => offlineSentinelNotificationHandlers += value;
+            remove => offlineSentinelNotificationHandlers -= value;
+        }
+
+        /// <summary>Raised after the acceptance of the LND request has been posted to the hub.</summary>
+        public event Action<LndRequestMessage> LndRequest {
+            add => lndRequestHandler += value;
+            remove => lndRequestHandler -= value;
+        }
+
+        public event Action<LndStopMessage> LndStop {
+            add => lndStopHandler += value;
+            remove => lndStopHandler -= value;
+        }
+
+        public event Action<LndDataMessage> LndData {
+            add => lndDataHandler += value;
+            remove => lndDataHandler -= value;
+        }
+
+        public event Action<AdminSessionAppropriationMessage> AdminSessionAppropriated {
+            add => adminSessionAppropriatedHandler += value;
+            remove => adminSessionAppropriatedHandler -= value;
+        }
+
+        /// <summary>A config link the hub's licence answer gave, for the program to apply.</summary>
+        public event Func<string, Task> MagHubConfigUrlRequest {
+            add => magHubConfigUrlRequestHandler += value;
+            remove => magHubConfigUrlRequestHandler -= value;
+        }
+
+        public event Action<BetaEndedMessage> BetaEnded {
+            add => betaEndedHandler += value;
+            remove => betaEndedHandler -= value;
+        }
+
+        public event Action CloudConnectAccountUpdated {
+            add => cloudConnectAccountUpdatedHandler += value;
+            remove => cloudConnectAccountUpdatedHandler -= value;
+        }
+
+        public event CloudConnectDeactivatedHandler CloudConnectDeactivated {
+            add => cloudConnectDeactivatedHandler += value;
+            remove => cloudConnectDeactivatedHandler -= value;
+        }
+
+        /// <summary>A Sentinel session's collector closed; its session ID is passed.</summary>
+        public event Func<string, Task> SessionClosedAsync {
+            add => sessionClosedAsyncCallback += value;
+            remove => sessionClosedAsyncCallback -= value;
+        }
+
+        /// <summary>Makes the bundles that carry this link's exceptions to the hub.</summary>
+        public event Func<Exception, ExceptionBundle> BundleFactory {
+            add => bundleFactory += value;
+            remove => bundleFactory -= value;
+        }
+
         #endregion
 
         #region private data

@@ -1,0 +1,224 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using App.Remoting;
+using AppKit;
+using Desktop;
+using Foundation;
+using MagHubClient;
+using MagHubShared;
+using MagHubShared.Messaging.Messages.HubMessages;
+using MagHubShared.Messaging.Messages.MagnetoMessages;
+using MagHubShared.Messaging.Messages.SentinelMessages;
+using Progress;
+using Seldevel.Controller;
+using Seldevel.Model;
+using Seldevel.Settings;
+using Xunit;
+
+namespace Seldevel.Tests
+{
+	/// <summary>The program as a Cloud Connect agent: launched, opened with a Sentinel config link, the hub's part played by the hub stand-in.</summary>
+	public class AgentTests : IDisposable
+	{
+		static readonly TimeSpan Patience = TimeSpan.FromSeconds(60);
+		readonly string folder = Path.Combine(Path.GetTempPath(), "seldevel-agent-" + Guid.NewGuid().ToString("N"));
+		readonly string hubServer = "http://127.0.0.1:" + new Random().Next(10000, 60000) + "/";
+		readonly Seldevel.Common.AppInfoBase appInfo = Core.Services.GetAppInfo();
+		readonly CloudConnectAppDelegate app = CloudConnectAppDelegate.Instance ?? new CloudConnectAppDelegate();
+
+		public AgentTests()
+		{
+			Environment.SetEnvironmentVariable(SettingStorage.SettingsFolderVariable, folder);
+			NSApplication.PresetAnswers.Clear();
+			app.DidFinishLaunching(new NSNotification());
+		}
+
+		public void Dispose()
+		{
+			Server.Dispose();
+			Core.Services.InstallAppInfo(appInfo);
+			Environment.SetEnvironmentVariable(SettingStorage.SettingsFolderVariable, null);
+			Directory.Delete(folder, true);
+		}
+
+		static MagHubRemoteService Server => CloudConnectAppDelegate.PingServer;
+
+		static async Task WaitUntilAsync(Func<bool> condition)
+		{
+			var until = DateTime.UtcNow + Patience;
+			while (!condition())
+			{
+				Assert.True(DateTime.UtcNow < until, "condition not met in time");
+				await Task.Delay(100);
+			}
+		}
+
+		static async Task<T> WaitForAsync<T>(LocalHub hub, Func<T, bool> match)
+		{
+			T found = default;
+			await WaitUntilAsync(() => (found = hub.Messages.OfType<T>().FirstOrDefault(match)) != null);
+			return found;
+		}
+
+		string AgentLink(long agent) => hubServer + "sentinel/" + agent + "?key=k" + agent;
+
+		/// <summary>The program opened with the agent's config link, as the host hands it over.</summary>
+		async Task<LocalHub> JoinAsync(long agent)
+		{
+			app.OpenUrls(NSApplication.SharedApplication, new[] { new NSUrl(AgentLink(agent)) });
+			await WaitUntilAsync(() => Server.GetHubService()?.SentinelClient?.IsConnected == true);
+			MagHubConfigUrl.TryParse(AgentLink(agent), out var url);
+			return LocalHub.For(url);
+		}
+
+		/// <summary>The program is also the account's Magneto on the same hub.</summary>
+		async Task<MagHubService> AlsoMagnetoAsync(string magneto)
+		{
+			MagHubConfigUrl.TryParse(hubServer + "magneto/" + magneto, out var url);
+			await Server.GetHubService().SetupMagnetoClient(url, null, true);
+			return Server.GetHubService();
+		}
+
+		/// <summary>A session the hub asks the agent to run, accepted.</summary>
+		async Task<HostCollector> SessionAsync(LocalHub hub, long agent, long sessionId, string sessionUid, string target)
+		{
+			var config = Server.GetSettingStorage().GetServerConfiguration(null);
+			hub.SendToSentinel(agent, new CreateNewSessionRequestMessage
+			{
+				SessionID = sessionId, SessionUniqueID = sessionUid, SentinelID = agent, SentinelUniqueID = agent.ToString(), RequestUniqueID = sessionUid,
+				MagnetoUniqueID = "m" + agent, ConfigID = config.ID, ConfigJson = config.Serialize(), GenericPacketType = "0", TargetDescription = target, TraceInterval = 1000
+			});
+			var result = await WaitForAsync<CreateNewSessionResultMessage>(hub, r => r.RequestUniqueID == sessionUid);
+			Assert.True(result.Successful, result.ErrorMessage);
+			return Server.FindCollector(sessionUid.Replace("-", ""));
+		}
+
+		[Fact]
+		public async Task HubSessionIsAcceptedInTheLaunchSquadAndItsSamplesReachTheHub()
+		{
+			var hub = await JoinAsync(41);
+
+			var collector = await SessionAsync(hub, 41, 40, "sess-40", "127.0.0.1");
+			hub.SendToSentinel(41, new StartMessage { SentinelID = 41, SessionID = 40 });
+
+			await WaitForAsync<BatchUpdateMessage>(hub, b => b.SessionID == 40 && b.NewSampleSets?.Length > 1);
+			Assert.Equal("sess40", collector.CollectorID);
+			Assert.Equal(CollectorStatus.Running, collector.Status);
+			Assert.NotNull(Server.GetCurrentSquad());
+		}
+
+		[Fact]
+		public async Task RecoveryOnAnAgentWithTwoSessionsLeavesTheOtherSessionsTargetAlone()
+		{
+			var hub = await JoinAsync(42);
+			var other = await SessionAsync(hub, 42, 1, "s-1", "127.0.0.2");
+			var config = Server.GetSettingStorage().GetServerConfiguration(null);
+			hub.Post(new BatchUpdateMessage { SessionID = 2, HostUpdates = new[] { new HostMessageData { HostID = 1, ObjectID = 1, IPAddress = "127.0.0.1", Hostname = "localhost" } } });
+
+			hub.SendToSentinel(42, new SentinelRecoverSessionsMessage
+			{
+				RequestId = "rec-2", SessionID = 2, SessionUniqueID = "r2", SentinelID = 42, SentinelUniqueID = "42", OriginalTarget = "127.0.0.1",
+				ConfigID = config.ID, ConfigJson = config.Serialize(), GenericPacketType = "0", TraceInterval = 1000
+			});
+
+			var result = await WaitForAsync<CommandResultsMessage>(hub, r => r.RequestId == "rec-2");
+			Assert.True(result.Success, result.MessageResultJson);
+			Assert.Equal("127.0.0.1", Server.FindCollector("r2").GetHost().IPAddress.ToString());
+			Assert.Equal("127.0.0.2", other.GetHost().IPAddress.ToString());
+		}
+
+		[Fact]
+		public async Task SameConfigLinkOpenedAgainLeavesTheAgentConnected()
+		{
+			await JoinAsync(43);
+
+			// The program asks whether to replace its configuration; the default answer does.
+			await app._onUseMagnetoConfigUrl(AgentLink(43));
+
+			Assert.True(Server.GetHubService().SentinelClient.IsConnected);
+			Assert.Equal("43", Server.GetHubService().SentinelClient.SentinelUniqueID);
+		}
+
+		[Fact]
+		public async Task TwoSampleSetsOneMillisecondApartBothArrive()
+		{
+			var hub = await JoinAsync(44);
+			var collector = await SessionAsync(hub, 44, 4, "s-4", "127.0.0.1");
+			var route = new RouteRecord(new[] { collector.GetHost() }) { ObjectID = 1 };
+			var now = DateTime.UtcNow;
+			var second = now.AddTicks(-(now.Ticks % TimeSpan.TicksPerSecond));
+			var sets = new[] { second, second.AddMilliseconds(1) }.Select(time =>
+			{
+				var set = new SampleSetRecord(false, time, TimeSpan.FromSeconds(1), route);
+				set.Latencies[0] = 2f;
+				return set.ToSampleSetMessageData();
+			}).ToArray();
+
+			hub.SendToSentinel(44, new BatchUpdateMessage { SessionID = 4, NewSampleSets = sets });
+
+			await WaitUntilAsync(() => collector.DataRegistry.CachedSamples.Count == 2);
+			Assert.Equal(TimeSpan.FromMilliseconds(1), collector.DataRegistry.CachedSamples.Last().SampleTime - collector.DataRegistry.CachedSamples.First().SampleTime);
+		}
+
+		[Fact]
+		public async Task AgentGoingOfflineThenOnlineReachesItsTraceWindowsNotice()
+		{
+			var hub = await JoinAsync(45);
+			await AlsoMagnetoAsync("m-45");
+			var window = app.OpenTraceWindow();
+			await window.ReloadCollectorAsync(await SessionAsync(hub, 45, 5, "s-5", "127.0.0.1"));
+
+			// The agent's connection drops, then the program's link test brings it back.
+			Server.GetHubService().SentinelClient.Close();
+			await WaitUntilAsync(() => window.TraceGridView.IsNoticeBarVisible);
+			Assert.Contains("45", window.TraceGridView.NoticeText);
+			Assert.Equal("Connection OK!", await Server.TestSentinelServerConnection());
+			await WaitUntilAsync(() => !window.TraceGridView.IsNoticeBarVisible);
+			window.Close();
+		}
+
+		[Fact]
+		public async Task AdoptionRequestOpensTheSessionInATraceWindow()
+		{
+			var hub = await JoinAsync(46);
+			var magneto = await AlsoMagnetoAsync("m-46");
+			await SessionAsync(hub, 46, 6, "s-6", "127.0.0.1");
+			var console = new StringWriter();
+			var output = Console.Out;
+			Console.SetOut(console);
+			try
+			{
+				await magneto.AdoptSessions(new List<string> { "s-6" });
+
+				await WaitUntilAsync(() => console.ToString().Contains("[AppKit] window shown"));
+			}
+			finally
+			{
+				Console.SetOut(output);
+			}
+		}
+
+		[Fact]
+		public async Task SupportTicketAndLndRequestReachTheAgent()
+		{
+			var hub = await JoinAsync(47);
+			var hubService = await AlsoMagnetoAsync("m-47");
+			SentinelSupportTicketMessage ticket = null;
+			LndDataMessage lndData = null;
+			hubService.SentinelSupportTicketMessage += t => ticket = t;
+			hubService.LndData += data => lndData = data;
+
+			Assert.True(hubService.SendSentinelSupportTicketMessage(47));
+			// The agent accepts the request within the Magneto's wait, then sends what its discovery found.
+			Assert.True(await Server.StartLndOnSentinel(47, "s-7", true, false, false, false));
+
+			await WaitUntilAsync(() => ticket != null && lndData != null);
+			Assert.Equal("m-47", ticket.MagnetoUniqueID);
+			Assert.Equal("s-7", lndData.RequestGuid);
+			Assert.NotNull(lndData.LndDevices);
+		}
+	}
+}
