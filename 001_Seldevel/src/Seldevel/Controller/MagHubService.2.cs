@@ -329,17 +329,19 @@ namespace Seldevel.Controller
 			AsyncMessageReceivedHandler magnetoToSentinelMessageRouter = null;
 			magnetoToSentinelMessageRouter = async (sentinelReceivedMsg) =>
 			{
-				// Session messages and batches of this collector's session are handled here, session
-				// messages first. Any other message throws NotSupportedException out of the event
-				// handler.
-				if (sentinelReceivedMsg is IMagnetoMessageForSession && ((IMagnetoMessageForSession)sentinelReceivedMsg).SessionID == cltr.SessionID)
+				// Session messages are checked before batches. Any other message type throws
+				// NotSupportedException out of the event handler.
+				// Those of other sessions are left to their own collectors.
+				if (sentinelReceivedMsg is IMagnetoMessageForSession)
 				{
-					await MaghubToSentinelMessageHandlerAsync(cltr, (IMagnetoMessageForSession)sentinelReceivedMsg);
+					if (((IMagnetoMessageForSession)sentinelReceivedMsg).SessionID == cltr.SessionID)
+						await MaghubToSentinelMessageHandlerAsync(cltr, (IMagnetoMessageForSession)sentinelReceivedMsg);
 				}
-				else if (sentinelReceivedMsg is BatchUpdateMessage && ((BatchUpdateMessage)sentinelReceivedMsg).SessionID == cltr.SessionID)
+				else if (sentinelReceivedMsg is BatchUpdateMessage)
 				{
 					var batch = ((BatchUpdateMessage)sentinelReceivedMsg);
-					await MaghubToMagnetoMessageHandlerAsync(cltr, batch);
+					if (batch.SessionID == cltr.SessionID)
+						await MaghubToMagnetoMessageHandlerAsync(cltr, batch);
 				}
 				else
 				{
@@ -358,15 +360,16 @@ namespace Seldevel.Controller
 		/// The handler must come off MessageReceivedAsync before Dispose runs, because Dispose sets
 		/// _magnetoSessionCommandHandler to null and the unsubscribe would then remove nothing.
 		/// </summary>
-		private async Task OnCollectorClosedAsync(HostCollector collector, bool allCollectorsClosing)
+		private Task OnCollectorClosedAsync(HostCollector collector, bool allCollectorsClosing)
 		{
 			if (_sentinelCollectors.TryRemove(collector.CollectorID, out var sentinelCollectorDataAndSubscription))
 			{
 				/// take the registered MessageReceivedAsync subscription off ....
 				_sentinelClient.MessageReceivedAsync -= sentinelCollectorDataAndSubscription._magnetoSessionCommandHandler;
 				sentinelCollectorDataAndSubscription?.Dispose();
-				await MagHubSessionClosedAsync_Helper(collector.CollectorID);
+				return MagHubSessionClosedAsync_Helper(collector.CollectorID);
 			}
+			return Task.CompletedTask;
 		}
 
 		/// <summary>

@@ -222,7 +222,7 @@ namespace Seldevel.Controller
           _sentinelClient?.AddSessionSyncState( new SentinelSessionSyncState() { SentinelID = msg.SentinelID, SessionID = msg.SessionID, SessionUniqueID = msg.SessionUniqueID, OriginalTarget=msg.TargetDescription });
           _sentinelClient?.PostOutboundMessage(new CreateNewSessionResultMessage { SessionID = msg.SessionID, RequestUniqueID = msg.RequestUniqueID, SentinelUniqueID = msg.SentinelUniqueID, SentinelID = msg.SentinelID, SessionUniqueID = msg.SessionUniqueID, MagnetoUniqueID = msg.MagnetoUniqueID, TargetHostname = targetDescriptorTask.GetHost(), TargetIPAddress = targetDescriptorTask.Address.ToString(), Successful = true });
           // Data sending is enabled only after the success result has been posted, and only if the
-          // collector was registered under the key it was made with.
+          // collector was registered under this session unique id.
           if (this._sentinelCollectors.TryGetValue(collectorKey, out var colStruct))
           {
             colStruct.SendNewData = true;
