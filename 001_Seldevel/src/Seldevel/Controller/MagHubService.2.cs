@@ -329,16 +329,19 @@ namespace Seldevel.Controller
 			AsyncMessageReceivedHandler magnetoToSentinelMessageRouter = null;
 			magnetoToSentinelMessageRouter = async (sentinelReceivedMsg) =>
 			{
-				// Session messages of this collector's session are checked before batches. Any other
-				// message throws NotSupportedException out of the event handler.
-				if (sentinelReceivedMsg is IMagnetoMessageForSession && ((IMagnetoMessageForSession)sentinelReceivedMsg).SessionID == cltr.SessionID)
+				// Session messages are checked before batches. Any other message type throws
+				// NotSupportedException out of the event handler.
+				// Those of other sessions are left to their own collectors.
+				if (sentinelReceivedMsg is IMagnetoMessageForSession)
 				{
-					await MaghubToSentinelMessageHandlerAsync(cltr, (IMagnetoMessageForSession)sentinelReceivedMsg);
+					if (((IMagnetoMessageForSession)sentinelReceivedMsg).SessionID == cltr.SessionID)
+						await MaghubToSentinelMessageHandlerAsync(cltr, (IMagnetoMessageForSession)sentinelReceivedMsg);
 				}
 				else if (sentinelReceivedMsg is BatchUpdateMessage)
 				{
 					var batch = ((BatchUpdateMessage)sentinelReceivedMsg);
-					await MaghubToMagnetoMessageHandlerAsync(cltr, batch);
+					if (batch.SessionID == cltr.SessionID)
+						await MaghubToMagnetoMessageHandlerAsync(cltr, batch);
 				}
 				else
 				{
@@ -364,6 +367,7 @@ namespace Seldevel.Controller
 				/// take the registered MessageReceivedAsync subscription off ....
 				_sentinelClient.MessageReceivedAsync -= sentinelCollectorDataAndSubscription._magnetoSessionCommandHandler;
 				sentinelCollectorDataAndSubscription?.Dispose();
+				return MagHubSessionClosedAsync_Helper(collector.CollectorID);
 			}
 			return Task.CompletedTask;
 		}
