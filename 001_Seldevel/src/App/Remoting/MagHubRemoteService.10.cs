@@ -113,6 +113,7 @@ namespace App.Remoting
                 squad.IsNewlyCreated = isNewlyCreated;
 
                 currentSquad = squad;
+                squadCache = squad;
 
                 var settings = GetSettingStorage().GetServerSettings();
                 // The group is recorded as last opened before its lock is taken, so this is saved

@@ -417,7 +417,7 @@ namespace App.Remoting
                 if (client.Mode == CollectorMode.Sentinel)
                 {
                     activeCollectors.TryRemove(e.CollectorID, out removed);
-                    await migrationRunner.GetSquadPersistence().RemoveSquadSessionAsync(client.CollectorID, currentSquad.DbID);
+                    await migrationRunner.GetSquadPersistence().RemoveSquadSessionAsync(client.CollectorID, squadCache.DbID);
                 }
                 else
                 {

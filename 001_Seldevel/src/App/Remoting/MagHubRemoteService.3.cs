@@ -40,11 +40,11 @@ namespace App.Remoting
             int squadDbId;
             if (collector.Mode == CollectorMode.Sentinel)
             {
-                // A Sentinel collector takes the current squad, so a missing one fails loudly
-                // instead of storing a record with no squad.
-                if (currentSquad == null)
+                // A Sentinel collector takes its squad from the cache, so a missing cache fails
+                // loudly instead of storing a record with no squad.
+                if (squadCache == null)
                     throw new Exception(HubSettings.HubConstants.pR() + collector.CollectorID + HubSettings.HubConstants.pr());
-                squadDbId = currentSquad.DbID;
+                squadDbId = squadCache.DbID;
             }
             else
             {

@@ -40,6 +40,8 @@ namespace App.Remoting
         private readonly CollectorPool collectorPool;
         private SessionEntry sessionState;
         private ISquad currentSquad;
+        /// <summary>The squad opened last, kept after it closes: Sentinel sessions, which the hub runs, are kept under it.</summary>
+        private ISquad squadCache;
         public Dc primaryLink;
         public Dc backupLink;
         public readonly cw Host;
