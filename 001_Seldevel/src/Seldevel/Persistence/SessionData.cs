@@ -96,12 +96,14 @@ namespace Seldevel.Persistence
             var sets = samples.CachedSamples.GetRange(full ? System.DateTime.MinValue : savedUpTo, System.DateTime.MaxValue);
             store.ExecuteAll(() =>
             {
+                if (store.Query("SELECT 1 FROM Sessions WHERE SessionID = $id", r => true, ("$id", SessionID)).Count == 0)
+                    return;
                 foreach (var host in hosts.GetHosts())
-                    store.Execute("INSERT OR REPLACE INTO SessionHosts SELECT $id, $host, $address, $name, $alias, $values WHERE EXISTS (SELECT 1 FROM Sessions WHERE SessionID = $id)",
+                    store.Execute("INSERT OR REPLACE INTO SessionHosts VALUES ($id, $host, $address, $name, $alias, $values)",
                         ("$id", SessionID), ("$host", host.HostID), ("$address", host.IPAddress?.ToString()), ("$name", host.HostName), ("$alias", host.AliasName),
                         ("$values", JsonConvert.SerializeObject(host.CustomValues)));
                 foreach (var set in sets)
-                    store.Execute("INSERT OR REPLACE INTO SessionSampleSets SELECT $id, $ticks, $times WHERE EXISTS (SELECT 1 FROM Sessions WHERE SessionID = $id)",
+                    store.Execute("INSERT OR REPLACE INTO SessionSampleSets VALUES ($id, $ticks, $times)",
                         ("$id", SessionID), ("$ticks", set.SampleTime.Ticks), ("$times", JsonConvert.SerializeObject(set.ReplyTimes)));
             });
             if (sets.Count > 0)
