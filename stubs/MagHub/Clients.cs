@@ -190,28 +190,47 @@ namespace MagHubClient
             }
         }
 
+        /// <summary>The session's hosts and routes the hub holds, each in its last form, after these numbers.</summary>
+        private MagHubShared.Messaging.Messages.SentinelMessages.BatchUpdateMessage HeldData(long sessionID, long afterHostID, long afterRouteID)
+        {
+            var held = Messages.OfType<MagHubShared.Messaging.Messages.SentinelMessages.BatchUpdateMessage>().Where(b => b.SessionID == sessionID).ToArray();
+            return new MagHubShared.Messaging.Messages.SentinelMessages.BatchUpdateMessage
+            {
+                SessionID = sessionID,
+                HostUpdates = held.SelectMany(b => b.HostUpdates ?? new MagHubShared.Messaging.Messages.SentinelMessages.HostMessageData[0])
+                    .Where(h => h.HostID > afterHostID).GroupBy(h => h.HostID).Select(g => g.Last()).ToArray(),
+                NewRoutes = held.SelectMany(b => b.NewRoutes ?? new MagHubShared.Messaging.Messages.SentinelMessages.RouteMessageData[0])
+                    .Where(r => r.ObjectID > afterRouteID).GroupBy(r => r.ObjectID).Select(g => g.Last()).ToArray()
+            };
+        }
+
         /// <summary>
-        /// A sentinel's message: kept like any other; its batches and results go to the Magneto
-        /// that asked for them. A request for a session's missing data is answered with the hosts
-        /// and routes the hub holds of that session, then the sync's end.
+        /// A sentinel's message: kept like any other; its results go to the Magneto that asked for
+        /// them, and its batches too, with the session's hosts and routes the hub holds, so that
+        /// a Magneto whose session was not ready for an earlier batch still finds them. A session
+        /// it accepted for a Magneto is started on it. A request for a session's missing data is
+        /// answered with the hosts and routes the hub holds of that session, then the sync's end.
         /// </summary>
         public void PostFromSentinel(SentinelClient client, object message)
         {
             Post(message);
             var magneto = AskingMagneto(message);
-            if (magneto != null)
+            if (magneto != null && message is MagHubShared.Messaging.Messages.SentinelMessages.BatchUpdateMessage batch)
+            {
+                var relayed = HeldData(batch.SessionID, 0, 0);
+                relayed.NewSampleSets = batch.NewSampleSets;
+                relayed.CommentUpdates = batch.CommentUpdates;
+                relayed.ExceptionBundles = batch.ExceptionBundles;
+                SendToMagneto(relayed, magneto);
+            }
+            else if (magneto != null)
                 SendToMagneto(message, magneto);
+            if (message is MagHubShared.Messaging.Messages.SentinelMessages.CreateNewSessionResultMessage result && result.Successful
+                && Messages.OfType<MagHubShared.Messaging.Messages.MagnetoMessages.CreateNewSessionMessage>().Any(m => m.RequestUniqueID == result.RequestUniqueID))
+                SendToSentinel(result.SentinelID, new MagHubShared.Messaging.Messages.MagnetoMessages.StartMessage { SentinelID = result.SentinelID, SessionID = result.SessionID });
             if (message is MagHubShared.Messaging.Messages.SentinelMessages.GetMissingSessionDataMessage request)
             {
-                var held = Messages.OfType<MagHubShared.Messaging.Messages.SentinelMessages.BatchUpdateMessage>().Where(b => b.SessionID == request.SessionID).ToArray();
-                var data = new MagHubShared.Messaging.Messages.SentinelMessages.BatchUpdateMessage
-                {
-                    SessionID = request.SessionID,
-                    HostUpdates = held.SelectMany(b => b.HostUpdates ?? new MagHubShared.Messaging.Messages.SentinelMessages.HostMessageData[0])
-                        .Where(h => h.HostID > request.StartingHostUpdateId).GroupBy(h => h.HostID).Select(g => g.Last()).ToArray(),
-                    NewRoutes = held.SelectMany(b => b.NewRoutes ?? new MagHubShared.Messaging.Messages.SentinelMessages.RouteMessageData[0])
-                        .Where(r => r.ObjectID > request.StartingRouteUpdateId).GroupBy(r => r.ObjectID).Select(g => g.Last()).ToArray()
-                };
+                var data = HeldData(request.SessionID, request.StartingHostUpdateId, request.StartingRouteUpdateId);
                 Task.Run(async () =>
                 {
                     // A handler's failure is the sentinel's own; the sync still ends.

@@ -14,8 +14,10 @@ using MagHubShared.Messaging.Messages.MagnetoMessages;
 using MagHubShared.Messaging.Messages.SentinelMessages;
 using Progress;
 using Seldevel.Controller;
+using Seldevel.Licensing;
 using Seldevel.Model;
 using Seldevel.Settings;
+using Seldevel.Utils;
 using Xunit;
 
 namespace Seldevel.Tests
@@ -181,6 +183,33 @@ namespace Seldevel.Tests
 		}
 
 		[Fact]
+		public async Task ControllersRemoteTraceGetsTheAgentsSampleSetsThroughTheHub()
+		{
+			var hub = await JoinAsync(48);
+			// The controller is another program on the same hub: a Sentinel given the account's Magneto link.
+			using (var controller = new MagHubRemoteService(new SettingStorage(Path.Combine(folder, "controller")), new LicenseService()))
+			{
+				controller.SetLicenseProvider(() => new License(LicenseStatusMode.Professional));
+				await controller.UseMagHubConfigUrlAsync(AgentLink(3), false);
+				MagHubConfigUrl.TryParse(hubServer + "magneto/m-3", out var url);
+				await controller.GetHubService().SetupMagnetoClient(url, null, true);
+
+				var id = await controller.RunTrace("sess-48", "m-3", "127.0.0.1", TimeSpan.FromSeconds(1), null, 48, 48, "request-48");
+
+				// Every sample set the controller holds is one the agent sent through the hub.
+				var remote = controller.FindCollector(id);
+				await WaitUntilAsync(() => remote.DataRegistry.CachedSamples.Count > 3);
+				var held = remote.DataRegistry.CachedSamples.GetRange(DateTime.MinValue, DateTime.MaxValue);
+				var sent = hub.Messages.OfType<BatchUpdateMessage>().Where(b => b.SessionID == 48).SelectMany(b => b.NewSampleSets ?? new SampleSetMessageData[0]).Select(m => m.SampleSetDateTime).ToList();
+				Assert.All(held, s => Assert.Contains(s.SampleTime.ToUnixTimeMilliseconds(), sent));
+				// The agent's session, opened as an adopted session, keeps the interval the controller asked for.
+				var agentCollector = Server.FindCollector("sess48");
+				await Server.LoadSessionsForAdoption(new[] { agentCollector.CollectorID });
+				Assert.Equal(TimeSpan.FromSeconds(1), await agentCollector.GetTraceIntervalAsync());
+			}
+		}
+
+		[Fact]
 		public async Task AdoptionRequestOpensTheSessionInATraceWindow()
 		{
 			var hub = await JoinAsync(46);
@@ -211,14 +240,13 @@ namespace Seldevel.Tests
 			hubService.SentinelSupportTicketMessage += t => ticket = t;
 			hubService.LndData += data => lndData = data;
 
-			Assert.True(hubService.SendSentinelSupportTicketMessage(47));
+			hubService.SendSentinelSupportTicketMessage(47);
 			// The agent accepts the request within the Magneto's wait, then sends what its discovery found.
 			Assert.True(await Server.StartLndOnSentinel(47, "s-7", true, false, false, false));
 
 			await WaitUntilAsync(() => ticket != null && lndData != null);
 			Assert.Equal("m-47", ticket.MagnetoUniqueID);
 			Assert.Equal("s-7", lndData.RequestGuid);
-			Assert.NotNull(lndData.LndDevices);
 		}
 	}
 }

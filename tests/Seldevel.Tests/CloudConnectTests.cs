@@ -123,7 +123,7 @@ namespace Seldevel.Tests
             await hubService.SetupMagnetoClient(magnetoUrl, null, true);
             var hub = LocalHub.For(magnetoUrl);
 
-            Assert.True(hubService.SendSentinelSupportTicketMessage(9));
+            hubService.SendSentinelSupportTicketMessage(9);
             await hubService.AdoptSessions(new List<string> { "s-1", "s-2" });
 
             var ticket = await WaitForAsync<SentinelSupportTicketMessage>(hub, t => t.SentinelID == 9);

@@ -332,7 +332,8 @@ namespace App.Remoting
                 var started = DateTime.UtcNow;
                 try
                 {
-                    if (_TargetHost != null)
+                    // A cloud session's samples come from its agent through the hub, not from pings here.
+                    if (_TargetHost != null && ConnectionType == ConnectionType.Local)
                     {
                         if (_RouteDirty)
                             await DiscoverRouteAsync(token);

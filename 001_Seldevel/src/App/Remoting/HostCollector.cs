@@ -46,8 +46,10 @@ namespace App.Remoting
             if (string.IsNullOrEmpty (_EngineSettings.PingTypeID))
                 _EngineSettings.PingTypeID = PingType.All[0].ID;
 
-            // The configuration's interval applies as a changed interval does.
-            await SetTraceIntervalAsync (_EngineSettings.TraceInterval);
+            // The configuration's interval applies as a changed interval does; a hub session keeps
+            // the interval the hub gave it.
+            if (_Mode != CollectorMode.Sentinel)
+                await SetTraceIntervalAsync (_EngineSettings.TraceInterval);
 
             // The hub is told only once the collector is initialized and running in Magneto mode.
             // The message is posted to a queue, not awaited.

@@ -93,13 +93,12 @@ namespace Seldevel.ViewModel
             PersistenceModeChanged?.Invoke(mode);
         }
 
-        public async Task SetTraceIntervalAsync(TimeSpan interval)
+        /// <summary>The window's interval for the trace it starts; a collector it shows keeps its own.</summary>
+        public Task SetTraceIntervalAsync(TimeSpan interval)
         {
-            if (interval <= TimeSpan.Zero)
-                return;
-            RefreshInterval = interval;
-            if (Collector != null)
-                await Collector.SetTraceIntervalAsync(interval);
+            if (interval > TimeSpan.Zero && Collector == null)
+                RefreshInterval = interval;
+            return Task.CompletedTask;
         }
 
         public async Task ApplyConfigurationAsync(string id)
