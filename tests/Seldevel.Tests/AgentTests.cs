@@ -19,13 +19,13 @@ using Seldevel.Model;
 using Seldevel.Settings;
 using Seldevel.Utils;
 using Xunit;
+using static Seldevel.Tests.PingServerTest;
 
 namespace Seldevel.Tests
 {
 	/// <summary>The program as a Cloud Connect agent: launched, opened with a Sentinel config link, the hub's part played by the hub stand-in.</summary>
 	public class AgentTests : IDisposable
 	{
-		static readonly TimeSpan Patience = TimeSpan.FromSeconds(60);
 		readonly string folder = Path.Combine(Path.GetTempPath(), "seldevel-agent-" + Guid.NewGuid().ToString("N"));
 		readonly string hubServer = "http://127.0.0.1:" + new Random().Next(10000, 60000) + "/";
 		readonly Seldevel.Common.AppInfoBase appInfo = Core.Services.GetAppInfo();
@@ -47,23 +47,6 @@ namespace Seldevel.Tests
 		}
 
 		static MagHubRemoteService Server => CloudConnectAppDelegate.PingServer;
-
-		static async Task WaitUntilAsync(Func<bool> condition)
-		{
-			var until = DateTime.UtcNow + Patience;
-			while (!condition())
-			{
-				Assert.True(DateTime.UtcNow < until, "condition not met in time");
-				await Task.Delay(100);
-			}
-		}
-
-		static async Task<T> WaitForAsync<T>(LocalHub hub, Func<T, bool> match)
-		{
-			T found = default;
-			await WaitUntilAsync(() => (found = hub.Messages.OfType<T>().FirstOrDefault(match)) != null);
-			return found;
-		}
 
 		string AgentLink(long agent) => hubServer + "sentinel/" + agent + "?key=k" + agent;
 
@@ -215,19 +198,12 @@ namespace Seldevel.Tests
 			var hub = await JoinAsync(46);
 			var magneto = await AlsoMagnetoAsync("m-46");
 			await SessionAsync(hub, 46, 6, "s-6", "127.0.0.1");
-			var console = new StringWriter();
-			var output = Console.Out;
-			Console.SetOut(console);
-			try
+			await ConsoleOfAsync(async console =>
 			{
 				await magneto.AdoptSessions(new List<string> { "s-6" });
 
 				await WaitUntilAsync(() => console.ToString().Contains("[AppKit] window shown"));
-			}
-			finally
-			{
-				Console.SetOut(output);
-			}
+			});
 		}
 
 		[Fact]

@@ -28,19 +28,6 @@ namespace Seldevel.Tests
             return LocalHub.For(url);
         }
 
-        private static async Task<T> WaitForAsync<T>(LocalHub hub, Func<T, bool> match)
-        {
-            var start = DateTime.UtcNow;
-            while (DateTime.UtcNow - start < Patience)
-            {
-                var found = hub.Messages.OfType<T>().FirstOrDefault(match);
-                if (found != null)
-                    return found;
-                await Task.Delay(50);
-            }
-            throw new TimeoutException(typeof(T).Name);
-        }
-
         [Fact]
         public async Task TargetLookupFindsTheLoopbackDeviceAndDiscoveryListsLocalDevices()
         {

@@ -51,21 +51,7 @@ namespace Seldevel.Tests
 		string PageHtml => ((LiteHtmlNSView)((NSScrollView)app.CloudConnectWindow.ContentView).DocumentView).LiteHtmlContainer.Html;
 
 		/// <summary>What the program wrote to the console while the action ran.</summary>
-		static string ConsoleOf(Action action)
-		{
-			var console = new StringWriter();
-			var output = Console.Out;
-			Console.SetOut(console);
-			try
-			{
-				action();
-				return console.ToString();
-			}
-			finally
-			{
-				Console.SetOut(output);
-			}
-		}
+		static string ConsoleOf(Action action) => PingServerTest.ConsoleOfAsync(console => { action(); return Task.CompletedTask; }).GetAwaiter().GetResult();
 
 		static string AlertOf(string console)
 		{

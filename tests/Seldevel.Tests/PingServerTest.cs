@@ -1,7 +1,9 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using App.Remoting;
+using MagHubClient;
 using Seldevel.Licensing;
 using Seldevel.Settings;
 using Xunit;
@@ -33,13 +35,40 @@ namespace Seldevel.Tests
             Directory.Delete(folder, true);
         }
 
-        protected static async Task WaitUntilAsync(Func<Task<bool>> condition)
+        internal static async Task WaitUntilAsync(Func<Task<bool>> condition)
         {
             var until = DateTime.UtcNow + Patience;
             while (!await condition())
             {
                 Assert.True(DateTime.UtcNow < until, "condition not met in time");
                 await Task.Delay(200);
+            }
+        }
+
+        internal static Task WaitUntilAsync(Func<bool> condition) => WaitUntilAsync(() => Task.FromResult(condition()));
+
+        /// <summary>The first message of type T the hub holds that matches, once it is there.</summary>
+        internal static async Task<T> WaitForAsync<T>(LocalHub hub, Func<T, bool> match)
+        {
+            T found = default;
+            await WaitUntilAsync(() => (found = hub.Messages.OfType<T>().FirstOrDefault(match)) != null);
+            return found;
+        }
+
+        /// <summary>What the program wrote to the console while the action ran.</summary>
+        internal static async Task<string> ConsoleOfAsync(Func<StringWriter, Task> action)
+        {
+            var console = new StringWriter();
+            var output = Console.Out;
+            Console.SetOut(console);
+            try
+            {
+                await action(console);
+                return console.ToString();
+            }
+            finally
+            {
+                Console.SetOut(output);
             }
         }
     }

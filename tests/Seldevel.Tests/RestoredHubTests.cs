@@ -36,13 +36,6 @@ namespace Seldevel.Tests
             return (hub, server.FindCollector(sessionKey));
         }
 
-        private static async Task<T> WaitForAsync<T>(LocalHub hub, Func<T, bool> match)
-        {
-            T found = default;
-            await WaitUntilAsync(() => Task.FromResult((found = hub.Messages.OfType<T>().FirstOrDefault(match)) != null));
-            return found;
-        }
-
         [Fact]
         public async Task ClosedSentinelSessionClosesItsTraceReportsItAndCleansUpAfterIt()
         {

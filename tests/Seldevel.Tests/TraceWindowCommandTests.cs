@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using Desktop;
 using Seldevel.Settings;
 using Xunit;
+using static Seldevel.Tests.PingServerTest;
 
 namespace Seldevel.Tests
 {

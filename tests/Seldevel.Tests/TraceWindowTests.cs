@@ -15,13 +15,13 @@ using Seldevel.Persistence;
 using Seldevel.Settings;
 using Seldevel.Utils;
 using Xunit;
+using static Seldevel.Tests.PingServerTest;
 
 namespace Seldevel.Tests
 {
 	/// <summary>The trace window as the launch opens it, over the real ping server, under the AppKit stand-in.</summary>
 	public partial class TraceWindowTests : IDisposable
 	{
-		static readonly TimeSpan Patience = TimeSpan.FromSeconds(60);
 		readonly string folder = Path.Combine(Path.GetTempPath(), "seldevel-window-" + Guid.NewGuid().ToString("N"));
 		readonly string workingFolder = Environment.CurrentDirectory;
 		readonly Seldevel.Common.AppInfoBase appInfo = Core.Services.GetAppInfo();
@@ -49,16 +49,6 @@ namespace Seldevel.Tests
 			Core.Services.InstallAppInfo(appInfo);
 			Environment.SetEnvironmentVariable(SettingStorage.SettingsFolderVariable, null);
 			Directory.Delete(folder, true);
-		}
-
-		static async Task WaitUntilAsync(Func<bool> condition)
-		{
-			var until = DateTime.UtcNow + Patience;
-			while (!condition())
-			{
-				Assert.True(DateTime.UtcNow < until, "condition not met in time");
-				await Task.Delay(100);
-			}
 		}
 
 		static int Replies(a.DataRow row) => row?.TraceRow?.Stat?.GetValue(HostStatDefList.TotalCountDef, 0) ?? 0;
@@ -263,22 +253,6 @@ namespace Seldevel.Tests
 			string path = Path.Combine(folder, "trace.pp2");
 			File.WriteAllBytes(path, await CloudConnectAppDelegate.PingServer.SavePP2Async(window.ViewModel.Collector.CollectorID, default, default, -1, Seldevel.Licensing.LicenseStatusMode.Free));
 			return path;
-		}
-
-		static async Task<string> ConsoleOfAsync(Func<StringWriter, Task> action)
-		{
-			var console = new StringWriter();
-			var output = Console.Out;
-			Console.SetOut(console);
-			try
-			{
-				await action(console);
-				return console.ToString();
-			}
-			finally
-			{
-				Console.SetOut(output);
-			}
 		}
 
 		[Fact]
