@@ -43,6 +43,14 @@ namespace Seldevel.Tests
             Assert.False(range.Equals(null));
             Assert.False(range == null);
             Assert.True((DateRange)null == null);
+            Assert.Equal(range.GetHashCode(), Range(100, 200).GetHashCode());
+        }
+
+        [Fact]
+        public void DateRangeWithAnUnsetBoundFormats()
+        {
+            Assert.NotNull(DateRange.CreateEmpty().ToString());
+            Assert.NotNull(Range(100, -1).ToLocalString());
         }
 
         [Fact]
@@ -115,7 +123,9 @@ namespace Seldevel.Tests
             Assert.Equal(new[] { "1", "2" }, query.GetValues("a"));
             Assert.Equal("x y", query["b"]);
             Assert.Equal(string.Empty, query["flag"]);
-            Assert.Equal("d", query["c"]);
+            Assert.Equal("d=e", query["c"]);
+            Assert.Equal("YWI=", QueryStringHelper.ParseQuery("?data=YWI=")["data"]);
+            Assert.Equal("/page?a=1", QueryStringHelper.ParseQuery("http://localhost/login?next=/page?a=1")["next"]);
             Assert.Equal("k", QueryStringHelper.ParseQuery("k=v").AllKeys[0]);
 
             var collection = new NameValueCollection { { "a b", "x&y" }, { "a b", "z" } };
@@ -187,6 +197,15 @@ namespace Seldevel.Tests
         }
 
         [Fact]
+        public async Task HostNameResolverLooksUpAgainAfterAFailure()
+        {
+            var client = new DnsClient();
+            var first = await Assert.ThrowsAsync<ArgumentException>(() => HostNameResolver.ResolveHostNameAsync(client, IPAddress.Any));
+            var second = await Assert.ThrowsAsync<ArgumentException>(() => HostNameResolver.ResolveHostNameAsync(client, IPAddress.Any));
+            Assert.NotSame(first, second);
+        }
+
+        [Fact]
         public async Task ReferenceTrackerCallsLivePagesAndReportsErrors()
         {
             var errors = new TaskCompletionSource<Exception>(TaskCreationOptions.RunContinuationsAsynchronously);
@@ -209,6 +228,27 @@ namespace Seldevel.Tests
             finally
             {
                 tracker.RemoveErrorHandler(handler);
+                GC.KeepAlive(failing);
+                GC.KeepAlive(page);
+            }
+        }
+
+        [Fact]
+        public async Task ReferenceTrackerCallsPagesAfterOneThatAlwaysThrows()
+        {
+            bool called = false, stop = false;
+            var failing = new Page(() => stop ? Task.CompletedTask : throw new InvalidOperationException("always"));
+            var page = new Page(() => { called = true; return Task.CompletedTask; });
+            var tracker = ReferenceTracker.GetInstance();
+            try
+            {
+                await tracker.TrackAsync(failing);
+                await tracker.TrackAsync(page);
+                await PingServerTest.WaitUntilAsync(() => called);
+            }
+            finally
+            {
+                stop = true;
                 GC.KeepAlive(failing);
                 GC.KeepAlive(page);
             }

@@ -54,12 +54,11 @@ namespace Core
         }
 
         /// <summary>
-        /// The hash is per instance while equality is by value, so equal ranges can hash
-        /// differently and miss in dictionaries and sets.
+        /// Hashes the ticks, as equality compares them, so equal ranges hash alike.
         /// </summary>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return HashCode.Combine(GetStartTicks(), GetEndTicks());
         }
 
         public static bool operator ==(DateRange a, DateRange b)
@@ -108,15 +107,15 @@ namespace Core
 
         public override string ToString()
         {
-            // new DateTime throws for -1 ticks, so ranges with an unset bound cannot be formatted
-            // here.
-            return string.Format(HubSettings.HubConstants.FL(), new DateTime(GetStartTicks()), new DateTime(GetEndTicks()));
+            // An unset bound of -1 is shown as the earliest start or the latest end.
+            return string.Format(HubSettings.HubConstants.FL(), new DateTime(GetStartTicks() == -1 ? 0 : GetStartTicks()), new DateTime(GetEndTicks() == -1 ? DateTime.MaxValue.Ticks : GetEndTicks()));
         }
         public string ToLocalString()
         {
-            // Stored ticks are treated as UTC and shown in local time.
-            var from = DateTime.SpecifyKind(new DateTime(GetStartTicks()), DateTimeKind.Utc).ToLocalTime();
-            var to = DateTime.SpecifyKind(new DateTime(GetEndTicks()), DateTimeKind.Utc).ToLocalTime();
+            // Stored ticks are treated as UTC and shown in local time; an unset bound of -1 as the
+            // earliest start or the latest end.
+            var from = DateTime.SpecifyKind(new DateTime(GetStartTicks() == -1 ? 0 : GetStartTicks()), DateTimeKind.Utc).ToLocalTime();
+            var to = DateTime.SpecifyKind(new DateTime(GetEndTicks() == -1 ? DateTime.MaxValue.Ticks : GetEndTicks()), DateTimeKind.Utc).ToLocalTime();
 
             var culture = CultureInfo.CurrentUICulture;
 

@@ -1,6 +1,7 @@
 using Progress;
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
@@ -17,20 +18,19 @@ namespace Core
 			// the factory more than once under a race.
 			Task<string> alreadyWorking = pendingLookups.GetOrAdd(ipAddress, async delegate(IPAddress address)
 			{
-				try
-				{
-					// Null when the lookup returns no names.
-					return (await smartServer.A(address, false)).FirstOrDefault();
-				}
-				finally
-				{
-					Task<string> task;
-					// The entry is removed once the lookup finishes, so results are not cached and
-					// a later call queries again.
-					pendingLookups.TryRemove(ipAddress, out task);
-				}
+				// Null when the lookup returns no names.
+				return (await smartServer.A(address, false)).FirstOrDefault();
 			});
-			return await alreadyWorking;
+			try
+			{
+				return await alreadyWorking;
+			}
+			finally
+			{
+				// The entry is removed once the stored lookup finishes, even one that finished
+				// before GetOrAdd stored it, so results are not cached and a later call queries again.
+				pendingLookups.TryRemove(new KeyValuePair<IPAddress, Task<string>>(ipAddress, alreadyWorking));
+			}
 		}
 	}
 }

@@ -11,14 +11,13 @@ namespace Core
 		public static NameValueCollection ParseQuery(string url)
 		{
 			NameValueCollection parameters = new NameValueCollection();
-			// Text after the last '?' is parsed, and a string without '?' is parsed whole. An
+			// Text after the first '?' is parsed, and a string without '?' is parsed whole. An
 			// empty string yields one entry with an empty name.
-			string[] array = url.Split('?').Last().Split('&');
+			string[] array = url.Split('?', 2).Last().Split('&');
 			foreach (string text in array)
 			{
-				// Only the first '=' separates name from value; a value containing '=' is cut off
-				// there.
-				string[] array2 = text.Split('=');
+				// Only the first '=' separates name from value; a value may contain '='.
+				string[] array2 = text.Split('=', 2);
 				// Split always returns at least one element, so this check always passes.
 				if (array2.Length != 0)
 				{

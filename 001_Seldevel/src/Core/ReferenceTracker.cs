@@ -85,7 +85,21 @@ namespace Core
                         {
                             if (weakReference.TryGetTarget(out var openTimedDialog))
                             {
-                                await openTimedDialog.A();
+                                try
+                                {
+                                    await openTimedDialog.A();
+                                }
+                                catch (Exception pageError)
+                                {
+                                    // A failing page is reported and the pass goes on to the rest.
+                                    try
+                                    {
+                                        this.ErrorOccurred?.Invoke(pageError);
+                                    }
+                                    catch
+                                    {
+                                    }
+                                }
                             }
                             else
                             {

@@ -19,7 +19,7 @@ namespace DataAccess
             BJV?.Invoke();
 
             // Created non-signalled, so WaitOne below works as a timed delay.
-            var waitHandle = new System.Threading.AutoResetEvent(false);
+            using var waitHandle = new System.Threading.AutoResetEvent(false);
             var entries = new ConcurrentDictionary<long, string>();
 
             await c();

@@ -9,20 +9,26 @@ namespace App.Core {
             int size = System.Runtime.InteropServices.Marshal.SizeOf(typeof(T));
             byte[] bytes = new byte[size];
             System.IntPtr buffer = System.Runtime.InteropServices.Marshal.AllocHGlobal(size);
-            System.Runtime.InteropServices.Marshal.StructureToPtr<T>(value, buffer, false);
-            System.Runtime.InteropServices.Marshal.Copy(buffer, bytes, 0, size);
-            // Not in try/finally, so an exception from StructureToPtr leaks the unmanaged buffer.
-            System.Runtime.InteropServices.Marshal.FreeHGlobal(buffer);
+            try {
+                System.Runtime.InteropServices.Marshal.StructureToPtr<T>(value, buffer, false);
+                System.Runtime.InteropServices.Marshal.Copy(buffer, bytes, 0, size);
+                // Frees what StructureToPtr allocated for string and array fields.
+                System.Runtime.InteropServices.Marshal.DestroyStructure<T>(buffer);
+            } finally {
+                System.Runtime.InteropServices.Marshal.FreeHGlobal(buffer);
+            }
             return bytes;
         }
         public static T FromBytes<T>(byte[] bytes) where T : struct {
             int size = System.Runtime.InteropServices.Marshal.SizeOf(typeof(T));
             System.IntPtr buffer = System.Runtime.InteropServices.Marshal.AllocHGlobal(size);
-            // bytes must hold at least size bytes or Copy throws; extra bytes are ignored.
-            System.Runtime.InteropServices.Marshal.Copy(bytes, 0, buffer, size);
-            T value = (T)System.Runtime.InteropServices.Marshal.PtrToStructure(buffer, typeof(T));
-            System.Runtime.InteropServices.Marshal.FreeHGlobal(buffer);
-            return value;
+            try {
+                // bytes must hold at least size bytes or Copy throws; extra bytes are ignored.
+                System.Runtime.InteropServices.Marshal.Copy(bytes, 0, buffer, size);
+                return (T)System.Runtime.InteropServices.Marshal.PtrToStructure(buffer, typeof(T));
+            } finally {
+                System.Runtime.InteropServices.Marshal.FreeHGlobal(buffer);
+            }
         }
     }
 }
