@@ -83,6 +83,22 @@ namespace Seldevel.Tests
         }
 
         [Fact]
+        public async Task NewSquadOpensWithItsSessionsBeforeItsListenersAreTold()
+        {
+            var squad = await server.StartNewSquad("lab");
+            var collector = await TraceAsync(1);
+            await server.CloseDownSquadAsync();
+            ISquad told = null;
+            server.OnSquadNew += () => told = server.GetCurrentSquad();
+
+            await server.OpenNewSquadAsync(squad.Guid.ToString());
+
+            Assert.Equal(squad.Guid, told?.Guid);
+            Assert.True(told.IsNewlyCreated);
+            Assert.NotNull(server.FindCollector(collector.CollectorID));
+        }
+
+        [Fact]
         public async Task StatisticsServedByTheAggregationCacheEqualThoseOfTheSamples()
         {
             var collector = await TraceAsync(1, "fine", 250);

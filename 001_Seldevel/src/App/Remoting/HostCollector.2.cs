@@ -54,8 +54,8 @@ namespace App.Remoting
                     var hostCount =
                         this.DataRegistry.HostRegistry.GetHosts().Count(x => x.IPAddress != null);
                     var iteration = 0;
-                    // If hostCount is zero, no callback ever reaches it, so the wait below ends
-                    // only through cancellation.
+                    // The wait below ends when the count is reached, when the upload has handed
+                    // on every item (no hosts, or fewer items than hosts), or on cancellation.
                     var tcs = new TaskCompletionSource<bool>(
                         TaskCreationOptions.AttachedToParent);
 
@@ -66,10 +66,9 @@ namespace App.Remoting
                         iteration++;
                         if (iteration >= hostCount)
                         {
-                            // SetResult throws if the task is already cancelled or completed, so a
-                            // callback arriving after cancellation or past the host count faults
-                            // here.
-                            tcs.SetResult(true);
+                            // A callback arriving after cancellation or past the host count
+                            // leaves the task as it is.
+                            tcs.TrySetResult(true);
                         }
                         else if (iteration % ProgressReportStep == 0
                         && hostCount > ProgressReportStep)
@@ -95,6 +94,7 @@ namespace App.Remoting
                         using (cts.Register(/** On cancel, close the tcs **/() => tcs.TrySetCanceled()))
                         {
                             await this._SampleUploader.UploadAsync(this.DataRegistry, this.HostRegistry, progInfo);
+                            tcs.TrySetResult(true);
                             await Task.Run(async () =>
                             {
                                 return await tcs.Task;

@@ -204,8 +204,9 @@ namespace App.Remoting
             if (squad != null)
             {
                 await migrationRunner.GetSquadPersistence().SaveSquadAsync(squad.DbID);
+                await openSquadAsync(SquadDBGuid, true);
             }
-            if (OnSquadNew != null)
+            if (squad != null && OnSquadNew != null)
             {
                 OnSquadNew();
             }
