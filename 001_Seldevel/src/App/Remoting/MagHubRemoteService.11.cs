@@ -84,30 +84,35 @@ namespace App.Remoting
                 .ToArray();
             (ICollector Collector, float Latency, int Loss)[] samples = new (ICollector, float, int)[collectorHosts.Count];
 
-            for (int index = 0; index < collectorHosts.Count; index++)
+            try
             {
-                ICollector collector = collectorHosts.Keys.ElementAt(index);
-                // Stats are requested only for the trace's target host and only from startedUtc,
-                // so each sample covers the probing window alone.
-                IRouteHostStats stats = await collector.GetTraceStatsByHostIDsAsync(
-                    new int[] { collector.TargetHost.HostID },
-                    startedUtc,
-                    DateTime.UtcNow,
-                    hostStatDefs.Select(statDef => statDef.ID).ToArray(),
-                    default(CancellationToken));
-                stats.SetStatDefs(new HostStatDefList(hostStatDefs));
-                // A missing value defaults to zero, so a host with no recorded stats ranks as zero
-                // loss and zero latency.
-                float latency = stats.Stats[0].GetValue<float>(hostStatDefs.First(IsLatencyStat), 0f);
-                int loss = stats.Stats[0].GetValue<int>(hostStatDefs.First(IsLossStat), 0);
-                samples[index] = (collector, latency, loss);
+                for (int index = 0; index < collectorHosts.Count; index++)
+                {
+                    ICollector collector = collectorHosts.Keys.ElementAt(index);
+                    // Stats are requested only for the trace's target host and only from startedUtc,
+                    // so each sample covers the probing window alone.
+                    IRouteHostStats stats = await collector.GetTraceStatsByHostIDsAsync(
+                        new int[] { collector.TargetHost.HostID },
+                        startedUtc,
+                        DateTime.UtcNow,
+                        hostStatDefs.Select(statDef => statDef.ID).ToArray(),
+                        default(CancellationToken));
+                    stats.SetStatDefs(new HostStatDefList(hostStatDefs));
+                    // A missing value defaults to zero, so a host with no recorded stats ranks as zero
+                    // loss and zero latency.
+                    float latency = stats.Stats[0].GetValue<float>(hostStatDefs.First(IsLatencyStat), 0f);
+                    int loss = stats.Stats[0].GetValue<int>(hostStatDefs.First(IsLossStat), 0);
+                    samples[index] = (collector, latency, loss);
+                }
             }
-
-            // Collectors are closed only after all stats have been read, since reading needs an
-            // open trace.
-            foreach (KeyValuePair<ICollector, DiscoveredDeviceInfoDTO> collectorHost in collectorHosts)
+            finally
             {
-                await collectorHost.Key.CloseAsync(false);
+                // Collectors are closed only after all stats have been read, since reading needs an
+                // open trace, and also when a read fails.
+                foreach (KeyValuePair<ICollector, DiscoveredDeviceInfoDTO> collectorHost in collectorHosts)
+                {
+                    await collectorHost.Key.CloseAsync(false);
+                }
             }
 
             return samples

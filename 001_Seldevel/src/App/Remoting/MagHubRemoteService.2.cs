@@ -206,7 +206,7 @@ namespace App.Remoting
         {
             await Task.Run(() => { });
             
-            PauseAllRunningCollectorsAsync().ConfigureAwait(false);
+            await PauseAllRunningCollectorsAsync().ConfigureAwait(false);
         }
 
         #endregion

@@ -60,7 +60,8 @@ namespace App.Remoting
                     // The reply must match both the sentinel and this call's fresh request id, so
                     // a late reply to an earlier request is not taken for this one. The hub has 10
                     // seconds to answer.
-                    createSessionResult = await hubService.MagnetoClient.SendMessageWithExpectedResponse<CreateNewSessionResultMessage>(new CancellationTokenSource(TimeSpan.FromSeconds(10)).Token, newSessionMessage, m => m.SentinelID == sentinelID && m.RequestUniqueID == requestUniqueId, true);
+                    using var replyTimeout = new CancellationTokenSource(TimeSpan.FromSeconds(10));
+                    createSessionResult = await hubService.MagnetoClient.SendMessageWithExpectedResponse<CreateNewSessionResultMessage>(replyTimeout.Token, newSessionMessage, m => m.SentinelID == sentinelID && m.RequestUniqueID == requestUniqueId, true);
                 }
                 catch (OperationCanceledException)
                 {

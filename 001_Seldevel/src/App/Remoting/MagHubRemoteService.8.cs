@@ -142,7 +142,7 @@ namespace App.Remoting {
 
             // The wait for acceptance is bounded to ten seconds, and only a reply with the same
             // RequestGuid counts.
-            CancellationTokenSource cts = new CancellationTokenSource(TimeSpan.FromSeconds(10));
+            using CancellationTokenSource cts = new CancellationTokenSource(TimeSpan.FromSeconds(10));
 
             var lndRequestResponseMsg = await magnetoClient.SendMessageWithExpectedResponse<LndRequestAcceptedMessage>(
                 cts.Token,

@@ -11,7 +11,11 @@ namespace App.Remoting
 	{
 		public async Task<ClientSentinelInfo> CreateSentinel(string SentinelName)
 		{
-			var sentinel = await hubService?.MagnetoClient?.CreateSentinel(SentinelName);
+			if (hubService == null)
+				throw new Exception("No connection to MagHub!");
+			if (hubService.MagnetoClient == null)
+				throw new Exception("No MagHub account!");
+			var sentinel = await hubService.MagnetoClient.CreateSentinel(SentinelName);
 			var info = ClientSentinelInfo.FromSentinelInfo(sentinel);
 			var settings = GetSettingStorage().GetMagHubClientSettings();
 			// Adds and saves under one lock so the saved list always includes the new entry.
