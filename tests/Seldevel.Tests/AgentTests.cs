@@ -166,6 +166,28 @@ namespace Seldevel.Tests
 		}
 
 		[Fact]
+		public async Task ErrorKeptWhileTheAgentIsOfflineReachesTheHubWithItsTraceOnceBackOnline()
+		{
+			var hub = await JoinAsync(49);
+			var collector = await SessionAsync(hub, 49, 9, "s-9", "127.0.0.1");
+			hub.SendToSentinel(49, new StartMessage { SentinelID = 49, SessionID = 9 });
+			await WaitForAsync<BatchUpdateMessage>(hub, b => b.SessionID == 9 && b.NewSampleSets?.Length > 0);
+			var failedSyncs = 0;
+			Server.GetHubService().LogSilentException += ex => { if (ex is CollectorClosedException) failedSyncs++; };
+
+			// The connection drops: an error of the trace is kept for the hub, and the syncs that follow fail to send it.
+			Server.GetHubService().SentinelClient.Close();
+			collector.ReportException(new Exception("kept while offline"));
+			var failedBefore = failedSyncs;
+			await WaitUntilAsync(() => failedSyncs > failedBefore + 1);
+			Assert.Equal("Connection OK!", await Server.TestSentinelServerConnection());
+
+			var back = hub.Messages.Length;
+			await WaitUntilAsync(() => hub.Messages.Skip(back).OfType<BatchUpdateMessage>().Any(b => b.SessionID == 9 && b.NewSampleSets?.Length > 0));
+			Assert.Contains(hub.Messages.OfType<BatchUpdateMessage>(), b => b.SessionID == 9 && b.ExceptionBundles?.Any(e => e.ExceptionBundleJson.Contains("kept while offline")) == true);
+		}
+
+		[Fact]
 		public async Task ControllersRemoteTraceGetsTheAgentsSampleSetsThroughTheHub()
 		{
 			var hub = await JoinAsync(48);

@@ -308,8 +308,8 @@ namespace Seldevel.Controller
 
 
 		/// <summary>
-		/// Throws when there is no sentinel client. Any earlier entry for the same key is disposed
-		/// before the new router is subscribed.
+		/// Throws when there is no sentinel client. Any earlier entry for the same key has its router
+		/// taken off and is disposed before the new router is subscribed.
 		/// </summary>
 		public SentinelCollectorDataAndSubscriptions SetupCollectorAsSentinel(HostCollector cltr)
 		{
@@ -318,6 +318,7 @@ namespace Seldevel.Controller
 
 			if (_sentinelCollectors.TryRemove(cltr.CollectorID, out var sentinelCollectorDataAndSubscription))
 			{
+				_sentinelClient.MessageReceivedAsync -= sentinelCollectorDataAndSubscription._magnetoSessionCommandHandler;
 				sentinelCollectorDataAndSubscription.Dispose();
 			}
 
@@ -497,8 +498,9 @@ namespace Seldevel.Controller
 
 
 		/// <summary>
-		/// Debounce: beginBatchHandling cancels the token made here. A cancelled 150 ms wait, or
-		/// any failure while notifying, ends the call silently with nothing posted.
+		/// Debounce: beginBatchHandling cancels the token made here. A cancelled 150 ms wait ends
+		/// the call silently with nothing posted; a collector whose notifying fails is reported and
+		/// the others are still notified.
 		/// </summary>
 		private async Task postBatchDebouncedAsync()
 		{
@@ -511,8 +513,15 @@ namespace Seldevel.Controller
 				// disturb the loop.
 				foreach (var collector in collectorBatchData.ToArray().Select(b => b.Value))
 				{
-					await NotifyBatchAsync(collector); /// send each new batch and session state that was collected for the different collectors. this way, there are no timing problems, 
-													   /// since new data messages are synced with this despatchers while the others are fire and forget
+					try
+					{
+						await NotifyBatchAsync(collector); /// send each new batch and session state that was collected for the different collectors. this way, there are no timing problems, 
+														   /// since new data messages are synced with this despatchers while the others are fire and forget
+					}
+					catch (Exception ex)
+					{
+						HandleContextException(ex);
+					}
 
 				}
 			}
@@ -560,12 +569,21 @@ namespace Seldevel.Controller
 		/// <summary>
 		/// BoundedCapacity 1 with a single worker means one signal is held at a time, counting the
 		/// one in progress. Further offers from the linked source are postponed, not queued here.
+		/// A failed sync, such as one while the connection is down, is reported silently and the
+		/// stream goes on, so the next new data syncs what the hub still lacks.
 		/// </summary>
 		public ActionBlock<bool> GetSentinelStream(HostCollector cltr)
 		{
 		  return new ActionBlock<bool>(async e => {
 				// The new sample sets of the collector go to the hub as one batch.
-				await NotifyBatchAsync(getBatchForCollector(cltr));
+				try
+				{
+					await NotifyBatchAsync(getBatchForCollector(cltr));
+				}
+				catch (Exception ex)
+				{
+					SilentErrorReporter?.Invoke(ex);
+				}
 			}, new ExecutionDataflowBlockOptions()
 			{
 				BoundedCapacity = 1,
@@ -651,7 +669,8 @@ namespace Seldevel.Controller
 
 		private async Task<string> GetSentinelHostsAsync(string linkUsedOnDifferentMachine)
 		{
-			MagHubShared.MagHubConfigUrl.TryParse(linkUsedOnDifferentMachine, out var url);
+			if (!MagHubShared.MagHubConfigUrl.TryParse(linkUsedOnDifferentMachine, out var url))
+				throw new CloudConnectException(HubSettings.HubConstants.QE());
 			// attempt to link this machine with the configuration of the paired magnetoname ...
 			var requestUrl = new System.UriBuilder(url.MagHubServers[0]);
 			requestUrl.Path = HubSettings.HubConstants.kT();

@@ -119,15 +119,14 @@ namespace Seldevel.Controller
           if (ebMsgData.ObjectID > hubExceptionBundleId) // sanity test, protect roll-over
             continue;
 
-          // The client state is advanced per bundle before sending, so a failed send leaves it at
-          // the bundle being sent.
-          clientSyncState.LastExceptionBundleID = ebMsgData.ObjectID;
+          // The client state is advanced per bundle once it is sent, so a failed send leaves it
+          // before the bundle, which the next sync sends again.
           await SendBatchAsync(new BatchUpdateMessage()
           {
             SessionID = sessionId,
             ExceptionBundles = new[] { ebMsgData }
           });
-          
+          clientSyncState.LastExceptionBundleID = ebMsgData.ObjectID;
         }
 
         // After the loop the client state jumps to the hub's last bundle ID, even when bundles
@@ -181,9 +180,9 @@ namespace Seldevel.Controller
       {
         while (true)
         {
-          // Batch bounds are read from the sync states rather than the local copies. The lower
-          // bound moves forward because LastSampleSetID is advanced after every batch.
-          var sampssBatch = await cltr.GetSampleSetsAsync(clientSyncState.LastSampleSetID, sentinelSyncState.LastSampleSetID, batchSize: 50);
+          // The lower bound is read from the client state and moves forward because
+          // LastSampleSetID is advanced after every batch; the upper bound is the locked snapshot.
+          var sampssBatch = await cltr.GetSampleSetsAsync(clientSyncState.LastSampleSetID, hubSampleSetId, batchSize: 50);
 
           if (!sampssBatch.Any())
             break;
