@@ -77,5 +77,40 @@ namespace Seldevel.Tests
             Assert.Equal(2, targetHop);
             Assert.Equal(4f, set.ReplyTimes[1]);
         }
+
+        [Fact]
+        public async Task HubBatchItemThatFailsIsReportedAndTheRestOfTheBatchStillGoesIn()
+        {
+            var (hub, collector) = await SentinelSessionAsync(14, 7, "f7");
+            var errors = new System.Collections.Concurrent.ConcurrentQueue<Exception>();
+            server.GetHubService().ContextException += errors.Enqueue;
+
+            hub.SendToSentinel(14, new BatchUpdateMessage
+            {
+                SessionID = 7,
+                HostUpdates = new[]
+                {
+                    new HostMessageData { HostID = 2, ObjectID = 2, IPAddress = "not an address", Hostname = "bad" },
+                    new HostMessageData { HostID = 3, ObjectID = 3, IPAddress = "127.0.0.3", Hostname = "good" }
+                }
+            });
+
+            await WaitUntilAsync(() => collector.HostRegistry.GetHostByHostID(3) != null);
+            Assert.Contains(errors, e => e is FormatException);
+        }
+
+        [Fact]
+        public async Task SessionSetUpTwiceAsSentinelHandlesEachHubCommandOnce()
+        {
+            var (hub, collector) = await SentinelSessionAsync(15, 8, "t8");
+            server.GetHubService().SetupCollectorAsSentinel(collector);
+
+            hub.SendToSentinel(15, new TraceIntervalMessage { SentinelID = 15, SessionID = 8, Interval = 2000 });
+            await WaitForAsync<TraceIntervalMessage>(hub, m => m.SessionID == 8);
+            hub.SendToSentinel(15, new TraceIntervalMessage { SentinelID = 15, SessionID = 8, Interval = 3000 });
+            await WaitForAsync<TraceIntervalMessage>(hub, m => m.Interval == 3000);
+
+            Assert.Single(hub.Messages.OfType<TraceIntervalMessage>(), m => m.Interval == 2000);
+        }
     }
 }

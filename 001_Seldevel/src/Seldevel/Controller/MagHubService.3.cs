@@ -99,7 +99,7 @@ namespace Seldevel.Controller
 					apiUri = ApiUriBuilder.CreateSentinelApiUri(magHubConfigUrl.MagHubServers[0]
 						, magHubConfigUrl.UniqueID, magHubConfigUrl.SecurityKey, machineID, HubConstants.TestAuthentication());
 				}
-				var response = await _httpClient.GetAsync(apiUri);
+				using var response = await _httpClient.GetAsync(apiUri);
 				response.EnsureSuccessStatusCode();
 
 				string jsonResponse = await response.Content.ReadAsStringAsync();

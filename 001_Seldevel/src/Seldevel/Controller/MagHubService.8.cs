@@ -82,12 +82,11 @@ namespace Seldevel.Controller
                 debounceCancel = new CancellationTokenSource();
                 var cancelToken = debounceCancel.Token;
 
-                // Queue it for processing after the debounce interval
+                // Queue it for processing after the debounce interval; the post is awaited, and a
+                // cancelled wait posts nothing
                 await Task.Run(async () => {
                     await Task.Delay(1000, cancelToken);
-                }, cancelToken).ContinueWith(async a => {
-                    await postBatchAsync();
-                }).ConfigureAwait(true);
+                }, cancelToken).ContinueWith(postBatchAfterTaskAsync).Unwrap().ConfigureAwait(true);
             }
             else
                 await postBatchAsync();

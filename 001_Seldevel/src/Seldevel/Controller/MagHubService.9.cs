@@ -256,10 +256,14 @@ namespace Seldevel.Controller
                         }
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
                     var tag = new Dictionary<string, object>();
                     tag.Add(HubSettings.HubConstants.la(), cltr.CollectorID);
+                    // The failed item is reported with its collector; the rest of the batch goes on.
+                    foreach (var entry in tag)
+                        ex.Data[entry.Key] = entry.Value;
+                    HandleContextException(ex);
                 }
             }
             finally

@@ -216,8 +216,8 @@ namespace Seldevel.Controller
 
         /// <summary>
         /// Runs on the UI thread. It replaces both column sets built on the background thread, and
-        /// this time it uses the synchronous IsMagnetoEnabled. It is only scheduled when PingServer
-        /// is non-null.
+        /// this time it uses the synchronous IsMagnetoEnabled for the summary; single target never
+        /// shows Target ID. It is only scheduled when PingServer is non-null.
         /// </summary>
         private void ResetColumnDefs()
         {
@@ -225,7 +225,7 @@ namespace Seldevel.Controller
 
             //NOTE: If the license changed (effective mode changed), we need to wipe out these rules
             //because they need to be rebuilt.
-            this.TargetColumnDefs = ColumnDefsFactory.Build(GridType.SingleTarget, this.License.EffectiveMode, magnetoIsEnabled, targetListPreferences: null);
+            this.TargetColumnDefs = ColumnDefsFactory.Build(GridType.SingleTarget, this.License.EffectiveMode, magnetoIsEnabled: false, targetListPreferences: null);
             this.TargetColumnDefs.AllStatDefs = this.AllStatDefs;
 
             this.SummaryColumnDefs = ColumnDefsFactory.Build(GridType.Summary, this.License.EffectiveMode, magnetoIsEnabled, targetListPreferences: null);
