@@ -113,13 +113,37 @@ namespace Seldevel.Tests
             var sessionId = ((HostCollector)action.Collector).Session.SessionID;
             var rendered = await action.RenderTemplateAsync("{{Host.PreferredName}} <img src=\"{{#attach_timegraph ''}}\">", sessionId, action.Host.HostID, true, false);
             Assert.Equal("{{Host.FullDisplayName}}", (string)JObject.Parse(action.GetTemplateVariables())["Host.FullDisplayName"]);
-            Assert.Equal(action.Host.PreferredName + " <img src=\"{{#content:timegraph-" + action.Collector.CollectorID + ".png\">", rendered);
+            Assert.Equal(action.Host.PreferredName + " <img src=\"cid:timegraph-" + action.Collector.CollectorID + ".png\">", rendered);
 
             action.EmailBodyTemplate = "{{#attach_data '{samples:5}'}}";
             action.EmailTextBodyTemplate = "{{#attach_data '{samples:5}'}}";
             await action.SendEmailAsync();
             var mail = await NextMailAsync();
             Assert.Single(Regex.Matches(mail, "application/octet-stream"));
+        }
+
+        [Fact]
+        public async Task DefaultHtmlBodyShowsTheGraphInlineAndLeavesNoTextForTheData()
+        {
+            var action = await TracedActionAsync();
+            var sessionId = ((HostCollector)action.Collector).Session.SessionID;
+            var body = await action.RenderTemplateAsync(action.EmailBodyTemplate, sessionId, action.Host.HostID, true, false);
+            Assert.EndsWith("</h2>\n\n<img src=\"cid:timegraph-" + action.Collector.CollectorID + ".png\" /> ", body);
+        }
+
+        [Fact]
+        public async Task OfferedDataSnippetKeepsTheTimeWindowTheUserSets()
+        {
+            var action = await TracedActionAsync();
+            await WaitUntilAsync(() => Task.FromResult(((HostCollector)action.Collector).DataRegistry.CachedSamples.Count >= 3));
+            var snippet = (string)JObject.Parse(action.GetTemplateVariables())["attach_data"];
+            action.EmailBodyTemplate = snippet.Replace("60 minutes", "0.5 seconds");
+            await action.SendEmailAsync();
+
+            await NextMailAsync();
+            // The attachment as it was received, base64-encoded.
+            var data = Regex.Match(smtp.Messages.Single(), "name=data-.*?\\n\\s*\\n([A-Za-z0-9+/=\\s]+?)\\s+--", RegexOptions.Singleline).Groups[1].Value;
+            Assert.Single(C.SessionFile.Read(new MemoryStream(Convert.FromBase64String(Regex.Replace(data, "\\s", "")))).SampleSets);
         }
 
         [Fact]
@@ -151,6 +175,22 @@ namespace Seldevel.Tests
             Assert.Contains("failed 2", await NextMailAsync(2));
             await action.SendEmailAsync();
             Assert.Contains("failed 0", await NextMailAsync(3));
+        }
+
+        [Fact]
+        public async Task HeldBackMailsAreStillCountedWhenTheMailReportingThemIsRefused()
+        {
+            var action = await TracedActionAsync();
+            action.MaxEmailFrequency = 3600;
+            action.EmailBodyTemplate = "failed {{ConditionFailedCount}}";
+            await action.SendEmailAsync();
+            await action.SendEmailAsync();
+
+            action.MaxEmailFrequency = 1e-6;
+            smtp.RefuseNext = 1;
+            await Assert.ThrowsAnyAsync<System.Net.Mail.SmtpException>(action.SendEmailAsync);
+            await action.SendEmailAsync();
+            Assert.Contains("failed 1", await NextMailAsync(2));
         }
 
         [Fact]

@@ -53,7 +53,7 @@ namespace Seldevel.Alerts.Actions
             public string TagName { get { return _tagName; } }
             public string ContentId { get { return _contentId; } set { _contentId = value; } }
 
-            private string ReplacementString => "{{#content:" + ContentId;
+            private string ReplacementString => ContentId == null ? null : "cid:" + ContentId;
 
             public AttachTagDefinition(string tagName, Action<AttachToken> tagProcessed) : base("attach_" + tagName)
             {
@@ -81,8 +81,8 @@ namespace Seldevel.Alerts.Actions
                     ContentId = ContentId
                 });
 
-               // The tag writes "{{#content:" followed by the content id in place of itself. For
-               // the "data" tag the content id stays null, so only "{{#content:" is written.
+               // The tag writes "cid:" followed by the content id in place of itself, the inline
+               // attachment's reference. Without a content id (the "data" tag) it writes nothing.
                writer.Write(ReplacementString ?? string.Empty);
             } 
         }
@@ -169,12 +169,6 @@ namespace Seldevel.Alerts.Actions
             if (ConditionFailedCount > 0)
                 alertTemplateDataSource.ConditionFailedCount = ConditionFailedCount;
 
-            // After a send passes the throttle, the counter is cleared here, before the templates
-            // are rendered. The data source only receives the count when it is above zero, so it
-            // is not reported when it is zero.
-            if (MaxEmailFrequency > 0)
-                ConditionFailedCount = 0;
-
             var subject = await RenderTemplateAsync(EmailSubjectTemplate, null, null, true);
             // collect attachments while rendering the bodies with mustache
             var attachmentFormatCompiler = CreateAttachmentFormatCompiler(true, (token) => attachTokens.Add(token));
@@ -222,10 +216,14 @@ namespace Seldevel.Alerts.Actions
 
             await SmtpUtil.SendEmail(EmailSettings ?? AlertSystem.EmailSettings, SendEmailTo, subject, textBody, body, smtpAttachments);
 
-            // The timestamp is updated only after SendEmail has completed. If sending throws, the
-            // throttle window does not start and the next trigger tries again.
+            // The timestamp is updated and the held-back count cleared only after SendEmail has
+            // completed. If sending throws, the throttle window does not start and the next
+            // trigger tries again, reporting the count again.
             if (MaxEmailFrequency > 0)
+            {
                 LastEmailDateTime = Clock.Now;
+                ConditionFailedCount = 0;
+            }
         }
   
         public System.Threading.Tasks.Task SendEmailAsync()
@@ -485,12 +483,12 @@ namespace Seldevel.Alerts.Actions
             var stuff = BuildTemplateVariableList(typeof(AlertTemplateDataSource_Platform))
                 .ToDictionary(x => x, x => $"{{{{{x}}}}}");
 
-            // These snippets write the parameter as "ofLast", but CreateFromToken looks up
-            // "of_last". Default values in the snippets are given for display.
-            stuff.Add("attach_data", "{{#attach_data '{ofLast:\"60 minutes\", samples:200}'}}");
-            stuff.Add("attach_timegraph", "{{#attach_timegraph '{ofLast:\"60 minutes\", width:1400, height:400}'}}");
-            stuff.Add("attach_tracegraph", "{{#attach_tracegraph '{ofLast:\"60 minutes\", width:1400}'}}");
-            stuff.Add("attach_ugraph", "{{#attach_ugraph '{ofLast:\"60 minutes\", width:1400}'}}");
+            // These snippets write the parameter as "of_last", the key CreateFromToken looks up.
+            // Default values in the snippets are given for display.
+            stuff.Add("attach_data", "{{#attach_data '{of_last:\"60 minutes\", samples:200}'}}");
+            stuff.Add("attach_timegraph", "{{#attach_timegraph '{of_last:\"60 minutes\", width:1400, height:400}'}}");
+            stuff.Add("attach_tracegraph", "{{#attach_tracegraph '{of_last:\"60 minutes\", width:1400}'}}");
+            stuff.Add("attach_ugraph", "{{#attach_ugraph '{of_last:\"60 minutes\", width:1400}'}}");
 
             return JsonConvert.SerializeObject(stuff);
         }

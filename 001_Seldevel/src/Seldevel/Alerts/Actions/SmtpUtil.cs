@@ -18,12 +18,9 @@ namespace Seldevel.Alerts.Actions
 
     public static class SmtpUtil
     {
-        const string ContentReference = "{{#content:";
-
         /// <summary>
         /// Sends a mail with a text and an HTML body. Attachments with a content id go inline with
-        /// the HTML body, whose references to them become cid: links; the others are attached, and
-        /// leave no reference.
+        /// the HTML body, which refers to them by cid: links; the others are attached.
         /// </summary>
         public static async Task SendEmail(EmailSettings settings, string to, string subject, string textBody, string htmlBody, List<SmtpAttachment> attachments)
         {
@@ -34,14 +31,7 @@ namespace Seldevel.Alerts.Actions
                 message.Subject = subject;
                 message.Body = textBody;
 
-                foreach (var attachment in attachments)
-                {
-                    if (!string.IsNullOrEmpty(attachment.ContentId))
-                        htmlBody = htmlBody.Replace(ContentReference + attachment.ContentId, "cid:" + attachment.ContentId);
-                }
-                // What is left names no inline attachment, such as the data tag's reference (it has no
-                // content id): it is dropped.
-                var html = AlternateView.CreateAlternateViewFromString(htmlBody.Replace(ContentReference, string.Empty), null, MediaTypeNames.Text.Html);
+                var html = AlternateView.CreateAlternateViewFromString(htmlBody, null, MediaTypeNames.Text.Html);
                 foreach (var attachment in attachments)
                 {
                     if (string.IsNullOrEmpty(attachment.ContentId))
