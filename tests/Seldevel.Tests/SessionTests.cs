@@ -168,7 +168,7 @@ namespace Seldevel.Tests
             "<Workspace xmlns=\"http://tempuri.org/XMLSchema.xsd\"><Targets>" +
             "<Target TargetName=\"router\" UniqueID=\"T1\"/><Target TargetName=\"\" UniqueID=\"T2\"/><Target TargetName=\"server\" UniqueID=\"T3\"/>" +
             "</Targets><Summaries><Summary SummaryCaption=\"All\" UniqueID=\"S1\" AllTargets=\"1\">" +
-            "<Target><Target UniqueID=\"T1\" IsVisible=\"true\"/><Target UniqueID=\"T3\" IsVisible=\"false\"/><Target UniqueID=\"S1\" IsVisible=\"true\"/></Target>" +
+            "<Targets><Target UniqueID=\"T1\" IsVisible=\"true\"/><Target UniqueID=\"T3\" IsVisible=\"false\"/><Target UniqueID=\"S1\" IsVisible=\"true\"/></Targets>" +
             "</Summary></Summaries></Workspace>";
 
         [Fact]

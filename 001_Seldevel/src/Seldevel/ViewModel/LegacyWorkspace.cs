@@ -42,12 +42,12 @@ namespace Seldevel.ViewModel {
             if (soupSummaryElement == null)
                 throw new WorkspaceImportException();
 
-            // Visible IDs are read from Workspace/Summaries/Summary/Target/Target elements with
+            // Visible IDs are read from Workspace/Summaries/Summary/Targets/Target elements with
             // IsVisible="true". Entries with an empty or missing UniqueID are ignored.
             var selectedIds = soup.Element("Workspace")
                 ?.Element("Summaries")
                 ?.Elements("Summary")
-                ?.Elements("Target")
+                ?.Elements("Targets")
                 ?.Elements("Target")
                 ?.Where(e => e.Attribute("IsVisible")?.Value == "true")
                 ?.Select(e => e.Attribute("UniqueID")?.Value)
