@@ -21,9 +21,9 @@ namespace Import
 
         public static async Task<WorkspaceLoadResult> LoadWorkspaceAsync(Seldevel.Controller.IPingServer controller, string filePath, bool liveCollection, Action<Exception> onSessionsLoadError)
         {
-            // Only the ".pws2" extension takes the XML path through LegacyWorkspace; any other
-            // extension is opened as a zip package.
-            if (Path.GetExtension(filePath) == ".pws2")
+            // Only the ".pws2" extension, in any case, takes the XML path through LegacyWorkspace;
+            // any other extension is opened as a zip package.
+            if (string.Equals(Path.GetExtension(filePath), ".pws2", StringComparison.OrdinalIgnoreCase))
             {
                 // Either path returns before any session is imported: the import itself runs only
                 // when the caller first reads the lazy task inside the result.
@@ -35,16 +35,30 @@ namespace Import
 
         private static async Task<WorkspaceLoadResult> LoadModernWorkspace(IPingServer controller, string filePath, bool liveCollection, Action<Exception> onSessionsLoadError)
         {
-            // The stream and archive are not disposed here. The lazy import task still reads
-            // entries from them and closes both in its finally block.
+            // Once the squad is made, the stream and archive are not disposed here. The lazy import
+            // task still reads entries from them and closes both in its finally block; a failure
+            // before that closes them at once.
             var fileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read);
-            var archive = new ZipArchive(fileStream);
-            var workspaceJson = ZipArchiveReader.a(archive, HubSettings.HubConstants.gv());
-            var workspaceState = WorkspaceState.FromJson(workspaceJson);
+            ZipArchive archive = null;
+            string workspaceJson;
+            WorkspaceState workspaceState;
+            ISquad squad;
+            try
+            {
+                archive = new ZipArchive(fileStream);
+                workspaceJson = ZipArchiveReader.a(archive, HubSettings.HubConstants.gv());
+                workspaceState = WorkspaceState.FromJson(workspaceJson);
 
-            // The squad is created before any session loads, so a failed or cancelled import can
-            // still leave an empty squad on the server.
-            var squad = await controller.StartNewSquad(workspaceState.SquadDescription);
+                // The squad is created before any session loads, so a failed or cancelled import can
+                // still leave an empty squad on the server.
+                squad = await controller.StartNewSquad(workspaceState.SquadDescription);
+            }
+            catch
+            {
+                archive?.Dispose();
+                fileStream.Dispose();
+                throw;
+            }
 
             var entries = archive.Entries
                 .Where(entry => Path.GetExtension(entry.Name) == HubSettings.HubConstants.gW())
@@ -112,10 +126,11 @@ namespace Import
                                     collectors.Add(collector);
                                 }
 
-                                // This relinks the session: every occurrence of the entry name in
-                                // the workspace JSON becomes the new session ID. The JSON is
-                                // parsed again only after all entries are done.
-                                workspaceJson = workspaceJson.Replace(entryName, collector?.CollectorID);
+                                // This relinks a found session: every occurrence of the entry name in
+                                // the workspace JSON becomes its new ID. The JSON is parsed again
+                                // only after all entries are done.
+                                if (collector != null)
+                                    workspaceJson = workspaceJson.Replace(entryName, collector.CollectorID);
                                 // Overall progress advances one entry at a time; with 3 entries,
                                 // finishing the second reports 2 / 3 * 100 ≈ 66.7 percent.
                                 progressTracker.A(new ProgressChangedEventArgs
