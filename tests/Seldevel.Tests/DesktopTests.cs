@@ -88,8 +88,11 @@ namespace Seldevel.Tests
 		}
 
 		[Fact]
-		public void TextPromptWithAnEmptyEntryGivesEmpty()
+		public void TextPromptOpensWithItsDefaultAndAnEmptyEntryGivesEmpty()
 		{
+			Assert.Equal("x", Alerts.PromptText("m", "d", "x"));
+			Assert.Equal(string.Empty, Alerts.PromptText("m", "d"));
+			Answer(0);
 			Assert.Equal(string.Empty, Alerts.PromptText("m", "d", "x"));
 		}
 

@@ -256,6 +256,13 @@ namespace Controls
 			}
 		}
 
+		/// <summary>Takes every option away, as NSPopUpButton.RemoveAllItems does.</summary>
+		public void RemoveAllItems ()
+		{
+			options.Clear ();
+			SelectedIndex = -1;
+		}
+
 		/// <summary>Shows the option at the index as chosen, as the page sets it; no change is reported.</summary>
 		public void SelectOption (int index)
 		{

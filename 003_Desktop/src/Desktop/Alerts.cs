@@ -106,6 +106,7 @@ namespace Desktop
 		public static void ShowButtonsAlert (string text, string title = null, NSAlertStyle style = NSAlertStyle.Informational, params AlertButton2[] buttons)
 		{
 			NSAlert f = new NSAlert ();
+			f.AlertStyle = style;
 
 			if (title != null) {
 				f.MessageText = title;
@@ -130,6 +131,7 @@ namespace Desktop
 		public static T ShowChoiceAlert<T> (string text, string title = null, NSAlertStyle style = NSAlertStyle.Informational, params AlertButton<T>[] buttons)
 		{
 			NSAlert f = new NSAlert ();
+			f.AlertStyle = style;
 
 			if (title != null) {
 				f.MessageText = title;
@@ -202,6 +204,7 @@ namespace Desktop
 			var tcs = new TaskCompletionSource<T> ();
 
 			var success = NSAlert.WithMessage (message, null, null, null, detail);
+			success.AlertStyle = style;
 			success.ShowsSuppressionButton = false;
 
 			// This reverses the caller's array in place, so the caller sees its buttons reordered
@@ -255,8 +258,9 @@ namespace Desktop
 
 		public static string PromptText (string message, string detail, string defaultValue = "")
 		{
-			// Accessory text field for the answer; 300 by 20 points.
+			// Accessory text field for the answer, filled with the default; 300 by 20 points.
 			var nsView = new NSTextField (new CGRect (0, 0, 300, 20));
+			nsView.StringValue = defaultValue ?? string.Empty;
 
 			NSAlert askForText = NSAlert.WithMessage (
 				message,

@@ -316,6 +316,9 @@ namespace Desktop
 				{
 					CFRelease(_CFRunLoopSource);
 				}
+
+				// Store and source are released above, so CleanupOnDemand must not release them again.
+				_CFRunLoop = IntPtr.Zero;
 			}
 		}
 

@@ -85,14 +85,14 @@ namespace App.Windows
         {
             CloudConnectAppDelegate.Instance.ShowCloudConnectWindow ();
         }
-        /// <summary>
-        /// Unlike the other test handlers this has no try/catch; as async void, a failing test call
-        /// goes unhandled.
-        /// </summary>
         private async void testMagnetoConfigReturn (string httpAddress)
         {
-            var testResult = await CloudConnectAppDelegate.PingServer.TestMagnetoConfiguration (httpAddress);
-            Alerts.ShowMessage (testResult);
+            try {
+                var testResult = await CloudConnectAppDelegate.PingServer.TestMagnetoConfiguration (httpAddress);
+                Alerts.ShowMessage (testResult);
+            } catch (Exception ex) {
+                ErrorLogger.Instance.LogException (ex);
+            }
         }
         private async void testSentinelConfigReturn ()
         {
@@ -198,7 +198,8 @@ namespace App.Windows
         /// </summary>
         private LiteHtmlSharp.CoreGraphics.ImageHolder HtmlElementImageReference_Callback (string urn)
         {
-            var nsImage = new NSImage (NSData.FromStream (viewController.GetData (urn)));
+            using var imageStream = viewController.GetData (urn);
+            var nsImage = new NSImage (NSData.FromStream (imageStream));
             var nsImageRect = new CGRect (new CGPoint (0f, 0f), nsImage.Size);
             var cgImage = nsImage.AsCGImage (ref nsImageRect, (NSGraphicsContext)null, (NSDictionary)null);
             return new LiteHtmlSharp.CoreGraphics.ImageHolder () { Image = cgImage, Size = nsImage.Size };
@@ -263,14 +264,16 @@ namespace App.Windows
             {
                 control.View.Enabled = !sender.IsDisabled;
             };
-            // Removal takes the native view off the page and drops its tag entry; the two
-            // control/element maps keep their entries. An element never bound here throws.
+            // Removal takes the native view off the page and drops its entries from the three
+            // maps. An element never bound here throws.
             element.RemovedFromDom += (sender) =>
             {
                 IHostedControl ti;
                 if (htmlElementFromOperationalControlContainer.TryGetValue (sender, out ti)) {
                     ti.View.RemoveFromSuperview ();
                     hostBoundElements.Remove (element.LiteHtmlTagIdent);
+                    controlHtmlElementFromOperationalControlView.Remove (ti);
+                    htmlElementFromOperationalControlContainer.Remove (sender);
                 } else {
                     throw new Exception (StringTable.HostedControlMissingError ());
                 }
@@ -434,11 +437,12 @@ namespace App.Windows
         {
             var nsPopup = new PopupControl ();
             bindOperationalControl (nsPopup, element);
-            // Options are only appended; nothing is cleared first, so every OptionsChanged call
-            // adds the full option list to the popup again.
+            // The popup's options are cleared first, so each OptionsChanged call shows the
+            // element's current list once.
             var selectChanged = new Action (() =>
             {
                 var newOptions = element.GetOptions ();
+                nsPopup.RemoveAllItems ();
                 foreach (var opt in newOptions) {
                     nsPopup.AddOption (opt.Text, opt.Value, opt.Selected);
                 }
@@ -508,9 +512,7 @@ namespace App.Windows
 
             nsSlider.OnValueChanged ((sender) =>
             {
-                // The slider value goes back as FloatValue, a float, so the element can receive a
-                // less precise number than DoubleValue holds.
-                element.Value = nsSlider.FloatValue;
+                element.Value = nsSlider.DoubleValue;
             });
         }
         /// <summary>
