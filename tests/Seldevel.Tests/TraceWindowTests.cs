@@ -190,6 +190,8 @@ namespace Seldevel.Tests
 			window.OnTimeSliderValueChanged(slider);
 
 			Assert.Equal(now - 60, window.ViewModel.FocusTime);
+			// A minute back from the slider's end is past two refresh intervals: the graph no longer follows the live end.
+			Assert.False(window.ViewModel.TimeGraph.ResetFocusToLastDisplayed);
 			// Free mode keeps the graph on real time whatever focus is chosen.
 			Assert.Equal(TimeGraphModel.TimeGraphFocusMode.AutomaticRealTime, window.ViewModel.TimeGraph.FocusMode);
 		}

@@ -143,9 +143,9 @@ namespace GridRows
             TimeGraphView.UpdateFocusPeriod(null, dateTimeUtc, TimeGraph.GraphPeriod);
 
             // Staying within two refresh intervals of the maximum counts as pinned to the live
-            // end, so the graph keeps following new data; note the left side is in slider units
-            // and the right in milliseconds. Example: a 2.5 s interval gives a 5000 threshold.
-            TimeGraph.ResetFocusToLastDisplayed = Math.Abs(slider.MaxValue - slider.DoubleValue) < ViewModel.RefreshInterval.TotalMilliseconds * 2;
+            // end, so the graph keeps following new data; both sides are in seconds, as the
+            // slider holds Unix time. Example: a 2.5 s interval gives a 5 s threshold.
+            TimeGraph.ResetFocusToLastDisplayed = Math.Abs(slider.MaxValue - slider.DoubleValue) < ViewModel.RefreshInterval.TotalSeconds * 2;
          }
       }
 
