@@ -304,5 +304,22 @@ namespace Seldevel.Tests
 			Assert.DoesNotContain(Strings.ImportErrorMessage, console);
 			Assert.Equal(CollectorStatus.Running, trace.Status);
 		}
+
+		[Fact]
+		public async Task CancelOnTheLoadingSheetStopsTheEnginesLoad()
+		{
+			string path = await SessionFileAsync();
+			var trace = window.ViewModel.Collector;
+			// Outside free mode the engine loads the file; the user cancels on the loading sheet.
+			CloudConnectAppDelegate.PingServer.SetLicenseProvider(() => new Seldevel.Licensing.License(Seldevel.Licensing.LicenseStatusMode.Professional));
+			NSApplication.PresetAnswers.Enqueue(1);
+
+			await window.OpenTraceFileAsync(path);
+
+			// The load's collector is made and given the file's target at once; cancelled, it takes none of its sample sets.
+			App.Remoting.HostCollector loaded = null;
+			await WaitUntilAsync(() => (loaded = CloudConnectAppDelegate.PingServer.ListActiveCollectors().OfType<App.Remoting.HostCollector>().FirstOrDefault(c => c != trace))?.TargetHost != null);
+			Assert.Equal(0, loaded.DataRegistry.CachedSamples.Count);
+		}
 	}
 }

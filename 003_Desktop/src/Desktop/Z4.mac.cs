@@ -35,7 +35,7 @@ namespace Desktop
             };
             var work = Task.Run(() =>
             {
-                return CloudConnectAppDelegate.PingServer.LoadPP2Async(data, progress.LoaderID, freeIDMaximum, false, default, default, false, default, CancellationToken.None);
+                return CloudConnectAppDelegate.PingServer.LoadPP2Async(data, progress.LoaderID, freeIDMaximum, false, default, default, false, default, cts.Token);
             });
             // Whichever finishes first decides the outcome: the user's response to the sheet or
             // the load itself.
@@ -43,7 +43,7 @@ namespace Desktop
             if (temp == tcs.Task)
             {
                 cts.Cancel();
-                // The load is abandoned; the caller must handle OperationCanceledException.
+                // The load is cancelled with it; the caller must handle OperationCanceledException.
                 throw new OperationCanceledException();
             }
 

@@ -84,6 +84,8 @@ namespace App.Remoting
                 progressByCollector.TryGetValue(progressKey, out progress);
             if (null == progress)
                 progress = new ProgressInfo(Transport);
+            // The caller's token cancels through the progress, which the import reads.
+            using var cancelRegistration = cancelToken.Register(progress.Cancel);
             var cleanup = new ProgressDisposer { Progress = progress };
             var id = preferredId ?? Guid.NewGuid().ToBase32();
             try
@@ -156,9 +158,9 @@ namespace App.Remoting
                         await session.SetDynamicDnsModeAsync(dnsMode);
                         progress.UpdateProgress(0.0f, HubConstants.PersistCheckMessage());
                         await collector.GetHistory().CheckPersistedAsync(collector.DataRegistry, collector.HostRegistry, progress);
-                        // Cancellation is read from the progress token source, not from
-                        // cancelToken. A session that was already saved is deleted before the
-                        // throw so no partial session remains.
+                        // Cancellation, cancelToken's included, is read from the progress token
+                        // source. A session that was already saved is deleted before the throw so
+                        // no partial session remains.
                         if (progress.CancelTokenSource.IsCancellationRequested)
                         {
                             if (IsPersistenceInitialized())
