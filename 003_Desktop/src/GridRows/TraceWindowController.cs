@@ -852,10 +852,11 @@ namespace GridRows
 
          string dataPath = tempFolder + StringTable.CollectedDataFileName();
          string imagePath = tempFolder + StringTable.SnapshotFileName();
+         FileStream file = null;
 
          try
          {
-            var file = new FileStream(dataPath, FileMode.Create);
+            file = new FileStream(dataPath, FileMode.Create);
 
             // Each stream is flushed and disposed before the script runs so Mail attaches complete
             // files.
@@ -881,6 +882,8 @@ namespace GridRows
          }
          finally
          {
+            // A stream left open by a failed save is closed before its file is deleted.
+            file?.Dispose();
             File.Delete(dataPath);
             File.Delete(imagePath);
 
@@ -949,7 +952,7 @@ namespace GridRows
             string path = await dialog.GetFilePathAsync();
 
             // An existing file is truncated so a shorter export leaves no stale tail.
-            var file = new FileStream(path, File.Exists(path) ? FileMode.Truncate : FileMode.Create);
+            using var file = new FileStream(path, File.Exists(path) ? FileMode.Truncate : FileMode.Create);
 
             // The visible range is used by default; otherwise the whole session range is exported.
             if (!settings.IsVisibleRangeOnly)
@@ -964,6 +967,10 @@ namespace GridRows
          }
          catch (OperationCanceledException)
          {
+         }
+         catch (Exception ex)
+         {
+            ErrorLogger.Instance.LogException(ex, false, Window, null, null);
          }
       }
 
