@@ -110,10 +110,10 @@ namespace GridRows
             TraceRow = row;
 
             // Cells are cleared rather than skipped when there is no trace data, so stale values
-            // from the previous row never stay visible.
+            // from the previous row never stay visible; the fixed label from CreateCell stays.
             foreach (GridCellBase cell in this.a())
             {
-                if (TraceRow == null)
+                if (TraceRow == null && cell.a().Name != StringTable.Bg())
                 {
                     cell.Value = string.Empty;
                     continue;
