@@ -105,17 +105,19 @@ namespace Core
             return GetStartTicks() <= target.GetStartTicks() && target.GetEndTicks() <= GetEndTicks();
         }
 
+        // An unset bound of -1 is shown as the earliest start or the latest end.
+        private DateTime StartOrEarliest => new DateTime(GetStartTicks() == -1 ? 0 : GetStartTicks());
+        private DateTime EndOrLatest => new DateTime(GetEndTicks() == -1 ? DateTime.MaxValue.Ticks : GetEndTicks());
+
         public override string ToString()
         {
-            // An unset bound of -1 is shown as the earliest start or the latest end.
-            return string.Format(HubSettings.HubConstants.FL(), new DateTime(GetStartTicks() == -1 ? 0 : GetStartTicks()), new DateTime(GetEndTicks() == -1 ? DateTime.MaxValue.Ticks : GetEndTicks()));
+            return string.Format(HubSettings.HubConstants.FL(), StartOrEarliest, EndOrLatest);
         }
         public string ToLocalString()
         {
-            // Stored ticks are treated as UTC and shown in local time; an unset bound of -1 as the
-            // earliest start or the latest end.
-            var from = DateTime.SpecifyKind(new DateTime(GetStartTicks() == -1 ? 0 : GetStartTicks()), DateTimeKind.Utc).ToLocalTime();
-            var to = DateTime.SpecifyKind(new DateTime(GetEndTicks() == -1 ? DateTime.MaxValue.Ticks : GetEndTicks()), DateTimeKind.Utc).ToLocalTime();
+            // Stored ticks are treated as UTC and shown in local time.
+            var from = DateTime.SpecifyKind(StartOrEarliest, DateTimeKind.Utc).ToLocalTime();
+            var to = DateTime.SpecifyKind(EndOrLatest, DateTimeKind.Utc).ToLocalTime();
 
             var culture = CultureInfo.CurrentUICulture;
 
