@@ -128,7 +128,7 @@ namespace Seldevel.Tests
         {
             var done = new List<string>();
             var gate = new TaskCompletionSource();
-            AsyncNotifier2<string> handler = async (s, m) => { await gate.Task; lock (done) done.Add("first " + m); };
+            AsyncNotifier<string> handler = async (s, m) => { await gate.Task; lock (done) done.Add("first " + m); };
             handler += (s, m) => { lock (done) done.Add("second " + m); return Task.CompletedTask; };
             Task all = handler.BroadcastAsync(this, "x");
             Assert.False(all.IsCompleted);

@@ -9,7 +9,7 @@ namespace App.Core
 		/// <summary>
 		/// Invokes every handler and returns a task that completes when all of them have completed.
 		/// </summary>
-		public static System.Threading.Tasks.Task Broadcast<TMessage>( AsyncNotifier2<TMessage>? handler, object sender, TMessage message ) { return handler.BroadcastAsync<TMessage>( sender, message ); }
+		public static System.Threading.Tasks.Task Broadcast<TMessage>( AsyncNotifier<TMessage>? handler, object sender, TMessage message ) { return handler.BroadcastAsync<TMessage>( sender, message ); }
 
 		/// <summary>
 		/// Invokes every handler and returns a task that completes when all of them have completed.
@@ -19,7 +19,7 @@ namespace App.Core
 		/// <summary>
 		/// Invokes every handler and returns a task that completes when all of them have completed.
 		/// </summary>
-		public static System.Threading.Tasks.Task BroadcastAsync<TMessage>( this AsyncNotifier2<TMessage>? handler, object sender, TMessage message )
+		public static System.Threading.Tasks.Task BroadcastAsync<TMessage>( this AsyncNotifier<TMessage>? handler, object sender, TMessage message )
 		{
 			if( handler != null )
 			{
@@ -29,7 +29,7 @@ namespace App.Core
 				// task, so the invocation list is walked to collect every task.
 				foreach( System.Delegate entry in handler.GetInvocationList() )
 				{
-					AsyncNotifier2<TMessage>? single = entry as AsyncNotifier2<TMessage>;
+					AsyncNotifier<TMessage>? single = entry as AsyncNotifier<TMessage>;
 					if( single != null )
 					{
 						// A handler that throws before returning a task ends the loop here, and

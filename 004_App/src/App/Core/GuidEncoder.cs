@@ -13,7 +13,7 @@ namespace App.Core
 		/// </summary>
 		public static string ToGuidString( string value )
 		{
-			byte[] bytes = C.A( value );
+			byte[] bytes = Base32.Decode( value );
 			// Guid(byte[]) needs exactly 16 bytes. Any other length returns a fixed text instead
 			// of throwing.
 			if( bytes.Length == 16 ) return new Guid( bytes ).ToString();
@@ -29,7 +29,7 @@ namespace App.Core
 			// A parse failure is rethrown with the input placed before the message, and the
 			// original error kept as the inner exception.
 			try
-			{ return C.A( Guid.Parse( value ).ToByteArray() ); }
+			{ return Base32.Encode( Guid.Parse( value ).ToByteArray() ); }
 			catch( Exception e ) { throw new Exception( value + AppConstants.Text43(), e ); }
 		}
 

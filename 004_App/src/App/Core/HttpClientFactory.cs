@@ -3,7 +3,7 @@ namespace App.Core
     /// <summary>
     /// Contravariant, so a handler that takes a base type of TMessage can be subscribed.
     /// </summary>
-    public delegate System.Threading.Tasks.Task AsyncNotifier2<in TMessage> ( object? sender, TMessage message );
+    public delegate System.Threading.Tasks.Task AsyncNotifier<in TMessage> ( object? sender, TMessage message );
 	public interface IClientFactory { System.Net.Http.HttpClient CreateClient( string name ); }
 
 	public class ClientFactoryHost

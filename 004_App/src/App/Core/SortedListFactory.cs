@@ -20,7 +20,7 @@ namespace App.Core {
             public int Count {
                 get {
                     // Count comes from keys only; values is assumed to match it index for index.
-                    return ((System.Collections.Generic.ICollection<TKey>)keys).Count;
+                    return keys.Count;
                 }
             }
             public System.Collections.Generic.ICollection<TKey> Keys {

@@ -5,8 +5,8 @@ namespace App.Core {
     /// Guards the list with a busy-wait flag: 0 means free, 1 means held. Holders should keep the
     /// section short since waiting threads spin on the CPU.
     /// </summary>
-    public class SpinLockList<T0> {
-        private System.Collections.Generic.List<T0> items;
+    public class SpinLockList<T> {
+        private System.Collections.Generic.List<T> items;
         private int lockFlag;
         private long version;
         /// <summary>
@@ -16,7 +16,7 @@ namespace App.Core {
             return this.version;
         }
         public SpinLockList() {
-            this.items = new System.Collections.Generic.List<T0>();
+            this.items = new System.Collections.Generic.List<T>();
             System.Threading.Thread.MemoryBarrier();
         }
         public int Count() {
@@ -32,7 +32,7 @@ namespace App.Core {
             System.Threading.Thread.MemoryBarrier();
             return count;
         }
-        public void Add(T0 item) {
+        public void Add(T item) {
             int previous;
             do {
                 previous = System.Threading.Interlocked.CompareExchange(ref this.lockFlag, 1, 0);
@@ -43,13 +43,13 @@ namespace App.Core {
             System.Threading.Interlocked.Exchange(ref this.lockFlag, 0);
             System.Threading.Thread.MemoryBarrier();
         }
-        public bool TryFind(System.Func<T0, bool> predicate, out T0 result) {
+        public bool TryFind(System.Func<T, bool> predicate, out T result) {
             int previous;
             do {
                 previous = System.Threading.Interlocked.CompareExchange(ref this.lockFlag, 1, 0);
             } while (previous == 1);
-            T0 found;
-            found = default(T0);
+            T found;
+            found = default(T);
             bool success = false;
             try {
                 for (int index = 0; index < this.items.Count; index++) {
@@ -69,13 +69,13 @@ namespace App.Core {
         /// <summary>
         /// Removes only the first item matching the predicate, scanning in insertion order.
         /// </summary>
-        public bool TryTake(System.Func<T0, bool> predicate, out T0 result) {
+        public bool TryTake(System.Func<T, bool> predicate, out T result) {
             int previous;
             do {
                 previous = System.Threading.Interlocked.CompareExchange(ref this.lockFlag, 1, 0);
             } while (previous == 1);
-            T0 found;
-            found = default(T0);
+            T found;
+            found = default(T);
             bool success = false;
             try {
                 for (int index = 0; index < this.items.Count; index++) {

@@ -18,16 +18,15 @@ namespace Seldevel.Utils {
             // makes the cast throw InvalidCastException.
             var reader = new StringReader(pemString);
             var pemReader = new PemReader(reader);
-            var keyPar = (Org.BouncyCastle.Crypto.AsymmetricCipherKeyPair) pemReader.ReadObject();
+            var keyPair = (Org.BouncyCastle.Crypto.AsymmetricCipherKeyPair) pemReader.ReadObject();
 
             // A null signAlgo falls back to the default; the same name must be used in Verify for
             // signatures to match.
             var signer = SignerUtilities.GetSigner(signAlgo ?? DEFAULT_SIGN_ALGO);
-            signer.Init(true, keyPar.Private);
+            signer.Init(true, keyPair.Private);
             signer.BlockUpdate(data, 0, data.Length);
             byte[] bytes = signer.GenerateSignature();
-            var b64sig = Convert.ToBase64String(bytes);
-            return b64sig;
+            return Convert.ToBase64String(bytes);
         }
 
         public static bool Verify(byte[] data, byte[] signature, string pubString, string signAlgo = null)
@@ -36,10 +35,10 @@ namespace Seldevel.Utils {
             var pemReader = new PemReader(reader);
             // Expects a PEM public key; a private key block would read as a key pair and fail this
             // cast.
-            var keyPar = (RsaKeyParameters) pemReader.ReadObject();
+            var keyPair = (RsaKeyParameters) pemReader.ReadObject();
 
             var signer = SignerUtilities.GetSigner(signAlgo ?? DEFAULT_SIGN_ALGO);
-            signer.Init(false, keyPar);
+            signer.Init(false, keyPair);
             signer.BlockUpdate(data, 0, data.Length);
             // signature must be the raw bytes, so a value from Sign has to be Base64-decoded
             // first.

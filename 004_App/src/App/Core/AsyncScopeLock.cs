@@ -41,12 +41,9 @@ namespace App.Core
 
 		public void EnsureToken()
 		{
-			var local = currentToken;
-
-			if( local.Value is null )
+			if( currentToken.Value is null )
 			{
-				InstanceToken? token;
-				local.Value = token = new InstanceToken();
+				currentToken.Value = new InstanceToken();
 			}
 		}
 

@@ -6,7 +6,7 @@ namespace Utils
 	/// <summary>
 	/// Base32 codec (RFC 4648 alphabet, no padding), used by GuidEncoder to carry a GUID's bytes as text.
 	/// </summary>
-	public static class C
+	public static class Base32
 	{
 		const string Alphabet = "ABCDEFGHIJKLMNOPQRSTUVWXYZ234567";
 
@@ -14,7 +14,7 @@ namespace Utils
 		/// Decodes Base32 text to bytes. Case and trailing '=' padding are ignored; a character
 		/// outside the alphabet throws FormatException.
 		/// </summary>
-		public static byte[] A( string text )
+		public static byte[] Decode( string text )
 		{
 			text = text.TrimEnd( '=' ).ToUpperInvariant();
 			var bytes = new byte[ text.Length * 5 / 8 ];
@@ -35,7 +35,7 @@ namespace Utils
 		/// <summary>
 		/// Encodes bytes as Base32 text with no padding.
 		/// </summary>
-		public static string A( byte[] data )
+		public static string Encode( byte[] data )
 		{
 			var text = new StringBuilder( ( data.Length * 8 + 4 ) / 5 );
 			int buffer = 0, bits = 0;

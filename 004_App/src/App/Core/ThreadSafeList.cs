@@ -10,14 +10,13 @@ namespace App.Core {
     /// Read, TryRead, ForEach, RemoveAll or a predicate that calls back into this same list throws
     /// LockRecursionException.
     /// </summary>
-    public class ThreadSafeList<T0> {
-        public System.Collections.Generic.List<T0> ToList() {
+    public class ThreadSafeList<T> {
+        public System.Collections.Generic.List<T> ToList() {
             this.itemsLock.EnterReadLock();
             try {
                 // Returns a snapshot copy, so callers can enumerate it after the read lock is
                 // released.
-                System.Collections.Generic.List<T0> copy = System.Linq.Enumerable.ToList<T0>(this.items);
-                return copy;
+                return System.Linq.Enumerable.ToList<T>(this.items);
             } finally {
                 this.itemsLock.ExitReadLock();
             }
@@ -26,7 +25,7 @@ namespace App.Core {
         /// The action gets the live list under the write lock; it must not keep the reference and
         /// use it after returning.
         /// </summary>
-        public void Apply(System.Action<System.Collections.Generic.List<T0>> action) {
+        public void Apply(System.Action<System.Collections.Generic.List<T>> action) {
             this.itemsLock.EnterWriteLock();
             try {
                 action.Invoke(this.items);
@@ -38,17 +37,17 @@ namespace App.Core {
         /// Search and insert happen under one write lock, so two threads cannot both see no match
         /// and both add.
         /// </summary>
-        public System.Collections.Generic.IEnumerable<T0> GetOrAdd(System.Func<T0, bool> predicate, System.Func<System.Collections.Generic.IEnumerable<T0>> factory) {
+        public System.Collections.Generic.IEnumerable<T> GetOrAdd(System.Func<T, bool> predicate, System.Func<System.Collections.Generic.IEnumerable<T>> factory) {
             this.itemsLock.EnterWriteLock();
             try {
                 // Materialised with ToList so the returned matches do not re-run the predicate
                 // against the list after the lock is released.
-                System.Collections.Generic.IEnumerable<T0> matches = System.Linq.Enumerable.ToList<T0>(System.Linq.Enumerable.Where<T0>(this.items, predicate));
-                if (!System.Linq.Enumerable.Any<T0>(matches)) {
+                System.Collections.Generic.IEnumerable<T> matches = System.Linq.Enumerable.ToList<T>(System.Linq.Enumerable.Where<T>(this.items, predicate));
+                if (!System.Linq.Enumerable.Any<T>(matches)) {
                     // The factory runs while the write lock is held; it should not touch this
                     // list. The returned sequence is enumerated again by the caller, so a lazy
                     // factory result can yield different items than were added.
-                    System.Collections.Generic.IEnumerable<T0> added = factory.Invoke();
+                    System.Collections.Generic.IEnumerable<T> added = factory.Invoke();
                     this.items.AddRange(added);
                     return added;
                 }
@@ -57,7 +56,7 @@ namespace App.Core {
                 this.itemsLock.ExitWriteLock();
             }
         }
-        public void Read(System.Action<System.Collections.Generic.IReadOnlyCollection<T0>> action) {
+        public void Read(System.Action<System.Collections.Generic.IReadOnlyCollection<T>> action) {
             this.itemsLock.EnterReadLock();
             try {
                 action.Invoke(this.items.AsReadOnly());
@@ -69,7 +68,7 @@ namespace App.Core {
         /// Does not wait: if the read lock is not free at once, returns false with result set to
         /// default.
         /// </summary>
-        public bool TryRead<TResult>(System.Func<System.Collections.Generic.IReadOnlyCollection<T0>, TResult> reader, out TResult result) {
+        public bool TryRead<TResult>(System.Func<System.Collections.Generic.IReadOnlyCollection<T>, TResult> reader, out TResult result) {
             bool succeeded;
             if (this.itemsLock.TryEnterReadLock(0)) {
                 try {
@@ -84,19 +83,19 @@ namespace App.Core {
             }
             return succeeded;
         }
-        public void RemoveAll(System.Func<T0, bool> predicate) {
-            ThreadSafeList<T0>.PredicateHolder holder = new ThreadSafeList<T0>.PredicateHolder();
+        public void RemoveAll(System.Func<T, bool> predicate) {
+            ThreadSafeList<T>.PredicateHolder holder = new ThreadSafeList<T>.PredicateHolder();
             holder.Filter = predicate;
             this.itemsLock.EnterWriteLock();
             try {
                 // List.RemoveAll needs a Predicate, so the Func is wrapped in a holder to adapt
                 // the delegate type.
-                this.items.RemoveAll(new System.Predicate<T0>(holder.Matches));
+                this.items.RemoveAll(new System.Predicate<T>(holder.Matches));
             } finally {
                 this.itemsLock.ExitWriteLock();
             }
         }
-        public void Remove(T0 item) {
+        public void Remove(T item) {
             this.itemsLock.EnterWriteLock();
             try {
                 this.items.Remove(item);
@@ -104,36 +103,33 @@ namespace App.Core {
                 this.itemsLock.ExitWriteLock();
             }
         }
-        public T0 FirstOrDefault(System.Func<T0, bool> predicate) {
+        public T FirstOrDefault(System.Func<T, bool> predicate) {
             this.itemsLock.EnterReadLock();
             try {
-                T0 found = System.Linq.Enumerable.FirstOrDefault<T0>(this.items, predicate);
-                return found;
+                return System.Linq.Enumerable.FirstOrDefault<T>(this.items, predicate);
             } finally {
                 this.itemsLock.ExitReadLock();
             }
         }
-        public T0 SingleOrDefault(System.Func<T0, bool> predicate) {
+        public T SingleOrDefault(System.Func<T, bool> predicate) {
             this.itemsLock.EnterReadLock();
             try {
                 // Throws InvalidOperationException when more than one item matches, with the lock
                 // still released by finally.
-                T0 found = System.Linq.Enumerable.SingleOrDefault<T0>(this.items, predicate);
-                return found;
+                return System.Linq.Enumerable.SingleOrDefault<T>(this.items, predicate);
             } finally {
                 this.itemsLock.ExitReadLock();
             }
         }
-        public bool Any(System.Func<T0, bool> predicate) {
+        public bool Any(System.Func<T, bool> predicate) {
             this.itemsLock.EnterReadLock();
             try {
-                bool found = System.Linq.Enumerable.Any<T0>(this.items, predicate);
-                return found;
+                return System.Linq.Enumerable.Any<T>(this.items, predicate);
             } finally {
                 this.itemsLock.ExitReadLock();
             }
         }
-        public void Add(T0 item) {
+        public void Add(T item) {
             this.itemsLock.EnterWriteLock();
             try {
                 this.items.Add(item);
@@ -141,41 +137,39 @@ namespace App.Core {
                 this.itemsLock.ExitWriteLock();
             }
         }
-        public System.Collections.Generic.List<T0> Where(System.Func<T0, bool> predicate) {
+        public System.Collections.Generic.List<T> Where(System.Func<T, bool> predicate) {
             this.itemsLock.EnterReadLock();
             try {
-                System.Collections.Generic.List<T0> matches = System.Linq.Enumerable.ToList<T0>(System.Linq.Enumerable.Where<T0>(this.items, predicate));
-                return matches;
+                return System.Linq.Enumerable.ToList<T>(System.Linq.Enumerable.Where<T>(this.items, predicate));
             } finally {
                 this.itemsLock.ExitReadLock();
             }
         }
-        public void ForEach(System.Action<T0> action) {
-            ThreadSafeList<T0>.ActionHolder holder = new ThreadSafeList<T0>.ActionHolder();
+        public void ForEach(System.Action<T> action) {
+            ThreadSafeList<T>.ActionHolder holder = new ThreadSafeList<T>.ActionHolder();
             holder.Callback = action;
             this.itemsLock.EnterReadLock();
             try {
                 // Runs under the read lock, so the action must not add to or remove from this
                 // list.
-                this.items.ForEach(new System.Action<T0>(holder.Run));
+                this.items.ForEach(new System.Action<T>(holder.Run));
             } finally {
                 this.itemsLock.ExitReadLock();
             }
         }
-        public bool Sort(System.Collections.Generic.IComparer<T0> comparer) {
+        public bool Sort(System.Collections.Generic.IComparer<T> comparer) {
             this.itemsLock.EnterWriteLock();
             try {
-                return I.A<T0>(this.items, comparer);
+                return ListSorter.StableSort<T>(this.items, comparer);
             } finally {
                 this.itemsLock.ExitWriteLock();
             }
         }
-        public float Max(System.Func<T0, float> selector) {
+        public float Max(System.Func<T, float> selector) {
             this.itemsLock.EnterReadLock();
             try {
                 // Returns NaN for an empty list instead of letting Enumerable.Max throw.
-                float max = System.Linq.Enumerable.Any<T0>(this.items) ? System.Linq.Enumerable.Max<T0>(this.items, selector) : float.NaN;
-                return max;
+                return System.Linq.Enumerable.Any<T>(this.items) ? System.Linq.Enumerable.Max<T>(this.items, selector) : float.NaN;
             } finally {
                 this.itemsLock.ExitReadLock();
             }
@@ -184,23 +178,23 @@ namespace App.Core {
         /// Protected so subclasses can reach the list, but any access there must also go through
         /// itemsLock.
         /// </summary>
-        protected System.Collections.Generic.List<T0> items = new System.Collections.Generic.List<T0>();
+        protected System.Collections.Generic.List<T> items = new System.Collections.Generic.List<T>();
         private readonly System.Threading.ReaderWriterLockSlim itemsLock = new System.Threading.ReaderWriterLockSlim(System.Threading.LockRecursionPolicy.NoRecursion);
         public ThreadSafeList() {
         }
         private sealed class PredicateHolder {
-            public System.Func<T0, bool> Filter;
+            public System.Func<T, bool> Filter;
             public PredicateHolder() {
             }
-            internal bool Matches(T0 item) {
+            internal bool Matches(T item) {
                 return Filter.Invoke(item);
             }
         }
         private sealed class ActionHolder {
-            public System.Action<T0> Callback;
+            public System.Action<T> Callback;
             public ActionHolder() {
             }
-            internal void Run(T0 item) {
+            internal void Run(T item) {
                 Callback.Invoke(item);
             }
         }
