@@ -111,7 +111,7 @@ namespace Seldevel.Tests
 
 			// With no page awaiting sync a round ends before it starts.
 			var idle = new PageSynchronizer(folder, database, (page, token) => Task.CompletedTask, false);
-			idle.BJV += () => started++;
+			idle.SyncStarted += () => started++;
 			await idle.Start();
 			Assert.Equal(0, started);
 			Assert.False(File.Exists(database));
@@ -121,8 +121,8 @@ namespace Seldevel.Tests
 			using var startedOnce = new ManualResetEventSlim();
 			var completed = false;
 			var sync = new PageSynchronizer(folder, database, (page, token) => Task.CompletedTask, true);
-			sync.BJV += () => startedOnce.Set();
-			sync.BJW += () => completed = true;
+			sync.SyncStarted += () => startedOnce.Set();
+			sync.SyncCompleted += () => completed = true;
 			var round = sync.Start();
 			Assert.True(startedOnce.Wait(Patience));
 			sync.Stop();

@@ -8,9 +8,9 @@ using Microsoft.Data.Sqlite;
 namespace DataAccess
 {
     /// <summary>The folder of the pages and the SQLite error codes a sync round rides out.</summary>
-    public static class FZ
+    public static class PageSyncSettings
     {
-        public static string BKg;
+        public static string PageFolder;
 
         private static readonly Dictionary<int, string> transientErrors = new Dictionary<int, string>
         {
@@ -18,14 +18,14 @@ namespace DataAccess
             { SQLitePCL.raw.SQLITE_LOCKED, nameof(SQLitePCL.raw.SQLITE_LOCKED) },
         };
 
-        public static IReadOnlyDictionary<int, string> E() => transientErrors;
+        public static IReadOnlyDictionary<int, string> TransientErrors() => transientErrors;
     }
 
     /// <summary>File removal for the page folder.</summary>
-    public static class Fz
+    public static class FileDeleter
     {
         /// <summary>Deletes the file; a failure throws only when asked to.</summary>
-        public static Task A(string file, bool throwOnError)
+        public static Task DeleteAsync(string file, bool throwOnError)
         {
             try
             {
@@ -59,7 +59,7 @@ namespace DataAccess
         /// <summary>Creates the version table the sync round reads, where it is missing.</summary>
         public Task CreateAsync()
         {
-            return A(async connection =>
+            return RunAsync(async connection =>
             {
                 using var command = connection.CreateCommand();
                 command.CommandText = "CREATE TABLE IF NOT EXISTS PageVersion (PageId INTEGER PRIMARY KEY, LocalVersion INTEGER NOT NULL DEFAULT 0, RemoteVersion INTEGER NOT NULL DEFAULT 0)";
@@ -68,7 +68,7 @@ namespace DataAccess
         }
 
         /// <summary>Runs the work on an open connection; a failure comes wrapped with its cause inside.</summary>
-        public async Task A(Func<SqliteConnection, Task> work)
+        public async Task RunAsync(Func<SqliteConnection, Task> work)
         {
             try
             {
@@ -82,7 +82,7 @@ namespace DataAccess
         }
 
         /// <summary>A query of the given kind on its own open connection, kept for the round.</summary>
-        public Task<T> B<T>(bool open) where T : f.PageVersionQuery, new()
+        public Task<T> PrepareQueryAsync<T>(bool open) where T : f.PageVersionQuery, new()
         {
             var query = new T();
             var connection = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = path }.ToString());
@@ -93,13 +93,13 @@ namespace DataAccess
         }
 
         /// <summary>Holds the database alone until the hold is disposed.</summary>
-        public async Task<PageDatabaseHold> G()
+        public async Task<PageDatabaseHold> HoldAsync()
         {
             await exclusive.WaitAsync();
             return new PageDatabaseHold(exclusive);
         }
 
-        public string D() => path;
+        public string GetPath() => path;
 
         /// <summary>Lets go of the file, so that it can be moved aside.</summary>
         public void Close()
@@ -109,7 +109,7 @@ namespace DataAccess
     }
 
     /// <summary>
-    /// An exclusive hold on the page database; A(pending) sets or clears the marker file in the
+    /// An exclusive hold on the page database; SetSyncPending(pending) sets or clears the marker file in the
     /// page folder that says pages await sync.
     /// </summary>
     public sealed class PageDatabaseHold : IDisposable
@@ -121,9 +121,9 @@ namespace DataAccess
             this.exclusive = exclusive;
         }
 
-        public void A(bool pending)
+        public void SetSyncPending(bool pending)
         {
-            var marker = Path.Combine(FZ.BKg, App.Resources.StringTable.DD());
+            var marker = Path.Combine(PageSyncSettings.PageFolder, App.Resources.StringTable.DD());
             if (pending)
                 File.WriteAllBytes(marker, new byte[0]);
             else if (File.Exists(marker))

@@ -12,51 +12,51 @@ namespace DataAccess
     {
         private readonly PageStoreLock storeLock = new PageStoreLock();
 
-        private static string PathOf(string pageText) => Path.Combine(FZ.BKg, pageText);
+        private static string PathOf(string pageText) => Path.Combine(PageSyncSettings.PageFolder, pageText);
 
         /// <summary>Whether the page is present here.</summary>
-        public Task<bool> f(string pageText) => Task.FromResult(File.Exists(PathOf(pageText)));
+        public Task<bool> ExistsAsync(string pageText) => Task.FromResult(File.Exists(PathOf(pageText)));
 
         /// <summary>The page's file, or null when the page is not here.</summary>
-        public Task<FileInfo> a(string pageText)
+        public Task<FileInfo> GetFileAsync(string pageText)
         {
             var file = new FileInfo(PathOf(pageText));
             return Task.FromResult(file.Exists ? file : null);
         }
 
         /// <summary>Deletes the page's leftover files: those of the pattern that start with its id.</summary>
-        public async Task A(string pattern, long pageId)
+        public async Task DeleteLeftoversAsync(string pattern, long pageId)
         {
-            foreach (var file in Directory.GetFiles(FZ.BKg, pageId + pattern))
-                await Fz.A(file, false);
+            foreach (var file in Directory.GetFiles(PageSyncSettings.PageFolder, pageId + pattern))
+                await FileDeleter.DeleteAsync(file, false);
         }
 
         /// <summary>Whether no page but this one is left in the store.</summary>
-        public Task<bool> G(string pageText)
+        public Task<bool> IsOnlyPageAsync(string pageText)
         {
-            var pages = Directory.GetFiles(FZ.BKg, App.Resources.StringTable.DecodedText436());
+            var pages = Directory.GetFiles(PageSyncSettings.PageFolder, App.Resources.StringTable.DecodedText436());
             return Task.FromResult(Array.TrueForAll(pages, page => Path.GetFileName(page) == pageText));
         }
 
-        public PageStoreLock C() => storeLock;
+        public PageStoreLock GetLock() => storeLock;
     }
 
-    /// <summary>The store's lock: A() takes it until the returned hold is disposed; B() empties the store.</summary>
+    /// <summary>The store's lock: AcquireAsync() takes it until the returned hold is disposed; ClearAsync() empties the store.</summary>
     public class PageStoreLock
     {
         private readonly SemaphoreSlim gate = new SemaphoreSlim(1, 1);
 
-        public async Task<IDisposable> A()
+        public async Task<IDisposable> AcquireAsync()
         {
             await gate.WaitAsync();
             return new Hold(gate);
         }
 
         /// <summary>Empties the page folder of pages (the marker and other files stay).</summary>
-        public async Task B()
+        public async Task ClearAsync()
         {
-            foreach (var file in Directory.GetFiles(FZ.BKg, App.Resources.StringTable.DecodedText436()))
-                await Fz.A(file, false);
+            foreach (var file in Directory.GetFiles(PageSyncSettings.PageFolder, App.Resources.StringTable.DecodedText436()))
+                await FileDeleter.DeleteAsync(file, false);
         }
 
         private sealed class Hold : IDisposable

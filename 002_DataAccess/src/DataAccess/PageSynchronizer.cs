@@ -11,18 +11,18 @@ namespace DataAccess
     {
         async Task RunSyncAsync()
         {
-            if (!A())
+            if (!IsSyncPending())
                 return;
 
-            global::A.P.A(StringTable.DecodedText435());
+            global::A.StorageLog.Write(StringTable.DecodedText435());
 
-            BJV?.Invoke();
+            SyncStarted?.Invoke();
 
             // Created non-signalled, so WaitOne below works as a timed delay.
             using var waitHandle = new System.Threading.AutoResetEvent(false);
             var entries = new ConcurrentDictionary<long, string>();
 
-            await c();
+            await CreateDatabaseAsync();
 
             while (true)
             {
@@ -30,7 +30,7 @@ namespace DataAccess
                 // pending are retried each pass before new ones are read.
                 if (!entries.Any())
                 {
-                    await BJs.A
+                    await pageDatabase.RunAsync
                     (
                         async connection =>
                         {
@@ -61,7 +61,7 @@ namespace DataAccess
                 {
                     // A null token counts as cancelled, so the loop stops if it is cleared, not
                     // just when it is cancelled.
-                    if (BJS?.IsCancellationRequested ?? true)
+                    if (cancellation?.IsCancellationRequested ?? true)
                         return;
 
                     System.Threading.Thread.Sleep(1000);
@@ -69,7 +69,7 @@ namespace DataAccess
 
                 foreach (var entry in entries)
                 {
-                    if (BJS?.IsCancellationRequested ?? true)
+                    if (cancellation?.IsCancellationRequested ?? true)
                         return;
 
                     try
@@ -79,19 +79,19 @@ namespace DataAccess
                         var localVersion = 0;
                         var remoteVersion = 0;
 
-                        await BJs.A(async connection =>
+                        await pageDatabase.RunAsync(async connection =>
                         {
-                            var localQuery = await BJs.B<global::f.fS>(true);
-                            localQuery.c().Value = pageId;
-                            localVersion = Convert.ToInt32(localQuery.d());
+                            var localQuery = await pageDatabase.PrepareQueryAsync<global::f.LocalVersionQuery>(true);
+                            localQuery.PageIdParameter().Value = pageId;
+                            localVersion = Convert.ToInt32(localQuery.ExecuteAndClose());
 
-                            var remoteQuery = await BJs.B<global::f.fs>(true);
-                            remoteQuery.c().Value = pageId;
-                            remoteVersion = Convert.ToInt32(remoteQuery.d());
+                            var remoteQuery = await pageDatabase.PrepareQueryAsync<global::f.RemoteVersionQuery>(true);
+                            remoteQuery.PageIdParameter().Value = pageId;
+                            remoteVersion = Convert.ToInt32(remoteQuery.ExecuteAndClose());
                         });
 
-                        bool exists = await a().f(pageText);
-                        var pageInfo = await a().a(pageText);
+                        bool exists = await GetPageStore().ExistsAsync(pageText);
+                        var pageInfo = await GetPageStore().GetFileAsync(pageText);
 
                         // Both versions at zero with the page present counts as finished; any
                         // other mix is resynchronised in the else branch.
@@ -99,7 +99,7 @@ namespace DataAccess
                         {
                             if (pageInfo != null)
                             {
-                                await a().A(StringTable.DecodedText436(), pageId);
+                                await GetPageStore().DeleteLeftoversAsync(StringTable.DecodedText436(), pageId);
                             }
 
                             // Removing while enumerating is allowed because the collection is a
@@ -108,38 +108,38 @@ namespace DataAccess
 
                             // The lock is held from here to the end of this block, so the
                             // completion check and cleanup happen under it.
-                            using var syncLock = await a().C().A();
+                            using var syncLock = await GetPageStore().GetLock().AcquireAsync();
 
-                            if (await a().G(pageText))
+                            if (await GetPageStore().IsOnlyPageAsync(pageText))
                             {
-                                using (var handle = await BJs.G())
+                                using (var handle = await pageDatabase.HoldAsync())
                                 {
-                                    string markerPath = System.IO.Path.Combine(FZ.BKg, StringTable.DD());
+                                    string markerPath = System.IO.Path.Combine(PageSyncSettings.PageFolder, StringTable.DD());
                                     // Cleanup only runs when the marker file exists; otherwise the
                                     // routine still signals completion and returns.
                                     if (System.IO.File.Exists(markerPath))
                                     {
-                                        handle.A(false);
+                                        handle.SetSyncPending(false);
 
-                                        await a().C().B();
+                                        await GetPageStore().GetLock().ClearAsync();
 
-                                        var files = System.IO.Directory.GetFiles(FZ.BKg, StringTable.DecodedText436());
+                                        var files = System.IO.Directory.GetFiles(PageSyncSettings.PageFolder, StringTable.DecodedText436());
                                         foreach (var file in files)
-                                            await Fz.A(file, false);
+                                            await FileDeleter.DeleteAsync(file, false);
 
-                                        A(false);
+                                        SetSyncPending(false);
                                     }
                                 }
 
-                                BJW?.Invoke();
+                                SyncCompleted?.Invoke();
                                 return;
                             }
                         }
                         else
                         {
-                            await A(pageText, BJu, false);
+                            await SyncPageAsync(pageText, SyncToken, false);
 
-                            if (BJS?.IsCancellationRequested ?? true)
+                            if (cancellation?.IsCancellationRequested ?? true)
                                 return;
 
                             // Pause up to three seconds between resynchronised pages. Nothing
@@ -151,18 +151,18 @@ namespace DataAccess
                     {
                         // Only SqliteExceptions wrapped as an inner exception take this path. If
                         // the error code is not a key in the known set, the database name is read
-                        // before b() runs and is then passed on.
+                        // before CloseDatabase() runs and is then passed on.
                         if (ex.InnerException is SqliteException sqliteException)
                         {
-                            if (!FZ.E().ContainsKey(sqliteException.SqliteErrorCode))
+                            if (!PageSyncSettings.TransientErrors().ContainsKey(sqliteException.SqliteErrorCode))
                             {
-                                var databaseName = BJs.D();
-                                b();
-                                B().e(databaseName);
+                                var databaseName = pageDatabase.GetPath();
+                                CloseDatabase();
+                                GetRecovery().MoveAside(databaseName);
                             }
                         }
                         else
-                            BJT?.Invoke(ex);
+                            SyncFailed?.Invoke(ex);
                     }
                 }
 
@@ -172,23 +172,23 @@ namespace DataAccess
                 {
                     try
                     {
-                        using (await a().C().A())
+                        using (await GetPageStore().GetLock().AcquireAsync())
                         {
-                            await a().C().B();
+                            await GetPageStore().GetLock().ClearAsync();
                         }
 
-                        using (var handle = await BJs.G())
+                        using (var handle = await pageDatabase.HoldAsync())
                         {
-                            handle.A(false);
+                            handle.SetSyncPending(false);
 
-                            var files = System.IO.Directory.GetFiles(FZ.BKg, StringTable.DecodedText436());
+                            var files = System.IO.Directory.GetFiles(PageSyncSettings.PageFolder, StringTable.DecodedText436());
                             foreach (var file in files)
-                                await Fz.A(file, false);
+                                await FileDeleter.DeleteAsync(file, false);
 
-                            A(false);
+                            SetSyncPending(false);
                         }
 
-                        BJW?.Invoke();
+                        SyncCompleted?.Invoke();
                         return;
                     }
                     catch (Exception)
@@ -199,7 +199,7 @@ namespace DataAccess
                     }
                 }
 
-                if (BJS?.IsCancellationRequested ?? true)
+                if (cancellation?.IsCancellationRequested ?? true)
                     return;
             }
         }

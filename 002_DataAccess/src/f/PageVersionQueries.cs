@@ -3,7 +3,7 @@ using Microsoft.Data.Sqlite;
 namespace f
 {
     /// <summary>
-    /// A prepared single-value query of the page database: c() is its page id parameter, d() runs
+    /// A prepared single-value query of the page database: PageIdParameter() is its page id parameter, ExecuteAndClose() runs
     /// it once, answers the value (null when the page has no row) and closes its connection.
     /// </summary>
     public abstract class PageVersionQuery
@@ -19,9 +19,9 @@ namespace f
             command.Parameters.Add("$id", SqliteType.Integer);
         }
 
-        public SqliteParameter c() => command.Parameters[0];
+        public SqliteParameter PageIdParameter() => command.Parameters[0];
 
-        public object d()
+        public object ExecuteAndClose()
         {
             using (command.Connection)
             using (command)
@@ -30,13 +30,13 @@ namespace f
     }
 
     /// <summary>The page's local version: changes made here not yet sent.</summary>
-    public class fS : PageVersionQuery
+    public class LocalVersionQuery : PageVersionQuery
     {
         protected override string Sql => "SELECT LocalVersion FROM PageVersion WHERE PageId = $id";
     }
 
     /// <summary>The page's remote version: changes made elsewhere not yet taken in.</summary>
-    public class fs : PageVersionQuery
+    public class RemoteVersionQuery : PageVersionQuery
     {
         protected override string Sql => "SELECT RemoteVersion FROM PageVersion WHERE PageId = $id";
     }

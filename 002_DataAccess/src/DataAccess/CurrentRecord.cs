@@ -5,9 +5,9 @@ namespace DataAccess
     /// <summary>
     /// The record handed to a RecordCallback: the reader's current row.
     /// </summary>
-    public class Fn
+    public class CurrentRecord
     {
-        public Fn(IDataRecord record)
+        public CurrentRecord(IDataRecord record)
         {
             Record = record;
         }

@@ -11,17 +11,17 @@ namespace DataAccess
     /// </summary>
     public partial class PageSynchronizer
     {
-        private readonly PageDatabase BJs;
+        private readonly PageDatabase pageDatabase;
         private readonly PageStore pageStore = new PageStore();
         private readonly PageDatabaseRecovery recovery = new PageDatabaseRecovery();
         private readonly Func<string, CancellationToken, Task> syncPage;
         private bool syncPending;
-        private CancellationTokenSource BJS;
+        private CancellationTokenSource cancellation;
 
         /// <summary>Raised when a round starts, when every page is synced, and on a failed page.</summary>
-        public event Action BJV;
-        public event Action BJW;
-        public event Action<Exception> BJT;
+        public event Action SyncStarted;
+        public event Action SyncCompleted;
+        public event Action<Exception> SyncFailed;
 
         /// <param name="pageFolder">The folder of the pages and of the sync marker.</param>
         /// <param name="databasePath">The SQLite file of the pages awaiting sync.</param>
@@ -29,42 +29,42 @@ namespace DataAccess
         /// <param name="syncPending">Whether pages await sync.</param>
         public PageSynchronizer(string pageFolder, string databasePath, Func<string, CancellationToken, Task> syncPage, bool syncPending)
         {
-            FZ.BKg = pageFolder;
-            BJs = new PageDatabase(databasePath);
+            PageSyncSettings.PageFolder = pageFolder;
+            pageDatabase = new PageDatabase(databasePath);
             this.syncPage = syncPage;
             this.syncPending = syncPending;
         }
 
-        private CancellationToken BJu => BJS?.Token ?? new CancellationToken(true);
+        private CancellationToken SyncToken => cancellation?.Token ?? new CancellationToken(true);
 
-        private bool A() => syncPending;
+        private bool IsSyncPending() => syncPending;
 
-        private void A(bool pending) => syncPending = pending;
+        private void SetSyncPending(bool pending) => syncPending = pending;
 
-        private Task c() => BJs.CreateAsync();
+        private Task CreateDatabaseAsync() => pageDatabase.CreateAsync();
 
-        private PageStore a() => pageStore;
+        private PageStore GetPageStore() => pageStore;
 
-        private Task A(string pageText, CancellationToken token, bool force) => syncPage(pageText, token);
+        private Task SyncPageAsync(string pageText, CancellationToken token, bool force) => syncPage(pageText, token);
 
-        private void b() => BJs.Close();
+        private void CloseDatabase() => pageDatabase.Close();
 
-        private PageDatabaseRecovery B() => recovery;
+        private PageDatabaseRecovery GetRecovery() => recovery;
 
         /// <summary>Starts the round in the background; Stop ends it.</summary>
         public Task Start()
         {
-            BJS = new CancellationTokenSource();
+            cancellation = new CancellationTokenSource();
             return Task.Run(RunSyncAsync);
         }
 
-        public void Stop() => BJS?.Cancel();
+        public void Stop() => cancellation?.Cancel();
     }
 
     /// <summary>Moves a broken page database aside, so the next round starts a new one.</summary>
     public class PageDatabaseRecovery
     {
-        public void e(string databaseName)
+        public void MoveAside(string databaseName)
         {
             if (File.Exists(databaseName))
                 File.Move(databaseName, databaseName + "." + DateTime.UtcNow.Ticks, true);

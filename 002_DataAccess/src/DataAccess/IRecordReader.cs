@@ -23,5 +23,5 @@ namespace DataAccess
         bool IsAvailable();
     }
 
-    public delegate void RecordCallback(Fn This);
+    public delegate void RecordCallback(CurrentRecord record);
 }

@@ -3,9 +3,9 @@ using System.Diagnostics;
 namespace A
 {
     /// <summary>The storage component's log.</summary>
-    public static class P
+    public static class StorageLog
     {
-        public static void A(string message)
+        public static void Write(string message)
         {
             Trace.WriteLine(message);
         }
