@@ -46,41 +46,41 @@ namespace App.Remoting
         public Dc backupLink;
         public readonly cw Host;
         private Func<ILicense> licenseProvider;
-        private dO statusChanged;
+        private StatusChangedHandler statusChanged;
         private CloudConnectDeactivatedHandler connectionChanged;
-        private dp pingReceived;
+        private PingReceivedHandler pingReceived;
         private CollectorStatusHandler serverStarted;
         private CollectorErrorHandler serverStopped;
-        private Dw pingFailed;
-        private DX responseReceived;
+        private PingFailedHandler pingFailed;
+        private ResponseReceivedHandler responseReceived;
         private CollectorClosedHandler nextTraceStarted;
-        private Dy reconnected;
-        private da disconnected;
+        private NonSentinelCollectorStatusHandler reconnected;
+        private SettingsAppliedHandler disconnected;
         private CollectorDataHandler fatalErrorHandler;
         private Action<Exception> errorRaised;
         private Action<(string, string, string)> collectorEventHandler;
         private Func<HostCollector, Task> requestHandled;
-        private de sessionOpened;
-        private dF sessionClosed;
-        private df heartbeatSent;
-        private dG heartbeatReceived;
+        private SessionOpenedHandler sessionOpened;
+        private SessionClosedHandler sessionClosed;
+        private HeartbeatSentHandler heartbeatSent;
+        private HeartbeatReceivedHandler heartbeatReceived;
         private MagnetoClientChangedHandler licenseChanged;
         private ConnectionChangedHandler onConnectionChanged;
-        private dI messageReceived;
+        private MessageReceivedHandler messageReceived;
         private MagnetoSentinelOnlineStatusChangedHandler messageSent;
         private ClientConnectionHandler authFailed;
         private SentinelClientConnectionChangedHandler keepAliveTick;
         private OfflineSentinelNotificationHandler keepAliveFailed;
-        private dk collectorStarted;
-        private dL collectorStopped;
-        private dl pingSent;
-        private dM configChanged;
-        private dm pongReceived;
-        private dN batchReady;
+        private CollectorStartedHandler collectorStarted;
+        private CollectorStoppedHandler collectorStopped;
+        private PingSentHandler pingSent;
+        private AgentEnablementChangedHandler configChanged;
+        private SessionRefusedHandler pongReceived;
+        private CloudConnectConfigChangedHandler batchReady;
         private SupportTicketHandler onSupportTicketSent;
-        private dQ commandSent;
-        private dW commandFailed;
-        private dw commandReceived;
+        private CommandSentHandler commandSent;
+        private CommandFailedHandler commandFailed;
+        private CommandReceivedHandler commandReceived;
         /// <summary>
         /// Because this field is static, one value is shared by every instance of the service,
         /// unlike the readonly per-instance localSettings.
@@ -136,18 +136,18 @@ namespace App.Remoting
         /// is the one stored, so two callers subscribing at the same moment cannot overwrite each
         /// other.
         /// </summary>
-        public void AddStatusChanged(dO ba)
+        public void AddStatusChanged(StatusChangedHandler ba)
         {
             // Take a snapshot of the current list. Delegates are immutable, so this copy stays
             // valid even while other threads subscribe.
-            dO bb = statusChanged;
-            dO bc;
+            StatusChangedHandler bb = statusChanged;
+            StatusChangedHandler bc;
             do
             {
                 bc = bb;
                 // Combine builds a new list. A null current list gives just the new handler, and a
                 // null handler gives back the current list unchanged.
-                dO bd = (dO)Delegate.Combine(bc, ba);
+                StatusChangedHandler bd = (StatusChangedHandler)Delegate.Combine(bc, ba);
                 // Store the new list only if the field still holds the snapshot. The returned
                 // value is what the field held, so a mismatch starts the next try from the latest
                 // list.
@@ -159,17 +159,17 @@ namespace App.Remoting
         /// Removes a handler with the same compare-and-swap retry, so a removal racing an add is
         /// never lost.
         /// </summary>
-        public void RemoveStatusChanged(dO ba)
+        public void RemoveStatusChanged(StatusChangedHandler ba)
         {
-            dO bb = statusChanged;
-            dO bc;
+            StatusChangedHandler bb = statusChanged;
+            StatusChangedHandler bc;
             do
             {
                 bc = bb;
                 // Remove takes out only the last matching occurrence. A handler that is not in the
                 // list, or null, leaves the list as it was. Removing the only handler makes the
                 // field null, so code that raises it must check for null first.
-                dO bd = (dO)Delegate.Remove(bc, ba);
+                StatusChangedHandler bd = (StatusChangedHandler)Delegate.Remove(bc, ba);
                 bb = Interlocked.CompareExchange(ref statusChanged, bd, bc);
             }
             while (bb != bc);
@@ -211,26 +211,26 @@ namespace App.Remoting
         /// <summary>
         /// Same compare-and-swap add, applied to pingReceived.
         /// </summary>
-        public void AddPingReceived(dp ba)
+        public void AddPingReceived(PingReceivedHandler ba)
         {
-            dp bb = pingReceived;
-            dp bc;
+            PingReceivedHandler bb = pingReceived;
+            PingReceivedHandler bc;
             do
             {
                 bc = bb;
-                dp bd = (dp)Delegate.Combine(bc, ba);
+                PingReceivedHandler bd = (PingReceivedHandler)Delegate.Combine(bc, ba);
                 bb = Interlocked.CompareExchange(ref pingReceived, bd, bc);
             }
             while (bb != bc);
         }
-        public void RemovePingReceived(dp ba)
+        public void RemovePingReceived(PingReceivedHandler ba)
         {
-            dp bb = pingReceived;
-            dp bc;
+            PingReceivedHandler bb = pingReceived;
+            PingReceivedHandler bc;
             do
             {
                 bc = bb;
-                dp bd = (dp)Delegate.Remove(bc, ba);
+                PingReceivedHandler bd = (PingReceivedHandler)Delegate.Remove(bc, ba);
                 bb = Interlocked.CompareExchange(ref pingReceived, bd, bc);
             }
             while (bb != bc);
@@ -295,26 +295,26 @@ namespace App.Remoting
         /// <summary>
         /// Same compare-and-swap add, applied to pingFailed.
         /// </summary>
-        public void AddPingFailed(Dw ba)
+        public void AddPingFailed(PingFailedHandler ba)
         {
-            Dw bb = pingFailed;
-            Dw bc;
+            PingFailedHandler bb = pingFailed;
+            PingFailedHandler bc;
             do
             {
                 bc = bb;
-                Dw bd = (Dw)Delegate.Combine(bc, ba);
+                PingFailedHandler bd = (PingFailedHandler)Delegate.Combine(bc, ba);
                 bb = Interlocked.CompareExchange(ref pingFailed, bd, bc);
             }
             while (bb != bc);
         }
-        public void RemovePingFailed(Dw ba)
+        public void RemovePingFailed(PingFailedHandler ba)
         {
-            Dw bb = pingFailed;
-            Dw bc;
+            PingFailedHandler bb = pingFailed;
+            PingFailedHandler bc;
             do
             {
                 bc = bb;
-                Dw bd = (Dw)Delegate.Remove(bc, ba);
+                PingFailedHandler bd = (PingFailedHandler)Delegate.Remove(bc, ba);
                 bb = Interlocked.CompareExchange(ref pingFailed, bd, bc);
             }
             while (bb != bc);
@@ -323,26 +323,26 @@ namespace App.Remoting
         /// <summary>
         /// Same compare-and-swap add, applied to responseReceived.
         /// </summary>
-        public void AddResponseReceived(DX ba)
+        public void AddResponseReceived(ResponseReceivedHandler ba)
         {
-            DX bb = responseReceived;
-            DX bc;
+            ResponseReceivedHandler bb = responseReceived;
+            ResponseReceivedHandler bc;
             do
             {
                 bc = bb;
-                DX bd = (DX)Delegate.Combine(bc, ba);
+                ResponseReceivedHandler bd = (ResponseReceivedHandler)Delegate.Combine(bc, ba);
                 bb = Interlocked.CompareExchange(ref responseReceived, bd, bc);
             }
             while (bb != bc);
         }
-        public void RemoveResponseReceived(DX ba)
+        public void RemoveResponseReceived(ResponseReceivedHandler ba)
         {
-            DX bb = responseReceived;
-            DX bc;
+            ResponseReceivedHandler bb = responseReceived;
+            ResponseReceivedHandler bc;
             do
             {
                 bc = bb;
-                DX bd = (DX)Delegate.Remove(bc, ba);
+                ResponseReceivedHandler bd = (ResponseReceivedHandler)Delegate.Remove(bc, ba);
                 bb = Interlocked.CompareExchange(ref responseReceived, bd, bc);
             }
             while (bb != bc);
@@ -383,26 +383,26 @@ namespace App.Remoting
         /// <summary>
         /// Same compare-and-swap add, applied to reconnected.
         /// </summary>
-        public void AddReconnected(Dy ba)
+        public void AddReconnected(NonSentinelCollectorStatusHandler ba)
         {
-            Dy bb = reconnected;
-            Dy bc;
+            NonSentinelCollectorStatusHandler bb = reconnected;
+            NonSentinelCollectorStatusHandler bc;
             do
             {
                 bc = bb;
-                Dy bd = (Dy)Delegate.Combine(bc, ba);
+                NonSentinelCollectorStatusHandler bd = (NonSentinelCollectorStatusHandler)Delegate.Combine(bc, ba);
                 bb = Interlocked.CompareExchange(ref reconnected, bd, bc);
             }
             while (bb != bc);
         }
-        public void RemoveReconnected(Dy ba)
+        public void RemoveReconnected(NonSentinelCollectorStatusHandler ba)
         {
-            Dy bb = reconnected;
-            Dy bc;
+            NonSentinelCollectorStatusHandler bb = reconnected;
+            NonSentinelCollectorStatusHandler bc;
             do
             {
                 bc = bb;
-                Dy bd = (Dy)Delegate.Remove(bc, ba);
+                NonSentinelCollectorStatusHandler bd = (NonSentinelCollectorStatusHandler)Delegate.Remove(bc, ba);
                 bb = Interlocked.CompareExchange(ref reconnected, bd, bc);
             }
             while (bb != bc);
@@ -411,26 +411,26 @@ namespace App.Remoting
         /// <summary>
         /// Same compare-and-swap add, applied to disconnected.
         /// </summary>
-        public void AddDisconnected(da ba)
+        public void AddDisconnected(SettingsAppliedHandler ba)
         {
-            da bb = disconnected;
-            da bc;
+            SettingsAppliedHandler bb = disconnected;
+            SettingsAppliedHandler bc;
             do
             {
                 bc = bb;
-                da bd = (da)Delegate.Combine(bc, ba);
+                SettingsAppliedHandler bd = (SettingsAppliedHandler)Delegate.Combine(bc, ba);
                 bb = Interlocked.CompareExchange(ref disconnected, bd, bc);
             }
             while (bb != bc);
         }
-        public void RemoveDisconnected(da ba)
+        public void RemoveDisconnected(SettingsAppliedHandler ba)
         {
-            da bb = disconnected;
-            da bc;
+            SettingsAppliedHandler bb = disconnected;
+            SettingsAppliedHandler bc;
             do
             {
                 bc = bb;
-                da bd = (da)Delegate.Remove(bc, ba);
+                SettingsAppliedHandler bd = (SettingsAppliedHandler)Delegate.Remove(bc, ba);
                 bb = Interlocked.CompareExchange(ref disconnected, bd, bc);
             }
             while (bb != bc);
@@ -556,26 +556,26 @@ namespace App.Remoting
         /// <summary>
         /// Same compare-and-swap add, applied to sessionOpened.
         /// </summary>
-        public void AddSessionOpened(de ba)
+        public void AddSessionOpened(SessionOpenedHandler ba)
         {
-            de bb = sessionOpened;
-            de bc;
+            SessionOpenedHandler bb = sessionOpened;
+            SessionOpenedHandler bc;
             do
             {
                 bc = bb;
-                de bd = (de)Delegate.Combine(bc, ba);
+                SessionOpenedHandler bd = (SessionOpenedHandler)Delegate.Combine(bc, ba);
                 bb = Interlocked.CompareExchange(ref sessionOpened, bd, bc);
             }
             while (bb != bc);
         }
-        public void RemoveSessionOpened(de ba)
+        public void RemoveSessionOpened(SessionOpenedHandler ba)
         {
-            de bb = sessionOpened;
-            de bc;
+            SessionOpenedHandler bb = sessionOpened;
+            SessionOpenedHandler bc;
             do
             {
                 bc = bb;
-                de bd = (de)Delegate.Remove(bc, ba);
+                SessionOpenedHandler bd = (SessionOpenedHandler)Delegate.Remove(bc, ba);
                 bb = Interlocked.CompareExchange(ref sessionOpened, bd, bc);
             }
             while (bb != bc);
@@ -584,26 +584,26 @@ namespace App.Remoting
         /// <summary>
         /// Same compare-and-swap add, applied to sessionClosed.
         /// </summary>
-        public void AddSessionClosed(dF ba)
+        public void AddSessionClosed(SessionClosedHandler ba)
         {
-            dF bb = sessionClosed;
-            dF bc;
+            SessionClosedHandler bb = sessionClosed;
+            SessionClosedHandler bc;
             do
             {
                 bc = bb;
-                dF bd = (dF)Delegate.Combine(bc, ba);
+                SessionClosedHandler bd = (SessionClosedHandler)Delegate.Combine(bc, ba);
                 bb = Interlocked.CompareExchange(ref sessionClosed, bd, bc);
             }
             while (bb != bc);
         }
-        public void RemoveSessionClosed(dF ba)
+        public void RemoveSessionClosed(SessionClosedHandler ba)
         {
-            dF bb = sessionClosed;
-            dF bc;
+            SessionClosedHandler bb = sessionClosed;
+            SessionClosedHandler bc;
             do
             {
                 bc = bb;
-                dF bd = (dF)Delegate.Remove(bc, ba);
+                SessionClosedHandler bd = (SessionClosedHandler)Delegate.Remove(bc, ba);
                 bb = Interlocked.CompareExchange(ref sessionClosed, bd, bc);
             }
             while (bb != bc);
@@ -612,26 +612,26 @@ namespace App.Remoting
         /// <summary>
         /// Same compare-and-swap add, applied to heartbeatSent.
         /// </summary>
-        public void AddHeartbeatSent(df ba)
+        public void AddHeartbeatSent(HeartbeatSentHandler ba)
         {
-            df bb = heartbeatSent;
-            df bc;
+            HeartbeatSentHandler bb = heartbeatSent;
+            HeartbeatSentHandler bc;
             do
             {
                 bc = bb;
-                df bd = (df)Delegate.Combine(bc, ba);
+                HeartbeatSentHandler bd = (HeartbeatSentHandler)Delegate.Combine(bc, ba);
                 bb = Interlocked.CompareExchange(ref heartbeatSent, bd, bc);
             }
             while (bb != bc);
         }
-        public void RemoveHeartbeatSent(df ba)
+        public void RemoveHeartbeatSent(HeartbeatSentHandler ba)
         {
-            df bb = heartbeatSent;
-            df bc;
+            HeartbeatSentHandler bb = heartbeatSent;
+            HeartbeatSentHandler bc;
             do
             {
                 bc = bb;
-                df bd = (df)Delegate.Remove(bc, ba);
+                HeartbeatSentHandler bd = (HeartbeatSentHandler)Delegate.Remove(bc, ba);
                 bb = Interlocked.CompareExchange(ref heartbeatSent, bd, bc);
             }
             while (bb != bc);
@@ -640,26 +640,26 @@ namespace App.Remoting
         /// <summary>
         /// Same compare-and-swap add, applied to heartbeatReceived.
         /// </summary>
-        public void AddHeartbeatReceived(dG ba)
+        public void AddHeartbeatReceived(HeartbeatReceivedHandler ba)
         {
-            dG bb = heartbeatReceived;
-            dG bc;
+            HeartbeatReceivedHandler bb = heartbeatReceived;
+            HeartbeatReceivedHandler bc;
             do
             {
                 bc = bb;
-                dG bd = (dG)Delegate.Combine(bc, ba);
+                HeartbeatReceivedHandler bd = (HeartbeatReceivedHandler)Delegate.Combine(bc, ba);
                 bb = Interlocked.CompareExchange(ref heartbeatReceived, bd, bc);
             }
             while (bb != bc);
         }
-        public void RemoveHeartbeatReceived(dG ba)
+        public void RemoveHeartbeatReceived(HeartbeatReceivedHandler ba)
         {
-            dG bb = heartbeatReceived;
-            dG bc;
+            HeartbeatReceivedHandler bb = heartbeatReceived;
+            HeartbeatReceivedHandler bc;
             do
             {
                 bc = bb;
-                dG bd = (dG)Delegate.Remove(bc, ba);
+                HeartbeatReceivedHandler bd = (HeartbeatReceivedHandler)Delegate.Remove(bc, ba);
                 bb = Interlocked.CompareExchange(ref heartbeatReceived, bd, bc);
             }
             while (bb != bc);
@@ -725,26 +725,26 @@ namespace App.Remoting
         /// <summary>
         /// Same compare-and-swap add, applied to messageReceived.
         /// </summary>
-        public void AddMessageReceived(dI ba)
+        public void AddMessageReceived(MessageReceivedHandler ba)
         {
-            dI bb = messageReceived;
-            dI bc;
+            MessageReceivedHandler bb = messageReceived;
+            MessageReceivedHandler bc;
             do
             {
                 bc = bb;
-                dI bd = (dI)Delegate.Combine(bc, ba);
+                MessageReceivedHandler bd = (MessageReceivedHandler)Delegate.Combine(bc, ba);
                 bb = Interlocked.CompareExchange(ref messageReceived, bd, bc);
             }
             while (bb != bc);
         }
-        public void RemoveMessageReceived(dI ba)
+        public void RemoveMessageReceived(MessageReceivedHandler ba)
         {
-            dI bb = messageReceived;
-            dI bc;
+            MessageReceivedHandler bb = messageReceived;
+            MessageReceivedHandler bc;
             do
             {
                 bc = bb;
-                dI bd = (dI)Delegate.Remove(bc, ba);
+                MessageReceivedHandler bd = (MessageReceivedHandler)Delegate.Remove(bc, ba);
                 bb = Interlocked.CompareExchange(ref messageReceived, bd, bc);
             }
             while (bb != bc);
