@@ -20,7 +20,7 @@ namespace App.Remoting
     {
         public async Task<string[]> GetDeviceIdsAsync()
         {
-            return await this.connection.B();
+            return await this.connection.GetLocalDeviceIdsAsync();
         }
 
         private async Task<IEnumerable<DiscoveredDeviceInfoDTO>> DiscoverDevicesAsync()
@@ -29,8 +29,8 @@ namespace App.Remoting
 
             // Devices already known under the Cm() name are excluded from the candidates by
             // comparing IP strings.
-            IEnumerable<DiscoveredDeviceInfoDTO> knownDevices = await this.akP().A(HubSettings.HubConstants.Cm());
-            DiscoveredDeviceInfoDTO[] candidates = (await this.akP().A(HubSettings.HubConstants.gz()))
+            IEnumerable<DiscoveredDeviceInfoDTO> knownDevices = await this.akP().LookupDevicesAsync(HubSettings.HubConstants.Cm());
+            DiscoveredDeviceInfoDTO[] candidates = (await this.akP().LookupDevicesAsync(HubSettings.HubConstants.gz()))
                 .Where(device => this.A(device, knownDevices.Select(knownDevice => knownDevice.IPString)))
                 .ToArray();
             // An empty candidate list yields null, which the caller turns into an empty array.
@@ -143,7 +143,7 @@ namespace App.Remoting
             }
             else
             {
-                devices = (await this.akP().A(request.SpecialName)).ToArray();
+                devices = (await this.akP().LookupDevicesAsync(request.SpecialName)).ToArray();
             }
 
             return new SidekickTargetLookupResultMessage

@@ -44,10 +44,10 @@ namespace App.Remoting
             currentSettings = settings;
             migrationRunner = new MigrationRunner(settings.Folder);
             sessionState = new SessionEntry(() => allTargetSummary);
-            sessionManager = new Bs();
-            Host = new cw();
+            sessionManager = new OpenSessionRegistry();
+            Host = new ServerHostInfo();
             configurationSource = new DnsResolver();
-            connection = new BI();
+            connection = new NetworkDeviceLookup();
             connectionFactory = () => connection;
             collectorPool = new CollectorPool(settings);
             licenseProvider = licenseService.GetCurrent;

@@ -56,7 +56,7 @@ namespace App.Remoting
 			// device, the original name and address are kept.
 			if (mode == default(CollectorMode) && SidekickSpecialNameLookupOptions.IsSidekickTarget(targetName))
 			{
-				IEnumerable<DiscoveredDeviceInfoDTO> enumerable = await connectionFactory().A(targetName);
+				IEnumerable<DiscoveredDeviceInfoDTO> enumerable = await connectionFactory().LookupDevicesAsync(targetName);
 				if (enumerable.Any<DiscoveredDeviceInfoDTO>())
 				{
 					// Only the first discovered device is used, and an IP string that cannot be

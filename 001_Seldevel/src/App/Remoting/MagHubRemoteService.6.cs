@@ -28,7 +28,7 @@ namespace App.Remoting
     {
         async Task<byte[]> ExportAsync(LicenseStatusMode license, DateTime start, DateTime end, string collectorId, int width)
         {
-            var name = Host.C();
+            var name = Host.GetUserName();
             // Without a valid license the archive is written with an empty name.
             if (!LicenseChecker.IsLicensed(license))
                 name = string.Empty;
@@ -52,14 +52,14 @@ namespace App.Remoting
 
                 using (var ms = new MemoryStream())
                 {
-                    await ArchiveWriter.A(scdr, ms, name, Host.B(), Host.a().GetVersion(), Host.a().GetMachineId(), width, range);
+                    await ArchiveWriter.A(scdr, ms, name, Host.GetDisplayName(), Host.GetBuildInfo().GetVersion(), Host.GetBuildInfo().GetMachineId(), width, range);
 
                     return ms.ToArray();
                 }
             }
             finally
             {
-                await sessionManager.A(scdr);
+                await sessionManager.RemoveAsync(scdr);
             }
         }
 

@@ -65,7 +65,7 @@ namespace App.Remoting
         /// </summary>
         private async Task StartLndAsync(string sessionId)
         {
-            var devices = await akP().A(HubSettings.HubConstants.gz());
+            var devices = await akP().LookupDevicesAsync(HubSettings.HubConstants.gz());
             hubService.SentinelClient.PostOutboundMessage(new MagHubShared.Messaging.Messages.SentinelMessages.LndDataMessage { RequestGuid = sessionId, LndDevices = A(devices.ToArray()) });
         }
 
@@ -96,7 +96,7 @@ namespace App.Remoting
         private Func<IClientAlertActionEventArgs, Task> akh;
         private Func<IClientAlertActionEventArgs, Task> akI;
 
-        private BI akP() => connectionFactory();
+        private NetworkDeviceLookup akP() => connectionFactory();
 
         /// <summary>A device not among the known addresses.</summary>
         private bool A(DiscoveredDeviceInfoDTO device, IEnumerable<string> knownIPs) => !knownIPs.Contains(device.IPString);

@@ -42,9 +42,9 @@ namespace App.Remoting
         private ISquad currentSquad;
         /// <summary>The squad opened last, kept after it closes: Sentinel sessions, which the hub runs, are kept under it.</summary>
         private ISquad squadCache;
-        public Dc primaryLink;
-        public Dc backupLink;
-        public readonly cw Host;
+        public HubLink primaryLink;
+        public HubLink backupLink;
+        public readonly ServerHostInfo Host;
         private Func<ILicense> licenseProvider;
         private StatusChangedHandler statusChanged;
         private CloudConnectDeactivatedHandler connectionChanged;
@@ -87,18 +87,18 @@ namespace App.Remoting
         /// </summary>
         private static SettingStorage currentSettings;
         private DnsResolver configurationSource;
-        private Bt bundleHandler;
+        private ExceptionBundler bundleHandler;
         private Task pendingTask;
         private readonly SettingStorage localSettings;
-        private readonly Bs sessionManager;
-        private Func<bu> configProvider;
-        private Func<BI> connectionFactory;
-        private BI connection;
+        private readonly OpenSessionRegistry sessionManager;
+        private Func<CloudLinkSettings> configProvider;
+        private Func<NetworkDeviceLookup> connectionFactory;
+        private NetworkDeviceLookup connection;
         private Action<string> logMessage;
         private ProgressRequestHandler stateMachine;
         private AggregationProcessHandler aggregationProcessChanged;
         public TimestampProvider Statistics;
-        public BT TransportChannel;
+        public RemoteTransportChannel TransportChannel;
 
         /// <summary>
         /// address and timeout change only through the private setters, which are plain writes with

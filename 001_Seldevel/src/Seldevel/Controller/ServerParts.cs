@@ -11,7 +11,7 @@ using Seldevel.NetworkDiscovery;
 namespace Seldevel.Controller
 {
     /// <summary>A link of the ping server to a hub server.</summary>
-    public class Dc : IDisposable
+    public class HubLink : IDisposable
     {
         public void Dispose()
         {
@@ -19,33 +19,33 @@ namespace Seldevel.Controller
     }
 
     /// <summary>The program that hosts the ping server: who runs it and which build.</summary>
-    public class cw
+    public class ServerHostInfo
     {
         private readonly DefaultAppInfo app = new DefaultAppInfo();
 
         /// <summary>The user the program runs for; exported files carry it.</summary>
-        public string C() => Environment.UserName;
+        public string GetUserName() => Environment.UserName;
 
-        public string B() => app.GetDisplayName();
+        public string GetDisplayName() => app.GetDisplayName();
 
-        public Seldevel.Common.BuildInfo a() => app.GetInfo();
+        public Seldevel.Common.BuildInfo GetBuildInfo() => app.GetInfo();
 
         /// <summary>The user and machine that imported sessions are stamped with.</summary>
         public string GetIdentity() => Environment.UserName + "@" + Environment.MachineName;
     }
 
     /// <summary>Packs exceptions for the hub's report.</summary>
-    public class Bt
+    public class ExceptionBundler
     {
     }
 
     /// <summary>The connection settings the cloud link is built from.</summary>
-    public class bu
+    public class CloudLinkSettings
     {
     }
 
     /// <summary>The transport channel of remote callers.</summary>
-    public class BT
+    public class RemoteTransportChannel
     {
     }
 
@@ -55,10 +55,10 @@ namespace Seldevel.Controller
     }
 
     /// <summary>Looks up devices of the local network by a special target name.</summary>
-    public class BI
+    public class NetworkDeviceLookup
     {
         /// <summary>The devices the name stands for: the addresses of the bracketed name.</summary>
-        public async Task<IEnumerable<DiscoveredDeviceInfoDTO>> A(string specialName)
+        public async Task<IEnumerable<DiscoveredDeviceInfoDTO>> LookupDevicesAsync(string specialName)
         {
             var name = specialName.Trim('[', ']');
             try
@@ -73,7 +73,7 @@ namespace Seldevel.Controller
         }
 
         /// <summary>The IDs of this machine's network devices: the hardware addresses of the interfaces that are up.</summary>
-        public Task<string[]> B()
+        public Task<string[]> GetLocalDeviceIdsAsync()
         {
             return Task.FromResult(System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces()
                 .Where(n => n.OperationalStatus == System.Net.NetworkInformation.OperationalStatus.Up)
@@ -88,7 +88,7 @@ namespace Seldevel.Controller
 namespace Seldevel.Controller
 {
     /// <summary>The sessions the server keeps open for saving.</summary>
-    public class Bs
+    public class OpenSessionRegistry
     {
         private readonly System.Collections.Concurrent.ConcurrentDictionary<string, App.Remoting.HostCollector> sessions =
             new System.Collections.Concurrent.ConcurrentDictionary<string, App.Remoting.HostCollector>();
@@ -100,7 +100,7 @@ namespace Seldevel.Controller
         }
 
         /// <summary>The collector is saved and leaves the list.</summary>
-        public System.Threading.Tasks.Task A(App.Remoting.HostCollector collector)
+        public System.Threading.Tasks.Task RemoveAsync(App.Remoting.HostCollector collector)
         {
             sessions.TryRemove(collector.CollectorID, out _);
             return System.Threading.Tasks.Task.CompletedTask;
