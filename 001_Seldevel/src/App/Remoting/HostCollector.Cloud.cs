@@ -82,11 +82,11 @@ namespace App.Remoting
         /// Takes a host's result: a route that comes with it becomes the collector's route, and the
         /// result joins the collector's sample set of its time, at its place on the route.
         /// </summary>
-        internal async Task A(Seldevel.Controller.eg hostEvent)
+        internal async Task A(Seldevel.Controller.HostTraceResult hostEvent)
         {
             if (hostEvent.RouteHostIDs != null)
                 SetImportedRoute(hostEvent.RouteHostIDs.Select(HostRegistry.GetHostByHostID).Where(host => host != null));
-            using (await DataRegistry.AcquireDisposableLockAsync(nameof(Seldevel.Controller.eg), hostEvent.HostID))
+            using (await DataRegistry.AcquireDisposableLockAsync(nameof(Seldevel.Controller.HostTraceResult), hostEvent.HostID))
             {
                 if (DataRegistry.CachedSamples.TryGetValue(hostEvent.SampleTime, out var sampleSet))
                 {

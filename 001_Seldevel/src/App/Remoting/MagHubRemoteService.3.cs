@@ -111,30 +111,30 @@ namespace App.Remoting
                     if (stats?.Stats?.Length > 0)
                     {
                         var host = collector.GetHost(parsed.a() ?? 1);
-                        var entry = new eb();
-                        entry.a(host.IPAddress.ToString());
-                        entry.A(string.IsNullOrEmpty(host.AliasName) ? host.PreferredName : host.AliasName);
-                        entry.B(collector.CollectorName);
-                        entry.A(stats.Stats[0].StatValues);
+                        var entry = new WebStatEntry();
+                        entry.SetAddress(host.IPAddress.ToString());
+                        entry.SetName(string.IsNullOrEmpty(host.AliasName) ? host.PreferredName : host.AliasName);
+                        entry.SetCollectorName(collector.CollectorName);
+                        entry.SetStatValues(stats.Stats[0].StatValues);
                         results.Add(entry);
                     }
                     else // no records
                     {
-                        var entry = new eb();
-                        entry.a(HubSettings.HubConstants.pT());
-                        entry.A(HubSettings.HubConstants.pt());
-                        entry.B(HubSettings.HubConstants.F());
-                        entry.A(Array.Empty<byte>());
+                        var entry = new WebStatEntry();
+                        entry.SetAddress(HubSettings.HubConstants.pT());
+                        entry.SetName(HubSettings.HubConstants.pt());
+                        entry.SetCollectorName(HubSettings.HubConstants.F());
+                        entry.SetStatValues(Array.Empty<byte>());
                         results.Add(entry);
                     }
                 }
                 catch (Exception ex)
                 {
-                    var entry = new eb();
-                    entry.a(HubSettings.HubConstants.pU());
-                    entry.A(ex.Message + HubSettings.HubConstants.pu() + request.ID + HubSettings.HubConstants.Bg());
-                    entry.B(HubSettings.HubConstants.F());
-                    entry.A(Array.Empty<byte>());
+                    var entry = new WebStatEntry();
+                    entry.SetAddress(HubSettings.HubConstants.pU());
+                    entry.SetName(ex.Message + HubSettings.HubConstants.pu() + request.ID + HubSettings.HubConstants.Bg());
+                    entry.SetCollectorName(HubSettings.HubConstants.F());
+                    entry.SetStatValues(Array.Empty<byte>());
                     results.Add(entry);
                     fatalErrorHandler?.Invoke(new Exception(ex.Message + HubSettings.HubConstants.pu() + request.ID + HubSettings.HubConstants.Bg(), ex));
                 }
@@ -156,13 +156,13 @@ namespace App.Remoting
 
         internal async Task<HostCollector> LoadCollectorAsync(string sessionId, MagHubShared.SessionSyncState.ISessionSyncState syncState)
         {
-            var state = new EJ();
-            state.A(sessionId);
-            state.c(syncState.LastRouteID);
-            state.B(syncState.LastCommentUpdateID);
-            state.b(syncState.LastExceptionBundleID);
-            state.C(syncState.LastHostUpdateID);
-            state.D(syncState.LastSampleSetID);
+            var state = new SessionSyncMarkers();
+            state.SetSessionID(sessionId);
+            state.SetLastRouteID(syncState.LastRouteID);
+            state.SetLastCommentUpdateID(syncState.LastCommentUpdateID);
+            state.SetLastExceptionBundleID(syncState.LastExceptionBundleID);
+            state.SetLastHostUpdateID(syncState.LastHostUpdateID);
+            state.SetLastSampleSetID(syncState.LastSampleSetID);
             // The sync markers are stored before the collector is opened.
             await migrationRunner.SaveSyncStateAsync(state);
 

@@ -121,7 +121,7 @@ namespace Seldevel.Controller
 				// for genericPacketType before saving.
 				if (!_packetGenInfos.Any(pg => (pg.PingTypeID == serverConfig.Engine.PingTypeID)))
 				{
-					var googlePing = PacketGenResolver.a(_packetGenInfos, genericPacketType);
+					var googlePing = PacketGenResolver.GetPingTypeID(_packetGenInfos, genericPacketType);
 					serverConfig.Engine.PingTypeID = googlePing;
 				}
 

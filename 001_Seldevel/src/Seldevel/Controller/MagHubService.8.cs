@@ -154,16 +154,16 @@ namespace Seldevel.Controller
                             // a commanded trace. We're just solely moving evidence from the prior SampleSet into
                             // the current event to add context, so we use the time and set index of mostRecentSampleSet
                             // and the samples of the prior one
-                            eg hostEvent =
-                                new eg(cltr.CollectorID, hostData.Key.HostID, mostRecentSampleSet.SampleTime);
+                            HostTraceResult hostEvent =
+                                new HostTraceResult(cltr.CollectorID, hostData.Key.HostID, mostRecentSampleSet.SampleTime);
                             // The samples come from the prior record, while the time and set index
                             // come from mostRecentSampleSet.
-                            hostEvent.A( lastRoute.Latencies[index] );
-                            hostEvent.A(true);
-                            hostEvent.a((int)index);
-                            hostEvent.A((int[])null); // No Route needed because it's not a new route
-                            hostEvent.A(mostRecentSampleSet.TraceInterval);
-                            hostEvent.aDh = cltr.SessionKey;
+                            hostEvent.SetReplyTime( lastRoute.Latencies[index] );
+                            hostEvent.SetIsRouteEnd(true);
+                            hostEvent.SetRouteIndex((int)index);
+                            hostEvent.SetRouteHostIDs((int[])null); // No Route needed because it's not a new route
+                            hostEvent.SetTraceInterval(mostRecentSampleSet.TraceInterval);
+                            hostEvent.SessionKey = cltr.SessionKey;
                             await cltr.A(hostEvent);
                         }
                 }
@@ -173,17 +173,17 @@ namespace Seldevel.Controller
                 foreach (var kvp in mostRecentTree.AllHosts)
                 {
                     // Simulated host data returned to the sentinel for this trace
-                    eg hostEvent = new eg(cltr.CollectorID, kvp.Value.HostID, mostRecentSampleSet.SampleTime);
+                    HostTraceResult hostEvent = new HostTraceResult(cltr.CollectorID, kvp.Value.HostID, mostRecentSampleSet.SampleTime);
                     // Samples are indexed by the route place, the same value passed as the set index
                     // two lines down.
-                    hostEvent.A(mostRecentSampleSet.Latencies[kvp.Key]);
+                    hostEvent.SetReplyTime(mostRecentSampleSet.Latencies[kvp.Key]);
                     // Only the host matching the route's last host is flagged true.
-                    hostEvent.A(kvp.Value.HostID == lastHostID);
-                    hostEvent.a((int)kvp.Key);
+                    hostEvent.SetIsRouteEnd(kvp.Value.HostID == lastHostID);
+                    hostEvent.SetRouteIndex((int)kvp.Key);
                     // Conditionally provide new route data to the SampleSet
-                    hostEvent.A(collectorBatch.hasRouteChange ? mostRecentSampleSet.Route.Hosts.Select(h => h.HostID).ToArray() : null);
-                    hostEvent.A(mostRecentSampleSet.TraceInterval);
-                    hostEvent.aDh = cltr.SessionKey;
+                    hostEvent.SetRouteHostIDs(collectorBatch.hasRouteChange ? mostRecentSampleSet.Route.Hosts.Select(h => h.HostID).ToArray() : null);
+                    hostEvent.SetTraceInterval(mostRecentSampleSet.TraceInterval);
+                    hostEvent.SessionKey = cltr.SessionKey;
                     await cltr.A(hostEvent);
                 }
             }

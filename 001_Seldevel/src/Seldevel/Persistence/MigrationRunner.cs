@@ -124,7 +124,7 @@ namespace Seldevel.Persistence
         }
 
         /// <summary>Keeps the sync markers of a hub session.</summary>
-        public Task SaveSyncStateAsync(Seldevel.Controller.EJ state)
+        public Task SaveSyncStateAsync(Seldevel.Controller.SessionSyncMarkers state)
         {
             Execute("CREATE TABLE IF NOT EXISTS SyncStates (SessionID TEXT PRIMARY KEY, LastRouteID INTEGER, LastCommentUpdateID INTEGER, " +
                 "LastExceptionBundleID INTEGER, LastHostUpdateID INTEGER, LastSampleSetID INTEGER);" +

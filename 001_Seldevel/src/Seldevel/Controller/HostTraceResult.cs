@@ -3,9 +3,9 @@ using System;
 namespace Seldevel.Controller
 {
     /// <summary>One host's result in a sample set of a collector, as a trace round gives it.</summary>
-    public class eg
+    public class HostTraceResult
     {
-        public eg(string collectorId, int hostId, DateTime sampleTime)
+        public HostTraceResult(string collectorId, int hostId, DateTime sampleTime)
         {
             CollectorID = collectorId;
             HostID = hostId;
@@ -24,12 +24,12 @@ namespace Seldevel.Controller
         public int[] RouteHostIDs { get; private set; }
         public TimeSpan TraceInterval { get; private set; }
         /// <summary>The key of the stored session the result belongs to.</summary>
-        public string aDh;
+        public string SessionKey;
 
-        public void A(float replyTime) => ReplyTime = replyTime;
-        public void A(bool isRouteEnd) => IsRouteEnd = isRouteEnd;
-        public void a(int routeIndex) => RouteIndex = routeIndex;
-        public void A(int[] routeHostIds) => RouteHostIDs = routeHostIds;
-        public void A(TimeSpan traceInterval) => TraceInterval = traceInterval;
+        public void SetReplyTime(float replyTime) => ReplyTime = replyTime;
+        public void SetIsRouteEnd(bool isRouteEnd) => IsRouteEnd = isRouteEnd;
+        public void SetRouteIndex(int routeIndex) => RouteIndex = routeIndex;
+        public void SetRouteHostIDs(int[] routeHostIds) => RouteHostIDs = routeHostIds;
+        public void SetTraceInterval(TimeSpan traceInterval) => TraceInterval = traceInterval;
     }
 }
