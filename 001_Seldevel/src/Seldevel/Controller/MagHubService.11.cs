@@ -28,7 +28,7 @@ namespace Seldevel.Controller
         private long LastBatchNotifyDone;
         private Func<string, Task> sessionClosedAsyncCallback;
         /// <summary>Set when the last sync start the hub sent failed here.</summary>
-        private bool debugConnectionState;
+        private bool syncStartFailed;
 
         /// <summary>
         /// The ping server's cloud link: the Sentinel side makes traces, looks up targets and

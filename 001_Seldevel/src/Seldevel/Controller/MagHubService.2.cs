@@ -41,27 +41,27 @@ namespace Seldevel.Controller
 		{
 			// new Version throws on a malformed version string, and these parses run outside the
 			// try.
-			var asVersion = new Version(BuildInfo.AssemblyVersion);
+			var currentVersion = new Version(BuildInfo.AssemblyVersion);
 			if (msg.MagnetoVersion != null)
 			{
 				var magnetoToUpdate = new Version(msg.MagnetoVersion);
 				// Only a strictly newer version triggers an update. Null, equal or older versions
 				// do nothing.
-				if (magnetoToUpdate > asVersion)
+				if (magnetoToUpdate > currentVersion)
 				{
 					try
 					{
 						var bytes = await GetVersionInstallerBytes(BuildInfo.PlatformID, msg.MagnetoVersion);
 
 						var updater = new RemotingProxyWrapper<IUpdateWork>("IpcUpdateInstaller");
-						await updater.UseProxyAsync(updaterU =>
+						await updater.UseProxyAsync(updateWork =>
 						{
-							if (updaterU == null)
+							if (updateWork == null)
 							{
 								HandleContextException(new ApplicationException("updater not available"));
 								return;
 							}
-							updaterU.UpdateToVersion(bytes);
+							updateWork.UpdateToVersion(bytes);
 						})();
 					}
 					catch(Exception ex)
@@ -411,12 +411,12 @@ namespace Seldevel.Controller
 					// only delete if it's an internal recovery 
 					using (var entities = new MigrationRunner(_settingStorage.Folder))
 					{
-						var defaultSession = await entities.LoadSessionAsync(closeMsg.MagnetoSessionID, false);
+						var storedSession = await entities.LoadSessionAsync(closeMsg.MagnetoSessionID, false);
 						// The session is deleted, and the hub asked to reboot recovery, only when
 						// it was stored for the closed session ID.
-						if ((defaultSession != null) && defaultSession.CloudSessionID == closeMsg.SessionID)
+						if ((storedSession != null) && storedSession.CloudSessionID == closeMsg.SessionID)
 						{
-							await entities.DeleteSessionAsync(defaultSession.SessionID);
+							await entities.DeleteSessionAsync(storedSession.SessionID);
 							var hubSentinelSessionService = _sentinelClient.BuildSentinelHubSessionServiceProxy();
 							await hubSentinelSessionService((s) => s.RebootSessionRecovery(_sentinelClient.Settings.MagnetoUniqueID, (long)closeMsg.MagnetoSessionDisplayID));
 						}
@@ -636,14 +636,14 @@ namespace Seldevel.Controller
 
 		/// <summary>
 		/// The hub started syncing sessions: the connection is reported up and the sync states are
-		/// pinged back to the hub. A failure sets debugConnectionState and is only reported.
+		/// pinged back to the hub. A failure sets syncStartFailed and is only reported.
 		/// </summary>
 		private async Task SentinelClient_SyncStatesUpdatedAsync(SentinelSessionSyncState[] syncStates)
 		{
-			debugConnectionState = false;
+			syncStartFailed = false;
 			try
 			{
-				// Connected is reported before the ping. A failure sets debugConnectionState and
+				// Connected is reported before the ping. A failure sets syncStartFailed and
 				// is only reported.
 				magnetoClientConnectionChangedHandler?.Invoke(new MagnetoClientConnectionChangedArgs()
 				{
@@ -662,7 +662,7 @@ namespace Seldevel.Controller
 			}
 			catch(Exception ex)
 			{
-				debugConnectionState = true;
+				syncStartFailed = true;
 				HandleContextException(ex);
 			}
 		}

@@ -55,8 +55,8 @@ namespace Seldevel.Controller
                 case ClientDetailsRequestMessage _:
                     _sentinelClient.SendClientDetails();
                     break;
-                case DeactivateClientMessage o:
-                    HandleDeactivateClientMessage(o);
+                case DeactivateClientMessage deactivateMessage:
+                    HandleDeactivateClientMessage(deactivateMessage);
                     break;
                 case SidekickTargetLookupMessage sidekickTargetLookupMessage:
                     await SendSidekickTargetLookupResultAsync(sidekickTargetLookupMessage);

@@ -152,7 +152,7 @@ namespace Seldevel.Controller
     /// </summary>
     private async Task HandleSentinelChangeMaghubConfigLinkAsync(SentinelChangeMaghubConfigLink msg)
     {
-        var errorMessage = new MagHubShared.Messaging.Messages.SentinelMessages.CommandResultsMessage() { Success = true, RequestId = msg.RequestId };
+        var resultMessage = new MagHubShared.Messaging.Messages.SentinelMessages.CommandResultsMessage() { Success = true, RequestId = msg.RequestId };
         
         try
         {
@@ -178,11 +178,11 @@ namespace Seldevel.Controller
         catch (Exception ex)
         {
           ErrorReporter?.Invoke(ex);
-          errorMessage.Success = false;
-          errorMessage.MessageResultJson = serializeError(ex);
+          resultMessage.Success = false;
+          resultMessage.MessageResultJson = serializeError(ex);
         }
 
-        await _sentinelClient.SendOutboundMessage(errorMessage);
+        await _sentinelClient.SendOutboundMessage(resultMessage);
     }
 
       /// <summary>
@@ -196,20 +196,20 @@ namespace Seldevel.Controller
           var sentinelId = msg.ConfigID;
           this.UpdateSentinelConfiguration(msg.ConfigID, msg.ConfigJson, msg.GenericPacketType);
 
-          var targetDescriptorTask = D.TargetDescriptor.Parse(msg.TargetDescription, false);
+          var targetDescriptor = D.TargetDescriptor.Parse(msg.TargetDescription, false);
 
           // Only targets the validator accepts are resolved; a resolution failure is reported as
           // BadConfiguration and stops session creation.
-          if (A.AddressValidator.A(targetDescriptorTask.Address))
+          if (A.AddressValidator.A(targetDescriptor.Address))
           {
             try
             {
-              var ip = await _dnsResolver.ResolveAddressAsync(targetDescriptorTask.GetHost());
-              targetDescriptorTask.SetAddress(ip);
+              var ip = await _dnsResolver.ResolveAddressAsync(targetDescriptor.GetHost());
+              targetDescriptor.SetAddress(ip);
             }
             catch(Exception ex)
             {
-                _sentinelClient?.PostOutboundMessage(new CreateNewSessionResultMessage { SessionID = msg.SessionID, RequestUniqueID = msg.RequestUniqueID, SentinelID = msg.SentinelID, SentinelUniqueID = msg.SentinelUniqueID, SessionUniqueID = msg.SessionUniqueID, MagnetoUniqueID = msg.MagnetoUniqueID, ErrorMessage = LangText.Current.MagHubServiceHandleCreateSessionMessageAsyncMessage() + targetDescriptorTask.GetHost() + LangText.Current.MagHubServiceHandleCreateSessionMessageAsyncCouldNotBeResolved() + ex.Message, RefusedReason = SessionRefusedReason.BadConfiguration, Successful = false });
+                _sentinelClient?.PostOutboundMessage(new CreateNewSessionResultMessage { SessionID = msg.SessionID, RequestUniqueID = msg.RequestUniqueID, SentinelID = msg.SentinelID, SentinelUniqueID = msg.SentinelUniqueID, SessionUniqueID = msg.SessionUniqueID, MagnetoUniqueID = msg.MagnetoUniqueID, ErrorMessage = LangText.Current.MagHubServiceHandleCreateSessionMessageAsyncMessage() + targetDescriptor.GetHost() + LangText.Current.MagHubServiceHandleCreateSessionMessageAsyncCouldNotBeResolved() + ex.Message, RefusedReason = SessionRefusedReason.BadConfiguration, Successful = false });
                 return;
             }
           }
@@ -217,15 +217,15 @@ namespace Seldevel.Controller
           // Dashes are stripped from the session unique id for the collector, while sync state and
           // result messages keep the id as received.
           var collectorKey = msg.SessionUniqueID.Replace("-", "");
-          var collector = await this._createNewTraceDelegateAsync((msg.TargetDescription), targetDescriptorTask.Address, targetDescriptorTask.GetHost(), sentinelId, TimeSpan.FromMilliseconds(msg.TraceInterval), collectorKey, msg.SessionID, CollectorMode.Sentinel, null, msg.SentinelUniqueID, msg.SentinelID, false, 0);
+          var collector = await this._createNewTraceDelegateAsync((msg.TargetDescription), targetDescriptor.Address, targetDescriptor.GetHost(), sentinelId, TimeSpan.FromMilliseconds(msg.TraceInterval), collectorKey, msg.SessionID, CollectorMode.Sentinel, null, msg.SentinelUniqueID, msg.SentinelID, false, 0);
 
           _sentinelClient?.AddSessionSyncState( new SentinelSessionSyncState() { SentinelID = msg.SentinelID, SessionID = msg.SessionID, SessionUniqueID = msg.SessionUniqueID, OriginalTarget=msg.TargetDescription });
-          _sentinelClient?.PostOutboundMessage(new CreateNewSessionResultMessage { SessionID = msg.SessionID, RequestUniqueID = msg.RequestUniqueID, SentinelUniqueID = msg.SentinelUniqueID, SentinelID = msg.SentinelID, SessionUniqueID = msg.SessionUniqueID, MagnetoUniqueID = msg.MagnetoUniqueID, TargetHostname = targetDescriptorTask.GetHost(), TargetIPAddress = targetDescriptorTask.Address.ToString(), Successful = true });
+          _sentinelClient?.PostOutboundMessage(new CreateNewSessionResultMessage { SessionID = msg.SessionID, RequestUniqueID = msg.RequestUniqueID, SentinelUniqueID = msg.SentinelUniqueID, SentinelID = msg.SentinelID, SessionUniqueID = msg.SessionUniqueID, MagnetoUniqueID = msg.MagnetoUniqueID, TargetHostname = targetDescriptor.GetHost(), TargetIPAddress = targetDescriptor.Address.ToString(), Successful = true });
           // Data sending is enabled only after the success result has been posted, and only if the
           // collector was registered under this session unique id.
-          if (this._sentinelCollectors.TryGetValue(collectorKey, out var colStruct))
+          if (this._sentinelCollectors.TryGetValue(collectorKey, out var collectorSubscriptions))
           {
-            colStruct.SendNewData = true;
+            collectorSubscriptions.SendNewData = true;
           }
         }
         catch (Exception ex)
@@ -305,7 +305,7 @@ namespace Seldevel.Controller
     {
       public HostCollector collector;
       public MagHubService owner;
-      public AsyncMessageReceivedHandler magentoToSentinelMessageRouter;
+      public AsyncMessageReceivedHandler magnetoToSentinelMessageRouter;
 
       internal async Task<bool> RouteMessageAsync(object msg)
       {
@@ -323,7 +323,7 @@ namespace Seldevel.Controller
 
       internal SentinelCollectorDataAndSubscriptions CreateCollectorData(string key)
       {
-        return new SentinelCollectorDataAndSubscriptions(owner, collector, magentoToSentinelMessageRouter);
+        return new SentinelCollectorDataAndSubscriptions(owner, collector, magnetoToSentinelMessageRouter);
       }
     }
   }

@@ -108,9 +108,9 @@ namespace Seldevel.Controller
 
       if (hubExceptionBundleId > exceptionBundleId) // hub has exception bundles
       {
-        var hubExpb = await GetExceptionBundlesAfterCloudIDAsync(cltr, exceptionBundleId);
+        var newExceptionBundles = await GetExceptionBundlesAfterCloudIDAsync(cltr, exceptionBundleId);
 
-        foreach (var ebx in hubExpb)
+        foreach (var ebx in newExceptionBundles)
         {
           var ebMsgData = ebx.ToExceptionBundleMessageData();
 
@@ -182,18 +182,18 @@ namespace Seldevel.Controller
         {
           // The lower bound is read from the client state and moves forward because
           // LastSampleSetID is advanced after every batch; the upper bound is the locked snapshot.
-          var sampssBatch = await cltr.GetSampleSetsAsync(clientSyncState.LastSampleSetID, hubSampleSetId, batchSize: 50);
+          var sampleSetsBatch = await cltr.GetSampleSetsAsync(clientSyncState.LastSampleSetID, hubSampleSetId, batchSize: 50);
 
-          if (!sampssBatch.Any())
+          if (!sampleSetsBatch.Any())
             break;
 
           await SendBatchAsync(new BatchUpdateMessage()
           {
             SessionID = sessionId,
-            NewSampleSets = sampssBatch.Select(ss => ss.ToSampleSetMessageData()).ToArray()
+            NewSampleSets = sampleSetsBatch.Select(ss => ss.ToSampleSetMessageData()).ToArray()
           });
 
-          clientSyncState.LastSampleSetID = sampleSetId = sampssBatch.Max(ss => ss.SampleTime.Ticks);
+          clientSyncState.LastSampleSetID = sampleSetId = sampleSetsBatch.Max(ss => ss.SampleTime.Ticks);
           if (sampleSetId >= hubSampleSetId)
             break;
         }

@@ -191,9 +191,9 @@ namespace Seldevel.Controller
                                         cltr.CollectorID, sampleSet.SampleTime));
                             }
 
-                            var hash = 0;
+                            var latencyIndex = 0;
                             foreach (var path in rModel.AllHosts)
-                                sampleSet.Latencies[path.Key] = precalculatedLatencies[hash++];
+                                sampleSet.Latencies[path.Key] = precalculatedLatencies[latencyIndex++];
                             {
                                 using (await cltr.DataRegistry.AcquireDisposableLockAsync(HubSettings.HubConstants.Lz()))
                                     if (!cltr.DataRegistry.CachedSamples.TryAdd(sampleSet))
