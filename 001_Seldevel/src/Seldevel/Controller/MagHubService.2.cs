@@ -121,8 +121,7 @@ namespace Seldevel.Controller
 				// for genericPacketType before saving.
 				if (!_packetGenInfos.Any(pg => (pg.PingTypeID == serverConfig.Engine.PingTypeID)))
 				{
-					var googlePing = PacketGenResolver.GetPingTypeID(_packetGenInfos, genericPacketType);
-					serverConfig.Engine.PingTypeID = googlePing;
+					serverConfig.Engine.PingTypeID = PacketGenResolver.GetPingTypeID(_packetGenInfos, genericPacketType);
 				}
 
 				_sentinelSettingStorage.SaveServerConfiguration(serverConfig);
@@ -227,9 +226,8 @@ namespace Seldevel.Controller
 			long exceptionBundleID;
 			lock (settings)
 			{
-				var s = settings;
-				exceptionBundleID = s.LastSentinelExceptionBundleID;
-				s.LastSentinelExceptionBundleID = exceptionBundleID + 1;
+				exceptionBundleID = settings.LastSentinelExceptionBundleID;
+				settings.LastSentinelExceptionBundleID = exceptionBundleID + 1;
 				_settingStorage.SaveMagHubClientSettings(settings);
 				exceptionBundleID = settings.LastSentinelExceptionBundleID;
 			}
@@ -327,8 +325,7 @@ namespace Seldevel.Controller
 
 			cltr.AddClosed(this.OnCollectorClosedAsync);
 
-			AsyncMessageReceivedHandler magnetoToSentinelMessageRouter = null;
-			magnetoToSentinelMessageRouter = async (sentinelReceivedMsg) =>
+			AsyncMessageReceivedHandler magnetoToSentinelMessageRouter = async (sentinelReceivedMsg) =>
 			{
 				// Session messages are checked before batches. Any other message type throws
 				// NotSupportedException out of the event handler.
@@ -418,7 +415,7 @@ namespace Seldevel.Controller
 						{
 							await entities.DeleteSessionAsync(storedSession.SessionID);
 							var hubSentinelSessionService = _sentinelClient.BuildSentinelHubSessionServiceProxy();
-							await hubSentinelSessionService((s) => s.RebootSessionRecovery(_sentinelClient.Settings.MagnetoUniqueID, (long)closeMsg.MagnetoSessionDisplayID));
+							await hubSentinelSessionService((s) => s.RebootSessionRecovery(_sentinelClient.Settings.MagnetoUniqueID, closeMsg.MagnetoSessionDisplayID));
 						}
 					}
 				}
@@ -556,13 +553,11 @@ namespace Seldevel.Controller
 
 		private CollectorBatch getBatchForCollector(HostCollector cltr)
 		{
-			var collectorData = collectorBatchData.GetOrAdd(cltr.CollectorID, (e) => new CollectorBatch()
+			return collectorBatchData.GetOrAdd(cltr.CollectorID, (e) => new CollectorBatch()
 			{
 				cltr = cltr,
 				hasRouteChange = false,
 			});
-
-			return collectorData;
 		}
 		#endregion
 

@@ -233,12 +233,10 @@ namespace Seldevel.Controller
                 client.DefaultRequestHeaders.Add("aoeu-up-plat", platform.ToString());
                 client.DefaultRequestHeaders.Add("aoeu-up-version", version);
                 client.DefaultRequestHeaders.Add("aoeu-up-id", _sentinelClient.SentinelUniqueID);
-                var inst = await client
+                return await client
                     .GetByteArrayAsync(
                         $"{HubSettings.HubConstants.UrlScheme()}://{_sentinelClient.MagHubConfigUrl.MagHubServers[0].Authority}/sentinel/updatesentinel")
                     .ConfigureAwait(false);
-
-                return inst;
             }
         }
     }

@@ -54,9 +54,7 @@ namespace Seldevel.Controller
                 url = uriBuilder.ToString();
                 // Every request attempt is reported here, even one that then succeeds.
                 SilentErrorReporter?.Invoke(new Exception($"Triggered Sentinel update request version: {version}, platform: {platform}"));
-                var bytes = await httpClient.GetByteArrayAsync(url);
-
-                return bytes;
+                return await httpClient.GetByteArrayAsync(url);
             }
             catch (Exception ex)
             {

@@ -193,7 +193,6 @@ namespace Seldevel.Controller
       {
         try
         {
-          var sentinelId = msg.ConfigID;
           this.UpdateSentinelConfiguration(msg.ConfigID, msg.ConfigJson, msg.GenericPacketType);
 
           var targetDescriptor = D.TargetDescriptor.Parse(msg.TargetDescription, false);
@@ -217,7 +216,7 @@ namespace Seldevel.Controller
           // Dashes are stripped from the session unique id for the collector, while sync state and
           // result messages keep the id as received.
           var collectorKey = msg.SessionUniqueID.Replace("-", "");
-          var collector = await this._createNewTraceDelegateAsync((msg.TargetDescription), targetDescriptor.Address, targetDescriptor.GetHost(), sentinelId, TimeSpan.FromMilliseconds(msg.TraceInterval), collectorKey, msg.SessionID, CollectorMode.Sentinel, null, msg.SentinelUniqueID, msg.SentinelID, false, 0);
+          var collector = await this._createNewTraceDelegateAsync((msg.TargetDescription), targetDescriptor.Address, targetDescriptor.GetHost(), msg.ConfigID, TimeSpan.FromMilliseconds(msg.TraceInterval), collectorKey, msg.SessionID, CollectorMode.Sentinel, null, msg.SentinelUniqueID, msg.SentinelID, false, 0);
 
           _sentinelClient?.AddSessionSyncState( new SentinelSessionSyncState() { SentinelID = msg.SentinelID, SessionID = msg.SessionID, SessionUniqueID = msg.SessionUniqueID, OriginalTarget=msg.TargetDescription });
           _sentinelClient?.PostOutboundMessage(new CreateNewSessionResultMessage { SessionID = msg.SessionID, RequestUniqueID = msg.RequestUniqueID, SentinelUniqueID = msg.SentinelUniqueID, SentinelID = msg.SentinelID, SessionUniqueID = msg.SessionUniqueID, MagnetoUniqueID = msg.MagnetoUniqueID, TargetHostname = targetDescriptor.GetHost(), TargetIPAddress = targetDescriptor.Address.ToString(), Successful = true });

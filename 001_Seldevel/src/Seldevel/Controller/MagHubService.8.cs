@@ -103,8 +103,7 @@ namespace Seldevel.Controller
             collectorBatchData.Clear();
             foreach (var bd in data)
             {
-                var batch = bd.Value;
-                await NotifyBatchAsync(batch);
+                await NotifyBatchAsync(bd.Value);
             }
         }
 
@@ -136,7 +135,7 @@ namespace Seldevel.Controller
                     SampleSetRecord lastRoute;
                     // The lookup runs inside the scope of the store's lock, which is released before
                     // any event is built.
-                    using (var trap = await cltr.DataRegistry.AcquireDisposableLockAsync("ProcessBatch.hostsVisited"))
+                    using (await cltr.DataRegistry.AcquireDisposableLockAsync("ProcessBatch.hostsVisited"))
                     {
                         // A host with no record keyed by its next trace time gets no event.
                         if (!cltr.DataRegistry.CachedSamples.TryGetValue(ns, out lastRoute))
@@ -160,8 +159,8 @@ namespace Seldevel.Controller
                             // come from mostRecentSampleSet.
                             hostEvent.SetReplyTime( lastRoute.Latencies[index] );
                             hostEvent.SetIsRouteEnd(true);
-                            hostEvent.SetRouteIndex((int)index);
-                            hostEvent.SetRouteHostIDs((int[])null); // No Route needed because it's not a new route
+                            hostEvent.SetRouteIndex(index);
+                            hostEvent.SetRouteHostIDs(null); // No Route needed because it's not a new route
                             hostEvent.SetTraceInterval(mostRecentSampleSet.TraceInterval);
                             hostEvent.SessionKey = cltr.SessionKey;
                             await cltr.A(hostEvent);
@@ -179,7 +178,7 @@ namespace Seldevel.Controller
                     hostEvent.SetReplyTime(mostRecentSampleSet.Latencies[kvp.Key]);
                     // Only the host matching the route's last host is flagged true.
                     hostEvent.SetIsRouteEnd(kvp.Value.HostID == lastHostID);
-                    hostEvent.SetRouteIndex((int)kvp.Key);
+                    hostEvent.SetRouteIndex(kvp.Key);
                     // Conditionally provide new route data to the SampleSet
                     hostEvent.SetRouteHostIDs(collectorBatch.hasRouteChange ? mostRecentSampleSet.Route.Hosts.Select(h => h.HostID).ToArray() : null);
                     hostEvent.SetTraceInterval(mostRecentSampleSet.TraceInterval);
