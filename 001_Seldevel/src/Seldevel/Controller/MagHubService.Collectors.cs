@@ -662,7 +662,7 @@ namespace Seldevel.Controller
 			}
 		}
 
-		private async Task<string> GetSentinelHostsAsync(string linkUsedOnDifferentMachine)
+		private async Task<string> GetSentinelConfigUrlAsync(string linkUsedOnDifferentMachine)
 		{
 			if (!MagHubShared.MagHubConfigUrl.TryParse(linkUsedOnDifferentMachine, out var url))
 				throw new CloudConnectException(HubSettings.HubConstants.QE());
