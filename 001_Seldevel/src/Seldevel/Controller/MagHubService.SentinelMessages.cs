@@ -55,8 +55,8 @@ namespace Seldevel.Controller
                 case ClientDetailsRequestMessage _:
                     _sentinelClient.SendClientDetails();
                     break;
-                case DeactivateClientMessage o:
-                    HandleDeactivateClientMessage(o);
+                case DeactivateClientMessage deactivateMessage:
+                    HandleDeactivateClientMessage(deactivateMessage);
                     break;
                 case SidekickTargetLookupMessage sidekickTargetLookupMessage:
                     await SendSidekickTargetLookupResultAsync(sidekickTargetLookupMessage);
@@ -233,12 +233,10 @@ namespace Seldevel.Controller
                 client.DefaultRequestHeaders.Add("aoeu-up-plat", platform.ToString());
                 client.DefaultRequestHeaders.Add("aoeu-up-version", version);
                 client.DefaultRequestHeaders.Add("aoeu-up-id", _sentinelClient.SentinelUniqueID);
-                var inst = await client
+                return await client
                     .GetByteArrayAsync(
                         $"{HubSettings.HubConstants.UrlScheme()}://{_sentinelClient.MagHubConfigUrl.MagHubServers[0].Authority}/sentinel/updatesentinel")
                     .ConfigureAwait(false);
-
-                return inst;
             }
         }
     }

@@ -41,27 +41,27 @@ namespace Seldevel.Controller
 		{
 			// new Version throws on a malformed version string, and these parses run outside the
 			// try.
-			var asVersion = new Version(BuildInfo.AssemblyVersion);
+			var currentVersion = new Version(BuildInfo.AssemblyVersion);
 			if (msg.MagnetoVersion != null)
 			{
 				var magnetoToUpdate = new Version(msg.MagnetoVersion);
 				// Only a strictly newer version triggers an update. Null, equal or older versions
 				// do nothing.
-				if (magnetoToUpdate > asVersion)
+				if (magnetoToUpdate > currentVersion)
 				{
 					try
 					{
 						var bytes = await GetVersionInstallerBytes(BuildInfo.PlatformID, msg.MagnetoVersion);
 
 						var updater = new RemotingProxyWrapper<IUpdateWork>("IpcUpdateInstaller");
-						await updater.UseProxyAsync(updaterU =>
+						await updater.UseProxyAsync(updateWork =>
 						{
-							if (updaterU == null)
+							if (updateWork == null)
 							{
 								HandleContextException(new ApplicationException("updater not available"));
 								return;
 							}
-							updaterU.UpdateToVersion(bytes);
+							updateWork.UpdateToVersion(bytes);
 						})();
 					}
 					catch(Exception ex)
@@ -121,8 +121,7 @@ namespace Seldevel.Controller
 				// for genericPacketType before saving.
 				if (!_packetGenInfos.Any(pg => (pg.PingTypeID == serverConfig.Engine.PingTypeID)))
 				{
-					var googlePing = PacketGenResolver.a(_packetGenInfos, genericPacketType);
-					serverConfig.Engine.PingTypeID = googlePing;
+					serverConfig.Engine.PingTypeID = PacketGenResolver.GetPingTypeID(_packetGenInfos, genericPacketType);
 				}
 
 				_sentinelSettingStorage.SaveServerConfiguration(serverConfig);
@@ -227,9 +226,8 @@ namespace Seldevel.Controller
 			long exceptionBundleID;
 			lock (settings)
 			{
-				var s = settings;
-				exceptionBundleID = s.LastSentinelExceptionBundleID;
-				s.LastSentinelExceptionBundleID = exceptionBundleID + 1;
+				exceptionBundleID = settings.LastSentinelExceptionBundleID;
+				settings.LastSentinelExceptionBundleID = exceptionBundleID + 1;
 				_settingStorage.SaveMagHubClientSettings(settings);
 				exceptionBundleID = settings.LastSentinelExceptionBundleID;
 			}
@@ -327,8 +325,7 @@ namespace Seldevel.Controller
 
 			cltr.AddClosed(this.OnCollectorClosedAsync);
 
-			AsyncMessageReceivedHandler magnetoToSentinelMessageRouter = null;
-			magnetoToSentinelMessageRouter = async (sentinelReceivedMsg) =>
+			AsyncMessageReceivedHandler magnetoToSentinelMessageRouter = async (sentinelReceivedMsg) =>
 			{
 				// Session messages are checked before batches. Any other message type throws
 				// NotSupportedException out of the event handler.
@@ -411,14 +408,14 @@ namespace Seldevel.Controller
 					// only delete if it's an internal recovery 
 					using (var entities = new MigrationRunner(_settingStorage.Folder))
 					{
-						var defaultSession = await entities.LoadSessionAsync(closeMsg.MagnetoSessionID, false);
+						var storedSession = await entities.LoadSessionAsync(closeMsg.MagnetoSessionID, false);
 						// The session is deleted, and the hub asked to reboot recovery, only when
 						// it was stored for the closed session ID.
-						if ((defaultSession != null) && defaultSession.CloudSessionID == closeMsg.SessionID)
+						if ((storedSession != null) && storedSession.CloudSessionID == closeMsg.SessionID)
 						{
-							await entities.DeleteSessionAsync(defaultSession.SessionID);
+							await entities.DeleteSessionAsync(storedSession.SessionID);
 							var hubSentinelSessionService = _sentinelClient.BuildSentinelHubSessionServiceProxy();
-							await hubSentinelSessionService((s) => s.RebootSessionRecovery(_sentinelClient.Settings.MagnetoUniqueID, (long)closeMsg.MagnetoSessionDisplayID));
+							await hubSentinelSessionService((s) => s.RebootSessionRecovery(_sentinelClient.Settings.MagnetoUniqueID, closeMsg.MagnetoSessionDisplayID));
 						}
 					}
 				}
@@ -556,13 +553,11 @@ namespace Seldevel.Controller
 
 		private CollectorBatch getBatchForCollector(HostCollector cltr)
 		{
-			var collectorData = collectorBatchData.GetOrAdd(cltr.CollectorID, (e) => new CollectorBatch()
+			return collectorBatchData.GetOrAdd(cltr.CollectorID, (e) => new CollectorBatch()
 			{
 				cltr = cltr,
 				hasRouteChange = false,
 			});
-
-			return collectorData;
 		}
 		#endregion
 
@@ -636,14 +631,14 @@ namespace Seldevel.Controller
 
 		/// <summary>
 		/// The hub started syncing sessions: the connection is reported up and the sync states are
-		/// pinged back to the hub. A failure sets debugConnectionState and is only reported.
+		/// pinged back to the hub. A failure sets syncStartFailed and is only reported.
 		/// </summary>
 		private async Task SentinelClient_SyncStatesUpdatedAsync(SentinelSessionSyncState[] syncStates)
 		{
-			debugConnectionState = false;
+			syncStartFailed = false;
 			try
 			{
-				// Connected is reported before the ping. A failure sets debugConnectionState and
+				// Connected is reported before the ping. A failure sets syncStartFailed and
 				// is only reported.
 				magnetoClientConnectionChangedHandler?.Invoke(new MagnetoClientConnectionChangedArgs()
 				{
@@ -662,12 +657,12 @@ namespace Seldevel.Controller
 			}
 			catch(Exception ex)
 			{
-				debugConnectionState = true;
+				syncStartFailed = true;
 				HandleContextException(ex);
 			}
 		}
 
-		private async Task<string> GetSentinelHostsAsync(string linkUsedOnDifferentMachine)
+		private async Task<string> GetSentinelConfigUrlAsync(string linkUsedOnDifferentMachine)
 		{
 			if (!MagHubShared.MagHubConfigUrl.TryParse(linkUsedOnDifferentMachine, out var url))
 				throw new CloudConnectException(HubSettings.HubConstants.QE());
