@@ -71,9 +71,9 @@ namespace Seldevel.Tests
 			Assert.Single(window.TraceGridTable.Rows);
 			// The host's name shows once the grid refreshes after its reverse lookup.
 			await WaitUntilAsync(() => row.HostDescriptionCell.Value == window.ViewModel.TargetHost.PreferredName);
-			Assert.Equal("1", row.a().Single(cell => cell.a().Stat == HostStatDefList.TtlDef).Value);
+			Assert.Equal("1", row.GetCells().Single(cell => cell.GetColumn().Stat == HostStatDefList.TtlDef).Value);
 			var average = HostStatDefList.All.Single(def => def.Kind == HostStatKind.Column && def.Name == "Avg");
-			Assert.NotEqual(string.Empty, row.a().Single(cell => cell.a().Stat == average).Value);
+			Assert.NotEqual(string.Empty, row.GetCells().Single(cell => cell.GetColumn().Stat == average).Value);
 			Assert.Equal(row.TraceRow.Host.HostID, window.TraceGridTable.GetRoundTripRow().TraceRow.Host.HostID);
 			Assert.True(window.TitleBar.IsCollecting);
 			// The title names the target as it was known when the trace started (before its name resolved).

@@ -47,15 +47,15 @@ namespace GridRows
 
         public override GridCellBase CreateCell(int columnIndex)
         {
-            GridCellBase gridCell = this.a().ElementAtOrDefault(columnIndex);
+            GridCellBase gridCell = this.GetCells().ElementAtOrDefault(columnIndex);
             if (gridCell == null)
             {
-                ColumnDef prop = bss[columnIndex];
-                gridCell = new GridCell(this, prop);
+                ColumnDef column = columns[columnIndex];
+                gridCell = new GridCell(this, column);
 
                 // Only Summary grids get the dimmed, centred title cell. The reference is kept so
                 // SetTitle can change its text later.
-                if (prop.Name == StringTable.fk() && bst == GridType.Summary)
+                if (column.Name == StringTable.fk() && type == GridType.Summary)
                 {
                     _titleCell = (GridCell)gridCell;
 
@@ -71,18 +71,18 @@ namespace GridRows
                     // The title keeps the cell's own colour at 60% opacity rather than a fixed
                     // colour, so it follows whatever colour the cell starts with.
                     gridCell.TextColor = gridCell.TextColor.ColorWithAlphaComponent(0.6f);
-                    _titleCell.A(true);
+                    _titleCell.SetIsTitle(true);
                 }
 
-                if (prop.Name == StringTable.Bg())
+                if (column.Name == StringTable.Bg())
                 {
                     // This label depends only on the grid type, so it is set once here and
                     // UpdateCells never refreshes it.
-                    gridCell.Value = bst == GridType.Trace ? Strings.TraceGraphRoundTrip : StringTable.q();
+                    gridCell.Value = type == GridType.Trace ? Strings.TraceGraphRoundTrip : StringTable.q();
                     gridCell.Alignment = NSTextAlignment.Right;
                     gridCell.Font = NSFont.BoldSystemFontOfSize(gridCell.Font.PointSize);
                 }
-                else if (prop.Name == StringTable.fL())
+                else if (column.Name == StringTable.fL())
                 {
                     _detailCell = (GridCell)gridCell;
 
@@ -93,13 +93,13 @@ namespace GridRows
 
                     gridCell.DefaultParagraphStyle = paraStyle;
                     gridCell.Alignment = NSTextAlignment.Right;
-                    _detailCell.a(true);
+                    _detailCell.SetIsDetail(true);
                     // The colour covers the whole current value; a zero-length range leaves an
                     // empty value unchanged.
                     _detailCell.SetTextColor(NSColor.Text, new NSRange(0, _detailCell.Value.Length));
                 }
                 // The new cell takes the requested column index, so later indices move up by one.
-                this.a().Insert(columnIndex, gridCell);
+                this.GetCells().Insert(columnIndex, gridCell);
             }
 
             return gridCell;
@@ -111,15 +111,15 @@ namespace GridRows
 
             // Cells are cleared rather than skipped when there is no trace data, so stale values
             // from the previous row never stay visible; the fixed label from CreateCell stays.
-            foreach (GridCellBase cell in this.a())
+            foreach (GridCellBase cell in this.GetCells())
             {
-                if (TraceRow == null && cell.a().Name != StringTable.Bg())
+                if (TraceRow == null && cell.GetColumn().Name != StringTable.Bg())
                 {
                     cell.Value = string.Empty;
                     continue;
                 }
 
-                string name = cell.a().Name;
+                string name = cell.GetColumn().Name;
 
                 // These columns are skipped because their text comes from CreateCell, SetTitle or
                 // SetDetail, not from the trace data.

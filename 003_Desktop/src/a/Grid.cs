@@ -70,7 +70,7 @@ namespace a
         public NSColor TextColor { get; set; }
         public NSParagraphStyle DefaultParagraphStyle { get; set; }
 
-        public ColumnDef a() => column;
+        public ColumnDef GetColumn() => column;
 
         /// <summary>Shows the row's value for this cell's column: the host's name or the statistic.</summary>
         public virtual void Update(TraceGraphRow row)
@@ -101,9 +101,9 @@ namespace a
         public NSColor ValueColor { get; private set; }
         public NSRange ValueColorRange { get; private set; }
 
-        public void A(bool isTitle) => IsTitle = isTitle;
+        public void SetIsTitle(bool isTitle) => IsTitle = isTitle;
 
-        public void a(bool isDetail) => IsDetail = isDetail;
+        public void SetIsDetail(bool isDetail) => IsDetail = isDetail;
 
         public void SetTextColor(NSColor color, NSRange range)
         {
@@ -122,17 +122,17 @@ namespace a
         }
 
         private readonly List<GridCellBase> cells = new List<GridCellBase>();
-        protected readonly IReadOnlyList<ColumnDef> bss;
-        protected readonly GridType bst;
+        protected readonly IReadOnlyList<ColumnDef> columns;
+        protected readonly GridType type;
 
         public DataRow(GridType gridType, DisplaySettings displaySettings, ColumnSource columnSource, GridLayout layout, GridContext context)
         {
-            bst = gridType;
-            bss = columnSource.Columns;
+            type = gridType;
+            columns = columnSource.Columns;
             DisplaySettings = displaySettings;
             Layout = layout;
             Context = context;
-            for (int i = 0; i < bss.Count; i++)
+            for (int i = 0; i < columns.Count; i++)
             {
                 CreateCell(i);
             }
@@ -143,17 +143,17 @@ namespace a
         public GridContext Context { get; }
         public TraceGraphRow TraceRow { get; protected set; }
 
-        public List<GridCellBase> a() => cells;
+        public List<GridCellBase> GetCells() => cells;
 
         /// <summary>The host column's cell.</summary>
-        public GridCellBase HostDescriptionCell => cells.FirstOrDefault(cell => cell.a().Stat == null);
+        public GridCellBase HostDescriptionCell => cells.FirstOrDefault(cell => cell.GetColumn().Stat == null);
 
         public virtual GridCellBase CreateCell(int columnIndex)
         {
             GridCellBase cell = cells.ElementAtOrDefault(columnIndex);
             if (cell == null)
             {
-                cell = new GridCell(this, bss[columnIndex]);
+                cell = new GridCell(this, columns[columnIndex]);
                 cells.Insert(columnIndex, cell);
             }
             return cell;
