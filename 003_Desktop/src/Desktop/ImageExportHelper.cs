@@ -33,8 +33,8 @@ namespace Desktop
 			{
 				// Trace windows supply their own render state; time graph hosts have one built
 				// from their rows.
-				exporter = new ChartExporter((ChartViewModel)traceWindow.ViewModel, traceWindow.ViewModel.j());
-				columns = ((ChartViewModel)traceWindow.ViewModel).b();
+				exporter = new ChartExporter((ChartViewModel)traceWindow.ViewModel, traceWindow.ViewModel.CreateRenderState());
+				columns = ((ChartViewModel)traceWindow.ViewModel).GetColumns();
 			}
 			else
 			{
@@ -45,17 +45,17 @@ namespace Desktop
 
 					var renderState = new ChartRenderState(
 						timeGraph.ViewModel,
-						((ChartViewModel)timeGraph.ViewModel).b(),
+						((ChartViewModel)timeGraph.ViewModel).GetColumns(),
 						rows,
-						await timeGraph.ViewModel.N());
+						await timeGraph.ViewModel.GetTimeRangeAsync());
 
 					exporter = new ChartExporter((ChartViewModel)timeGraph.ViewModel, renderState);
-					columns = ((ChartViewModel)timeGraph.ViewModel).b();
+					columns = ((ChartViewModel)timeGraph.ViewModel).GetColumns();
 				}
 			}
 
 			var width = source.Window.ContentView.Frame.Width;
-			var timeGraphController = source.Window.ContentViewController.SplitView.B().FirstOrDefault();
+			var timeGraphController = source.Window.ContentViewController.SplitView.GetTimeGraphControllers().FirstOrDefault();
 
 			// Height stays 0 when the window has no time graph controller.
 			double height = 0d;
@@ -69,7 +69,7 @@ namespace Desktop
 			IImageCanvas canvas = null;
 
 			// If source is neither controller type, exporter is null and this call throws.
-			await exporter.A(
+			await exporter.DrawAsync(
 				(double)width,
 				height,
 				columns,

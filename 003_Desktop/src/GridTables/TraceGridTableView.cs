@@ -66,7 +66,7 @@ namespace GridTables
                 DataRow row = Rows.FirstOrDefault(r => r.TraceRow?.Host.HostID == traceRow.Host.HostID);
                 if (row == null)
                 {
-                    row = new GridRow(controller.GridType, controller.DisplaySettings, controller.Model.b(), DataRow.GridLayout.Row, Context);
+                    row = new GridRow(controller.GridType, controller.DisplaySettings, controller.Model.GetColumns(), DataRow.GridLayout.Row, Context);
                     Rows.Add(row);
                 }
                 row.UpdateCells(traceRow);
@@ -89,7 +89,7 @@ namespace GridTables
         {
             if (roundTripRow == null && controller.Model != null)
             {
-                roundTripRow = new GridRow(controller.GridType, controller.DisplaySettings, controller.Model.b(), DataRow.GridLayout.Footer, Context);
+                roundTripRow = new GridRow(controller.GridType, controller.DisplaySettings, controller.Model.GetColumns(), DataRow.GridLayout.Footer, Context);
                 roundTripRow.ShowTopBorder = true;
             }
             return roundTripRow;
@@ -98,7 +98,7 @@ namespace GridTables
         /// <summary>Each column's title and whether it is shown.</summary>
         public Dictionary<string, bool> GetColumnDisplayStates()
         {
-            var states = controller.Model == null ? new Dictionary<string, bool>() : controller.Model.b().Columns.ToDictionary(c => c.Name, c => true);
+            var states = controller.Model == null ? new Dictionary<string, bool>() : controller.Model.GetColumns().Columns.ToDictionary(c => c.Name, c => true);
             foreach (var state in columnDisplayStates)
                 states[state.Key] = state.Value;
             return states;

@@ -260,10 +260,10 @@ namespace c
         public TimeGraphModel TimeGraph { get; } = new TimeGraphModel();
         public ChartModel Chart { get; } = new ChartModel();
 
-        public ColumnSource b() => columns;
+        public ColumnSource GetColumns() => columns;
 
         /// <summary>The time range of the chart's data.</summary>
-        public virtual Task<IDateTimeRange> N() => Task.FromResult<IDateTimeRange>(new DateTimeRange { Start = TimeGraph.DataStart, End = TimeGraph.DataEnd });
+        public virtual Task<IDateTimeRange> GetTimeRangeAsync() => Task.FromResult<IDateTimeRange>(new DateTimeRange { Start = TimeGraph.DataStart, End = TimeGraph.DataEnd });
 
         public virtual void Dispose()
         {
@@ -305,7 +305,7 @@ namespace c
         /// The canvas is as wide as the window and as tall as the shown rows (with the column
         /// titles) plus the time graph.
         /// </summary>
-        public Task A(double width, double graphHeight, ColumnSource columns, Dictionary<string, bool> columnDisplayStates, Func<double, double, IImageCanvas> createCanvas, IProgress<float> progress)
+        public Task DrawAsync(double width, double graphHeight, ColumnSource columns, Dictionary<string, bool> columnDisplayStates, Func<double, double, IImageCanvas> createCanvas, IProgress<float> progress)
         {
             double height = RowHeight * (state.Rows.Count(r => r.DisplayState == RowDisplayState.Shown) + 1) + graphHeight;
             createCanvas(Math.Max(width, 1), height);

@@ -35,7 +35,7 @@ namespace App.Windows
 		}
 
 		/// <summary>The time graph panes' controllers.</summary>
-		public IEnumerable<NSViewController> B() => timeGraphControllers;
+		public IEnumerable<NSViewController> GetTimeGraphControllers() => timeGraphControllers;
 
 		/// <summary>Gives the grid the room the time slider leaves.</summary>
 		public void RefreshLayout()

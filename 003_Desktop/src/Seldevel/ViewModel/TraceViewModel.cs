@@ -172,9 +172,9 @@ namespace Seldevel.ViewModel
 
         public IDateTimeRange GetTimeRange() => new DateTimeRange { Start = TimeGraph.DataStart, End = TimeGraph.DataEnd };
 
-        public override Task<IDateTimeRange> N() => Task.FromResult(GetTimeRange());
+        public override Task<IDateTimeRange> GetTimeRangeAsync() => Task.FromResult(GetTimeRange());
 
-        public ChartRenderState j() => new ChartRenderState(this, b(), Grid.Rows.Values, GetTimeRange());
+        public ChartRenderState CreateRenderState() => new ChartRenderState(this, GetColumns(), Grid.Rows.Values, GetTimeRange());
 
         /// <summary>Writes the session file: at most maxSampleSets sample sets (-1 all) of the range (all when start is default).</summary>
         public async Task SaveStreamAsync(Stream stream, int maxSampleSets, DateTime start, DateTime end)
