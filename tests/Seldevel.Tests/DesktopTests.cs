@@ -52,7 +52,7 @@ namespace Seldevel.Tests
 			Assert.False(Alerts.ConfirmLocalized("m", "d"));
 
 			Answer(1001);
-			Assert.Equal(20, Alerts.ShowChoiceAlert("t", null, NSAlertStyle.Warning, AlertButton<int>.A("a", 10), AlertButton<int>.A("b", 20)));
+			Assert.Equal(20, Alerts.ShowChoiceAlert("t", null, NSAlertStyle.Warning, AlertButton<int>.Create("a", 10), AlertButton<int>.Create("b", 20)));
 
 			string clicked = null;
 			Answer(1001);
@@ -65,9 +65,9 @@ namespace Seldevel.Tests
 		{
 			var window = new NSWindow();
 			// The default (first) button of a sheet is the last one given.
-			Assert.Equal(2, await Alerts.ShowSheetChoiceAsync(window, new CancellationTokenSource(), NSAlertStyle.Warning, "m", "d", AlertButton<int>.A("a", 1), AlertButton<int>.A("b", 2)));
+			Assert.Equal(2, await Alerts.ShowSheetChoiceAsync(window, new CancellationTokenSource(), NSAlertStyle.Warning, "m", "d", AlertButton<int>.Create("a", 1), AlertButton<int>.Create("b", 2)));
 			Answer(1001);
-			Assert.Equal(1, await Alerts.ShowTimedChoiceAsync(TimeSpan.FromMilliseconds(1), window, new CancellationTokenSource(), NSAlertStyle.Warning, "m", "d", AlertButton<int>.A("a", 1), AlertButton<int>.A("b", 2)));
+			Assert.Equal(1, await Alerts.ShowTimedChoiceAsync(TimeSpan.FromMilliseconds(1), window, new CancellationTokenSource(), NSAlertStyle.Warning, "m", "d", AlertButton<int>.Create("a", 1), AlertButton<int>.Create("b", 2)));
 			await Alerts.ShowSheetMessageAsync(window, "m", "d", NSAlertStyle.Warning);
 		}
 
@@ -76,7 +76,7 @@ namespace Seldevel.Tests
 		{
 			var cancellation = new CancellationTokenSource();
 			Answer(new nint?[] { null });
-			var choice = Alerts.ShowSheetChoiceAsync(new NSWindow(), cancellation, NSAlertStyle.Warning, "m", "d", AlertButton<int>.A("a", 1), AlertButton<int>.A("b", 2));
+			var choice = Alerts.ShowSheetChoiceAsync(new NSWindow(), cancellation, NSAlertStyle.Warning, "m", "d", AlertButton<int>.Create("a", 1), AlertButton<int>.Create("b", 2));
 			Assert.False(choice.IsCompleted);
 			cancellation.Cancel();
 			Assert.Same(choice, await Task.WhenAny(choice, Task.Delay(Patience)));
@@ -84,7 +84,7 @@ namespace Seldevel.Tests
 
 			var cancelled = new CancellationTokenSource();
 			cancelled.Cancel();
-			Assert.Equal(0, await Alerts.ShowTimedChoiceAsync(TimeSpan.FromMilliseconds(1), new NSWindow(), cancelled, NSAlertStyle.Warning, "m", "d", AlertButton<int>.A("a", 1)));
+			Assert.Equal(0, await Alerts.ShowTimedChoiceAsync(TimeSpan.FromMilliseconds(1), new NSWindow(), cancelled, NSAlertStyle.Warning, "m", "d", AlertButton<int>.Create("a", 1)));
 		}
 
 		[Fact]

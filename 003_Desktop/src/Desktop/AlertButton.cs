@@ -17,17 +17,17 @@ namespace Desktop
 			this.value = value;
 		}
 
-		public static AlertButton<T> A(string title, T value)
+		public static AlertButton<T> Create(string title, T value)
 		{
 			return new AlertButton<T>(title, value);
 		}
 
-		public string A()
+		public string GetTitle()
 		{
 			return title;
 		}
 
-		public T a()
+		public T GetValue()
 		{
 			return value;
 		}
@@ -47,12 +47,12 @@ namespace Desktop
 			this.action = action;
 		}
 
-		public string A()
+		public string GetTitle()
 		{
 			return title;
 		}
 
-		public Action a()
+		public Action GetAction()
 		{
 			return action;
 		}

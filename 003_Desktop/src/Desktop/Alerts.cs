@@ -18,19 +18,19 @@ namespace Desktop
 
 		public static void ShowMessage (string message)
 		{
-			NSAlert success = new NSAlert ();
-			success.MessageText = message;
+			NSAlert alert = new NSAlert ();
+			alert.MessageText = message;
 
-			success.RunModal ();
+			alert.RunModal ();
 		}
 
 		public static void ShowStyledMessage (string message, NSAlertStyle style)
 		{
-			NSAlert success = new NSAlert ();
-			success.MessageText = message;
-			success.AlertStyle = style;
+			NSAlert alert = new NSAlert ();
+			alert.MessageText = message;
+			alert.AlertStyle = style;
 
-			success.RunModal ();
+			alert.RunModal ();
 		}
 
 		public static void ShowTitledMessage (string message, string detail, NSAlertStyle style)
@@ -40,10 +40,10 @@ namespace Desktop
 
 		public static void ShowCustomMessage (string message, string detail, string buttonTitle, NSAlertStyle style)
 		{
-			NSAlert success = NSAlert.WithMessage (message, buttonTitle, null, null, detail);
-			success.AlertStyle = style;
+			NSAlert alert = NSAlert.WithMessage (message, buttonTitle, null, null, detail);
+			alert.AlertStyle = style;
 
-			success.RunModal ();
+			alert.RunModal ();
 		}
 
 		public static bool ConfirmMessage (string message, string detail)
@@ -92,12 +92,12 @@ namespace Desktop
 
 		public static void ShowInformativeMessage (string message, string detail)
 		{
-			NSAlert success = new NSAlert () {
+			NSAlert alert = new NSAlert () {
 				MessageText = message,
 				InformativeText = detail
 			};
 
-			success.RunModal ();
+			alert.RunModal ();
 		}
 
 		/// <summary>
@@ -105,50 +105,50 @@ namespace Desktop
 		/// </summary>
 		public static void ShowButtonsAlert (string text, string title = null, NSAlertStyle style = NSAlertStyle.Informational, params AlertButton2[] buttons)
 		{
-			NSAlert f = new NSAlert ();
-			f.AlertStyle = style;
+			NSAlert alert = new NSAlert ();
+			alert.AlertStyle = style;
 
 			if (title != null) {
-				f.MessageText = title;
+				alert.MessageText = title;
 			}
 
 			if (text != null) {
-				f.InformativeText = text;
+				alert.InformativeText = text;
 			}
 
 			foreach (AlertButton2 button in buttons) {
-				f.AddButton (button.A ());
+				alert.AddButton (button.GetTitle ());
 			}
 
-			nint response = f.RunModal ();
+			nint response = alert.RunModal ();
 
 			// For example, a response of 1001 selects buttons[1]; with no buttons the index is out
 			// of range.
 			nint index = response - (nint)1000;
-			buttons [(int)index].a () ();
+			buttons [(int)index].GetAction () ();
 		}
 
 		public static T ShowChoiceAlert<T> (string text, string title = null, NSAlertStyle style = NSAlertStyle.Informational, params AlertButton<T>[] buttons)
 		{
-			NSAlert f = new NSAlert ();
-			f.AlertStyle = style;
+			NSAlert alert = new NSAlert ();
+			alert.AlertStyle = style;
 
 			if (title != null) {
-				f.MessageText = title;
+				alert.MessageText = title;
 			}
 
 			if (text != null) {
-				f.InformativeText = text;
+				alert.InformativeText = text;
 			}
 
 			foreach (var button in buttons) {
-				f.AddButton (button.A ());
+				alert.AddButton (button.GetTitle ());
 			}
 
-			nint response = f.RunModal ();
+			nint response = alert.RunModal ();
 
 			nint index = response - (nint)1000;
-			return buttons [(int)index].a ();
+			return buttons [(int)index].GetValue ();
 		}
 
 		public static Task ShowSheetAsync (NSWindow window, string detail, NSAlertStyle style)
@@ -158,10 +158,10 @@ namespace Desktop
 
 		public static async Task ShowSheetMessageAsync (NSWindow window, string message, string detail, NSAlertStyle style)
 		{
-			NSAlert success = NSAlert.WithMessage (message, Strings.DialogOkayButton, null, null, detail);
-			success.AlertStyle = style;
+			NSAlert alert = NSAlert.WithMessage (message, Strings.DialogOkayButton, null, null, detail);
+			alert.AlertStyle = style;
 
-			await success.BeginSheetAsync (window);
+			await alert.BeginSheetAsync (window);
 		}
 
 		/// <summary>
@@ -178,7 +178,7 @@ namespace Desktop
 			params AlertButton<T>[] buttons
 		)
 		{
-			await DelayScheduler.A (delay);
+			await DelayScheduler.DelayAsync (delay);
 
 			if (cancellation.IsCancellationRequested) {
 				return default (T);
@@ -203,9 +203,9 @@ namespace Desktop
 		{
 			var tcs = new TaskCompletionSource<T> ();
 
-			var success = NSAlert.WithMessage (message, null, null, null, detail);
-			success.AlertStyle = style;
-			success.ShowsSuppressionButton = false;
+			var alert = NSAlert.WithMessage (message, null, null, null, detail);
+			alert.AlertStyle = style;
+			alert.ShowsSuppressionButton = false;
 
 			// This reverses the caller's array in place, so the caller sees its buttons reordered
 			// after the call.
@@ -214,10 +214,10 @@ namespace Desktop
 			for (int i = 0; i < buttons.Length; i++) {
 				// WithMessage with a null default title may already create a button; existing
 				// buttons are retitled and only the rest are added.
-				if (success.Buttons.Length > i) {
-					success.Buttons [i].Title = buttons [i].A ();
+				if (alert.Buttons.Length > i) {
+					alert.Buttons [i].Title = buttons [i].GetTitle ();
 				} else {
-					success.AddButton (buttons [i].A ());
+					alert.AddButton (buttons [i].GetTitle ());
 				}
 			}
 
@@ -234,10 +234,10 @@ namespace Desktop
 					response += 999;
 				}
 				nint index = response - (nint)1000;
-				tcs.TrySetResult (buttons [(int)index].a ());
+				tcs.TrySetResult (buttons [(int)index].GetValue ());
 			};
 
-			success.BeginSheetForResponse (window, callback);
+			alert.BeginSheetForResponse (window, callback);
 
 			// Blocks a pool thread until cancellation, then ends the sheet on the main thread
 			// unless the user already closed it.
@@ -248,7 +248,7 @@ namespace Desktop
 					window.InvokeOnMainThread (() => {
 						// Ending with OK runs the callback too, which resolves the task with the
 						// value of the button matching that response.
-						window.EndSheet (success.Window, NSModalResponse.OK);
+						window.EndSheet (alert.Window, NSModalResponse.OK);
 					});
 				}
 			});

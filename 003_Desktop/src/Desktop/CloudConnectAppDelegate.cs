@@ -74,9 +74,9 @@ namespace Desktop
 				NSAlertStyle.Warning,
 				new[]
 				{
-					AlertButton<int>.A(StringTable.Q(), 0),
-					AlertButton<int>.A(StringTable.J(), 1),
-					AlertButton<int>.A(StringTable.K(), 2)
+					AlertButton<int>.Create(StringTable.Q(), 0),
+					AlertButton<int>.Create(StringTable.J(), 1),
+					AlertButton<int>.Create(StringTable.K(), 2)
 				});
 
 			switch (choice)

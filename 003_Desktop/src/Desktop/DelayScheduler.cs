@@ -8,7 +8,7 @@ namespace Desktop
 		/// <summary>
 		/// Completes once the delay has passed.
 		/// </summary>
-		public static Task A(TimeSpan delay)
+		public static Task DelayAsync(TimeSpan delay)
 		{
 			return Task.Delay(delay);
 		}

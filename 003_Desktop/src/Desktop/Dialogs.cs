@@ -69,7 +69,7 @@ namespace Desktop
         {
             // The sheet's buttons come in reverse order: the last one given is the default.
             int choice = await Alerts.ShowSheetChoiceAsync(window, new CancellationTokenSource(), NSAlertStyle.Informational, Strings.TextFileExportSaveDialogTitle, null,
-                AlertButton<int>.A(Strings.DialogCancelButton, 2), AlertButton<int>.A(Strings.ExportWholeSession, 1), AlertButton<int>.A(Strings.ExportVisibleRange, 0));
+                AlertButton<int>.Create(Strings.DialogCancelButton, 2), AlertButton<int>.Create(Strings.ExportWholeSession, 1), AlertButton<int>.Create(Strings.ExportVisibleRange, 0));
             if (choice == 2)
                 throw new OperationCanceledException();
             return new ExportSettings { IsVisibleRangeOnly = choice == 0 };

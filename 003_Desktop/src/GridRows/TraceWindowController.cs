@@ -388,7 +388,7 @@ namespace GridRows
 
             // Result 0 cancels, 1 opens the file in a new window, anything else replaces the
             // current session.
-            int result = await Alerts.ShowSheetChoiceAsync(Window, cts, NSAlertStyle.Informational, CloudConnectAppDelegate.ApplicationName, message, new AlertButton<int>[] { AlertButton<int>.A(StringTable.CancelLabel(), 0), AlertButton<int>.A(StringTable.OpenInNewWindowLabel(), 1), AlertButton<int>.A(StringTable.ReplaceSessionLabel(), 2) });
+            int result = await Alerts.ShowSheetChoiceAsync(Window, cts, NSAlertStyle.Informational, CloudConnectAppDelegate.ApplicationName, message, new AlertButton<int>[] { AlertButton<int>.Create(StringTable.CancelLabel(), 0), AlertButton<int>.Create(StringTable.OpenInNewWindowLabel(), 1), AlertButton<int>.Create(StringTable.ReplaceSessionLabel(), 2) });
             switch (result)
             {
                case 0:
