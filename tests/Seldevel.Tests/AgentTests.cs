@@ -121,7 +121,7 @@ namespace Seldevel.Tests
 			await JoinAsync(43);
 
 			// The program asks whether to replace its configuration; the default answer does.
-			await app._onUseMagnetoConfigUrl(AgentLink(43));
+			await app.UseMagnetoConfigUrlAsync(AgentLink(43));
 
 			Assert.True(Server.GetHubService().SentinelClient.IsConnected);
 			Assert.Equal("43", Server.GetHubService().SentinelClient.SentinelUniqueID);

@@ -38,8 +38,8 @@ namespace Desktop
 		/// <summary>The agents Cloud Connect lists: this computer, the account's sentinels, then the entry that manages them.</summary>
 		public static List<ClientSentinelInfo> Sentinels { get; } = new List<ClientSentinelInfo>();
 
-		private static readonly ClientSentinelInfo bqE = new ClientSentinelInfo { MachineName = LocalizationResources.Strings.ThisComputerSentinel, Hostname = Environment.MachineName };
-		private static readonly ClientSentinelInfo bqe = new ClientSentinelInfo { MachineName = LocalizationResources.Strings.ManageSentinelsItem };
+		private static readonly ClientSentinelInfo thisComputerSentinel = new ClientSentinelInfo { MachineName = LocalizationResources.Strings.ThisComputerSentinel, Hostname = Environment.MachineName };
+		private static readonly ClientSentinelInfo manageSentinelsEntry = new ClientSentinelInfo { MachineName = LocalizationResources.Strings.ManageSentinelsItem };
 
 		public CloudConnectAppDelegate()
 		{
@@ -112,7 +112,7 @@ namespace Desktop
 		{
 			foreach (NSUrl url in urls)
 			{
-				FireAndForget.Run(_onUseMagnetoConfigUrl(url.AbsoluteString), ErrorLogger.Instance.LogException);
+				FireAndForget.Run(UseMagnetoConfigUrlAsync(url.AbsoluteString), ErrorLogger.Instance.LogException);
 			}
 		}
 

@@ -29,15 +29,15 @@ namespace Desktop
 				return;
 			}
 
-			// The list is rebuilt in a fixed order: bqE first, then the fetched sentinels, then
-			// bqe last.
+			// The list is rebuilt in a fixed order: thisComputerSentinel first, then the fetched
+			// sentinels, then manageSentinelsEntry last.
 			Sentinels.Clear();
 
-			Sentinels.Add(bqE);
+			Sentinels.Add(thisComputerSentinel);
 
 			Sentinels.AddRange(sentinels);
 
-			Sentinels.Add(bqe);
+			Sentinels.Add(manageSentinelsEntry);
 		}
 
 		public void SetSelectdSentinelByName(string name)
@@ -58,14 +58,14 @@ namespace Desktop
 
 		/// <summary>
 		/// Returns true only for the first button (0), after the cloud config has been cleared.
-		/// Button 1 runs v() and returns false, as does any other result.
+		/// Button 1 runs ShowCloudConnectWindow() and returns false, as does any other result.
 		/// </summary>
-		private async Task<bool> _onUseMagnetoConfigUrlAsync(string alertMessage)
+		private async Task<bool> ConfirmConfigChangeAsync(string alertMessage)
 		{
-			// A null or empty message is replaced with ConfigConstants.A.adQ.
+			// A null or empty message is replaced with ConfigConstants.Prompts.ConfigInUseMessage.
 			if (string.IsNullOrEmpty(alertMessage))
 			{
-				alertMessage = ConfigConstants.A.adQ;
+				alertMessage = ConfigConstants.Prompts.ConfigInUseMessage;
 			}
 
 			var choice = Alerts.ShowChoiceAlert(
@@ -92,7 +92,7 @@ namespace Desktop
 			}
 		}
 
-		public async Task _onUseMagnetoConfigUrl(string configUrl)
+		public async Task UseMagnetoConfigUrlAsync(string configUrl)
 		{
 			// Magneto config or activation URLs are logged as errors and never applied.
 			if (MagHubConfigUrl.IsMagnetoConfigOrActivationUrl(configUrl))
@@ -107,7 +107,7 @@ namespace Desktop
 			{
 				// Replacing an existing configuration needs the user's confirmation; declining
 				// leaves it untouched.
-				var replace = await _onUseMagnetoConfigUrlAsync(ConfigConstants.A.adS);
+				var replace = await ConfirmConfigChangeAsync(ConfigConstants.Prompts.ReplaceConfigMessage);
 				if (!replace)
 				{
 					return;

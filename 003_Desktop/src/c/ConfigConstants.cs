@@ -5,13 +5,13 @@ namespace c
     /// <summary>The texts of the Cloud Connect configuration prompts.</summary>
     public static class ConfigConstants
     {
-        public static class A
+        public static class Prompts
         {
             /// <summary>Shown when a prompt is given no message of its own.</summary>
-            public static string adQ => Strings.CloudConnectConfigInUseMessage;
+            public static string ConfigInUseMessage => Strings.CloudConnectConfigInUseMessage;
 
             /// <summary>Asks before an existing configuration is replaced by a new link.</summary>
-            public static string adS => Strings.CloudConnectReplaceConfigMessage;
+            public static string ReplaceConfigMessage => Strings.CloudConnectReplaceConfigMessage;
         }
     }
 }
