@@ -97,10 +97,10 @@ namespace Desktop
 			var watermarkRenderer = new WatermarkRenderer(new CTFont(StringTable.fB(), 11));
 
 			var watermarkFormat = LocalizationResources.Strings.ImageExportWatermark;
-			var version = AccountProvider.A().a().ToString();
+			var version = AccountProvider.GetCurrent().GetVersion().ToString();
 
 			var watermarkText = string.Format(watermarkFormat, version);
-			var watermarkTextSize = watermarkRenderer.A(watermarkText);
+			var watermarkTextSize = watermarkRenderer.MeasureText(watermarkText);
 
 			// Text wider than the content view gets a line break added after the version and is
 			// measured again.
@@ -109,7 +109,7 @@ namespace Desktop
 				watermarkText = string.Format(
 					watermarkFormat,
 					version + Environment.NewLine);
-				watermarkTextSize = watermarkRenderer.A(watermarkText);
+				watermarkTextSize = watermarkRenderer.MeasureText(watermarkText);
 			}
 
 			// 6 points of padding around the watermark text.
@@ -119,7 +119,7 @@ namespace Desktop
 			windowFrame.Inflate(0, watermarkTextSize.Height);
 
 			NSGraphicsContext.GlobalSaveGraphicsState();
-			WatermarkRenderer.A(true);
+			WatermarkRenderer.SetRendering(true);
 
 			var bitmapRep = new NSBitmapImageRep(
 				IntPtr.Zero,
@@ -157,17 +157,17 @@ namespace Desktop
 			gfx.RestoreState();
 
 			// Render watermark with version number
-			watermarkRenderer.a(
+			watermarkRenderer.DrawText(
 				gfx,
 				watermarkText,
 				windowFrame.Width / 2 - watermarkTextSize.Width / 2,
 				windowFrame.Height - watermarkTextSize.Height * 2,
 				watermarkTextSize.Height / 2 + 3,
-				WatermarkColor.A(BuildInfo.a()));
+				WatermarkColor.ToCGColor(ColorPalette.GetWatermarkColor()));
 
 			// Global state is restored only after all drawing is done. An exception earlier leaves
 			// it unrestored.
-			WatermarkRenderer.A(false);
+			WatermarkRenderer.SetRendering(false);
 			NSGraphicsContext.GlobalRestoreGraphicsState();
 
 			var imageData = bitmapRep.RepresentationUsingTypeProperties(NSBitmapImageFileType.Png, null);

@@ -6,17 +6,17 @@ using CoreText;
 namespace F
 {
     /// <summary>The colours the grid's borders and the image watermark are drawn in.</summary>
-    public static class BuildInfo
+    public static class ColorPalette
     {
-        public static NSColor a(float hue, float saturation, float brightness, float alpha) => NSColor.FromHsba(hue, saturation, brightness, alpha);
+        public static NSColor FromHsba(float hue, float saturation, float brightness, float alpha) => NSColor.FromHsba(hue, saturation, brightness, alpha);
 
         /// <summary>The watermark's grey.</summary>
-        public static NSColor a() => NSColor.FromHsba(0, 0, 0.5f, 1);
+        public static NSColor GetWatermarkColor() => NSColor.FromHsba(0, 0, 0.5f, 1);
     }
 
     public static class WatermarkColor
     {
-        public static CGColor A(NSColor color) => color.CGColor;
+        public static CGColor ToCGColor(NSColor color) => color.CGColor;
     }
 
     /// <summary>Measures and draws the version watermark of an exported image.</summary>
@@ -33,10 +33,10 @@ namespace F
         }
 
         /// <summary>Marks the start and end of an image export on this thread.</summary>
-        public static void A(bool isRendering) => rendering = isRendering;
+        public static void SetRendering(bool isRendering) => rendering = isRendering;
 
         /// <summary>The text's size: each line is as tall as the font, about half a size per character wide.</summary>
-        public CGSize A(string text)
+        public CGSize MeasureText(string text)
         {
             string[] lines = text.Split('\n');
             int longest = 0;
@@ -45,7 +45,7 @@ namespace F
             return new CGSize(longest * font.Size * 0.55f, lines.Length * font.Size * 1.2f);
         }
 
-        public void a(CGContext context, string text, nfloat x, nfloat y, nfloat lineHeight, CGColor color)
+        public void DrawText(CGContext context, string text, nfloat x, nfloat y, nfloat lineHeight, CGColor color)
         {
             context.SetFillColor(color);
         }
@@ -56,8 +56,8 @@ namespace F
     {
         private static readonly AccountProvider instance = new AccountProvider();
 
-        public static AccountProvider A() => instance;
+        public static AccountProvider GetCurrent() => instance;
 
-        public Version a() => typeof(AccountProvider).Assembly.GetName().Version;
+        public Version GetVersion() => typeof(AccountProvider).Assembly.GetName().Version;
     }
 }

@@ -167,7 +167,7 @@ namespace GridRows
                 // inside the row's bounds.
                 context.MoveTo(0,0);
                 context.AddLineToPoint(Bounds.Width,0);
-                context.SetStrokeColor(WatermarkColor.A(BuildInfo.a(0f, 0f, 0.72f, 1f)));
+                context.SetStrokeColor(WatermarkColor.ToCGColor(ColorPalette.FromHsba(0f, 0f, 0.72f, 1f)));
                 context.SetLineWidth(2);
                 context.StrokePath();
             }
