@@ -10,7 +10,7 @@ namespace h
 	{
 		private static readonly List<NSWindow> windows = new List<NSWindow>();
 
-		public static void a(NSWindow window)
+		public static void Register(NSWindow window)
 		{
 			lock (windows)
 			{

@@ -77,7 +77,7 @@ namespace App.Windows
 
 		public void Show()
 		{
-			h.WindowRegistry.a(Window);
+			h.WindowRegistry.Register(Window);
 			ShowWindow(this);
 		}
 

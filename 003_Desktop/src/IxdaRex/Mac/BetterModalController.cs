@@ -84,7 +84,7 @@ namespace IxdaRex.Mac
 			CurrentInstance = this;
 			openInstances.Add (this);
 
-			h.WindowRegistry.a (window);
+			h.WindowRegistry.Register (window);
 
 			window.MakeKeyAndOrderFront (window);
 
