@@ -4,7 +4,7 @@ namespace Desktop
 	/// The context handed to the dynamic store when NetworkReachabilityMonitor creates it; the
 	/// monitor passes no info with it.
 	/// </summary>
-	public struct GH
+	public struct DynamicStoreContext
 	{
 	}
 }

@@ -24,7 +24,7 @@ namespace Desktop
 
 		private EventHandler<EventArgs> _networkStatusChanged;
 
-		private GH _context;
+		private DynamicStoreContext _context;
 
 		private IntPtr _callbackFuncPtr;
 
@@ -143,7 +143,7 @@ namespace Desktop
 				_callback = WatchSystemPreferencesforChanges;
 				_callbackFuncPtr = Marshal.GetFunctionPointerForDelegate(_callback);
 
-				_context = new GH();
+				_context = new DynamicStoreContext();
 
 				// Create new dynamic store
 				_store = SCDynamicStoreCreate(IntPtr.Zero,
