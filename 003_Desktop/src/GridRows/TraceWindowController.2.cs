@@ -56,7 +56,7 @@ namespace GridRows
          }
       }
 
-      private void ShowNameChangeChangedDuringTraceErrorDialog()
+      private void ShowTargetChangeDuringTraceDialog()
       {
          _ = Alerts.ShowSheetAsync(Window, Strings.TargetChangeDuringTraceMessage, NSAlertStyle.Warning);
       }

@@ -45,7 +45,7 @@ namespace GridRows
       /// Format placeholders: {0} target description, {1} data file path, {2} image path. Doubled
       /// braces survive string.Format as literal AppleScript record braces.
       /// </summary>
-      private const string SetPeriods = @"
+      private const string MailScript = @"
          set theSubject to ""IxdaRex Sample Set and Image, {0}""
          set theBody to ""I've included a screenshot and IxdaRex collected data to {0}.""
          set theDataName to ""Collected Data.pp2""
@@ -181,7 +181,7 @@ namespace GridRows
             return true;
          }
 
-         ShowNameChangeChangedDuringTraceErrorDialog();
+         ShowTargetChangeDuringTraceDialog();
 
          return false;
       }
@@ -874,7 +874,7 @@ namespace GridRows
 
             // Values are escaped before being placed inside AppleScript string literals so quotes
             // or backslashes in a target or path cannot end the literal early.
-            string script = string.Format(SetPeriods, EscapeAppleScript(ViewModel.TargetDescription), EscapeAppleScript(dataPath), EscapeAppleScript(imagePath));
+            string script = string.Format(MailScript, EscapeAppleScript(ViewModel.TargetDescription), EscapeAppleScript(dataPath), EscapeAppleScript(imagePath));
 
             // Script errors are discarded; the files are deleted in finally once the script
             // returns.
@@ -994,9 +994,9 @@ namespace GridRows
 
             UpdateWindowTitle();
 
-            string id = ViewModel.TargetPeriod == null ? string.Empty : ViewModel.TargetPeriod.ToString();
+            string period = ViewModel.TargetPeriod == null ? string.Empty : ViewModel.TargetPeriod.ToString();
 
-            TitleBar.SetData(ViewModel.TargetDescription ?? string.Empty, id);
+            TitleBar.SetData(ViewModel.TargetDescription ?? string.Empty, period);
             TitleBar.SetCollecting(e.NewStatus == CollectorStatus.Running);
             TitleBar.ActionsButton.Menu.SaveItem.Enabled = true;
             TitleBar.ActionsButton.Menu.ExportItem.Enabled = true;
@@ -1201,9 +1201,9 @@ namespace GridRows
 
       private void UpdateTargetRow()
       {
-         string id = ViewModel.TargetPeriod == null ? string.Empty : ViewModel.TargetPeriod.ToString();
+         string period = ViewModel.TargetPeriod == null ? string.Empty : ViewModel.TargetPeriod.ToString();
 
-         TitleBar.SetData(ViewModel.TargetDescription ?? string.Empty, id);
+         TitleBar.SetData(ViewModel.TargetDescription ?? string.Empty, period);
 
          DataRow row = TraceGridTable.GetTargetHostRow();
 
