@@ -16,9 +16,9 @@ namespace Desktop
         public static async Task<Seldevel.Controller.ICollector> LoadCollectorAsync(NSWindow window, string filePath)
         {
             var tcs = new TaskCompletionSource<nint>();
-            var spConvertModel = new ProgressView();
+            var progressView = new ProgressView();
             var alert = NSAlert.WithMessage(CloudConnectAppDelegate.ApplicationName, Strings.PP2FileLoadingCancelButton, default, default, Strings.PP2FileLoading);
-            alert.AccessoryView = spConvertModel;
+            alert.AccessoryView = progressView;
             alert.ShowsSuppressionButton = false;
             alert.AlertStyle = NSAlertStyle.Informational;
             // The sheet's only button is the cancel button, so any response that completes tcs is
@@ -31,7 +31,7 @@ namespace Desktop
             var progress = CloudConnectAppDelegate.PingServer.CreateProgressInfo();
             progress.ProgressChanged += (c) =>
             {
-                spConvertModel.SetProgress(c.ProgressPercent);
+                progressView.SetProgress(c.ProgressPercent);
             };
             var work = Task.Run(() =>
             {
@@ -39,8 +39,8 @@ namespace Desktop
             });
             // Whichever finishes first decides the outcome: the user's response to the sheet or
             // the load itself.
-            var temp = await Task.WhenAny(tcs.Task, work);
-            if (temp == tcs.Task)
+            var finished = await Task.WhenAny(tcs.Task, work);
+            if (finished == tcs.Task)
             {
                 cts.Cancel();
                 // The load is cancelled with it; the caller must handle OperationCanceledException.

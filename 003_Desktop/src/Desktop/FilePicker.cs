@@ -18,8 +18,8 @@ namespace Desktop
 				return null;
 			}
 
-			NSBitmapImageRep bit = new NSBitmapImageRep (image);
-			var imageData = bit.RepresentationUsingTypeProperties (NSBitmapImageFileType.Png, null);
+			NSBitmapImageRep bitmap = new NSBitmapImageRep (image);
+			var imageData = bitmap.RepresentationUsingTypeProperties (NSBitmapImageFileType.Png, null);
 			return imageData.ToArray ();
 		}
 	}

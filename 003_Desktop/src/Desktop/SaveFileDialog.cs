@@ -27,9 +27,9 @@ namespace Desktop
             return isSelected;
         }
 
-        public void SetIsSelected(bool v)
+        public void SetIsSelected(bool value)
         {
-            isSelected = v;
+            isSelected = value;
         }
 
         /// <summary>

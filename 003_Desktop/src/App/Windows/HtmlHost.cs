@@ -268,11 +268,11 @@ namespace App.Windows
             // maps. An element never bound here throws.
             element.RemovedFromDom += (sender) =>
             {
-                IHostedControl ti;
-                if (htmlElementFromOperationalControlContainer.TryGetValue (sender, out ti)) {
-                    ti.View.RemoveFromSuperview ();
+                IHostedControl boundControl;
+                if (htmlElementFromOperationalControlContainer.TryGetValue (sender, out boundControl)) {
+                    boundControl.View.RemoveFromSuperview ();
                     hostBoundElements.Remove (element.LiteHtmlTagIdent);
-                    controlHtmlElementFromOperationalControlView.Remove (ti);
+                    controlHtmlElementFromOperationalControlView.Remove (boundControl);
                     htmlElementFromOperationalControlContainer.Remove (sender);
                 } else {
                     throw new Exception (StringTable.HostedControlMissingError ());
@@ -311,13 +311,13 @@ namespace App.Windows
         /// </summary>
         private void applyOperationalControlIntoView (ControlHtmlElement element, IStyledControl target)
         {
-            var d2d = (LiteHtmlSharp.CoreGraphics.CGContainer)element.LiteHtmlContainer;
-            var optOutFontSize = d2d.DefaultFontSize;
-            var optOutFontFamily = d2d.DefaultFontName;
-            var optOutDefaultColor = d2d.DefaultFontColor;
-            var optOutStyle = element.HtmlElement.GetStyle ();
-            ((NSControl)target).Font = NSFont.FromFontName (optOutFontFamily, optOutFontSize);
-            target.SetFontColor (optOutDefaultColor);
+            var container = (LiteHtmlSharp.CoreGraphics.CGContainer)element.LiteHtmlContainer;
+            var fontSize = container.DefaultFontSize;
+            var fontFamily = container.DefaultFontName;
+            var fontColor = container.DefaultFontColor;
+            var style = element.HtmlElement.GetStyle ();
+            ((NSControl)target).Font = NSFont.FromFontName (fontFamily, fontSize);
+            target.SetFontColor (fontColor);
         }
         private void controlHtmlOperationalControlCreated (TextBoxControlHtmlElement element)
         {
