@@ -124,7 +124,7 @@ namespace Desktop
 
 			// For example, a response of 1001 selects buttons[1]; with no buttons the index is out
 			// of range.
-			nint index = response - (nint)1000;
+			nint index = response - 1000;
 			buttons [(int)index].GetAction () ();
 		}
 
@@ -147,7 +147,7 @@ namespace Desktop
 
 			nint response = alert.RunModal ();
 
-			nint index = response - (nint)1000;
+			nint index = response - 1000;
 			return buttons [(int)index].GetValue ();
 		}
 
@@ -233,7 +233,7 @@ namespace Desktop
 				if (response <= buttons.Length) {
 					response += 999;
 				}
-				nint index = response - (nint)1000;
+				nint index = response - 1000;
 				tcs.TrySetResult (buttons [(int)index].GetValue ());
 			};
 

@@ -33,24 +33,24 @@ namespace Desktop
 			{
 				// Trace windows supply their own render state; time graph hosts have one built
 				// from their rows.
-				exporter = new ChartExporter((ChartViewModel)traceWindow.ViewModel, traceWindow.ViewModel.CreateRenderState());
-				columns = ((ChartViewModel)traceWindow.ViewModel).GetColumns();
+				exporter = new ChartExporter(traceWindow.ViewModel, traceWindow.ViewModel.CreateRenderState());
+				columns = traceWindow.ViewModel.GetColumns();
 			}
 			else
 			{
 				var timeGraph = source as TimeGraphHost;
 				if (timeGraph != null)
 				{
-					var rows = ((ChartController)timeGraph).TraceGridTable.Rows.Select<DataRow, TraceGraphRow>(row => row.TraceRow);
+					var rows = timeGraph.TraceGridTable.Rows.Select(row => row.TraceRow);
 
 					var renderState = new ChartRenderState(
 						timeGraph.ViewModel,
-						((ChartViewModel)timeGraph.ViewModel).GetColumns(),
+						timeGraph.ViewModel.GetColumns(),
 						rows,
 						await timeGraph.ViewModel.GetTimeRangeAsync());
 
-					exporter = new ChartExporter((ChartViewModel)timeGraph.ViewModel, renderState);
-					columns = ((ChartViewModel)timeGraph.ViewModel).GetColumns();
+					exporter = new ChartExporter(timeGraph.ViewModel, renderState);
+					columns = timeGraph.ViewModel.GetColumns();
 				}
 			}
 
@@ -61,7 +61,7 @@ namespace Desktop
 			double height = 0d;
 			if (timeGraphController != null)
 			{
-				height = (double)timeGraphController.View.Frame.Height;
+				height = timeGraphController.View.Frame.Height;
 			}
 
 			var columnDisplayStates = source.TraceGridTable.GetColumnDisplayStates();
@@ -70,7 +70,7 @@ namespace Desktop
 
 			// If source is neither controller type, exporter is null and this call throws.
 			await exporter.DrawAsync(
-				(double)width,
+				width,
 				height,
 				columns,
 				columnDisplayStates,

@@ -69,7 +69,7 @@ namespace Desktop
             // Bridges the modal result from the main thread back to the awaiting caller.
             var tcs = new TaskCompletionSource<nint>();
 
-            ((NSObject)CloudConnectAppDelegate.Instance).InvokeOnMainThread(() =>
+            CloudConnectAppDelegate.Instance.InvokeOnMainThread(() =>
             {
                 // RunModal blocks the main thread until the panel closes.
                 tcs.TrySetResult(this.GetPanel().RunModal());

@@ -82,7 +82,7 @@ namespace GridRows
          Window.ContentView.TimeSliderView.Slider.Target = this;
          Window.ContentView.TimeSliderView.Slider.Action = new Selector("valueChanged:");
 
-         TraceGridTable.IsTargetHost = new TraceGridTableView.IsTargetHostDelegate(ViewModel.IsTargetHost);
+         TraceGridTable.IsTargetHost = ViewModel.IsTargetHost;
          TraceGridTable.GetTargetHost = GetTargetHost;
 
          _menu = new RowContextMenuHandler(new RowSelectionProvider(TraceGridTable.GetSelectedTableRows), TimeGraphView);
@@ -561,7 +561,7 @@ namespace GridRows
 
          try
          {
-            IBaseConfiguration configuration = ((IPingServerSettings)CloudConnectAppDelegate.PingServer).GetConfigurations().FirstOrDefault(p => p.ID == selection.ConfigurationId);
+            IBaseConfiguration configuration = CloudConnectAppDelegate.PingServer.GetConfigurations().FirstOrDefault(p => p.ID == selection.ConfigurationId);
             if (configuration == null)
             {
                return;

@@ -201,7 +201,7 @@ namespace App.Windows
             using var imageStream = viewController.GetData (urn);
             var nsImage = new NSImage (NSData.FromStream (imageStream));
             var nsImageRect = new CGRect (new CGPoint (0f, 0f), nsImage.Size);
-            var cgImage = nsImage.AsCGImage (ref nsImageRect, (NSGraphicsContext)null, (NSDictionary)null);
+            var cgImage = nsImage.AsCGImage (ref nsImageRect, null, null);
             return new LiteHtmlSharp.CoreGraphics.ImageHolder () { Image = cgImage, Size = nsImage.Size };
         }
         /// <summary>
@@ -374,7 +374,7 @@ namespace App.Windows
             };
             nsRadio.OnValueChanged (sender =>
             {
-                ((CheckableControlHtmlElement)element).IsChecked = nsRadio.IsChecked ();
+                element.IsChecked = nsRadio.IsChecked ();
             });
             // Registered with the radio registry so buttons sharing a group name can be handled
             // together.
