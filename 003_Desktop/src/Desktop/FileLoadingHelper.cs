@@ -53,8 +53,7 @@ namespace Desktop
             // work has already completed at this point, so this returns its ID at once or rethrows
             // its exception.
             var id = await work;
-            var collector = await CloudConnectAppDelegate.PingServer.GetCollectorByIDAsync(id);
-            return collector;
+            return await CloudConnectAppDelegate.PingServer.GetCollectorByIDAsync(id);
         }
     }
 }

@@ -129,13 +129,11 @@ namespace GridRows
          {
             // The slider value holds Unix time; a value outside the DateTime range throws and
             // falls back to the current time.
-            var dateTime = ((long)slider.DoubleValue).FromUnixTime();
-            dateTimeUtc = dateTime.ToUniversalTime();
+            dateTimeUtc = ((long)slider.DoubleValue).FromUnixTime().ToUniversalTime();
          }
          catch (ArgumentOutOfRangeException)
          {
-            var dateTime = DateTime.UtcNow;
-            dateTimeUtc = dateTime.ToUniversalTime();
+            dateTimeUtc = DateTime.UtcNow.ToUniversalTime();
          }
 
          if (slider.UpdateView)
@@ -796,8 +794,7 @@ namespace GridRows
             }
             catch (CrcValidationFailedException)
             {
-               var window = new ImportErrorDialog();
-               window.Show();
+               new ImportErrorDialog().Show();
             }
             catch (OperationCanceledException)
             {
@@ -830,8 +827,7 @@ namespace GridRows
          }
          catch (CrcValidationFailedException)
          {
-            var window = new ImportErrorDialog();
-            window.Show();
+            new ImportErrorDialog().Show();
          }
          catch (OperationCanceledException)
          {
