@@ -92,28 +92,28 @@ namespace Desktop
 		{
 			// Lock-free add: Combine, then retry while another thread replaced the field in
 			// between.
-			EventHandler<EventArgs> eventHandler = _networkStatusChanged;
-			EventHandler<EventArgs> eventHandler2;
+			EventHandler<EventArgs> current = _networkStatusChanged;
+			EventHandler<EventArgs> expected;
 			do
 			{
-				eventHandler2 = eventHandler;
-				EventHandler<EventArgs> value2 = (EventHandler<EventArgs>)Delegate.Combine(eventHandler2, value);
-				eventHandler = Interlocked.CompareExchange(ref _networkStatusChanged, value2, eventHandler2);
+				expected = current;
+				EventHandler<EventArgs> combined = (EventHandler<EventArgs>)Delegate.Combine(expected, value);
+				current = Interlocked.CompareExchange(ref _networkStatusChanged, combined, expected);
 			}
-			while (!ReferenceEquals(eventHandler, eventHandler2));
+			while (!ReferenceEquals(current, expected));
 		}
 
 		public void RemoveChangedHandler(EventHandler<EventArgs> value)
 		{
-			EventHandler<EventArgs> eventHandler = _networkStatusChanged;
-			EventHandler<EventArgs> eventHandler2;
+			EventHandler<EventArgs> current = _networkStatusChanged;
+			EventHandler<EventArgs> expected;
 			do
 			{
-				eventHandler2 = eventHandler;
-				EventHandler<EventArgs> value2 = (EventHandler<EventArgs>)Delegate.Remove(eventHandler2, value);
-				eventHandler = Interlocked.CompareExchange(ref _networkStatusChanged, value2, eventHandler2);
+				expected = current;
+				EventHandler<EventArgs> remaining = (EventHandler<EventArgs>)Delegate.Remove(expected, value);
+				current = Interlocked.CompareExchange(ref _networkStatusChanged, remaining, expected);
 			}
-			while (!ReferenceEquals(eventHandler, eventHandler2));
+			while (!ReferenceEquals(current, expected));
 		}
 
 		/// <summary>

@@ -109,8 +109,8 @@ namespace App.Windows
                 var httpAddress = await CloudConnectAppDelegate.PingServer.GetAutoSentinelConfigLink ();
                 // The link is copied to the clipboard only when the alert is accepted; any failure
                 // in fetching or showing is logged.
-                var httpAnswering = await LinkAlert.ShowAsync (StringTable.SentinelLinkTitle (), StringTable.SentinelLinkMessage (), StringTable.CopyLinkButton (), null, httpAddress);
-                if (httpAnswering.Accepted) {
+                var answer = await LinkAlert.ShowAsync (StringTable.SentinelLinkTitle (), StringTable.SentinelLinkMessage (), StringTable.CopyLinkButton (), null, httpAddress);
+                if (answer.Accepted) {
                     ClipboardHelper.CopyToClipboard (httpAddress);
                 }
             } catch (Exception ex) {
