@@ -33,35 +33,35 @@ namespace Desktop
 			{
 				// Trace windows supply their own render state; time graph hosts have one built
 				// from their rows.
-				exporter = new ChartExporter((ChartViewModel)traceWindow.ViewModel, traceWindow.ViewModel.j());
-				columns = ((ChartViewModel)traceWindow.ViewModel).b();
+				exporter = new ChartExporter(traceWindow.ViewModel, traceWindow.ViewModel.CreateRenderState());
+				columns = traceWindow.ViewModel.GetColumns();
 			}
 			else
 			{
 				var timeGraph = source as TimeGraphHost;
 				if (timeGraph != null)
 				{
-					var rows = ((ChartController)timeGraph).TraceGridTable.Rows.Select<DataRow, TraceGraphRow>(row => row.TraceRow);
+					var rows = timeGraph.TraceGridTable.Rows.Select(row => row.TraceRow);
 
 					var renderState = new ChartRenderState(
 						timeGraph.ViewModel,
-						((ChartViewModel)timeGraph.ViewModel).b(),
+						timeGraph.ViewModel.GetColumns(),
 						rows,
-						await timeGraph.ViewModel.N());
+						await timeGraph.ViewModel.GetTimeRangeAsync());
 
-					exporter = new ChartExporter((ChartViewModel)timeGraph.ViewModel, renderState);
-					columns = ((ChartViewModel)timeGraph.ViewModel).b();
+					exporter = new ChartExporter(timeGraph.ViewModel, renderState);
+					columns = timeGraph.ViewModel.GetColumns();
 				}
 			}
 
 			var width = source.Window.ContentView.Frame.Width;
-			var timeGraphController = source.Window.ContentViewController.SplitView.B().FirstOrDefault();
+			var timeGraphController = source.Window.ContentViewController.SplitView.GetTimeGraphControllers().FirstOrDefault();
 
 			// Height stays 0 when the window has no time graph controller.
 			double height = 0d;
 			if (timeGraphController != null)
 			{
-				height = (double)timeGraphController.View.Frame.Height;
+				height = timeGraphController.View.Frame.Height;
 			}
 
 			var columnDisplayStates = source.TraceGridTable.GetColumnDisplayStates();
@@ -69,8 +69,8 @@ namespace Desktop
 			IImageCanvas canvas = null;
 
 			// If source is neither controller type, exporter is null and this call throws.
-			await exporter.A(
-				(double)width,
+			await exporter.DrawAsync(
+				width,
 				height,
 				columns,
 				columnDisplayStates,
@@ -97,10 +97,10 @@ namespace Desktop
 			var watermarkRenderer = new WatermarkRenderer(new CTFont(StringTable.fB(), 11));
 
 			var watermarkFormat = LocalizationResources.Strings.ImageExportWatermark;
-			var version = AccountProvider.A().a().ToString();
+			var version = AccountProvider.GetCurrent().GetVersion().ToString();
 
 			var watermarkText = string.Format(watermarkFormat, version);
-			var watermarkTextSize = watermarkRenderer.A(watermarkText);
+			var watermarkTextSize = watermarkRenderer.MeasureText(watermarkText);
 
 			// Text wider than the content view gets a line break added after the version and is
 			// measured again.
@@ -109,7 +109,7 @@ namespace Desktop
 				watermarkText = string.Format(
 					watermarkFormat,
 					version + Environment.NewLine);
-				watermarkTextSize = watermarkRenderer.A(watermarkText);
+				watermarkTextSize = watermarkRenderer.MeasureText(watermarkText);
 			}
 
 			// 6 points of padding around the watermark text.
@@ -119,7 +119,7 @@ namespace Desktop
 			windowFrame.Inflate(0, watermarkTextSize.Height);
 
 			NSGraphicsContext.GlobalSaveGraphicsState();
-			WatermarkRenderer.A(true);
+			WatermarkRenderer.SetRendering(true);
 
 			var bitmapRep = new NSBitmapImageRep(
 				IntPtr.Zero,
@@ -157,17 +157,17 @@ namespace Desktop
 			gfx.RestoreState();
 
 			// Render watermark with version number
-			watermarkRenderer.a(
+			watermarkRenderer.DrawText(
 				gfx,
 				watermarkText,
 				windowFrame.Width / 2 - watermarkTextSize.Width / 2,
 				windowFrame.Height - watermarkTextSize.Height * 2,
 				watermarkTextSize.Height / 2 + 3,
-				WatermarkColor.A(BuildInfo.a()));
+				WatermarkColor.ToCGColor(ColorPalette.GetWatermarkColor()));
 
 			// Global state is restored only after all drawing is done. An exception earlier leaves
 			// it unrestored.
-			WatermarkRenderer.A(false);
+			WatermarkRenderer.SetRendering(false);
 			NSGraphicsContext.GlobalRestoreGraphicsState();
 
 			var imageData = bitmapRep.RepresentationUsingTypeProperties(NSBitmapImageFileType.Png, null);

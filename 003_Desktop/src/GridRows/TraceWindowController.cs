@@ -45,7 +45,7 @@ namespace GridRows
       /// Format placeholders: {0} target description, {1} data file path, {2} image path. Doubled
       /// braces survive string.Format as literal AppleScript record braces.
       /// </summary>
-      private const string SetPeriods = @"
+      private const string MailScript = @"
          set theSubject to ""IxdaRex Sample Set and Image, {0}""
          set theBody to ""I've included a screenshot and IxdaRex collected data to {0}.""
          set theDataName to ""Collected Data.pp2""
@@ -82,7 +82,7 @@ namespace GridRows
          Window.ContentView.TimeSliderView.Slider.Target = this;
          Window.ContentView.TimeSliderView.Slider.Action = new Selector("valueChanged:");
 
-         TraceGridTable.IsTargetHost = new TraceGridTableView.IsTargetHostDelegate(ViewModel.IsTargetHost);
+         TraceGridTable.IsTargetHost = ViewModel.IsTargetHost;
          TraceGridTable.GetTargetHost = GetTargetHost;
 
          _menu = new RowContextMenuHandler(new RowSelectionProvider(TraceGridTable.GetSelectedTableRows), TimeGraphView);
@@ -129,13 +129,11 @@ namespace GridRows
          {
             // The slider value holds Unix time; a value outside the DateTime range throws and
             // falls back to the current time.
-            var dateTime = ((long)slider.DoubleValue).FromUnixTime();
-            dateTimeUtc = dateTime.ToUniversalTime();
+            dateTimeUtc = ((long)slider.DoubleValue).FromUnixTime().ToUniversalTime();
          }
          catch (ArgumentOutOfRangeException)
          {
-            var dateTime = DateTime.UtcNow;
-            dateTimeUtc = dateTime.ToUniversalTime();
+            dateTimeUtc = DateTime.UtcNow.ToUniversalTime();
          }
 
          if (slider.UpdateView)
@@ -181,7 +179,7 @@ namespace GridRows
             return true;
          }
 
-         ShowNameChangeChangedDuringTraceErrorDialog();
+         ShowTargetChangeDuringTraceDialog();
 
          return false;
       }
@@ -388,7 +386,7 @@ namespace GridRows
 
             // Result 0 cancels, 1 opens the file in a new window, anything else replaces the
             // current session.
-            int result = await Alerts.ShowSheetChoiceAsync(Window, cts, NSAlertStyle.Informational, CloudConnectAppDelegate.ApplicationName, message, new AlertButton<int>[] { AlertButton<int>.A(StringTable.CancelLabel(), 0), AlertButton<int>.A(StringTable.OpenInNewWindowLabel(), 1), AlertButton<int>.A(StringTable.ReplaceSessionLabel(), 2) });
+            int result = await Alerts.ShowSheetChoiceAsync(Window, cts, NSAlertStyle.Informational, CloudConnectAppDelegate.ApplicationName, message, new AlertButton<int>[] { AlertButton<int>.Create(StringTable.CancelLabel(), 0), AlertButton<int>.Create(StringTable.OpenInNewWindowLabel(), 1), AlertButton<int>.Create(StringTable.ReplaceSessionLabel(), 2) });
             switch (result)
             {
                case 0:
@@ -561,7 +559,7 @@ namespace GridRows
 
          try
          {
-            IBaseConfiguration configuration = ((IPingServerSettings)CloudConnectAppDelegate.PingServer).GetConfigurations().FirstOrDefault(p => p.ID == selection.ConfigurationId);
+            IBaseConfiguration configuration = CloudConnectAppDelegate.PingServer.GetConfigurations().FirstOrDefault(p => p.ID == selection.ConfigurationId);
             if (configuration == null)
             {
                return;
@@ -796,8 +794,7 @@ namespace GridRows
             }
             catch (CrcValidationFailedException)
             {
-               var window = new ImportErrorDialog();
-               window.Show();
+               new ImportErrorDialog().Show();
             }
             catch (OperationCanceledException)
             {
@@ -830,8 +827,7 @@ namespace GridRows
          }
          catch (CrcValidationFailedException)
          {
-            var window = new ImportErrorDialog();
-            window.Show();
+            new ImportErrorDialog().Show();
          }
          catch (OperationCanceledException)
          {
@@ -874,7 +870,7 @@ namespace GridRows
 
             // Values are escaped before being placed inside AppleScript string literals so quotes
             // or backslashes in a target or path cannot end the literal early.
-            string script = string.Format(SetPeriods, EscapeAppleScript(ViewModel.TargetDescription), EscapeAppleScript(dataPath), EscapeAppleScript(imagePath));
+            string script = string.Format(MailScript, EscapeAppleScript(ViewModel.TargetDescription), EscapeAppleScript(dataPath), EscapeAppleScript(imagePath));
 
             // Script errors are discarded; the files are deleted in finally once the script
             // returns.
@@ -994,9 +990,9 @@ namespace GridRows
 
             UpdateWindowTitle();
 
-            string id = ViewModel.TargetPeriod == null ? string.Empty : ViewModel.TargetPeriod.ToString();
+            string period = ViewModel.TargetPeriod == null ? string.Empty : ViewModel.TargetPeriod.ToString();
 
-            TitleBar.SetData(ViewModel.TargetDescription ?? string.Empty, id);
+            TitleBar.SetData(ViewModel.TargetDescription ?? string.Empty, period);
             TitleBar.SetCollecting(e.NewStatus == CollectorStatus.Running);
             TitleBar.ActionsButton.Menu.SaveItem.Enabled = true;
             TitleBar.ActionsButton.Menu.ExportItem.Enabled = true;
@@ -1201,9 +1197,9 @@ namespace GridRows
 
       private void UpdateTargetRow()
       {
-         string id = ViewModel.TargetPeriod == null ? string.Empty : ViewModel.TargetPeriod.ToString();
+         string period = ViewModel.TargetPeriod == null ? string.Empty : ViewModel.TargetPeriod.ToString();
 
-         TitleBar.SetData(ViewModel.TargetDescription ?? string.Empty, id);
+         TitleBar.SetData(ViewModel.TargetDescription ?? string.Empty, period);
 
          DataRow row = TraceGridTable.GetTargetHostRow();
 

@@ -109,8 +109,8 @@ namespace App.Windows
                 var httpAddress = await CloudConnectAppDelegate.PingServer.GetAutoSentinelConfigLink ();
                 // The link is copied to the clipboard only when the alert is accepted; any failure
                 // in fetching or showing is logged.
-                var httpAnswering = await LinkAlert.ShowAsync (StringTable.SentinelLinkTitle (), StringTable.SentinelLinkMessage (), StringTable.CopyLinkButton (), null, httpAddress);
-                if (httpAnswering.Accepted) {
+                var answer = await LinkAlert.ShowAsync (StringTable.SentinelLinkTitle (), StringTable.SentinelLinkMessage (), StringTable.CopyLinkButton (), null, httpAddress);
+                if (answer.Accepted) {
                     ClipboardHelper.CopyToClipboard (httpAddress);
                 }
             } catch (Exception ex) {
@@ -201,7 +201,7 @@ namespace App.Windows
             using var imageStream = viewController.GetData (urn);
             var nsImage = new NSImage (NSData.FromStream (imageStream));
             var nsImageRect = new CGRect (new CGPoint (0f, 0f), nsImage.Size);
-            var cgImage = nsImage.AsCGImage (ref nsImageRect, (NSGraphicsContext)null, (NSDictionary)null);
+            var cgImage = nsImage.AsCGImage (ref nsImageRect, null, null);
             return new LiteHtmlSharp.CoreGraphics.ImageHolder () { Image = cgImage, Size = nsImage.Size };
         }
         /// <summary>
@@ -268,11 +268,11 @@ namespace App.Windows
             // maps. An element never bound here throws.
             element.RemovedFromDom += (sender) =>
             {
-                IHostedControl ti;
-                if (htmlElementFromOperationalControlContainer.TryGetValue (sender, out ti)) {
-                    ti.View.RemoveFromSuperview ();
+                IHostedControl boundControl;
+                if (htmlElementFromOperationalControlContainer.TryGetValue (sender, out boundControl)) {
+                    boundControl.View.RemoveFromSuperview ();
                     hostBoundElements.Remove (element.LiteHtmlTagIdent);
-                    controlHtmlElementFromOperationalControlView.Remove (ti);
+                    controlHtmlElementFromOperationalControlView.Remove (boundControl);
                     htmlElementFromOperationalControlContainer.Remove (sender);
                 } else {
                     throw new Exception (StringTable.HostedControlMissingError ());
@@ -311,13 +311,13 @@ namespace App.Windows
         /// </summary>
         private void applyOperationalControlIntoView (ControlHtmlElement element, IStyledControl target)
         {
-            var d2d = (LiteHtmlSharp.CoreGraphics.CGContainer)element.LiteHtmlContainer;
-            var optOutFontSize = d2d.DefaultFontSize;
-            var optOutFontFamily = d2d.DefaultFontName;
-            var optOutDefaultColor = d2d.DefaultFontColor;
-            var optOutStyle = element.HtmlElement.GetStyle ();
-            ((NSControl)target).Font = NSFont.FromFontName (optOutFontFamily, optOutFontSize);
-            target.SetFontColor (optOutDefaultColor);
+            var container = (LiteHtmlSharp.CoreGraphics.CGContainer)element.LiteHtmlContainer;
+            var fontSize = container.DefaultFontSize;
+            var fontFamily = container.DefaultFontName;
+            var fontColor = container.DefaultFontColor;
+            var style = element.HtmlElement.GetStyle ();
+            ((NSControl)target).Font = NSFont.FromFontName (fontFamily, fontSize);
+            target.SetFontColor (fontColor);
         }
         private void controlHtmlOperationalControlCreated (TextBoxControlHtmlElement element)
         {
@@ -374,7 +374,7 @@ namespace App.Windows
             };
             nsRadio.OnValueChanged (sender =>
             {
-                ((CheckableControlHtmlElement)element).IsChecked = nsRadio.IsChecked ();
+                element.IsChecked = nsRadio.IsChecked ();
             });
             // Registered with the radio registry so buttons sharing a group name can be handled
             // together.
