@@ -8,12 +8,12 @@ using Seldevel.Controller;
 namespace App.Sessions
 {
     /// <summary>The time graph of one host: its statistics over the view's graph period.</summary>
-    public class ar : IDisposable
+    public class HostTimeGraph : IDisposable
     {
-        readonly EB _viewModel;
+        readonly TraceImageViewModel _viewModel;
         readonly IHost _host;
 
-        public ar(EB viewModel, IHost host)
+        public HostTimeGraph(TraceImageViewModel viewModel, IHost host)
         {
             _viewModel = viewModel;
             _host = host;
@@ -22,26 +22,26 @@ namespace App.Sessions
         public int Width { get; private set; }
         public IRouteHostStats Data { get; private set; }
 
-        public void a(int width) => Width = width;
+        public void SetWidth(int width) => Width = width;
 
         /// <summary>Loads the samples of the graph period that ends at the graph's end.</summary>
-        public async Task A(bool reload, bool animate)
+        public async Task LoadAsync(bool reload, bool animate)
         {
             if (Data != null && !reload)
                 return;
-            var end = _viewModel.CG.GraphEnd;
-            Data = await _viewModel.Collector.GetTraceStatsByHostIDsAsync(new[] { _host.HostID }, end - _viewModel.CG.GraphPeriod, end, _viewModel.StatDefIds());
+            var end = _viewModel.TimeWindow.GraphEnd;
+            Data = await _viewModel.Collector.GetTraceStatsByHostIDsAsync(new[] { _host.HostID }, end - _viewModel.TimeWindow.GraphPeriod, end, _viewModel.StatDefIds());
         }
 
         public void Dispose() => Data = null;
     }
 
     /// <summary>The trace graph: one row per host of the route, over the focus period.</summary>
-    public class aU
+    public class RouteTraceGraph
     {
-        readonly EB _viewModel;
+        readonly TraceImageViewModel _viewModel;
 
-        public aU(EB viewModel)
+        public RouteTraceGraph(TraceImageViewModel viewModel)
         {
             _viewModel = viewModel;
         }
@@ -50,15 +50,15 @@ namespace App.Sessions
         public IRouteHostStats Data { get; private set; }
 
         /// <summary>Loads the route's statistics for the focus period that ends at this time.</summary>
-        public async Task a(DateTime end)
+        public async Task LoadAsync(DateTime end)
         {
             var collector = _viewModel.Collector;
             Hosts = collector.GetRouteHosts() ?? new IHost[0];
-            Data = await collector.GetTraceStatsByHostIDsAsync(Hosts.Select(h => h.HostID).ToArray(), end - _viewModel.CG.FocusPeriod, end, _viewModel.StatDefIds());
+            Data = await collector.GetTraceStatsByHostIDsAsync(Hosts.Select(h => h.HostID).ToArray(), end - _viewModel.TimeWindow.FocusPeriod, end, _viewModel.StatDefIds());
         }
 
         /// <summary>Lets go of the loaded route.</summary>
-        public void h()
+        public void Clear()
         {
             Hosts = new IHost[0];
             Data = null;
@@ -66,46 +66,46 @@ namespace App.Sessions
     }
 
     /// <summary>Lays out a view's graphs on a canvas: the trace graph's rows above the time graph.</summary>
-    public class aK
+    public class GraphImageLayout
     {
         const double RowHeight = 20.0;
         const double HeaderHeight = 24.0;
 
-        readonly EB _viewModel;
-        readonly aU _traceGraph;
+        readonly TraceImageViewModel _viewModel;
+        readonly RouteTraceGraph _traceGraph;
 
-        public aK(EB viewModel, aU traceGraph)
+        public GraphImageLayout(TraceImageViewModel viewModel, RouteTraceGraph traceGraph)
         {
             _viewModel = viewModel;
             _traceGraph = traceGraph;
         }
 
         /// <summary>The trace graph's height: a header and a row per host.</summary>
-        public double A() => HeaderHeight + RowHeight * (_traceGraph?.Hosts.Length ?? 0);
+        public double GetTraceGraphHeight() => HeaderHeight + RowHeight * (_traceGraph?.Hosts.Length ?? 0);
 
         /// <summary>Both graphs on one canvas, made by the callback in the size they need together.</summary>
-        public async Task A(double width, double timeGraphHeight, ColumnDefs config, object style, Func<double, double, IImageCanvas> createCanvas, Action<string, object[]> log)
+        public async Task DrawAsync(double width, double timeGraphHeight, ColumnDefs config, object style, Func<double, double, IImageCanvas> createCanvas, Action<string, object[]> log)
         {
-            var traceHeight = A();
+            var traceHeight = GetTraceGraphHeight();
             var canvas = createCanvas(width, traceHeight + timeGraphHeight);
-            A(canvas, new Size(width, traceHeight), config, style);
-            using (var timeGraph = await _viewModel.B(_viewModel.Collector.TargetHost))
+            DrawTraceGraph(canvas, new Size(width, traceHeight), config, style);
+            using (var timeGraph = await _viewModel.GetTimeGraphAsync(_viewModel.Collector.TargetHost))
             {
-                timeGraph.a((int)width);
-                await timeGraph.A(true, false);
+                timeGraph.SetWidth((int)width);
+                await timeGraph.LoadAsync(true, false);
                 log?.Invoke("DrawTimegraph", new object[] { width, timeGraphHeight });
-                await b(timeGraph, canvas, new Size(width, timeGraphHeight));
+                await DrawTimeGraphAsync(timeGraph, canvas, new Size(width, timeGraphHeight));
             }
         }
 
         /// <summary>Draws the trace graph's rows. The canvas keeps no drawing, so only its scale is set.</summary>
-        public void A(IImageCanvas canvas, Size size, ColumnDefs config, object style)
+        public void DrawTraceGraph(IImageCanvas canvas, Size size, ColumnDefs config, object style)
         {
             canvas.Scale(1);
         }
 
         /// <summary>Draws a time graph. The canvas keeps no drawing, so only its scale is set.</summary>
-        public Task b(ar timeGraph, IImageCanvas canvas, Size size)
+        public Task DrawTimeGraphAsync(HostTimeGraph timeGraph, IImageCanvas canvas, Size size)
         {
             canvas.Scale(1);
             return Task.CompletedTask;

@@ -308,37 +308,37 @@ namespace Seldevel.Alerts.Actions
             config.AllStatDefs = hsSelections;
 
             var ds = DisplaySettings.GetDefaults();
-            var traceVM = new EB(pingServer, licenseService, ds, new GeneralSettings(), config, (a, t) => a());
+            var traceVM = new TraceImageViewModel(pingServer, licenseService, ds, new GeneralSettings(), config, (a, t) => a());
 
-            ((ae)traceVM).A(TriggerContextException);
-            await traceVM.A(templateDataSource.Collector);
-            var targetInfo = traceVM.O();
-            traceVM.CG.a(ofLast);
-            traceVM.CG.B(ofLast);
-            traceVM.CG.A(ofLast);
-            traceVM.CG.B(targetInfo.End);
-            traceVM.CG.A(targetInfo.End);
-            traceVM.CG.a(targetInfo.Start);
+            ((IExceptionReporting)traceVM).SetExceptionHandler(TriggerContextException);
+            await traceVM.OpenAsync(templateDataSource.Collector);
+            var targetInfo = traceVM.GetDataRange();
+            traceVM.TimeWindow.SetFocusPeriod(ofLast);
+            traceVM.TimeWindow.SetGraphPeriod(ofLast);
+            traceVM.TimeWindow.SetSliderPeriod(ofLast);
+            traceVM.TimeWindow.SetGraphEnd(targetInfo.End);
+            traceVM.TimeWindow.SetFocusEnd(targetInfo.End);
+            traceVM.TimeWindow.SetDataStart(targetInfo.Start);
 
-            ar tgraph = null;
-            aU ugraph = null;
+            HostTimeGraph tgraph = null;
+            RouteTraceGraph ugraph = null;
             try
             {
                 if (includeTimegraph)
                 {
-                    tgraph = await traceVM.B(templateDataSource.Host);
-                    tgraph.a((int)sizeWidth);
-                    await tgraph.A(true, false);
+                    tgraph = await traceVM.GetTimeGraphAsync(templateDataSource.Host);
+                    tgraph.SetWidth((int)sizeWidth);
+                    await tgraph.LoadAsync(true, false);
                 }
 
                 if (includeTracegraph)
                 {
-                    ugraph = traceVM.j();
+                    ugraph = traceVM.GetTraceGraph();
                     // This call blocks synchronously on an async call inside an async method.
-                    ugraph.a(targetInfo.End).GetAwaiter().GetResult();
+                    ugraph.LoadAsync(targetInfo.End).GetAwaiter().GetResult();
                 }
 
-                var ggraph = new aK(traceVM, ugraph);
+                var ggraph = new GraphImageLayout(traceVM, ugraph);
 
                 NGraphics.IImageCanvas canvas = null;
                 // When both graphs are drawn, the canvas is created inside a callback so its size
@@ -346,9 +346,9 @@ namespace Seldevel.Alerts.Actions
                 // factor is fixed at 1.
                 if (includeTimegraph && includeTracegraph)
                 {
-                    await ggraph.A(sizeWidth, sizeHeight, config, null, (w, h) => {
+                    await ggraph.DrawAsync(sizeWidth, sizeHeight, config, null, (w, h) => {
                         var scale = 1;
-                        LogEvent?.Invoke("CreatePlatformCanvas_w_h", new object[] { traceVM.I().SessionID, w, h });
+                        LogEvent?.Invoke("CreatePlatformCanvas_w_h", new object[] { traceVM.GetSession().SessionID, w, h });
                         canvas = CreatePlatformCanvas(new NGraphics.Size(w*scale, h*scale));
                         NGraphics.CanvasEx.Scale(canvas, scale);
                         return canvas;
@@ -358,27 +358,27 @@ namespace Seldevel.Alerts.Actions
                 {
                     // When only the trace graph is drawn, the height comes from the graph itself,
                     // and the requested height is ignored.
-                    var height = ggraph.A();
+                    var height = ggraph.GetTraceGraphHeight();
                     var size = new NGraphics.Size(sizeWidth, height);
-                    LogEvent?.Invoke("CreatePlatformCanvas_size", new object[] { traceVM.I().SessionID, sizeWidth, height });
+                    LogEvent?.Invoke("CreatePlatformCanvas_size", new object[] { traceVM.GetSession().SessionID, sizeWidth, height });
                     canvas = CreatePlatformCanvas(size);
-                    LogEvent?.Invoke("CreatePlatformCanvas_size_done", new object[] { traceVM.I().SessionID, sizeWidth, height });
+                    LogEvent?.Invoke("CreatePlatformCanvas_size_done", new object[] { traceVM.GetSession().SessionID, sizeWidth, height });
                     NGraphics.CanvasEx.Scale(canvas, 1);
-                    ggraph.A(canvas, size, config, null);
+                    ggraph.DrawTraceGraph(canvas, size, config, null);
                 }
                 else if (includeTimegraph)
                 {
                     var size = new NGraphics.Size(sizeWidth, sizeHeight);
 
-                    LogEvent?.Invoke("CreatePlatformCanvas_size", new object[] { traceVM.I().SessionID, sizeWidth, sizeHeight });
+                    LogEvent?.Invoke("CreatePlatformCanvas_size", new object[] { traceVM.GetSession().SessionID, sizeWidth, sizeHeight });
                     canvas = CreatePlatformCanvas(size);
                     NGraphics.CanvasEx.Scale(canvas, 1);
-                    LogEvent?.Invoke("CreatePlatformCanvas_size_done", new object[] { traceVM.I().SessionID, sizeWidth, sizeHeight });
-                    await ggraph.b(tgraph, canvas, size);
+                    LogEvent?.Invoke("CreatePlatformCanvas_size_done", new object[] { traceVM.GetSession().SessionID, sizeWidth, sizeHeight });
+                    await ggraph.DrawTimeGraphAsync(tgraph, canvas, size);
                 }
 
                 var memStream = new System.IO.MemoryStream();
-                LogEvent?.Invoke("SaveAsPng", new object[] { traceVM.I().SessionID, sizeWidth, sizeHeight });
+                LogEvent?.Invoke("SaveAsPng", new object[] { traceVM.GetSession().SessionID, sizeWidth, sizeHeight });
                 // This requires one of the three branches above to have assigned a canvas. At
                 // least one include flag must be true.
                 canvas.GetImage().SaveAsPng(memStream);
@@ -394,7 +394,7 @@ namespace Seldevel.Alerts.Actions
             }
             finally
             {
-                ugraph?.h();
+                ugraph?.Clear();
                 tgraph?.Dispose();
             }
         }

@@ -11,9 +11,9 @@ using Seldevel.Settings;
 namespace App.Sessions
 {
     /// <summary>A view model that reports the exceptions of its background work to a handler.</summary>
-    public interface ae
+    public interface IExceptionReporting
     {
-        void A(Action<Exception> handler);
+        void SetExceptionHandler(Action<Exception> handler);
     }
 
     /// <summary>The time window of a trace view: the statistics' focus, the time graph's span and their ends.</summary>
@@ -26,64 +26,64 @@ namespace App.Sessions
         public DateTime FocusEnd { get; private set; }
         public DateTime DataStart { get; private set; }
 
-        public void a(TimeSpan focusPeriod) => FocusPeriod = focusPeriod;
-        public void B(TimeSpan graphPeriod) => GraphPeriod = graphPeriod;
-        public void A(TimeSpan sliderPeriod) => SliderPeriod = sliderPeriod;
-        public void B(DateTime graphEnd) => GraphEnd = graphEnd;
-        public void A(DateTime focusEnd) => FocusEnd = focusEnd;
-        public void a(DateTime dataStart) => DataStart = dataStart;
+        public void SetFocusPeriod(TimeSpan focusPeriod) => FocusPeriod = focusPeriod;
+        public void SetGraphPeriod(TimeSpan graphPeriod) => GraphPeriod = graphPeriod;
+        public void SetSliderPeriod(TimeSpan sliderPeriod) => SliderPeriod = sliderPeriod;
+        public void SetGraphEnd(DateTime graphEnd) => GraphEnd = graphEnd;
+        public void SetFocusEnd(DateTime focusEnd) => FocusEnd = focusEnd;
+        public void SetDataStart(DateTime dataStart) => DataStart = dataStart;
     }
 
     /// <summary>
     /// A trace view model without a window: it opens a session of the ping server and makes the
-    /// session's time graph (ar) and trace graph (aU) for an image.
+    /// session's time graph (HostTimeGraph) and trace graph (RouteTraceGraph) for an image.
     /// </summary>
-    public class EB : ae
+    public class TraceImageViewModel : IExceptionReporting
     {
         readonly IPingServer _pingServer;
         readonly Action<Action, string> _dispatch;
         Action<Exception> _exceptionHandler;
-        DateTimeRange _targetInfo;
+        DateTimeRange _dataRange;
 
-        public EB(IPingServer pingServer, ILicenseService licenseService, DisplaySettings displaySettings, GeneralSettings generalSettings, ColumnDefs config, Action<Action, string> dispatch)
+        public TraceImageViewModel(IPingServer pingServer, ILicenseService licenseService, DisplaySettings displaySettings, GeneralSettings generalSettings, ColumnDefs config, Action<Action, string> dispatch)
         {
             _pingServer = pingServer;
             LicenseService = licenseService;
             DisplaySettings = displaySettings;
             Config = config;
             _dispatch = dispatch;
-            CG.a(displaySettings.FocusPeriod);
-            CG.B(displaySettings.GraphPeriod);
+            TimeWindow.SetFocusPeriod(displaySettings.FocusPeriod);
+            TimeWindow.SetGraphPeriod(displaySettings.GraphPeriod);
         }
 
         public ILicenseService LicenseService { get; }
         public DisplaySettings DisplaySettings { get; }
         public ColumnDefs Config { get; }
         public ICollector Collector { get; private set; }
-        public TimeWindow CG { get; } = new TimeWindow();
+        public TimeWindow TimeWindow { get; } = new TimeWindow();
 
-        void ae.A(Action<Exception> handler) => _exceptionHandler = handler;
+        void IExceptionReporting.SetExceptionHandler(Action<Exception> handler) => _exceptionHandler = handler;
 
         internal void ReportException(Exception e) => _dispatch(() => _exceptionHandler?.Invoke(e), nameof(ReportException));
 
         /// <summary>Opens the collector's session and reads the range of its data.</summary>
-        public async Task A(ICollector collector)
+        public async Task OpenAsync(ICollector collector)
         {
             Collector = collector;
-            _targetInfo = await collector.GetDataTemporalsAsync();
+            _dataRange = await collector.GetDataTemporalsAsync();
         }
 
         /// <summary>The range of the session's data.</summary>
-        public DateTimeRange O() => _targetInfo;
+        public DateTimeRange GetDataRange() => _dataRange;
 
         /// <summary>The stored session shown.</summary>
-        public ISessionSnapshot I() => (Collector as HostCollector)?.Session;
+        public ISessionSnapshot GetSession() => (Collector as HostCollector)?.Session;
 
         /// <summary>The time graph of one host.</summary>
-        public Task<ar> B(IHost host) => Task.FromResult(new ar(this, host));
+        public Task<HostTimeGraph> GetTimeGraphAsync(IHost host) => Task.FromResult(new HostTimeGraph(this, host));
 
         /// <summary>The trace graph of the route.</summary>
-        public aU j() => new aU(this);
+        public RouteTraceGraph GetTraceGraph() => new RouteTraceGraph(this);
 
         internal int[] StatDefIds() => Config.AllStatDefs.Defs.Select(d => d.ID).ToArray();
     }
