@@ -111,8 +111,8 @@ namespace Seldevel.Tests
 
 			var result = await WaitForAsync<CommandResultsMessage>(hub, r => r.RequestId == "rec-2");
 			Assert.True(result.Success, result.MessageResultJson);
-			Assert.Equal("127.0.0.1", Server.FindCollector("r2").GetHost().IPAddress.ToString());
-			Assert.Equal("127.0.0.2", other.GetHost().IPAddress.ToString());
+			Assert.Equal("127.0.0.1", Server.FindCollector("r2").GetTargetHost().IPAddress.ToString());
+			Assert.Equal("127.0.0.2", other.GetTargetHost().IPAddress.ToString());
 		}
 
 		[Fact]
@@ -132,7 +132,7 @@ namespace Seldevel.Tests
 		{
 			var hub = await JoinAsync(44);
 			var collector = await SessionAsync(hub, 44, 4, "s-4", "127.0.0.1");
-			var route = new RouteRecord(new[] { collector.GetHost() }) { ObjectID = 1 };
+			var route = new RouteRecord(new[] { collector.GetTargetHost() }) { ObjectID = 1 };
 			var now = DateTime.UtcNow;
 			var second = now.AddTicks(-(now.Ticks % TimeSpan.TicksPerSecond));
 			var sets = new[] { second, second.AddMilliseconds(1) }.Select(time =>

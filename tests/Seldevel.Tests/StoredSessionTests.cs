@@ -38,7 +38,7 @@ namespace Seldevel.Tests
         public async Task ClosedTraceReopensWithItsSamplesAndHostAlias()
         {
             var collector = await TraceAsync(3);
-            var host = collector.GetHost();
+            var host = collector.GetTargetHost();
             await collector.HostRegistry.SetAliasNameAsync(host, "lab");
             await collector.HostRegistry.SetCustomValueAsync(host, "site", "north");
             await collector.CloseAsync(false);
@@ -105,7 +105,7 @@ namespace Seldevel.Tests
             await WaitUntilAsync(() => Task.FromResult(collector.DataRegistry.CachedSamples.Last().SampleTime - collector.DataRegistry.CachedSamples.First().SampleTime > TimeSpan.FromSeconds(4)));
             await collector.PauseAsync();
             var samples = collector.DataRegistry.CachedSamples.GetRange(DateTime.MinValue, DateTime.MaxValue);
-            var (start, end, host) = (samples.First().SampleTime, samples.Last().SampleTime, collector.GetHost());
+            var (start, end, host) = (samples.First().SampleTime, samples.Last().SampleTime, collector.GetTargetHost());
 
             var stat = (await collector.GetTraceStatsByHostIDsAsync(new[] { host.HostID }, start, end, null)).Stats[0];
 

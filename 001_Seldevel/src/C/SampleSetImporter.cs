@@ -27,7 +27,7 @@ namespace C
                 Name = collector.CollectorName,
                 Owner = owner,
                 Target = collector.CollectorName,
-                TargetAddress = collector.GetHost()?.IPAddress?.ToString(),
+                TargetAddress = collector.GetTargetHost()?.IPAddress?.ToString(),
                 Route = collector.GetRouteHosts().Select(h => h.HostID).ToArray()
             };
             file.Hosts.AddRange(collector.HostRegistry.GetHosts().Select(h => new SessionFileHost { HostID = h.HostID, IPAddress = h.IPAddress?.ToString(), HostName = h.HostName, AliasName = h.AliasName }));

@@ -10,7 +10,7 @@ namespace App.Remoting
     public class CollectorPool
     {
         /// <summary>The packet types the engine sends, numbered as the hub knows them.</summary>
-        public static readonly List<PacketGenInfo> gE = PingType.All.Select((t, i) => new PacketGenInfo { GenericPacketType = i, PingTypeID = t.ID }).ToList();
+        public static readonly List<PacketGenInfo> PacketGenInfos = PingType.All.Select((t, i) => new PacketGenInfo { GenericPacketType = i, PingTypeID = t.ID }).ToList();
 
         private readonly SettingStorage settings;
 

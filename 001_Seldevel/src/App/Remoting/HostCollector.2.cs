@@ -16,30 +16,30 @@ namespace App.Remoting
     public partial class HostCollector : RemotableService, ICollector
     {
         #region Private, Internal, and Protected
-        private async Task PowerRenameMagnetoAsync(int op)
+        private async Task RefreshHostNameAsync(int hostId)
         {
-            HostRecord host = (HostRecord)this.GetHost(op);
+            HostRecord host = (HostRecord)this.GetHost(hostId);
             // The name is cleared before DNS resolution is started, so the host shows no old name
             // while the lookup runs.
-            await this.RenameHostAsync(op, string.Empty);
+            await this.RenameHostAsync(hostId, string.Empty);
             this.HostRegistry.BeginResolveDnsName(this.DnsResolver, host);
         }
 
-        private async Task SetHostAliasAsync(int op,
-            string paramaliasName)
+        private async Task SetHostAliasAsync(int hostId,
+            string aliasName)
         {
-            HostRecord host = (HostRecord)this.GetHost(op);
-            await this.HostRegistry.SetAliasNameAsync(host, paramaliasName);
+            HostRecord host = (HostRecord)this.GetHost(hostId);
+            await this.HostRegistry.SetAliasNameAsync(host, aliasName);
         }
 
-        private async Task InitializeCustomValueAsync(int op,
+        private async Task SetHostCustomValueAsync(int hostId,
             string name, string value)
         {
-            await this.HostRegistry.SetCustomValueAsync((HostRecord)this.GetHost(op),
+            await this.HostRegistry.SetCustomValueAsync((HostRecord)this.GetHost(hostId),
                             name, value);
         }
 
-        private async Task taskAsync(string sentinelID)
+        private async Task UploadSamplesAsync(string sentinelID)
         {
             this.SetNeedsUpload(true);
 

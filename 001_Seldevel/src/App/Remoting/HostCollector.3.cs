@@ -136,7 +136,7 @@ namespace App.Remoting
         }
 
         /// <summary>The target host.</summary>
-        public HostRecord GetHost() => _TargetHost;
+        public HostRecord GetTargetHost() => _TargetHost;
 
         /// <summary>The key of the stored session this collector writes to.</summary>
         public string SessionKey { get; private set; }

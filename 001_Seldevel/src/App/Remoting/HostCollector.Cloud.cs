@@ -82,7 +82,7 @@ namespace App.Remoting
         /// Takes a host's result: a route that comes with it becomes the collector's route, and the
         /// result joins the collector's sample set of its time, at its place on the route.
         /// </summary>
-        internal async Task A(Seldevel.Controller.eg hostEvent)
+        internal async Task ApplyHostResultAsync(Seldevel.Controller.eg hostEvent)
         {
             if (hostEvent.RouteHostIDs != null)
                 SetImportedRoute(hostEvent.RouteHostIDs.Select(HostRegistry.GetHostByHostID).Where(host => host != null));

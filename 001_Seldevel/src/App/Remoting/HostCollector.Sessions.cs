@@ -63,7 +63,7 @@ namespace App.Remoting
         /// the route's hosts when asked, then one line per sample set, its time in the timeFormat
         /// ("u" when empty) and each host's reply time in ms, blank when the host was not pinged.
         /// </summary>
-        public async Task A(Stream output, bool includeHeader, string timeFormat, DateRange range, CancellationToken cancellationToken)
+        public async Task WriteCsvAsync(Stream output, bool includeHeader, string timeFormat, DateRange range, CancellationToken cancellationToken)
         {
             var from = range == null ? DateTime.MinValue : new DateTime(range.GetStartTicks(), DateTimeKind.Utc);
             var to = range == null ? DateTime.MaxValue : new DateTime(range.GetEndTicks(), DateTimeKind.Utc);

@@ -119,9 +119,9 @@ namespace App.Remoting
                 return statsResult;
                 }
 
-            var dtRangeInRegistry = await GetDataTemporalsAsync();
-            var dataEnd = dtRangeInRegistry.End;
-            var ssBucketSize = _EngineSettings.AggregationBucketSize;
+            var registryRange = await GetDataTemporalsAsync();
+            var dataEnd = registryRange.End;
+            var bucketSize = _EngineSettings.AggregationBucketSize;
 
             // Get any aggregate data - get any data to be displayed in the graph.
             bool hasExistingData = false;
@@ -132,11 +132,11 @@ namespace App.Remoting
                 // aggregate bucket lies fully inside the range. For example, 10:02 becomes 10:05,
                 // and raw samples cover 10:02 to 10:05.
                 if (Start >= DataStartDate)
-                    windowStart = Start.CeilToWholePeriod (ssBucketSize);
+                    windowStart = Start.CeilToWholePeriod (bucketSize);
                 else
-                    windowStart = Start.FloorToWholePeriod (ssBucketSize);
+                    windowStart = Start.FloorToWholePeriod (bucketSize);
 
-                var aggEndFloored = End.FloorToWholePeriod (ssBucketSize);
+                var aggEndFloored = End.FloorToWholePeriod (bucketSize);
                 // The aggregate window stops one tick before End is floored to a bucket boundary,
                 // so a partly filled last bucket is left to raw samples. For example, with
                 // 5-minute buckets and End 10:07, the floor is 10:05 and windowEnd is
@@ -220,14 +220,14 @@ namespace App.Remoting
             // The result holds exactly one entry per requested host ID, in the same order.
             statsResult.Stats = new IRouteHostStat[HostIds.Length];
 
-            var collectorState = new HostStatDefList (_StatSettings.HostStats);
-            string hostName = null;
-            if (collectorState.ConfigurationName != null)
-                hostName = GetServerConfiguration ().Name;
+            var statDefs = new HostStatDefList (_StatSettings.HostStats);
+            string configurationName = null;
+            if (statDefs.ConfigurationName != null)
+                configurationName = GetServerConfiguration ().Name;
 
             // The counter is declared outside the loop, so its value carries from one host to the
             // next.
-            ushort hostCounter = 0;
+            ushort ttl = 0;
 
             // Go through each host and get the data of that host.
             for (int hostIndex = 0; hostIndex < HostIds.Length; hostIndex++)
@@ -298,18 +298,18 @@ namespace App.Remoting
                     shortHost.IsTemporaryForShortDataLoad = true;
 
                     // Recent samples end at the earliest of now, End and the newest registry data.
-                    var aggToEnd = recentStart < End ? recentStart : End;
+                    var recentEnd = recentStart < End ? recentStart : End;
 
-                    if (aggToEnd > dataEnd)
-                        aggToEnd = dataEnd;
+                    if (recentEnd > dataEnd)
+                        recentEnd = dataEnd;
 
-                    if (windowEnd < aggToEnd)
+                    if (windowEnd < recentEnd)
                         {
-                        if (aggToEnd - windowEnd > TimeSpan.FromMinutes (10))
+                        if (recentEnd - windowEnd > TimeSpan.FromMinutes (10))
                             Console.WriteLine (string.Format ("GetCachedRouteHostStats ({0}): aggToEnd - utcFrom " +
-                                "\nutcFrom = {2}, aggToEnd = {3}", CollectorName, windowEnd, aggToEnd, hasExistingData));
+                                "\nutcFrom = {2}, aggToEnd = {3}", CollectorName, windowEnd, recentEnd, hasExistingData));
 
-                        shortSamples.AddRange (await DesignatedPingType.GetSamplesAsync (DataRegistry, shortHost, windowEnd, aggToEnd, CancelToken));
+                        shortSamples.AddRange (await DesignatedPingType.GetSamplesAsync (DataRegistry, shortHost, windowEnd, recentEnd, CancelToken));
                         }
                     }
 
@@ -328,9 +328,9 @@ namespace App.Remoting
                 // of the latest recent sample. When there are no recent samples, the value left by
                 // the previous host stays in place.
                 if (currentHost.HostID == 0)
-                    hostCounter++;
+                    ttl++;
                 else
-                    shortSamples.LastOrDefault ()?.Hops.TryGetTtl (currentHost.HostID, out hostCounter);
+                    shortSamples.LastOrDefault ()?.Hops.TryGetTtl (currentHost.HostID, out ttl);
 
                 // The order matters: the leading aggregate goes first, then stored items, then
                 // recent samples last. The backwards scan below depends on the newest data being
@@ -341,18 +341,18 @@ namespace App.Remoting
                 if (aggregateSample != null)
                     hostSamples.Insert (0, aggregateSample);
 
-                var currentStat = new RouteHostStat (currentHost.HostID, StatOrigin.Collector, collectorState);
+                var currentStat = new RouteHostStat (currentHost.HostID, StatOrigin.Collector, statDefs);
                 currentStat.From = Start;
                 currentStat.To = End;
 
                 // Averages are weighted by count. For example, records with average 10 and count 4
                 // plus average 20 and count 1 give (40 + 20) / 5 = 12.
-                double averageTimesCountLeft1 = 0.0, averageTimesCountRight2 = 0.0, averageTimesCountTotal = 0.0;
+                double weightedAverageSum = 0.0, replyCount = 0.0, weightedAverage2Sum = 0.0;
                 // -1 marks a minimum or maximum not yet seen. A value of -1 in a record is
                 // ignored.
-                float minLeft1 = -1, maxRight2 = -1;
+                float minimum = -1, maximum = -1;
                 int totalCount = 0;
-                int totalEvents = 0;
+                int totalNotDone = 0;
 
                 foreach (var individualSample in hostSamples)
                     {
@@ -360,21 +360,21 @@ namespace App.Remoting
                     // one.
                     var individualRecord = (PingSampleRecord)individualSample;
                     totalCount += (int)individualRecord.TotalCount;
-                    totalEvents += (int)individualRecord.TotalNotDone;
+                    totalNotDone += (int)individualRecord.TotalNotDone;
 
-                    averageTimesCountLeft1 += individualRecord.ReplyTimeAverage * individualRecord.Count;
-                    averageTimesCountRight2 += individualRecord.Count;
-                    averageTimesCountTotal += individualRecord.ReplyTimeAverage2 * individualRecord.Count;
+                    weightedAverageSum += individualRecord.ReplyTimeAverage * individualRecord.Count;
+                    replyCount += individualRecord.Count;
+                    weightedAverage2Sum += individualRecord.ReplyTimeAverage2 * individualRecord.Count;
 
                     if (individualRecord.ReplyTimeMinimum > -1)
                         {
-                        if (minLeft1 == -1 || minLeft1 > individualRecord.ReplyTimeMinimum)
-                            minLeft1 = individualRecord.ReplyTimeMinimum;
+                        if (minimum == -1 || minimum > individualRecord.ReplyTimeMinimum)
+                            minimum = individualRecord.ReplyTimeMinimum;
                         }
                     if (individualRecord.ReplyTimeMaximum > -1)
                         {
-                        if (maxRight2 == -1 || maxRight2 < individualRecord.ReplyTimeMaximum)
-                            maxRight2 = individualRecord.ReplyTimeMaximum;
+                        if (maximum == -1 || maximum < individualRecord.ReplyTimeMaximum)
+                            maximum = individualRecord.ReplyTimeMaximum;
                         }
                     }
 
@@ -423,62 +423,62 @@ namespace App.Remoting
                     latestReplyTimeMillisecondsAverage = FloatComparer.NullPing;
                     }
 
-                collectorState.HasAlert.SetValue (currentStat, false, HostHasAlert (currentHost.HostID));
-                collectorState.LatestReplyAvailable.SetValue (currentStat, false, anySampleRecordHasPingReply);
-                collectorState.LatestReplyTimeMillisecondsAverage.SetValue (currentStat, 0f, latestReplyTimeMillisecondsAverage);
+                statDefs.HasAlert.SetValue (currentStat, false, HostHasAlert (currentHost.HostID));
+                statDefs.LatestReplyAvailable.SetValue (currentStat, false, anySampleRecordHasPingReply);
+                statDefs.LatestReplyTimeMillisecondsAverage.SetValue (currentStat, 0f, latestReplyTimeMillisecondsAverage);
 
                 // When no replies were counted, all reply-time figures become NaN rather than
                 // dividing by zero.
-                if (averageTimesCountRight2 > 0)
+                if (replyCount > 0)
                     {
-                    collectorState.ReplyTimeMillisecondsAverage.SetValue (currentStat, 0f,
-                        (float)(averageTimesCountLeft1 / averageTimesCountRight2));
+                    statDefs.ReplyTimeMillisecondsAverage.SetValue (currentStat, 0f,
+                        (float)(weightedAverageSum / replyCount));
 
                     // A NaN minimum or maximum means replies were counted but no record carried a
                     // valid extreme.
-                    collectorState.ReplyTimeMillisecondsMinimum.SetValue (
-                        currentStat, 0f, minLeft1 == -1 ? Single.NaN : minLeft1);
+                    statDefs.ReplyTimeMillisecondsMinimum.SetValue (
+                        currentStat, 0f, minimum == -1 ? Single.NaN : minimum);
 
-                    collectorState.ReplyTimeMillisecondsMaximum.SetValue (
-                        currentStat, 0f, maxRight2 == -1 ? Single.NaN : maxRight2);
+                    statDefs.ReplyTimeMillisecondsMaximum.SetValue (
+                        currentStat, 0f, maximum == -1 ? Single.NaN : maximum);
 
-                    collectorState.R2MS.SetValue (currentStat, 0f, (float)(averageTimesCountTotal / averageTimesCountRight2));
+                    statDefs.R2MS.SetValue (currentStat, 0f, (float)(weightedAverage2Sum / replyCount));
                     }
                 else
                     {
-                    collectorState.R2MS.SetValue (currentStat, 0f, Single.NaN);
-                    collectorState.ReplyTimeMillisecondsAverage.SetValue (currentStat, 0f, Single.NaN);
-                    collectorState.ReplyTimeMillisecondsMinimum.SetValue (currentStat, 0f, Single.NaN);
-                    collectorState.ReplyTimeMillisecondsMaximum.SetValue (currentStat, 0f, Single.NaN);
+                    statDefs.R2MS.SetValue (currentStat, 0f, Single.NaN);
+                    statDefs.ReplyTimeMillisecondsAverage.SetValue (currentStat, 0f, Single.NaN);
+                    statDefs.ReplyTimeMillisecondsMinimum.SetValue (currentStat, 0f, Single.NaN);
+                    statDefs.ReplyTimeMillisecondsMaximum.SetValue (currentStat, 0f, Single.NaN);
                     }
 
-                collectorState.TotalCount.SetValue (currentStat, 0, totalCount);
-                collectorState.TotalNotDone.SetValue (currentStat, 0, totalEvents);
-                collectorState.Ttl.SetValue (currentStat, (ushort)0, hostCounter);
+                statDefs.TotalCount.SetValue (currentStat, 0, totalCount);
+                statDefs.TotalNotDone.SetValue (currentStat, 0, totalNotDone);
+                statDefs.Ttl.SetValue (currentStat, (ushort)0, ttl);
 
                 if (currentHost.HostID == LocalHost.HostID)
-                    collectorState.LocalHostTtl.SetValue (currentStat, 0, hostCounter);
+                    statDefs.LocalHostTtl.SetValue (currentStat, 0, ttl);
 
-                if (hostName != null)
-                    collectorState.ConfigurationName.SetValue (currentStat, null, hostName);
+                if (configurationName != null)
+                    statDefs.ConfigurationName.SetValue (currentStat, null, configurationName);
 
                 if (_Mode == CollectorMode.Magneto)
-                    collectorState.SentinelName.SetValue (currentStat, null, await GetSentinelNameAsync ());
+                    statDefs.SentinelName.SetValue (currentStat, null, await GetSentinelNameAsync ());
 
-                if (collectorState.Status != null)
-                    collectorState.Status.SetValue (currentStat, CollectorStatus.Uninitialized, Status);
+                if (statDefs.Status != null)
+                    statDefs.Status.SetValue (currentStat, CollectorStatus.Uninitialized, Status);
 
-                foreach (var column in collectorState.Columns)
+                foreach (var column in statDefs.Columns)
                     {
                     // When every counted event is not done, each column gets a fixed value instead
                     // of being computed.
-                    if (totalCount == totalEvents)
+                    if (totalCount == totalNotDone)
                         currentStat.SetValue (column, HubSettings.HubConstants.F ());
                     else
                         currentStat.SetValue (column, column.Compute (currentStat));
                     }
 
-                foreach (var property in collectorState.HostProperties)
+                foreach (var property in statDefs.HostProperties)
                     currentStat.SetValue<string> (property, currentHost.GetProperty (property.Name));
 
                 statsResult.Stats[hostIndex] = currentStat;

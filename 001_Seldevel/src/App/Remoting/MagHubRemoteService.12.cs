@@ -234,7 +234,7 @@ namespace App.Remoting
 
             public async Task RunAsync(HostCollector collector, HostRegistry hosts)
             {
-                if (collector.GetHost() == null && !string.IsNullOrEmpty(session.HostName))
+                if (collector.GetTargetHost() == null && !string.IsNullOrEmpty(session.HostName))
                     await collector.SetTargetAsync(session.HostName, null, session.Name);
             }
         }
@@ -353,7 +353,7 @@ namespace App.Remoting
 
                     // Sentinel collectors never update the session state.
                     if (context.session.Mode != CollectorMode.Sentinel && sessionState != null)
-                        await sessionState.UpdateAsync(collector, collector.GetHost(), 0);
+                        await sessionState.UpdateAsync(collector, collector.GetTargetHost(), 0);
 
                     // The flag is false only when the license is Professional and the session's
                     // IsFinalHopOnly() is true.

@@ -47,7 +47,7 @@ namespace App.Remoting
                     MagnetoUniqueID = hubService.MagnetoClient.MagnetoUniqueID,
                     ConfigID = teamGuid,
                     ConfigJson = config.Serialize(),
-                    GenericPacketType = PacketGenResolver.A(CollectorPool.gE, config.Engine.PingTypeID),
+                    GenericPacketType = PacketGenResolver.A(CollectorPool.PacketGenInfos, config.Engine.PingTypeID),
                     TargetDescription = host,
                     TraceInterval = (uint)Math.Ceiling(traceInterval.TotalMilliseconds),
                     TargetCloudConnectAccountId = magnetoId,

@@ -113,7 +113,7 @@ namespace App.Remoting
 				await collector.SetTargetAsync(hostName, address, targetName);
 				if (mode != CollectorMode.Magneto && string.IsNullOrEmpty(targetName))
 				{
-					collector.HostRegistry.BeginResolveDnsName(GetConfigurationSource(), collector.GetHost());
+					collector.HostRegistry.BeginResolveDnsName(GetConfigurationSource(), collector.GetTargetHost());
 				}
 				if (mode == CollectorMode.Sentinel)
 				{
@@ -161,7 +161,7 @@ namespace App.Remoting
 			await RemoveCollectorAsync(collector);
 			if (mode != CollectorMode.Sentinel && sessionState != null)
 			{
-				await sessionState.UpdateAsync(collector, collector.GetHost(), 0);
+				await sessionState.UpdateAsync(collector, collector.GetTargetHost(), 0);
 			}
 			return collector;
 		}

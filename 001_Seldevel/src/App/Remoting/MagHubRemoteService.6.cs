@@ -65,7 +65,7 @@ namespace App.Remoting
 
         async Task UploadAsync(string collectorId, Stream output, bool includeHeader, string label, DateRange range, CancellationToken cancellationToken)
         {
-            await FindCollector(collectorId).A(output, includeHeader, label, range, cancellationToken);
+            await FindCollector(collectorId).WriteCsvAsync(output, includeHeader, label, range, cancellationToken);
         }
 
         private sealed class ProgressRemover

@@ -99,10 +99,10 @@ namespace App.Remoting
                     // used.
                     if (string.IsNullOrEmpty(hostName))
                     {
-                        if (!string.IsNullOrWhiteSpace(collector.GetHost().HostName) && collector.GetHost().HostName != HubConstants.LocalHostName())
-                            hostName = collector.GetHost().HostName;
+                        if (!string.IsNullOrWhiteSpace(collector.GetTargetHost().HostName) && collector.GetTargetHost().HostName != HubConstants.LocalHostName())
+                            hostName = collector.GetTargetHost().HostName;
                         else
-                            hostName = collector.GetHost().IPAddress.ToString();
+                            hostName = collector.GetTargetHost().IPAddress.ToString();
                     }
 
                     collector.GetHistory().SetName(hostName);
@@ -110,8 +110,8 @@ namespace App.Remoting
                     // The alias is appended only after the history and display name take the bare
                     // host name, so only the session name carries it, for example the host name,
                     // then the separator, then the alias.
-                    if (!string.IsNullOrEmpty(collector.GetHost().AliasName))
-                        hostName = $"{hostName}{HubConstants.AliasSeparator()}{collector.GetHost().AliasName}";
+                    if (!string.IsNullOrEmpty(collector.GetTargetHost().AliasName))
+                        hostName = $"{hostName}{HubConstants.AliasSeparator()}{collector.GetTargetHost().AliasName}";
                     var targetText = collector.GetTargetText();
                     if (!string.IsNullOrEmpty(targetText))
                     {
@@ -119,7 +119,7 @@ namespace App.Remoting
                         // session name was built, so it does not change this session's name.
                         var alias = TargetDescriptor.Parse(targetText, false).GetAlias();
                         if (!string.IsNullOrEmpty(alias))
-                            collector.GetHost().AliasName = alias;
+                            collector.GetTargetHost().AliasName = alias;
                     }
 
                     // First() and Last() give nothing when the store holds no sample sets, so the
@@ -187,7 +187,7 @@ namespace App.Remoting
 
                     collector.SetStatus(CollectorStatus.Paused);
                     if (null != sessionState)
-                        await sessionState.UpdateAsync(collector, collector.GetHost(), 0);
+                        await sessionState.UpdateAsync(collector, collector.GetTargetHost(), 0);
                     progress.UpdateProgress(1.0f, null);
                     return collector.CollectorID;
                 }

@@ -27,7 +27,7 @@ namespace App.Remoting
                 if (mode == CollectorMode.Sentinel)
                     service.SetupCollectorAsSentinel(collector);
                 return collector;
-            }, GetIPFromTarget, RecoverSessionStorageAsync, InitializeRecoveredCollectorAsync, CollectorPool.gE);
+            }, GetIPFromTarget, RecoverSessionStorageAsync, InitializeRecoveredCollectorAsync, CollectorPool.PacketGenInfos);
             service.ClientDetailsGetter = () => new ClientInfo();
             service.SetCollectorLookup(FindCollectorOfHubSession);
             service.ContextException += OnNonFatalError;

@@ -164,7 +164,7 @@ namespace Seldevel.Controller
                             hostEvent.A((int[])null); // No Route needed because it's not a new route
                             hostEvent.A(mostRecentSampleSet.TraceInterval);
                             hostEvent.aDh = cltr.SessionKey;
-                            await cltr.A(hostEvent);
+                            await cltr.ApplyHostResultAsync(hostEvent);
                         }
                 }
 
@@ -184,7 +184,7 @@ namespace Seldevel.Controller
                     hostEvent.A(collectorBatch.hasRouteChange ? mostRecentSampleSet.Route.Hosts.Select(h => h.HostID).ToArray() : null);
                     hostEvent.A(mostRecentSampleSet.TraceInterval);
                     hostEvent.aDh = cltr.SessionKey;
-                    await cltr.A(hostEvent);
+                    await cltr.ApplyHostResultAsync(hostEvent);
                 }
             }
         }
