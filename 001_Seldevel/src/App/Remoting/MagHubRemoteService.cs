@@ -136,333 +136,333 @@ namespace App.Remoting
         /// is the one stored, so two callers subscribing at the same moment cannot overwrite each
         /// other.
         /// </summary>
-        public void AddStatusChanged(dO ba)
+        public void AddStatusChanged(dO handler)
         {
             // Take a snapshot of the current list. Delegates are immutable, so this copy stays
             // valid even while other threads subscribe.
-            dO bb = statusChanged;
-            dO bc;
+            dO current = statusChanged;
+            dO snapshot;
             do
             {
-                bc = bb;
+                snapshot = current;
                 // Combine builds a new list. A null current list gives just the new handler, and a
                 // null handler gives back the current list unchanged.
-                dO bd = (dO)Delegate.Combine(bc, ba);
+                dO updated = (dO)Delegate.Combine(snapshot, handler);
                 // Store the new list only if the field still holds the snapshot. The returned
                 // value is what the field held, so a mismatch starts the next try from the latest
                 // list.
-                bb = Interlocked.CompareExchange(ref statusChanged, bd, bc);
+                current = Interlocked.CompareExchange(ref statusChanged, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
         /// <summary>
         /// Removes a handler with the same compare-and-swap retry, so a removal racing an add is
         /// never lost.
         /// </summary>
-        public void RemoveStatusChanged(dO ba)
+        public void RemoveStatusChanged(dO handler)
         {
-            dO bb = statusChanged;
-            dO bc;
+            dO current = statusChanged;
+            dO snapshot;
             do
             {
-                bc = bb;
+                snapshot = current;
                 // Remove takes out only the last matching occurrence. A handler that is not in the
                 // list, or null, leaves the list as it was. Removing the only handler makes the
                 // field null, so code that raises it must check for null first.
-                dO bd = (dO)Delegate.Remove(bc, ba);
-                bb = Interlocked.CompareExchange(ref statusChanged, bd, bc);
+                dO updated = (dO)Delegate.Remove(snapshot, handler);
+                current = Interlocked.CompareExchange(ref statusChanged, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
 
         /// <summary>
         /// Same lock-free add as AddStatusChanged, applied to connectionChanged.
         /// </summary>
-        public void AddConnectionChanged(CloudConnectDeactivatedHandler ba)
+        public void AddConnectionChanged(CloudConnectDeactivatedHandler handler)
         {
-            CloudConnectDeactivatedHandler bb = connectionChanged;
-            CloudConnectDeactivatedHandler bc;
+            CloudConnectDeactivatedHandler current = connectionChanged;
+            CloudConnectDeactivatedHandler snapshot;
             do
             {
-                bc = bb;
-                CloudConnectDeactivatedHandler bd = (CloudConnectDeactivatedHandler)Delegate.Combine(bc, ba);
-                bb = Interlocked.CompareExchange(ref connectionChanged, bd, bc);
+                snapshot = current;
+                CloudConnectDeactivatedHandler updated = (CloudConnectDeactivatedHandler)Delegate.Combine(snapshot, handler);
+                current = Interlocked.CompareExchange(ref connectionChanged, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
 
         /// <summary>
         /// Same lock-free remove as RemoveStatusChanged. If the handler is not subscribed, nothing
         /// changes.
         /// </summary>
-        public void RemoveConnectionChanged(CloudConnectDeactivatedHandler ba)
+        public void RemoveConnectionChanged(CloudConnectDeactivatedHandler handler)
         {
-            CloudConnectDeactivatedHandler bb = connectionChanged;
-            CloudConnectDeactivatedHandler bc;
+            CloudConnectDeactivatedHandler current = connectionChanged;
+            CloudConnectDeactivatedHandler snapshot;
             do
             {
-                bc = bb;
-                CloudConnectDeactivatedHandler bd = (CloudConnectDeactivatedHandler)Delegate.Remove(bc, ba);
-                bb = Interlocked.CompareExchange(ref connectionChanged, bd, bc);
+                snapshot = current;
+                CloudConnectDeactivatedHandler updated = (CloudConnectDeactivatedHandler)Delegate.Remove(snapshot, handler);
+                current = Interlocked.CompareExchange(ref connectionChanged, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
 
         /// <summary>
         /// Same compare-and-swap add, applied to pingReceived.
         /// </summary>
-        public void AddPingReceived(dp ba)
+        public void AddPingReceived(dp handler)
         {
-            dp bb = pingReceived;
-            dp bc;
+            dp current = pingReceived;
+            dp snapshot;
             do
             {
-                bc = bb;
-                dp bd = (dp)Delegate.Combine(bc, ba);
-                bb = Interlocked.CompareExchange(ref pingReceived, bd, bc);
+                snapshot = current;
+                dp updated = (dp)Delegate.Combine(snapshot, handler);
+                current = Interlocked.CompareExchange(ref pingReceived, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
-        public void RemovePingReceived(dp ba)
+        public void RemovePingReceived(dp handler)
         {
-            dp bb = pingReceived;
-            dp bc;
+            dp current = pingReceived;
+            dp snapshot;
             do
             {
-                bc = bb;
-                dp bd = (dp)Delegate.Remove(bc, ba);
-                bb = Interlocked.CompareExchange(ref pingReceived, bd, bc);
+                snapshot = current;
+                dp updated = (dp)Delegate.Remove(snapshot, handler);
+                current = Interlocked.CompareExchange(ref pingReceived, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
 
         /// <summary>
         /// Same compare-and-swap add, applied to serverStarted.
         /// </summary>
-        public void AddServerStarted(CollectorStatusHandler ba)
+        public void AddServerStarted(CollectorStatusHandler handler)
         {
-            CollectorStatusHandler bb = serverStarted;
-            CollectorStatusHandler bc;
+            CollectorStatusHandler current = serverStarted;
+            CollectorStatusHandler snapshot;
             do
             {
-                bc = bb;
-                CollectorStatusHandler bd = (CollectorStatusHandler)Delegate.Combine(bc, ba);
-                bb = Interlocked.CompareExchange(ref serverStarted, bd, bc);
+                snapshot = current;
+                CollectorStatusHandler updated = (CollectorStatusHandler)Delegate.Combine(snapshot, handler);
+                current = Interlocked.CompareExchange(ref serverStarted, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
-        public void RemoveServerStarted(CollectorStatusHandler ba)
+        public void RemoveServerStarted(CollectorStatusHandler handler)
         {
-            CollectorStatusHandler bb = serverStarted;
-            CollectorStatusHandler bc;
+            CollectorStatusHandler current = serverStarted;
+            CollectorStatusHandler snapshot;
             do
             {
-                bc = bb;
-                CollectorStatusHandler bd = (CollectorStatusHandler)Delegate.Remove(bc, ba);
-                bb = Interlocked.CompareExchange(ref serverStarted, bd, bc);
+                snapshot = current;
+                CollectorStatusHandler updated = (CollectorStatusHandler)Delegate.Remove(snapshot, handler);
+                current = Interlocked.CompareExchange(ref serverStarted, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
 
         /// <summary>
         /// Same compare-and-swap add, applied to serverStopped.
         /// </summary>
-        public void AddServerStopped(CollectorErrorHandler ba)
+        public void AddServerStopped(CollectorErrorHandler handler)
         {
-            CollectorErrorHandler bb = serverStopped;
-            CollectorErrorHandler bc;
+            CollectorErrorHandler current = serverStopped;
+            CollectorErrorHandler snapshot;
             do
             {
-                bc = bb;
-                CollectorErrorHandler bd = (CollectorErrorHandler)Delegate.Combine(bc, ba);
-                bb = Interlocked.CompareExchange(ref serverStopped, bd, bc);
+                snapshot = current;
+                CollectorErrorHandler updated = (CollectorErrorHandler)Delegate.Combine(snapshot, handler);
+                current = Interlocked.CompareExchange(ref serverStopped, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
-        public void RemoveServerStopped(CollectorErrorHandler ba)
+        public void RemoveServerStopped(CollectorErrorHandler handler)
         {
-            CollectorErrorHandler bb = serverStopped;
-            CollectorErrorHandler bc;
+            CollectorErrorHandler current = serverStopped;
+            CollectorErrorHandler snapshot;
             do
             {
-                bc = bb;
-                CollectorErrorHandler bd = (CollectorErrorHandler)Delegate.Remove(bc, ba);
-                bb = Interlocked.CompareExchange(ref serverStopped, bd, bc);
+                snapshot = current;
+                CollectorErrorHandler updated = (CollectorErrorHandler)Delegate.Remove(snapshot, handler);
+                current = Interlocked.CompareExchange(ref serverStopped, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
 
         /// <summary>
         /// Same compare-and-swap add, applied to pingFailed.
         /// </summary>
-        public void AddPingFailed(Dw ba)
+        public void AddPingFailed(Dw handler)
         {
-            Dw bb = pingFailed;
-            Dw bc;
+            Dw current = pingFailed;
+            Dw snapshot;
             do
             {
-                bc = bb;
-                Dw bd = (Dw)Delegate.Combine(bc, ba);
-                bb = Interlocked.CompareExchange(ref pingFailed, bd, bc);
+                snapshot = current;
+                Dw updated = (Dw)Delegate.Combine(snapshot, handler);
+                current = Interlocked.CompareExchange(ref pingFailed, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
-        public void RemovePingFailed(Dw ba)
+        public void RemovePingFailed(Dw handler)
         {
-            Dw bb = pingFailed;
-            Dw bc;
+            Dw current = pingFailed;
+            Dw snapshot;
             do
             {
-                bc = bb;
-                Dw bd = (Dw)Delegate.Remove(bc, ba);
-                bb = Interlocked.CompareExchange(ref pingFailed, bd, bc);
+                snapshot = current;
+                Dw updated = (Dw)Delegate.Remove(snapshot, handler);
+                current = Interlocked.CompareExchange(ref pingFailed, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
 
         /// <summary>
         /// Same compare-and-swap add, applied to responseReceived.
         /// </summary>
-        public void AddResponseReceived(DX ba)
+        public void AddResponseReceived(DX handler)
         {
-            DX bb = responseReceived;
-            DX bc;
+            DX current = responseReceived;
+            DX snapshot;
             do
             {
-                bc = bb;
-                DX bd = (DX)Delegate.Combine(bc, ba);
-                bb = Interlocked.CompareExchange(ref responseReceived, bd, bc);
+                snapshot = current;
+                DX updated = (DX)Delegate.Combine(snapshot, handler);
+                current = Interlocked.CompareExchange(ref responseReceived, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
-        public void RemoveResponseReceived(DX ba)
+        public void RemoveResponseReceived(DX handler)
         {
-            DX bb = responseReceived;
-            DX bc;
+            DX current = responseReceived;
+            DX snapshot;
             do
             {
-                bc = bb;
-                DX bd = (DX)Delegate.Remove(bc, ba);
-                bb = Interlocked.CompareExchange(ref responseReceived, bd, bc);
+                snapshot = current;
+                DX updated = (DX)Delegate.Remove(snapshot, handler);
+                current = Interlocked.CompareExchange(ref responseReceived, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
 
         /// <summary>
         /// This subscribes to nextTraceStarted, not a field named after timeouts. Handlers added
         /// here run only when nextTraceStarted is raised.
         /// </summary>
-        public void AddTimeoutOccurred(CollectorClosedHandler ba)
+        public void AddTimeoutOccurred(CollectorClosedHandler handler)
         {
-            CollectorClosedHandler bb = nextTraceStarted;
-            CollectorClosedHandler bc;
+            CollectorClosedHandler current = nextTraceStarted;
+            CollectorClosedHandler snapshot;
             do
             {
-                bc = bb;
-                CollectorClosedHandler bd = (CollectorClosedHandler)Delegate.Combine(bc, ba);
-                bb = Interlocked.CompareExchange(ref nextTraceStarted, bd, bc);
+                snapshot = current;
+                CollectorClosedHandler updated = (CollectorClosedHandler)Delegate.Combine(snapshot, handler);
+                current = Interlocked.CompareExchange(ref nextTraceStarted, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
         /// <summary>
         /// Removes from nextTraceStarted, the same field AddTimeoutOccurred writes.
         /// </summary>
-        public void RemoveTimeoutOccurred(CollectorClosedHandler ba)
+        public void RemoveTimeoutOccurred(CollectorClosedHandler handler)
         {
-            CollectorClosedHandler bb = nextTraceStarted;
-            CollectorClosedHandler bc;
+            CollectorClosedHandler current = nextTraceStarted;
+            CollectorClosedHandler snapshot;
             do
             {
-                bc = bb;
-                CollectorClosedHandler bd = (CollectorClosedHandler)Delegate.Remove(bc, ba);
-                bb = Interlocked.CompareExchange(ref nextTraceStarted, bd, bc);
+                snapshot = current;
+                CollectorClosedHandler updated = (CollectorClosedHandler)Delegate.Remove(snapshot, handler);
+                current = Interlocked.CompareExchange(ref nextTraceStarted, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
 
         /// <summary>
         /// Same compare-and-swap add, applied to reconnected.
         /// </summary>
-        public void AddReconnected(Dy ba)
+        public void AddReconnected(Dy handler)
         {
-            Dy bb = reconnected;
-            Dy bc;
+            Dy current = reconnected;
+            Dy snapshot;
             do
             {
-                bc = bb;
-                Dy bd = (Dy)Delegate.Combine(bc, ba);
-                bb = Interlocked.CompareExchange(ref reconnected, bd, bc);
+                snapshot = current;
+                Dy updated = (Dy)Delegate.Combine(snapshot, handler);
+                current = Interlocked.CompareExchange(ref reconnected, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
-        public void RemoveReconnected(Dy ba)
+        public void RemoveReconnected(Dy handler)
         {
-            Dy bb = reconnected;
-            Dy bc;
+            Dy current = reconnected;
+            Dy snapshot;
             do
             {
-                bc = bb;
-                Dy bd = (Dy)Delegate.Remove(bc, ba);
-                bb = Interlocked.CompareExchange(ref reconnected, bd, bc);
+                snapshot = current;
+                Dy updated = (Dy)Delegate.Remove(snapshot, handler);
+                current = Interlocked.CompareExchange(ref reconnected, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
 
         /// <summary>
         /// Same compare-and-swap add, applied to disconnected.
         /// </summary>
-        public void AddDisconnected(da ba)
+        public void AddDisconnected(da handler)
         {
-            da bb = disconnected;
-            da bc;
+            da current = disconnected;
+            da snapshot;
             do
             {
-                bc = bb;
-                da bd = (da)Delegate.Combine(bc, ba);
-                bb = Interlocked.CompareExchange(ref disconnected, bd, bc);
+                snapshot = current;
+                da updated = (da)Delegate.Combine(snapshot, handler);
+                current = Interlocked.CompareExchange(ref disconnected, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
-        public void RemoveDisconnected(da ba)
+        public void RemoveDisconnected(da handler)
         {
-            da bb = disconnected;
-            da bc;
+            da current = disconnected;
+            da snapshot;
             do
             {
-                bc = bb;
-                da bd = (da)Delegate.Remove(bc, ba);
-                bb = Interlocked.CompareExchange(ref disconnected, bd, bc);
+                snapshot = current;
+                da updated = (da)Delegate.Remove(snapshot, handler);
+                current = Interlocked.CompareExchange(ref disconnected, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
 
         /// <summary>
         /// This subscribes to fatalErrorHandler. Handlers added here run only when that field is
         /// raised.
         /// </summary>
-        public void AddFaulted(CollectorDataHandler ba)
+        public void AddFaulted(CollectorDataHandler handler)
         {
-            CollectorDataHandler bb = fatalErrorHandler;
-            CollectorDataHandler bc;
+            CollectorDataHandler current = fatalErrorHandler;
+            CollectorDataHandler snapshot;
             do
             {
-                bc = bb;
-                CollectorDataHandler bd = (CollectorDataHandler)Delegate.Combine(bc, ba);
-                bb = Interlocked.CompareExchange(ref fatalErrorHandler, bd, bc);
+                snapshot = current;
+                CollectorDataHandler updated = (CollectorDataHandler)Delegate.Combine(snapshot, handler);
+                current = Interlocked.CompareExchange(ref fatalErrorHandler, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
-        public void RemoveFaulted(CollectorDataHandler ba)
+        public void RemoveFaulted(CollectorDataHandler handler)
         {
-            CollectorDataHandler bb = fatalErrorHandler;
-            CollectorDataHandler bc;
+            CollectorDataHandler current = fatalErrorHandler;
+            CollectorDataHandler snapshot;
             do
             {
-                bc = bb;
-                CollectorDataHandler bd = (CollectorDataHandler)Delegate.Remove(bc, ba);
-                bb = Interlocked.CompareExchange(ref fatalErrorHandler, bd, bc);
+                snapshot = current;
+                CollectorDataHandler updated = (CollectorDataHandler)Delegate.Remove(snapshot, handler);
+                current = Interlocked.CompareExchange(ref fatalErrorHandler, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
 
         /// <summary>
@@ -470,29 +470,29 @@ namespace App.Remoting
         /// exception thrown by one stops the rest unless each entry from GetInvocationList is
         /// called on its own.
         /// </summary>
-        public void AddErrorHandler(Action<Exception> ba)
+        public void AddErrorHandler(Action<Exception> handler)
         {
-            Action<Exception> bb = errorRaised;
-            Action<Exception> bc;
+            Action<Exception> current = errorRaised;
+            Action<Exception> snapshot;
             do
             {
-                bc = bb;
-                Action<Exception> bd = (Action<Exception>)Delegate.Combine(bc, ba);
-                bb = Interlocked.CompareExchange(ref errorRaised, bd, bc);
+                snapshot = current;
+                Action<Exception> updated = (Action<Exception>)Delegate.Combine(snapshot, handler);
+                current = Interlocked.CompareExchange(ref errorRaised, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
-        public void RemoveErrorHandler(Action<Exception> ba)
+        public void RemoveErrorHandler(Action<Exception> handler)
         {
-            Action<Exception> bb = errorRaised;
-            Action<Exception> bc;
+            Action<Exception> current = errorRaised;
+            Action<Exception> snapshot;
             do
             {
-                bc = bb;
-                Action<Exception> bd = (Action<Exception>)Delegate.Remove(bc, ba);
-                bb = Interlocked.CompareExchange(ref errorRaised, bd, bc);
+                snapshot = current;
+                Action<Exception> updated = (Action<Exception>)Delegate.Remove(snapshot, handler);
+                current = Interlocked.CompareExchange(ref errorRaised, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
 
         /// <summary>
@@ -501,297 +501,297 @@ namespace App.Remoting
         /// </summary>
         public void AddDetailsReported(Action<(string, string, string)> value)
         {
-            Action<(string, string, string)> bb = collectorEventHandler;
-            Action<(string, string, string)> bc;
+            Action<(string, string, string)> current = collectorEventHandler;
+            Action<(string, string, string)> snapshot;
             do
             {
-                bc = bb;
-                Action<(string, string, string)> bd = (Action<(string, string, string)>)Delegate.Combine(bc, value);
-                bb = Interlocked.CompareExchange(ref collectorEventHandler, bd, bc);
+                snapshot = current;
+                Action<(string, string, string)> updated = (Action<(string, string, string)>)Delegate.Combine(snapshot, value);
+                current = Interlocked.CompareExchange(ref collectorEventHandler, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
         public void RemoveDetailsReported(Action<(string, string, string)> value)
         {
-            Action<(string, string, string)> bb = collectorEventHandler;
-            Action<(string, string, string)> bc;
+            Action<(string, string, string)> current = collectorEventHandler;
+            Action<(string, string, string)> snapshot;
             do
             {
-                bc = bb;
-                Action<(string, string, string)> bd = (Action<(string, string, string)>)Delegate.Remove(bc, value);
-                bb = Interlocked.CompareExchange(ref collectorEventHandler, bd, bc);
+                snapshot = current;
+                Action<(string, string, string)> updated = (Action<(string, string, string)>)Delegate.Remove(snapshot, value);
+                current = Interlocked.CompareExchange(ref collectorEventHandler, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
 
         /// <summary>
         /// Invoking a combined Func returns only the last handler's Task. Awaiting that single
         /// result does not wait for the others, so each entry must be invoked to await them all.
         /// </summary>
-        public void AddRequestHandled(Func<HostCollector, Task> ba)
+        public void AddRequestHandled(Func<HostCollector, Task> handler)
         {
-            Func<HostCollector, Task> bb = requestHandled;
-            Func<HostCollector, Task> bc;
+            Func<HostCollector, Task> current = requestHandled;
+            Func<HostCollector, Task> snapshot;
             do
             {
-                bc = bb;
-                Func<HostCollector, Task> bd = (Func<HostCollector, Task>)Delegate.Combine(bc, ba);
-                bb = Interlocked.CompareExchange(ref requestHandled, bd, bc);
+                snapshot = current;
+                Func<HostCollector, Task> updated = (Func<HostCollector, Task>)Delegate.Combine(snapshot, handler);
+                current = Interlocked.CompareExchange(ref requestHandled, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
-        public void RemoveRequestHandled(Func<HostCollector, Task> ba)
+        public void RemoveRequestHandled(Func<HostCollector, Task> handler)
         {
-            Func<HostCollector, Task> bb = requestHandled;
-            Func<HostCollector, Task> bc;
+            Func<HostCollector, Task> current = requestHandled;
+            Func<HostCollector, Task> snapshot;
             do
             {
-                bc = bb;
-                Func<HostCollector, Task> bd = (Func<HostCollector, Task>)Delegate.Remove(bc, ba);
-                bb = Interlocked.CompareExchange(ref requestHandled, bd, bc);
+                snapshot = current;
+                Func<HostCollector, Task> updated = (Func<HostCollector, Task>)Delegate.Remove(snapshot, handler);
+                current = Interlocked.CompareExchange(ref requestHandled, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
 
         /// <summary>
         /// Same compare-and-swap add, applied to sessionOpened.
         /// </summary>
-        public void AddSessionOpened(de ba)
+        public void AddSessionOpened(de handler)
         {
-            de bb = sessionOpened;
-            de bc;
+            de current = sessionOpened;
+            de snapshot;
             do
             {
-                bc = bb;
-                de bd = (de)Delegate.Combine(bc, ba);
-                bb = Interlocked.CompareExchange(ref sessionOpened, bd, bc);
+                snapshot = current;
+                de updated = (de)Delegate.Combine(snapshot, handler);
+                current = Interlocked.CompareExchange(ref sessionOpened, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
-        public void RemoveSessionOpened(de ba)
+        public void RemoveSessionOpened(de handler)
         {
-            de bb = sessionOpened;
-            de bc;
+            de current = sessionOpened;
+            de snapshot;
             do
             {
-                bc = bb;
-                de bd = (de)Delegate.Remove(bc, ba);
-                bb = Interlocked.CompareExchange(ref sessionOpened, bd, bc);
+                snapshot = current;
+                de updated = (de)Delegate.Remove(snapshot, handler);
+                current = Interlocked.CompareExchange(ref sessionOpened, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
 
         /// <summary>
         /// Same compare-and-swap add, applied to sessionClosed.
         /// </summary>
-        public void AddSessionClosed(dF ba)
+        public void AddSessionClosed(dF handler)
         {
-            dF bb = sessionClosed;
-            dF bc;
+            dF current = sessionClosed;
+            dF snapshot;
             do
             {
-                bc = bb;
-                dF bd = (dF)Delegate.Combine(bc, ba);
-                bb = Interlocked.CompareExchange(ref sessionClosed, bd, bc);
+                snapshot = current;
+                dF updated = (dF)Delegate.Combine(snapshot, handler);
+                current = Interlocked.CompareExchange(ref sessionClosed, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
-        public void RemoveSessionClosed(dF ba)
+        public void RemoveSessionClosed(dF handler)
         {
-            dF bb = sessionClosed;
-            dF bc;
+            dF current = sessionClosed;
+            dF snapshot;
             do
             {
-                bc = bb;
-                dF bd = (dF)Delegate.Remove(bc, ba);
-                bb = Interlocked.CompareExchange(ref sessionClosed, bd, bc);
+                snapshot = current;
+                dF updated = (dF)Delegate.Remove(snapshot, handler);
+                current = Interlocked.CompareExchange(ref sessionClosed, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
 
         /// <summary>
         /// Same compare-and-swap add, applied to heartbeatSent.
         /// </summary>
-        public void AddHeartbeatSent(df ba)
+        public void AddHeartbeatSent(df handler)
         {
-            df bb = heartbeatSent;
-            df bc;
+            df current = heartbeatSent;
+            df snapshot;
             do
             {
-                bc = bb;
-                df bd = (df)Delegate.Combine(bc, ba);
-                bb = Interlocked.CompareExchange(ref heartbeatSent, bd, bc);
+                snapshot = current;
+                df updated = (df)Delegate.Combine(snapshot, handler);
+                current = Interlocked.CompareExchange(ref heartbeatSent, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
-        public void RemoveHeartbeatSent(df ba)
+        public void RemoveHeartbeatSent(df handler)
         {
-            df bb = heartbeatSent;
-            df bc;
+            df current = heartbeatSent;
+            df snapshot;
             do
             {
-                bc = bb;
-                df bd = (df)Delegate.Remove(bc, ba);
-                bb = Interlocked.CompareExchange(ref heartbeatSent, bd, bc);
+                snapshot = current;
+                df updated = (df)Delegate.Remove(snapshot, handler);
+                current = Interlocked.CompareExchange(ref heartbeatSent, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
 
         /// <summary>
         /// Same compare-and-swap add, applied to heartbeatReceived.
         /// </summary>
-        public void AddHeartbeatReceived(dG ba)
+        public void AddHeartbeatReceived(dG handler)
         {
-            dG bb = heartbeatReceived;
-            dG bc;
+            dG current = heartbeatReceived;
+            dG snapshot;
             do
             {
-                bc = bb;
-                dG bd = (dG)Delegate.Combine(bc, ba);
-                bb = Interlocked.CompareExchange(ref heartbeatReceived, bd, bc);
+                snapshot = current;
+                dG updated = (dG)Delegate.Combine(snapshot, handler);
+                current = Interlocked.CompareExchange(ref heartbeatReceived, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
-        public void RemoveHeartbeatReceived(dG ba)
+        public void RemoveHeartbeatReceived(dG handler)
         {
-            dG bb = heartbeatReceived;
-            dG bc;
+            dG current = heartbeatReceived;
+            dG snapshot;
             do
             {
-                bc = bb;
-                dG bd = (dG)Delegate.Remove(bc, ba);
-                bb = Interlocked.CompareExchange(ref heartbeatReceived, bd, bc);
+                snapshot = current;
+                dG updated = (dG)Delegate.Remove(snapshot, handler);
+                current = Interlocked.CompareExchange(ref heartbeatReceived, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
 
         /// <summary>
         /// Same compare-and-swap add, applied to licenseChanged.
         /// </summary>
-        public void AddLicenseChanged(MagnetoClientChangedHandler ba)
+        public void AddLicenseChanged(MagnetoClientChangedHandler handler)
         {
-            MagnetoClientChangedHandler bb = licenseChanged;
-            MagnetoClientChangedHandler bc;
+            MagnetoClientChangedHandler current = licenseChanged;
+            MagnetoClientChangedHandler snapshot;
             do
             {
-                bc = bb;
-                MagnetoClientChangedHandler bd = (MagnetoClientChangedHandler)Delegate.Combine(bc, ba);
-                bb = Interlocked.CompareExchange(ref licenseChanged, bd, bc);
+                snapshot = current;
+                MagnetoClientChangedHandler updated = (MagnetoClientChangedHandler)Delegate.Combine(snapshot, handler);
+                current = Interlocked.CompareExchange(ref licenseChanged, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
-        public void RemoveLicenseChanged(MagnetoClientChangedHandler ba)
+        public void RemoveLicenseChanged(MagnetoClientChangedHandler handler)
         {
-            MagnetoClientChangedHandler bb = licenseChanged;
-            MagnetoClientChangedHandler bc;
+            MagnetoClientChangedHandler current = licenseChanged;
+            MagnetoClientChangedHandler snapshot;
             do
             {
-                bc = bb;
-                MagnetoClientChangedHandler bd = (MagnetoClientChangedHandler)Delegate.Remove(bc, ba);
-                bb = Interlocked.CompareExchange(ref licenseChanged, bd, bc);
+                snapshot = current;
+                MagnetoClientChangedHandler updated = (MagnetoClientChangedHandler)Delegate.Remove(snapshot, handler);
+                current = Interlocked.CompareExchange(ref licenseChanged, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
 
         /// <summary>
         /// This subscribes to onConnectionChanged, which is separate from connectionChanged, the
         /// field used by AddConnectionChanged.
         /// </summary>
-        public void AddStateChanged(ConnectionChangedHandler ba)
+        public void AddStateChanged(ConnectionChangedHandler handler)
         {
-            ConnectionChangedHandler bb = onConnectionChanged;
-            ConnectionChangedHandler bc;
+            ConnectionChangedHandler current = onConnectionChanged;
+            ConnectionChangedHandler snapshot;
             do
             {
-                bc = bb;
-                ConnectionChangedHandler bd = (ConnectionChangedHandler)Delegate.Combine(bc, ba);
-                bb = Interlocked.CompareExchange(ref onConnectionChanged, bd, bc);
+                snapshot = current;
+                ConnectionChangedHandler updated = (ConnectionChangedHandler)Delegate.Combine(snapshot, handler);
+                current = Interlocked.CompareExchange(ref onConnectionChanged, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
-        public void RemoveStateChanged(ConnectionChangedHandler ba)
+        public void RemoveStateChanged(ConnectionChangedHandler handler)
         {
-            ConnectionChangedHandler bb = onConnectionChanged;
-            ConnectionChangedHandler bc;
+            ConnectionChangedHandler current = onConnectionChanged;
+            ConnectionChangedHandler snapshot;
             do
             {
-                bc = bb;
-                ConnectionChangedHandler bd = (ConnectionChangedHandler)Delegate.Remove(bc, ba);
-                bb = Interlocked.CompareExchange(ref onConnectionChanged, bd, bc);
+                snapshot = current;
+                ConnectionChangedHandler updated = (ConnectionChangedHandler)Delegate.Remove(snapshot, handler);
+                current = Interlocked.CompareExchange(ref onConnectionChanged, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
 
         /// <summary>
         /// Same compare-and-swap add, applied to messageReceived.
         /// </summary>
-        public void AddMessageReceived(dI ba)
+        public void AddMessageReceived(dI handler)
         {
-            dI bb = messageReceived;
-            dI bc;
+            dI current = messageReceived;
+            dI snapshot;
             do
             {
-                bc = bb;
-                dI bd = (dI)Delegate.Combine(bc, ba);
-                bb = Interlocked.CompareExchange(ref messageReceived, bd, bc);
+                snapshot = current;
+                dI updated = (dI)Delegate.Combine(snapshot, handler);
+                current = Interlocked.CompareExchange(ref messageReceived, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
-        public void RemoveMessageReceived(dI ba)
+        public void RemoveMessageReceived(dI handler)
         {
-            dI bb = messageReceived;
-            dI bc;
+            dI current = messageReceived;
+            dI snapshot;
             do
             {
-                bc = bb;
-                dI bd = (dI)Delegate.Remove(bc, ba);
-                bb = Interlocked.CompareExchange(ref messageReceived, bd, bc);
+                snapshot = current;
+                dI updated = (dI)Delegate.Remove(snapshot, handler);
+                current = Interlocked.CompareExchange(ref messageReceived, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
 
         /// <summary>
         /// Same compare-and-swap add, applied to messageSent.
         /// </summary>
-        public void AddMessageSent(MagnetoSentinelOnlineStatusChangedHandler ba)
+        public void AddMessageSent(MagnetoSentinelOnlineStatusChangedHandler handler)
         {
-            MagnetoSentinelOnlineStatusChangedHandler bb = messageSent;
-            MagnetoSentinelOnlineStatusChangedHandler bc;
+            MagnetoSentinelOnlineStatusChangedHandler current = messageSent;
+            MagnetoSentinelOnlineStatusChangedHandler snapshot;
             do
             {
-                bc = bb;
-                MagnetoSentinelOnlineStatusChangedHandler bd = (MagnetoSentinelOnlineStatusChangedHandler)Delegate.Combine(bc, ba);
-                bb = Interlocked.CompareExchange(ref messageSent, bd, bc);
+                snapshot = current;
+                MagnetoSentinelOnlineStatusChangedHandler updated = (MagnetoSentinelOnlineStatusChangedHandler)Delegate.Combine(snapshot, handler);
+                current = Interlocked.CompareExchange(ref messageSent, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
-        public void RemoveMessageSent(MagnetoSentinelOnlineStatusChangedHandler ba)
+        public void RemoveMessageSent(MagnetoSentinelOnlineStatusChangedHandler handler)
         {
-            MagnetoSentinelOnlineStatusChangedHandler bb = messageSent;
-            MagnetoSentinelOnlineStatusChangedHandler bc;
+            MagnetoSentinelOnlineStatusChangedHandler current = messageSent;
+            MagnetoSentinelOnlineStatusChangedHandler snapshot;
             do
             {
-                bc = bb;
-                MagnetoSentinelOnlineStatusChangedHandler bd = (MagnetoSentinelOnlineStatusChangedHandler)Delegate.Remove(bc, ba);
-                bb = Interlocked.CompareExchange(ref messageSent, bd, bc);
+                snapshot = current;
+                MagnetoSentinelOnlineStatusChangedHandler updated = (MagnetoSentinelOnlineStatusChangedHandler)Delegate.Remove(snapshot, handler);
+                current = Interlocked.CompareExchange(ref messageSent, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
 
         /// <summary>
         /// Same compare-and-swap add, applied to authFailed.
         /// </summary>
-        public void AddAuthFailed(ClientConnectionHandler ba)
+        public void AddAuthFailed(ClientConnectionHandler handler)
         {
-            ClientConnectionHandler bb = authFailed;
-            ClientConnectionHandler bc;
+            ClientConnectionHandler current = authFailed;
+            ClientConnectionHandler snapshot;
             do
             {
-                bc = bb;
-                ClientConnectionHandler bd = (ClientConnectionHandler)Delegate.Combine(bc, ba);
-                bb = Interlocked.CompareExchange(ref authFailed, bd, bc);
+                snapshot = current;
+                ClientConnectionHandler updated = (ClientConnectionHandler)Delegate.Combine(snapshot, handler);
+                current = Interlocked.CompareExchange(ref authFailed, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
     }
 }
