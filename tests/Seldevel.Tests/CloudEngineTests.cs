@@ -21,14 +21,14 @@ namespace Seldevel.Tests
             var id = await server.CreateNewTraceAsync("127.0.0.1", IPAddress.Loopback, "", null, TimeSpan.FromSeconds(1), null, false);
             var collector = server.FindCollector(id);
             var changed = false;
-            server.AddDisconnected(args => { changed = true; return Task.CompletedTask; });
+            server.AddSettingsApplied(args => { changed = true; return Task.CompletedTask; });
             var serverSettings = settings.GetServerSettings();
             serverSettings.DefaultConfigurationID = "final-hop";
             settings.SaveServerSettings(serverSettings);
 
             await server.ApplySettingsAsync();
 
-            Assert.Equal("final-hop", server.GetAddress());
+            Assert.Equal("final-hop", server.GetAppliedConfigID());
             Assert.Equal("final-hop", server.GetDefaultConfigID());
             Assert.True(changed);
             Assert.Equal(SessionPersistenceMode.PersistLocally, await collector.GetPersistenceModeAsync());

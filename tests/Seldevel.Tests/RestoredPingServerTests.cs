@@ -58,7 +58,7 @@ namespace Seldevel.Tests
         public async Task NewTraceRaisesTheFreeModeNoticeAndASecondUnderARunningTracesIdIsRefused()
         {
             LicenseStatusEventArgs notice = null;
-            server.AddReconnected(e => { notice = e as LicenseStatusEventArgs ?? notice; return Task.CompletedTask; });
+            server.AddCollectorStatusChanged(e => { notice = e as LicenseStatusEventArgs ?? notice; return Task.CompletedTask; });
 
             var id = await server.CreateNewTraceAsync("127.0.0.1", IPAddress.Loopback, "", null, TimeSpan.FromSeconds(1), "dup-1", true);
 

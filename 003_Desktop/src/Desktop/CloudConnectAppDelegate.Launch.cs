@@ -62,7 +62,7 @@ namespace Desktop
 			var licenseService = new LicenseService();
 			EditionProvider = new EditionProvider(new Edition(licenseService));
 			PingServer = new MagHubRemoteService(Storage, licenseService);
-			Resolver = PingServer.GetConfigurationSource();
+			Resolver = PingServer.GetDnsResolver();
 			ClientSettings = new ClientSettings(Storage);
 			ConfigurationStore = new ConfigurationStore(Storage);
 			PingServer.AdoptionHandler = OpenAdoptedSessionsAsync;

@@ -73,8 +73,8 @@ namespace App.Remoting
                         else if (iteration % ProgressReportStep == 0
                         && hostCount > ProgressReportStep)
                         {
-                            // Reports only every aEU items and only when there are more than aEU
-                            // hosts. Example: 250 hosts with aEU of 50 reports 20, 40, 60 and 80
+                            // Reports only every ProgressReportStep items and only when there are more than
+                            // ProgressReportStep hosts. Example: 250 hosts with a step of 50 reports 20, 40, 60 and 80
                             // percent.
                             progInfo.UpdateProgress(
                                  100.0f * iteration / hostCount, HubSettings.HubConstants.NR());

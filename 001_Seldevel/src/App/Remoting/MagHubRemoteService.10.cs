@@ -73,7 +73,7 @@ namespace App.Remoting
 
         public async Task<OpenSquadResult> OpenSquadAsync(string SquadDBGuid)
         {
-            var result = await openSquadAsync(SquadDBGuid, false);
+            var result = await OpenStoredSquadAsync(SquadDBGuid, false);
             return result;
         }
 
@@ -89,7 +89,7 @@ namespace App.Remoting
             return await StartNewSquad(description);
         }
 
-        private async Task<OpenSquadResult> openSquadAsync(string SquadDBGuid, bool isNewlyCreated)
+        private async Task<OpenSquadResult> OpenStoredSquadAsync(string SquadDBGuid, bool isNewlyCreated)
         {
             // Reopening the current group returns AlreadyOpen without closing it, so its
             // collectors and lock stay untouched.
@@ -204,7 +204,7 @@ namespace App.Remoting
             if (squad != null)
             {
                 await migrationRunner.GetSquadPersistence().SaveSquadAsync(squad.DbID);
-                await openSquadAsync(SquadDBGuid, true);
+                await OpenStoredSquadAsync(SquadDBGuid, true);
             }
             if (squad != null && OnSquadNew != null)
             {

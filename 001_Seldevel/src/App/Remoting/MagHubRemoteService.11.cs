@@ -20,7 +20,7 @@ namespace App.Remoting
     {
         public async Task<string[]> GetDeviceIdsAsync()
         {
-            return await this.connection.B();
+            return await this.deviceLookup.B();
         }
 
         private async Task<IEnumerable<DiscoveredDeviceInfoDTO>> DiscoverDevicesAsync()
@@ -29,9 +29,9 @@ namespace App.Remoting
 
             // Devices already known under the Cm() name are excluded from the candidates by
             // comparing IP strings.
-            IEnumerable<DiscoveredDeviceInfoDTO> knownDevices = await this.akP().A(HubSettings.HubConstants.Cm());
-            DiscoveredDeviceInfoDTO[] candidates = (await this.akP().A(HubSettings.HubConstants.gz()))
-                .Where(device => this.A(device, knownDevices.Select(knownDevice => knownDevice.IPString)))
+            IEnumerable<DiscoveredDeviceInfoDTO> knownDevices = await this.GetDeviceLookup().A(HubSettings.HubConstants.Cm());
+            DiscoveredDeviceInfoDTO[] candidates = (await this.GetDeviceLookup().A(HubSettings.HubConstants.gz()))
+                .Where(device => this.IsUnknownDevice(device, knownDevices.Select(knownDevice => knownDevice.IPString)))
                 .ToArray();
             // An empty candidate list yields null, which the caller turns into an empty array.
             if (!candidates.Any())
@@ -143,12 +143,12 @@ namespace App.Remoting
             }
             else
             {
-                devices = (await this.akP().A(request.SpecialName)).ToArray();
+                devices = (await this.GetDeviceLookup().A(request.SpecialName)).ToArray();
             }
 
             return new SidekickTargetLookupResultMessage
             {
-                LndDevices = this.A(devices),
+                LndDevices = this.ToLndDevices(devices),
                 SpecialName = request.SpecialName
             };
         }
@@ -156,17 +156,17 @@ namespace App.Remoting
         public async Task HandleAlertActionAsync(IClientAlertActionEventArgs args)
         {
             // With no handler registered, the action is dropped without error.
-            if (this.akh != null)
+            if (this.alertActionHandler != null)
             {
-                await this.akh(args);
+                await this.alertActionHandler(args);
             }
         }
 
         public async Task HandleAlertEventAsync(IClientAlertActionEventArgs args)
         {
-            if (this.akI != null)
+            if (this.alertEventHandler != null)
             {
-                await this.akI(args);
+                await this.alertEventHandler(args);
             }
         }
 

@@ -21,9 +21,9 @@ namespace App.Remoting
 {
     public partial class MagHubRemoteService : RemotableService, IPingServer, IPingServerSettings, IDisposable
     {
-        /// <summary>Collectors by ID: local and Magneto ones here, Sentinel ones in activeCollectors.</summary>
+        /// <summary>Collectors by ID: local and Magneto ones here, Sentinel ones in sentinelCollectors.</summary>
         private readonly ConcurrentDictionary<string, HostCollector> collectors = new ConcurrentDictionary<string, HostCollector>();
-        private readonly ConcurrentDictionary<string, HostCollector> activeCollectors = new ConcurrentDictionary<string, HostCollector>();
+        private readonly ConcurrentDictionary<string, HostCollector> sentinelCollectors = new ConcurrentDictionary<string, HostCollector>();
         /// <summary>Collectors opened from a stored session but not running.</summary>
         private readonly ConcurrentDictionary<string, HostCollector> stoppedCollectors = new ConcurrentDictionary<string, HostCollector>();
         private readonly ConcurrentDictionary<string, AsyncLock> sessionLocks = new ConcurrentDictionary<string, AsyncLock>();
@@ -46,20 +46,20 @@ namespace App.Remoting
             sessionState = new SessionEntry(() => allTargetSummary);
             sessionManager = new Bs();
             Host = new cw();
-            configurationSource = new DnsResolver();
-            connection = new BI();
-            connectionFactory = () => connection;
+            dnsResolver = new DnsResolver();
+            deviceLookup = new BI();
+            deviceLookupFactory = () => deviceLookup;
             collectorPool = new CollectorPool(settings);
             licenseProvider = licenseService.GetCurrent;
             licenseModeProvider = () => licenseService.GetCurrent().EffectiveMode;
             var configuration = settings.GetServerConfiguration(null);
-            SetAddress(configuration.ID);
-            SetTimeout(configuration.Engine.TraceInterval);
+            SetAppliedConfigID(configuration.ID);
+            SetAppliedTraceInterval(configuration.Engine.TraceInterval);
         }
 
         public SettingStorage GetSettingStorage() => localSettings;
 
-        public DnsResolver GetConfigurationSource() => configurationSource;
+        public DnsResolver GetDnsResolver() => dnsResolver;
 
         public string GetDefaultConfigID() => GetSettingStorage().GetServerConfiguration(null).ID;
 
@@ -77,7 +77,7 @@ namespace App.Remoting
         }
 
         /// <summary>
-        /// Creates a collector and registers it: Sentinel collectors in activeCollectors, the
+        /// Creates a collector and registers it: Sentinel collectors in sentinelCollectors, the
         /// others in collectors. It takes the default configuration and interval and is not
         /// started.
         /// </summary>
@@ -85,16 +85,16 @@ namespace App.Remoting
             string sentinelUniqueId, long sentinelId, Func<HostCollector, HostRegistry, Task> initializationHandler)
         {
             var collectorId = string.IsNullOrEmpty(sessionUniqueId) ? Guid.NewGuid().ToString("N") : sessionUniqueId;
-            var collector = new HostCollector(GetSettingStorage(), GetConfigurationSource(), mode, collectorId, sessionId, magnetoUniqueId, sentinelUniqueId, sentinelId);
+            var collector = new HostCollector(GetSettingStorage(), GetDnsResolver(), mode, collectorId, sessionId, magnetoUniqueId, sentinelUniqueId, sentinelId);
             collector.InitializationHandler = initializationHandler;
-            collector.SetTraceInterval(GetTimeout());
-            await collector.ApplySettingsAsync(GetAddress());
+            collector.SetTraceInterval(GetAppliedTraceInterval());
+            await collector.ApplySettingsAsync(GetAppliedConfigID());
             collector.ConfigurationChanged += OnConfigurationChangedAsync;
             collector.TraceIntervalChanged += OnTraceIntervalChangedAsync;
             collector.StatusChanged += e => OnCollectorStatusChangedAsync(e, collector);
             collector.CollectorException += OnNonFatalError;
             if (mode == CollectorMode.Sentinel)
-                activeCollectors[collectorId] = collector;
+                sentinelCollectors[collectorId] = collector;
             else
                 collectors[collectorId] = collector;
             return collector;
@@ -126,7 +126,7 @@ namespace App.Remoting
         /// <summary>Closes every collector; the settings stay as they are.</summary>
         public void Dispose()
         {
-            foreach (var collector in collectors.Values.Concat(activeCollectors.Values).ToList())
+            foreach (var collector in collectors.Values.Concat(sentinelCollectors.Values).ToList())
                 collector.CloseAsync(false).Wait();
             migrationRunner?.Dispose();
             base.Dispose();
@@ -146,7 +146,7 @@ namespace App.Remoting
 
 
         /// <summary>
-        /// The collectors map is searched first and activeCollectors second. The result is null
+        /// The collectors map is searched first and sentinelCollectors second. The result is null
         /// when the id is in neither.
         /// </summary>
         public HostCollector FindCollector(string collectorId)
@@ -155,13 +155,13 @@ namespace App.Remoting
             collectors.TryGetValue(collectorId, out collector);
             if (collector == null)
             {
-                activeCollectors.TryGetValue(collectorId, out collector);
+                sentinelCollectors.TryGetValue(collectorId, out collector);
             }
             return collector;
         }
 
         /// <summary>
-        /// Only the collectors map is checked, not activeCollectors.
+        /// Only the collectors map is checked, not sentinelCollectors.
         /// </summary>
         public bool ContainsCollectorKey(string collectorId)
         {
@@ -260,7 +260,7 @@ namespace App.Remoting
             if (hubService == null)
                 hubService = CreateHubService();
             hubService.UpdateMagHubClients(true);
-            batchReady?.Invoke(new CloudConnectConfigChangedArgs { MagnetoEnabled = IsMagnetoEnabled(), SentinelEnabled = true });
+            cloudConnectConfigChanged?.Invoke(new CloudConnectConfigChangedArgs { MagnetoEnabled = IsMagnetoEnabled(), SentinelEnabled = true });
         }
 
         public Task<bool> IsMagnetoEnabledAsync()
@@ -340,7 +340,7 @@ namespace App.Remoting
                     stoppedCollectors[collectorId] = collector;
 
                     if (persistPings)
-                        await RemoveCollectorAsync(collector);
+                        await SaveSquadSessionAsync(collector);
 
                     // Stored samples are loaded only when the session has a GetKey() value. Worker
                     // startup happens only when no samples come back.
@@ -370,54 +370,54 @@ namespace App.Remoting
                     return null;
                 }
 
-                var mac = await migrationRunner.GetSessionHostAsync(collectorId);
+                var storedHost = await migrationRunner.GetSessionHostAsync(collectorId);
 
-                if (string.IsNullOrEmpty(mac))
+                if (string.IsNullOrEmpty(storedHost))
                 {
                     await migrationRunner.DeleteSessionAsync(collectorId);
                     return null;
                 }
 
-                var ip = string.Empty;
+                var newCollectorId = string.Empty;
 
-                var remoteHost = TargetDescriptor.Parse(mac, false);
+                var remoteHost = TargetDescriptor.Parse(storedHost, false);
                 IPAddress fromAddress;
                 // A stored value that parses as an IP address becomes the source address.
                 // Otherwise a fixed address from the hub constants is used.
-                if (IPAddress.TryParse(mac, out fromAddress))
+                if (IPAddress.TryParse(storedHost, out fromAddress))
                 {
-                    ip = await CreateNewTraceAsync(remoteHost.GetHost(), fromAddress, remoteHost.GetAlias(), string.Empty, TimeSpan.FromMilliseconds(2500), collectorId, false);
+                    newCollectorId = await CreateNewTraceAsync(remoteHost.GetHost(), fromAddress, remoteHost.GetAlias(), string.Empty, TimeSpan.FromMilliseconds(2500), collectorId, false);
                 }
                 else
                 {
-                    ip = await CreateNewTraceAsync(remoteHost.GetHost(), IPAddress.Parse(HubSettings.HubConstants.pZ()), remoteHost.GetAlias(), string.Empty, TimeSpan.FromMilliseconds(2500), collectorId, false);
+                    newCollectorId = await CreateNewTraceAsync(remoteHost.GetHost(), IPAddress.Parse(HubSettings.HubConstants.pZ()), remoteHost.GetAlias(), string.Empty, TimeSpan.FromMilliseconds(2500), collectorId, false);
                 }
 
                 // An empty result means no trace was created, so the caller gets null rather than
                 // a lookup.
-                if (string.IsNullOrEmpty(ip))
+                if (string.IsNullOrEmpty(newCollectorId))
                 {
                     return null;
                 }
 
-                return collectors[ip];
+                return collectors[newCollectorId];
             }
         }
 
         /// <summary>Handles a status change of a collector.</summary>
         /// <param name="e">The <see cref="ICollectorStatusEventArgs"/> instance containing the event data.</param>
-        /// <param name="client">The collector whose status changed.</param>
-        private async Task OnCollectorStatusChangedAsync(ICollectorStatusEventArgs e, HostCollector client)
+        /// <param name="collector">The collector whose status changed.</param>
+        private async Task OnCollectorStatusChangedAsync(ICollectorStatusEventArgs e, HostCollector collector)
         {
             HostCollector removed;
             // A closed collector leaves the map for its mode and then the stopped set. Any other
-            // status goes to RemoveCollectorAsync instead.
+            // status goes to SaveSquadSessionAsync instead.
             if (e.NewStatus == CollectorStatus.Closed)
             {
-                if (client.Mode == CollectorMode.Sentinel)
+                if (collector.Mode == CollectorMode.Sentinel)
                 {
-                    activeCollectors.TryRemove(e.CollectorID, out removed);
-                    await migrationRunner.GetSquadPersistence().RemoveSquadSessionAsync(client.CollectorID, squadCache.DbID);
+                    sentinelCollectors.TryRemove(e.CollectorID, out removed);
+                    await migrationRunner.GetSquadPersistence().RemoveSquadSessionAsync(collector.CollectorID, squadCache.DbID);
                 }
                 else
                 {
@@ -425,24 +425,24 @@ namespace App.Remoting
                     // squad is present.
                     if (collectors.TryRemove(e.CollectorID, out removed) && currentSquad != null)
                     {
-                        await migrationRunner.GetSquadPersistence().RemoveSquadSessionAsync(client.CollectorID, currentSquad.DbID);
+                        await migrationRunner.GetSquadPersistence().RemoveSquadSessionAsync(collector.CollectorID, currentSquad.DbID);
                     }
                 }
-                stoppedCollectors.TryRemove(client.CollectorID, out removed);
+                stoppedCollectors.TryRemove(collector.CollectorID, out removed);
             }
             else
             {
                 // A collector that runs again is no longer a stopped one.
                 if (e.NewStatus == CollectorStatus.Running)
-                    stoppedCollectors.TryRemove(client.CollectorID, out removed);
-                await RemoveCollectorAsync(client);
+                    stoppedCollectors.TryRemove(collector.CollectorID, out removed);
+                await SaveSquadSessionAsync(collector);
             }
 
-            // Sentinel collectors never raise the reconnect handler.
-            if (client.Mode == CollectorMode.Sentinel || reconnected == null)
+            // Sentinel collectors never raise the collector status handler.
+            if (collector.Mode == CollectorMode.Sentinel || collectorStatusChanged == null)
                 return;
 
-            await reconnected(e);
+            await collectorStatusChanged(e);
         }
 
     }

@@ -37,7 +37,7 @@ namespace App.Remoting
             {
                 if (webSS != null)
                 {
-                    var s = (await _IPingServerGetUidTraceStats(new[] { webSS }, bucketArray))[0];
+                    var s = (await GetUidTraceStatsAsync(new[] { webSS }, bucketArray))[0];
                     outputArray[index] = s;
                 }
 
@@ -227,7 +227,7 @@ namespace App.Remoting
             {
                 ConnectionState = hubService?.SentinelClient?.ConnectionState ?? default(MagHubClientConnectionState),
                 LastConnectionErrorMessage = hubService?.SentinelClient?.LastConnectionErrorMessage,
-                OpenSentinelSessions = activeCollectors.Count
+                OpenSentinelSessions = sentinelCollectors.Count
             };
 
             return Task.FromResult((ISentinelConnectionInfo) ret);
@@ -266,7 +266,7 @@ namespace App.Remoting
                 // Deleting the Sentinel this instance uses is refused while collectors are active.
                 // Its local settings are cleared and saved before the server call. Any other
                 // Sentinel id goes straight to the server.
-                if (activeCollectors.Count > 0)
+                if (sentinelCollectors.Count > 0)
                     throw new CloudConnectException("Sentinel is running, can't delete");
 
                 GetSettingStorage().GetServerSettings().CloudServerSettings.SentinelID = null;

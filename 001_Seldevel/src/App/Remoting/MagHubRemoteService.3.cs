@@ -15,13 +15,13 @@ namespace App.Remoting
         private async Task OnConfigurationChangedAsync(IConfigurationChangedArgs args)
         {
             var collector = FindCollector(args.CollectorID);
-            if (collector != null) await RemoveCollectorAsync(collector);
+            if (collector != null) await SaveSquadSessionAsync(collector);
         }
 
         private async Task OnTraceIntervalChangedAsync(ITraceIntervalChangedArgs args)
         {
             var collector = FindCollector(args.CollectorID);
-            if (collector != null) await RemoveCollectorAsync(collector);
+            if (collector != null) await SaveSquadSessionAsync(collector);
         }
 
         private async Task OnFinalHopOnlyChangedAsync(IFinalHopOnlyChangedArgs args)
@@ -31,7 +31,7 @@ namespace App.Remoting
             if (collector != null) await collector.SetFinalHopOnlyAsync(!collector.FinalHopOnly);
         }
 
-        internal async Task RemoveCollectorAsync(HostCollector collector)
+        internal async Task SaveSquadSessionAsync(HostCollector collector)
         {
             // Non-Sentinel collectors need a current squad; without one nothing is stored and no
             // error is raised.
@@ -84,10 +84,10 @@ namespace App.Remoting
 
                                             Seldevel.Controller.IPingserverWebStatRequest[] requests, int[] hostFilter)
         {
-            return _IPingServerGetUidTraceStats(requests, hostFilter);
+            return GetUidTraceStatsAsync(requests, hostFilter);
         }
 
-        private async Task<WebStatResult[]> _IPingServerGetUidTraceStats(IPingserverWebStatRequest[] requests, int[] hostFilter)
+        private async Task<WebStatResult[]> GetUidTraceStatsAsync(IPingserverWebStatRequest[] requests, int[] hostFilter)
         {
             var results = new List<WebStatResult>();
             // Every request adds exactly one entry, so results line up with requests by position
@@ -142,7 +142,7 @@ namespace App.Remoting
             return results.ToArray();
         }
 
-        private async Task<SessionData> _IPingServerSave(string sessionId, string configId, string origin, long startTime, long endTime)
+        private async Task<SessionData> SaveAsOfflineSessionAsync(string sessionId, string configId, string origin, long startTime, long endTime)
         {
             var collector = await GetCollectorByIDAsync(sessionId);
             // The live collector is closed before its stored session is deleted and recreated as
@@ -168,7 +168,7 @@ namespace App.Remoting
 
             var collector = await OpenCollectorAsync(sessionId, true, HubSettings.HubConstants.F());
             // This stores the newly opened collector's session record.
-            await RemoveCollectorAsync(collector);
+            await SaveSquadSessionAsync(collector);
             return collector;
         }
     }

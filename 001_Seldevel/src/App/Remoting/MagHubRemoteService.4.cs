@@ -72,7 +72,7 @@ namespace App.Remoting
                 if (!createSessionResult.Successful)
                 {
                     // Listeners are told about the refusal before the exception is thrown.
-                    var sae = new SessionRefusedArgs()
+                    var refusedArgs = new SessionRefusedArgs()
                     {
                         SentinelID = sentinelID,
                         SessionID = createSessionResult.SessionID,
@@ -83,9 +83,9 @@ namespace App.Remoting
                     if (createSessionResult.RefusedReason == SessionRefusedReason.UnlicensedTool)
                     {
                         // For an unlicensed tool, the hub's error is wrapped in a display string.
-                        sae.Message = MagHubShared.ClientDisplayStringHelpers.AgentStartTraceError(createSessionResult.ErrorMessage);
+                        refusedArgs.Message = MagHubShared.ClientDisplayStringHelpers.AgentStartTraceError(createSessionResult.ErrorMessage);
                     }
-                    pongReceived?.Invoke(sae);
+                    sessionRefused?.Invoke(refusedArgs);
                     throw new CloudConnectException(createSessionResult.ErrorMessage);
                 }
 
@@ -99,7 +99,7 @@ namespace App.Remoting
                 var mode = (DynamicDnsMode)GetSettingStorage().GetServerSettings().DynamicDnsSettings.UpdateMode;
                 await localState.SetDynamicDnsModeAsync(mode);
                 await cloudSession.StartAsync();
-                await RemoveCollectorAsync(cloudSession);
+                await SaveSquadSessionAsync(cloudSession);
                 return cloudSession.CollectorID;
             }
         }

@@ -50,13 +50,13 @@ namespace App.Remoting
 					}
 				}
 			}
-			if (!CanAcceptSession((uint)(collectors.Count + activeCollectors.Count), mode == CollectorMode.Sentinel))
+			if (!CanAcceptSession((uint)(collectors.Count + sentinelCollectors.Count), mode == CollectorMode.Sentinel))
 				throw new Exception("No further sessions can be accepted.");
 			// Special target names are resolved only in the default mode. If discovery finds no
 			// device, the original name and address are kept.
 			if (mode == default(CollectorMode) && SidekickSpecialNameLookupOptions.IsSidekickTarget(targetName))
 			{
-				IEnumerable<DiscoveredDeviceInfoDTO> enumerable = await connectionFactory().A(targetName);
+				IEnumerable<DiscoveredDeviceInfoDTO> enumerable = await deviceLookupFactory().A(targetName);
 				if (enumerable.Any<DiscoveredDeviceInfoDTO>())
 				{
 					// Only the first discovered device is used, and an IP string that cannot be
@@ -113,7 +113,7 @@ namespace App.Remoting
 				await collector.SetTargetAsync(hostName, address, targetName);
 				if (mode != CollectorMode.Magneto && string.IsNullOrEmpty(targetName))
 				{
-					collector.HostRegistry.BeginResolveDnsName(GetConfigurationSource(), collector.GetTargetHost());
+					collector.HostRegistry.BeginResolveDnsName(GetDnsResolver(), collector.GetTargetHost());
 				}
 				if (mode == CollectorMode.Sentinel)
 				{
@@ -158,7 +158,7 @@ namespace App.Remoting
 						collector).ConfigureAwait(false);
 				}
 			}
-			await RemoveCollectorAsync(collector);
+			await SaveSquadSessionAsync(collector);
 			if (mode != CollectorMode.Sentinel && sessionState != null)
 			{
 				await sessionState.UpdateAsync(collector, collector.GetTargetHost(), 0);

@@ -42,7 +42,7 @@ namespace App.Remoting
                 range.SetEndTicks(end.Ticks);
             }
 
-            var scdr = FindCollector(collectorId);
+            var collector = FindCollector(collectorId);
             try
             {
                 // Both -1 and values above the maximum become MaxBufferSize. Other values pass
@@ -52,18 +52,18 @@ namespace App.Remoting
 
                 using (var ms = new MemoryStream())
                 {
-                    await ArchiveWriter.A(scdr, ms, name, Host.B(), Host.a().GetVersion(), Host.a().GetMachineId(), width, range);
+                    await ArchiveWriter.A(collector, ms, name, Host.B(), Host.a().GetVersion(), Host.a().GetMachineId(), width, range);
 
                     return ms.ToArray();
                 }
             }
             finally
             {
-                await sessionManager.A(scdr);
+                await sessionManager.A(collector);
             }
         }
 
-        async Task UploadAsync(string collectorId, Stream output, bool includeHeader, string label, DateRange range, CancellationToken cancellationToken)
+        async Task WriteCsvAsync(string collectorId, Stream output, bool includeHeader, string label, DateRange range, CancellationToken cancellationToken)
         {
             await FindCollector(collectorId).WriteCsvAsync(output, includeHeader, label, range, cancellationToken);
         }

@@ -20,7 +20,7 @@ namespace App.Remoting
     {
         public async Task<string> ImportFileAsync(string preferredId, byte[] fileBytes, CancellationToken cancelToken)
         {
-            if (StatusHandler == null)
+            if (ImportHandler == null)
                 throw new Exception(HubConstants.MissingImportHandlerMessage());
             // File imports are never transient, have no progress key and are never persisted.
             return await ExecuteSessionAsync(preferredId, false, null, null, false, 0, cancelToken, async (collector, progress) =>
@@ -30,7 +30,7 @@ namespace App.Remoting
                 {
                     progress.UpdateProgress(0.0f, HubConstants.ImportFileMessage());
                     File.WriteAllBytes(tempPath, fileBytes);
-                    return await StatusHandler(tempPath, collector, progress, cancelToken);
+                    return await ImportHandler(tempPath, collector, progress, cancelToken);
                 }
                 finally
                 {
@@ -181,8 +181,8 @@ namespace App.Remoting
                             await sessionManager.AddAsync(collector);
                         }
                         // A persisted collector is handed to the session manager under the persist
-                        // lock and then leaves the live collectors.
-                        await RemoveCollectorAsync(collector);
+                        // lock and then its squad session record is saved.
+                        await SaveSquadSessionAsync(collector);
                     }
 
                     collector.SetStatus(CollectorStatus.Paused);

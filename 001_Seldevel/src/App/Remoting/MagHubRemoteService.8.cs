@@ -31,27 +31,27 @@ namespace App.Remoting {
     public partial class MagHubRemoteService : RemotableService, IPingServer, IPingServerSettings, IDisposable {
 
         public async Task ApplySettingsAsync() {
-            Seldevel.Settings.ServerConfiguration bc = GetSettingStorage().GetServerConfiguration(null);
+            Seldevel.Settings.ServerConfiguration configuration = GetSettingStorage().GetServerConfiguration(null);
 
-            this.SetAddress(bc.ID);
+            this.SetAppliedConfigID(configuration.ID);
 
-            this.SetTimeout(bc.Engine.TraceInterval);
+            this.SetAppliedTraceInterval(configuration.Engine.TraceInterval);
 
             // When ad-hoc mode for new sessions is off, each collector is switched to local
             // persistence after its configuration is applied, one collector at a time.
             bool persist = GetSettingStorage().GetServerSettings().AdHocSettings.StartNewSessionsAdHocMode;
-            foreach (var mgr in this.collectors) {
-                await mgr.Value.ApplySettingsAsync(mgr.Value.ConfigurationID);
+            foreach (var entry in this.collectors) {
+                await entry.Value.ApplySettingsAsync(entry.Value.ConfigurationID);
                 if (!persist)
-                    await mgr.Value.SetPersistenceModeAsync(SessionPersistenceMode.PersistLocally);
+                    await entry.Value.SetPersistenceModeAsync(SessionPersistenceMode.PersistLocally);
             }
 
             // Handlers are awaited, so they finish before hub clients are updated and flex
             // migration is started.
-            if (this.disconnected != null) {
+            if (this.settingsApplied != null) {
 
                 SettingsChangedEventArgs args = new SettingsChangedEventArgs();
-                await this.disconnected(args);
+                await this.settingsApplied(args);
             }
 
             this.hubService?.UpdateMagHubClients(true);
@@ -70,23 +70,23 @@ namespace App.Remoting {
             // A null array from the cluster yields null rather than an empty list, so callers can
             // tell "no answer" from "no nodes". "X2" pads to at least two hex digits, e.g. 10
             // gives "0A" and 300 gives "12C".
-            List<ClientSentinelInfo> cdt = magnetoSentinels
-                ?.Select(ecr => new ClientSentinelInfo() {
-                    IPEndpoint = ecr.SentinelIPEndpoint,
-                    Hostname = ecr.SentinelHostname,
-                    MachineName = ecr.SentinelName,
-                    HexSlotID = Convert.ToInt64(ecr.SentinelID).ToString("X2"),
-                    NumberOfEngines = ecr.NumberOfEngines,
-                    CloudEnabled = ecr.CloudEnabled,
-                    LndEnabled = ecr.LndEnabled
+            List<ClientSentinelInfo> sentinelInfos = magnetoSentinels
+                ?.Select(sentinel => new ClientSentinelInfo() {
+                    IPEndpoint = sentinel.SentinelIPEndpoint,
+                    Hostname = sentinel.SentinelHostname,
+                    MachineName = sentinel.SentinelName,
+                    HexSlotID = Convert.ToInt64(sentinel.SentinelID).ToString("X2"),
+                    NumberOfEngines = sentinel.NumberOfEngines,
+                    CloudEnabled = sentinel.CloudEnabled,
+                    LndEnabled = sentinel.LndEnabled
                 })
                 ?.ToList();
 
-            if (cdt == null)
+            if (sentinelInfos == null)
                 return null;
 
             // The sort is textual, not numeric, so "100" (256) comes before "FF" (255).
-            cdt = cdt.OrderBy(ecv => ecv.HexSlotID).ToList();
+            sentinelInfos = sentinelInfos.OrderBy(info => info.HexSlotID).ToList();
 
             Task addSentinelsToSettingsTask = Task.Run(
                 () => {
@@ -96,19 +96,19 @@ namespace App.Remoting {
                     // so code locking the same instance never sees a half-replaced list.
                     lock (settings) {
                         settings.SentinelInfos.Clear();
-                        settings.SentinelInfos.AddRange(cdt);
+                        settings.SentinelInfos.AddRange(sentinelInfos);
                         GetSettingStorage().SaveMagHubClientSettings(settings);
                     }
                 }
             ).SilenceOnError(
-                ecg => this.errorRaised?.Invoke(ecg)
+                ex => this.errorRaised?.Invoke(ex)
             );
 
             // An error is handed to errorRaised by the handler above; the fetched list is still
             // returned.
             await addSentinelsToSettingsTask;
 
-            return cdt;
+            return sentinelInfos;
         }
 
         public async Task<int> GetSentinelCount() {
@@ -147,7 +147,7 @@ namespace App.Remoting {
             var lndRequestResponseMsg = await magnetoClient.SendMessageWithExpectedResponse<LndRequestAcceptedMessage>(
                 cts.Token,
                 lndRequestMsg,
-                ecv => ecv.RequestGuid == lndRequestMsg.RequestGuid,
+                reply => reply.RequestGuid == lndRequestMsg.RequestGuid,
                 true
             );
 
@@ -159,7 +159,7 @@ namespace App.Remoting {
             if (magnetoClient == null)
                 throw new Exception(HubSettings.HubConstants.Qd());
 
-            LndStopMessage ecv = new LndStopMessage() {
+            LndStopMessage lndStopMsg = new LndStopMessage() {
                 SentinelID = sentinelId,
                 MagnetoUniqueID = magnetoClient.MagnetoUniqueID,
                 RequestGuid = requestGuid
@@ -169,7 +169,7 @@ namespace App.Remoting {
             // message.
             return await DataflowBlock.SendAsync<object>(
                 magnetoClient.MagnetoMessageOutboxQueue,
-                ecv
+                lndStopMsg
             );
         }
 
@@ -195,10 +195,10 @@ namespace App.Remoting {
             List<ICloudConnectSessionInfo> cloudInfos = new List<ICloudConnectSessionInfo>();
             // Only Magneto-mode collectors are queried, one after another, each using the end of
             // its stored range.
-            foreach (var mgr in this.collectors.Values.Where(ata => ata.Mode == CollectorMode.Magneto)) {
+            foreach (var collector in this.collectors.Values.Where(c => c.Mode == CollectorMode.Magneto)) {
 
-                DateTimeRange dtRange = await this.migrationRunner.GetSessionRangeAsync(mgr.CollectorID);
-                ICloudConnectSessionInfo cloudInfo = await mgr.GetCloudConnectSessionInfoAsync(dtRange.End);
+                DateTimeRange dtRange = await this.migrationRunner.GetSessionRangeAsync(collector.CollectorID);
+                ICloudConnectSessionInfo cloudInfo = await collector.GetCloudConnectSessionInfoAsync(dtRange.End);
 
                 cloudInfos.Add(cloudInfo);
             }
@@ -217,8 +217,8 @@ namespace App.Remoting {
 
                     await this.UseMagHubConfigUrlAsync(magHubSentinel, true);
                 }
-                catch (ResourceNotFoundException exc0) {
-                    this.OnFatalError(exc0);
+                catch (ResourceNotFoundException ex) {
+                    this.OnFatalError(ex);
                 }
 
                 ServerSettings settings = GetSettingStorage().GetServerSettings();
@@ -227,7 +227,7 @@ namespace App.Remoting {
                 cfg.AgentLinkID = config.ConfigLinkID;
                 GetSettingStorage().SaveServerSettings(settings);
 
-                this.configChanged?.Invoke(
+                this.agentEnablementChanged?.Invoke(
                     new AgentEnablementChangedArgs() {
                         Enabled = true,
                         ErrorMessage = null

@@ -149,9 +149,9 @@ namespace App.Remoting
 			GetHubService()?.SentinelClient?.Close();
 			GetHubService()?.MagnetoClient?.Close();
 			GetSettingStorage().ClearMaghubClientSettings();
-			// Takes a copy first so closing a collector can change activeCollectors without
+			// Takes a copy first so closing a collector can change sentinelCollectors without
 			// breaking the loop.
-			var collectors = activeCollectors.Values.ToList();
+			var collectors = sentinelCollectors.Values.ToList();
 			foreach (var c in collectors)
 				await c.CloseAsync(false);
 			backupLink?.Dispose();
@@ -159,7 +159,7 @@ namespace App.Remoting
 			backupLink = null;
 			// Tells listeners that both cloud connections are now off, after the clients, settings
 			// and collectors are already shut down.
-			batchReady?.Invoke(new CloudConnectConfigChangedArgs { MagnetoEnabled = false, SentinelEnabled = false });
+			cloudConnectConfigChanged?.Invoke(new CloudConnectConfigChangedArgs { MagnetoEnabled = false, SentinelEnabled = false });
 		}
 	}
 }

@@ -32,10 +32,10 @@ namespace App.Remoting
             service.SetCollectorLookup(FindCollectorOfHubSession);
             service.ContextException += OnNonFatalError;
             service.BundleFactory += ex => new Seldevel.ExceptionManagement.ExceptionBundle(ex);
-            // The hub's notices of its sentinels reach the program through the message-sent handlers.
-            service.SentinelOnlineStatusChanged += (sentinelId, online) => messageSent?.Invoke(sentinelId, online);
-            service.OfflineSentinelNotification += sentinelId => messageSent?.Invoke(sentinelId, false);
-            service.CloudConnectDeactivated += args => connectionChanged?.Invoke(args);
+            // The hub's notices of its sentinels reach the program through the sentinel-online handlers.
+            service.SentinelOnlineStatusChanged += (sentinelId, online) => sentinelOnlineChanged?.Invoke(sentinelId, online);
+            service.OfflineSentinelNotification += sentinelId => sentinelOnlineChanged?.Invoke(sentinelId, false);
+            service.CloudConnectDeactivated += args => cloudConnectDeactivated?.Invoke(args);
             service.CloudConnectAccountUpdated += () => licenseChanged?.Invoke();
             service.BetaEnded += msg => licenseChanged?.Invoke();
             service.MagHubConfigUrlRequest += async configUrl =>
@@ -57,7 +57,7 @@ namespace App.Remoting
         }
 
         /// <summary>The collector the hub knows under this session ID.</summary>
-        private HostCollector FindCollectorOfHubSession(long sessionId) => collectors.Values.Concat(activeCollectors.Values).FirstOrDefault(c => c.SessionID == sessionId);
+        private HostCollector FindCollectorOfHubSession(long sessionId) => collectors.Values.Concat(sentinelCollectors.Values).FirstOrDefault(c => c.SessionID == sessionId);
 
         /// <summary>
         /// Network discovery for a session the hub asked for: the devices of this machine's
@@ -65,8 +65,8 @@ namespace App.Remoting
         /// </summary>
         private async Task StartLndAsync(string sessionId)
         {
-            var devices = await akP().A(HubSettings.HubConstants.gz());
-            hubService.SentinelClient.PostOutboundMessage(new MagHubShared.Messaging.Messages.SentinelMessages.LndDataMessage { RequestGuid = sessionId, LndDevices = A(devices.ToArray()) });
+            var devices = await GetDeviceLookup().A(HubSettings.HubConstants.gz());
+            hubService.SentinelClient.PostOutboundMessage(new MagHubShared.Messaging.Messages.SentinelMessages.LndDataMessage { RequestGuid = sessionId, LndDevices = ToLndDevices(devices.ToArray()) });
         }
 
         /// <summary>This machine, as the hub asks about it.</summary>
@@ -93,16 +93,16 @@ namespace App.Remoting
                 sessionUniqueId, request.SessionID, CollectorMode.Sentinel, null, request.SentinelUniqueID, request.SentinelID, false, 0);
         }
 
-        private Func<IClientAlertActionEventArgs, Task> akh;
-        private Func<IClientAlertActionEventArgs, Task> akI;
+        private Func<IClientAlertActionEventArgs, Task> alertActionHandler;
+        private Func<IClientAlertActionEventArgs, Task> alertEventHandler;
 
-        private BI akP() => connectionFactory();
+        private BI GetDeviceLookup() => deviceLookupFactory();
 
         /// <summary>A device not among the known addresses.</summary>
-        private bool A(DiscoveredDeviceInfoDTO device, IEnumerable<string> knownIPs) => !knownIPs.Contains(device.IPString);
+        private bool IsUnknownDevice(DiscoveredDeviceInfoDTO device, IEnumerable<string> knownIPs) => !knownIPs.Contains(device.IPString);
 
         /// <summary>The devices as the hub's lookup result carries them.</summary>
-        private LndDeviceInfo[] A(DiscoveredDeviceInfoDTO[] devices) =>
+        private LndDeviceInfo[] ToLndDevices(DiscoveredDeviceInfoDTO[] devices) =>
             devices.Where(d => d != null).Select(d => new LndDeviceInfo { IPAddress = d.IPString, Name = d.Name }).ToArray();
     }
 }

@@ -30,7 +30,7 @@ namespace App.Remoting
 
         /// <summary>
         /// The hub's sentinel online/offline notices, as the ping server passes them on through
-        /// its message-sent handlers.
+        /// its sentinel-online handlers.
         /// </summary>
         public event Action<IMagnetoSentinelOnlineStatusChangedArgs> SentinelStatusChanged
         {
@@ -39,7 +39,7 @@ namespace App.Remoting
                 lock (collectors)
                 {
                     if (sentinelStatusChanged == null)
-                        AddMessageSent(OnSentinelOnlineStatusChanged);
+                        AddSentinelOnlineChanged(OnSentinelOnlineStatusChanged);
                     sentinelStatusChanged += value;
                 }
             }
@@ -49,7 +49,7 @@ namespace App.Remoting
                 {
                     sentinelStatusChanged -= value;
                     if (sentinelStatusChanged == null)
-                        RemoveMessageSent(OnSentinelOnlineStatusChanged);
+                        RemoveSentinelOnlineChanged(OnSentinelOnlineStatusChanged);
                 }
             }
         }

@@ -67,10 +67,10 @@ namespace App.Remoting
             return p;
         }
 
-        public ProgressRequestHandler StatusHandler
+        public ProgressRequestHandler ImportHandler
         {
-            get { return stateMachine; }
-            set { stateMachine = value; }
+            get { return importHandler; }
+            set { importHandler = value; }
         }
         #endregion
 
@@ -122,7 +122,7 @@ namespace App.Remoting
         public async Task SaveCsvAsync(string collectorId, Stream writableStream, bool includeHeader = true,
             string locale = "u", DateRange range = null, CancellationToken token = default)
         {
-            await UploadAsync(collectorId, writableStream, includeHeader, locale, range, token);
+            await WriteCsvAsync(collectorId, writableStream, includeHeader, locale, range, token);
         }
 
         public async Task<string> LoadPPSampleAsync(byte[] compressedSamples, string describingName, CancellationToken token = default)
@@ -144,7 +144,7 @@ namespace App.Remoting
         {
             var squad = await migrationRunner.GetSquadPersistence().CreateSquadAsync(description);
             await migrationRunner.GetSquadPersistence().CreateSquadSummaryAsync(squad.DbID, description, true);
-            await openSquadAsync(squad.Guid.ToString(), true);
+            await OpenStoredSquadAsync(squad.Guid.ToString(), true);
             return currentSquad;
         }
 

@@ -28,8 +28,8 @@ namespace App.Remoting
         /// 30000 ms is 30 seconds.
         /// </summary>
         public const int RequestTimeoutMs = 30000;
-        private string address;
-        private TimeSpan timeout;
+        private string appliedConfigId;
+        private TimeSpan appliedTraceInterval;
         private readonly MigrationRunner migrationRunner;
         private MagHubService hubService;
         /// <summary>
@@ -47,15 +47,15 @@ namespace App.Remoting
         public readonly cw Host;
         private Func<ILicense> licenseProvider;
         private dO statusChanged;
-        private CloudConnectDeactivatedHandler connectionChanged;
+        private CloudConnectDeactivatedHandler cloudConnectDeactivated;
         private dp pingReceived;
         private CollectorStatusHandler serverStarted;
         private CollectorErrorHandler serverStopped;
         private Dw pingFailed;
         private DX responseReceived;
         private CollectorClosedHandler nextTraceStarted;
-        private Dy reconnected;
-        private da disconnected;
+        private Dy collectorStatusChanged;
+        private da settingsApplied;
         private CollectorDataHandler fatalErrorHandler;
         private Action<Exception> errorRaised;
         private Action<(string, string, string)> collectorEventHandler;
@@ -67,16 +67,16 @@ namespace App.Remoting
         private MagnetoClientChangedHandler licenseChanged;
         private ConnectionChangedHandler onConnectionChanged;
         private dI messageReceived;
-        private MagnetoSentinelOnlineStatusChangedHandler messageSent;
+        private MagnetoSentinelOnlineStatusChangedHandler sentinelOnlineChanged;
         private ClientConnectionHandler authFailed;
         private SentinelClientConnectionChangedHandler keepAliveTick;
         private OfflineSentinelNotificationHandler keepAliveFailed;
         private dk collectorStarted;
         private dL collectorStopped;
         private dl pingSent;
-        private dM configChanged;
-        private dm pongReceived;
-        private dN batchReady;
+        private dM agentEnablementChanged;
+        private dm sessionRefused;
+        private dN cloudConnectConfigChanged;
         private SupportTicketHandler onSupportTicketSent;
         private dQ commandSent;
         private dW commandFailed;
@@ -86,29 +86,29 @@ namespace App.Remoting
         /// unlike the readonly per-instance localSettings.
         /// </summary>
         private static SettingStorage currentSettings;
-        private DnsResolver configurationSource;
+        private DnsResolver dnsResolver;
         private Bt bundleHandler;
         private Task pendingTask;
         private readonly SettingStorage localSettings;
         private readonly Bs sessionManager;
         private Func<bu> configProvider;
-        private Func<BI> connectionFactory;
-        private BI connection;
+        private Func<BI> deviceLookupFactory;
+        private BI deviceLookup;
         private Action<string> logMessage;
-        private ProgressRequestHandler stateMachine;
+        private ProgressRequestHandler importHandler;
         private AggregationProcessHandler aggregationProcessChanged;
         public TimestampProvider Statistics;
         public BT TransportChannel;
 
         /// <summary>
-        /// address and timeout change only through the private setters, which are plain writes with
+        /// appliedConfigId and appliedTraceInterval change only through the private setters, which are plain writes with
         /// no locking. Only the handler fields use compare-and-swap.
         /// </summary>
-        public string GetAddress() => address;
-        private void SetAddress(string ba) => address = ba;
+        public string GetAppliedConfigID() => appliedConfigId;
+        private void SetAppliedConfigID(string configId) => appliedConfigId = configId;
 
-        public TimeSpan GetTimeout() => timeout;
-        private void SetTimeout(TimeSpan ba) => timeout = ba;
+        public TimeSpan GetAppliedTraceInterval() => appliedTraceInterval;
+        private void SetAppliedTraceInterval(TimeSpan interval) => appliedTraceInterval = interval;
 
         public MagHubService GetHubService() => hubService;
 
@@ -176,17 +176,17 @@ namespace App.Remoting
         }
 
         /// <summary>
-        /// Same lock-free add as AddStatusChanged, applied to connectionChanged.
+        /// Same lock-free add as AddStatusChanged, applied to cloudConnectDeactivated.
         /// </summary>
-        public void AddConnectionChanged(CloudConnectDeactivatedHandler handler)
+        public void AddCloudConnectDeactivated(CloudConnectDeactivatedHandler handler)
         {
-            CloudConnectDeactivatedHandler current = connectionChanged;
+            CloudConnectDeactivatedHandler current = cloudConnectDeactivated;
             CloudConnectDeactivatedHandler snapshot;
             do
             {
                 snapshot = current;
                 CloudConnectDeactivatedHandler updated = (CloudConnectDeactivatedHandler)Delegate.Combine(snapshot, handler);
-                current = Interlocked.CompareExchange(ref connectionChanged, updated, snapshot);
+                current = Interlocked.CompareExchange(ref cloudConnectDeactivated, updated, snapshot);
             }
             while (current != snapshot);
         }
@@ -195,15 +195,15 @@ namespace App.Remoting
         /// Same lock-free remove as RemoveStatusChanged. If the handler is not subscribed, nothing
         /// changes.
         /// </summary>
-        public void RemoveConnectionChanged(CloudConnectDeactivatedHandler handler)
+        public void RemoveCloudConnectDeactivated(CloudConnectDeactivatedHandler handler)
         {
-            CloudConnectDeactivatedHandler current = connectionChanged;
+            CloudConnectDeactivatedHandler current = cloudConnectDeactivated;
             CloudConnectDeactivatedHandler snapshot;
             do
             {
                 snapshot = current;
                 CloudConnectDeactivatedHandler updated = (CloudConnectDeactivatedHandler)Delegate.Remove(snapshot, handler);
-                current = Interlocked.CompareExchange(ref connectionChanged, updated, snapshot);
+                current = Interlocked.CompareExchange(ref cloudConnectDeactivated, updated, snapshot);
             }
             while (current != snapshot);
         }
@@ -381,57 +381,57 @@ namespace App.Remoting
         }
 
         /// <summary>
-        /// Same compare-and-swap add, applied to reconnected.
+        /// Same compare-and-swap add, applied to collectorStatusChanged.
         /// </summary>
-        public void AddReconnected(Dy handler)
+        public void AddCollectorStatusChanged(Dy handler)
         {
-            Dy current = reconnected;
+            Dy current = collectorStatusChanged;
             Dy snapshot;
             do
             {
                 snapshot = current;
                 Dy updated = (Dy)Delegate.Combine(snapshot, handler);
-                current = Interlocked.CompareExchange(ref reconnected, updated, snapshot);
+                current = Interlocked.CompareExchange(ref collectorStatusChanged, updated, snapshot);
             }
             while (current != snapshot);
         }
-        public void RemoveReconnected(Dy handler)
+        public void RemoveCollectorStatusChanged(Dy handler)
         {
-            Dy current = reconnected;
+            Dy current = collectorStatusChanged;
             Dy snapshot;
             do
             {
                 snapshot = current;
                 Dy updated = (Dy)Delegate.Remove(snapshot, handler);
-                current = Interlocked.CompareExchange(ref reconnected, updated, snapshot);
+                current = Interlocked.CompareExchange(ref collectorStatusChanged, updated, snapshot);
             }
             while (current != snapshot);
         }
 
         /// <summary>
-        /// Same compare-and-swap add, applied to disconnected.
+        /// Same compare-and-swap add, applied to settingsApplied.
         /// </summary>
-        public void AddDisconnected(da handler)
+        public void AddSettingsApplied(da handler)
         {
-            da current = disconnected;
+            da current = settingsApplied;
             da snapshot;
             do
             {
                 snapshot = current;
                 da updated = (da)Delegate.Combine(snapshot, handler);
-                current = Interlocked.CompareExchange(ref disconnected, updated, snapshot);
+                current = Interlocked.CompareExchange(ref settingsApplied, updated, snapshot);
             }
             while (current != snapshot);
         }
-        public void RemoveDisconnected(da handler)
+        public void RemoveSettingsApplied(da handler)
         {
-            da current = disconnected;
+            da current = settingsApplied;
             da snapshot;
             do
             {
                 snapshot = current;
                 da updated = (da)Delegate.Remove(snapshot, handler);
-                current = Interlocked.CompareExchange(ref disconnected, updated, snapshot);
+                current = Interlocked.CompareExchange(ref settingsApplied, updated, snapshot);
             }
             while (current != snapshot);
         }
@@ -694,8 +694,8 @@ namespace App.Remoting
         }
 
         /// <summary>
-        /// This subscribes to onConnectionChanged, which is separate from connectionChanged, the
-        /// field used by AddConnectionChanged.
+        /// This subscribes to onConnectionChanged, which is separate from cloudConnectDeactivated, the
+        /// field used by AddCloudConnectDeactivated.
         /// </summary>
         public void AddStateChanged(ConnectionChangedHandler handler)
         {
@@ -751,29 +751,29 @@ namespace App.Remoting
         }
 
         /// <summary>
-        /// Same compare-and-swap add, applied to messageSent.
+        /// Same compare-and-swap add, applied to sentinelOnlineChanged.
         /// </summary>
-        public void AddMessageSent(MagnetoSentinelOnlineStatusChangedHandler handler)
+        public void AddSentinelOnlineChanged(MagnetoSentinelOnlineStatusChangedHandler handler)
         {
-            MagnetoSentinelOnlineStatusChangedHandler current = messageSent;
+            MagnetoSentinelOnlineStatusChangedHandler current = sentinelOnlineChanged;
             MagnetoSentinelOnlineStatusChangedHandler snapshot;
             do
             {
                 snapshot = current;
                 MagnetoSentinelOnlineStatusChangedHandler updated = (MagnetoSentinelOnlineStatusChangedHandler)Delegate.Combine(snapshot, handler);
-                current = Interlocked.CompareExchange(ref messageSent, updated, snapshot);
+                current = Interlocked.CompareExchange(ref sentinelOnlineChanged, updated, snapshot);
             }
             while (current != snapshot);
         }
-        public void RemoveMessageSent(MagnetoSentinelOnlineStatusChangedHandler handler)
+        public void RemoveSentinelOnlineChanged(MagnetoSentinelOnlineStatusChangedHandler handler)
         {
-            MagnetoSentinelOnlineStatusChangedHandler current = messageSent;
+            MagnetoSentinelOnlineStatusChangedHandler current = sentinelOnlineChanged;
             MagnetoSentinelOnlineStatusChangedHandler snapshot;
             do
             {
                 snapshot = current;
                 MagnetoSentinelOnlineStatusChangedHandler updated = (MagnetoSentinelOnlineStatusChangedHandler)Delegate.Remove(snapshot, handler);
-                current = Interlocked.CompareExchange(ref messageSent, updated, snapshot);
+                current = Interlocked.CompareExchange(ref sentinelOnlineChanged, updated, snapshot);
             }
             while (current != snapshot);
         }
