@@ -126,7 +126,7 @@ namespace App.Remoting
                     progInfo.SetCurrentOperationCompleted();
                 }
             }
-            finally { ((RemotableBase)progInfo).Dispose(); }
+            finally { progInfo.Dispose(); }
         }
         #endregion
 

@@ -37,8 +37,7 @@ namespace App.Remoting
             {
                 if (webSS != null)
                 {
-                    var s = (await GetUidTraceStatsAsync(new[] { webSS }, bucketArray))[0];
-                    outputArray[index] = s;
+                    outputArray[index] = (await GetUidTraceStatsAsync(new[] { webSS }, bucketArray))[0];
                 }
 
                 // The index advances for null entries too, which keeps results aligned with their
@@ -78,8 +77,7 @@ namespace App.Remoting
 
         private bool CanAcceptSession(uint sessionCount, bool isSentinel)
         {
-            bool canAccept = true;
-            return canAccept;
+            return true;
         }
 
         #endregion
@@ -185,8 +183,7 @@ namespace App.Remoting
         {
             if (GetSettingStorage() != null)
             {
-                IBaseConfiguration settingMeta = GetSettingStorage().GetServerConfiguration(id);
-                return settingMeta;
+                return GetSettingStorage().GetServerConfiguration(id);
             }
 
             return null;
@@ -287,15 +284,13 @@ namespace App.Remoting
         public async Task<bool> StartLndOnSentinel(long sentinelId, string sessionId,
             bool lndOn, bool autoPilot, bool zeroconf, bool interfaceImpervious)
         {
-            var ret = await SendLndRequestAsync(sentinelId, sessionId,
+            return await SendLndRequestAsync(sentinelId, sessionId,
                 lndOn, interfaceImpervious, autoPilot, zeroconf);
-            return ret;
         }
 
         public async Task<bool> StopLndOnSentinel(long sentinelId, string sessionId)
         {
-            var ret = await SendLndStopAsync(sentinelId, sessionId);
-            return ret;
+            return await SendLndStopAsync(sentinelId, sessionId);
         }
 
         public bool GetDisplayCloudConnectPage()
@@ -305,8 +300,7 @@ namespace App.Remoting
 
         public async Task<string> SendSentinelMagicLink(string sentinelUUID, string email)
         {
-            string agentMagicLinkJson = await hubService.SentinelClient.SendMagicLink(email, sentinelUUID).ConfigureAwait(false);
-            return agentMagicLinkJson;
+            return await hubService.SentinelClient.SendMagicLink(email, sentinelUUID).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -351,8 +345,7 @@ namespace App.Remoting
             // if the user is currently in Sentinel mode...
             if (IsAgentConfigured)
             {
-                var agentConfigLink = await hubService.GetSentinelConfigForDownload(_cloudConnectAgentConfig).ConfigureAwait(false);
-                return agentConfigLink;
+                return await hubService.GetSentinelConfigForDownload(_cloudConnectAgentConfig).ConfigureAwait(false);
             }
 
             string reply;

@@ -198,11 +198,9 @@ namespace App.Remoting
         {
             foreach (var collector in collectors)
             {
-                var state = collector.Value.GetState();
-                if (state == CollectorState.Running)
+                if (collector.Value.GetState() == CollectorState.Running)
                 {
-                    var key = collector.Key;
-                    await PauseCollectorAsync(key);
+                    await PauseCollectorAsync(collector.Key);
                 }
             }
         }
@@ -280,8 +278,7 @@ namespace App.Remoting
 
         public bool IsSentinelClientEnabled()
         {
-            var ret = GetSettingStorage().GetServerSettings().CloudServerSettings.IsSentinelClient;
-            return ret;
+            return GetSettingStorage().GetServerSettings().CloudServerSettings.IsSentinelClient;
         }
 
         /// <summary>

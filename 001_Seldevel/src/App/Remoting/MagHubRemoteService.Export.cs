@@ -109,7 +109,7 @@ namespace App.Remoting
             internal async Task DisposeAfterDelayAsync()
             {
                 await Task.Delay(TimeSpan.FromSeconds(10));
-                ((RemotableBase)Progress).Dispose();
+                Progress.Dispose();
             }
         }
     }

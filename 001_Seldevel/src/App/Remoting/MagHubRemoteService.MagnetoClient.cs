@@ -144,7 +144,7 @@ namespace App.Remoting {
             // RequestGuid counts.
             using CancellationTokenSource cts = new CancellationTokenSource(TimeSpan.FromSeconds(10));
 
-            var lndRequestResponseMsg = await magnetoClient.SendMessageWithExpectedResponse<LndRequestAcceptedMessage>(
+            await magnetoClient.SendMessageWithExpectedResponse<LndRequestAcceptedMessage>(
                 cts.Token,
                 lndRequestMsg,
                 reply => reply.RequestGuid == lndRequestMsg.RequestGuid,

@@ -73,8 +73,7 @@ namespace App.Remoting
 
         public async Task<OpenSquadResult> OpenSquadAsync(string SquadDBGuid)
         {
-            var result = await OpenStoredSquadAsync(SquadDBGuid, false);
-            return result;
+            return await OpenStoredSquadAsync(SquadDBGuid, false);
         }
 
         /// <summary>

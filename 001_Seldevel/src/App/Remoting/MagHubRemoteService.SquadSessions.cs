@@ -60,7 +60,7 @@ namespace App.Remoting
                 RunningState = collector.Status == CollectorStatus.Running ? (byte)1 : (byte)0
             };
             // RunningState is 1 when running and 0 otherwise, and AdminPaused overrides it with 2.
-            if (collector.Status == CollectorStatus.AdminPaused) session.RunningState = (byte)2;
+            if (collector.Status == CollectorStatus.AdminPaused) session.RunningState = 2;
 
             await migrationRunner.GetSquadPersistence().SaveSquadSessionAsync(session);
         }
@@ -102,9 +102,8 @@ namespace App.Remoting
                     Seldevel.Model.IRouteHostStats stats = null;
                     if (collector != null)
                     {
-                        var result = await collector.GetTraceStatsByHostIDsAsync(new[] { parsed.a() ?? 1 },
+                        stats = await collector.GetTraceStatsByHostIDsAsync(new[] { parsed.a() ?? 1 },
                             request.Start, request.End, hostFilter);
-                        stats = result;
                     }
                     // A missing collector leaves stats null and falls through to the no-records
                     // entry. Only the first stats entry is returned.
