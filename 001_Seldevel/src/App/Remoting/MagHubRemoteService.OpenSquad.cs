@@ -22,10 +22,10 @@ namespace App.Remoting
         /// <summary>
         /// An unknown ID is ignored.
         /// </summary>
-        public async Task ClearMarkersAsync(string ID)
+        public async Task ClearMarkersAsync(string collectorId)
         {
             HostCollector collector;
-            if (collectors.TryGetValue(ID, out collector))
+            if (collectors.TryGetValue(collectorId, out collector))
             {
                 await collector.ClearMarkersAsync();
             }
@@ -71,9 +71,9 @@ namespace App.Remoting
             }
         }
 
-        public async Task<OpenSquadResult> OpenSquadAsync(string SquadDBGuid)
+        public async Task<OpenSquadResult> OpenSquadAsync(string squadGuid)
         {
-            return await OpenStoredSquadAsync(SquadDBGuid, false);
+            return await OpenStoredSquadAsync(squadGuid, false);
         }
 
         /// <summary>
@@ -88,11 +88,11 @@ namespace App.Remoting
             return await StartNewSquad(description);
         }
 
-        private async Task<OpenSquadResult> OpenStoredSquadAsync(string SquadDBGuid, bool isNewlyCreated)
+        private async Task<OpenSquadResult> OpenStoredSquadAsync(string squadGuid, bool isNewlyCreated)
         {
             // Reopening the current group returns AlreadyOpen without closing it, so its
             // collectors and lock stay untouched.
-            if (SquadDBGuid == currentSquad?.Guid.ToString())
+            if (squadGuid == currentSquad?.Guid.ToString())
             {
                 return new OpenSquadResult() { Status = OpenSquadResultStatus.AlreadyOpen };
             }
@@ -102,7 +102,7 @@ namespace App.Remoting
                 // so a SquadNotFound result leaves no group open.
                 await CloseDownSquadAsync();
 
-                var squad = await migrationRunner.GetSquadPersistence().GetSquadAsync(SquadDBGuid);
+                var squad = await migrationRunner.GetSquadPersistence().GetSquadAsync(squadGuid);
 
                 if (squad == null)
                 {
@@ -123,9 +123,9 @@ namespace App.Remoting
 
                 // One process creates the semaphore with a single slot; later processes open that
                 // same one instead of making their own.
-                if (!NamedSemaphore.TryOpenExisting(HubSettings.HubConstants.QL() + SquadDBGuid, out currentMutex))
+                if (!NamedSemaphore.TryOpenExisting(HubSettings.HubConstants.QL() + squadGuid, out currentMutex))
                 {
-                    currentMutex = new NamedSemaphore(1, 1, HubSettings.HubConstants.QL() + SquadDBGuid);
+                    currentMutex = new NamedSemaphore(1, 1, HubSettings.HubConstants.QL() + squadGuid);
                 }
                 // A 200 ms wait on the named semaphore, shared across processes by name, is what
                 // keeps a group to one process; on timeout the handle is dropped so cleanup does
@@ -197,13 +197,13 @@ namespace App.Remoting
             return null;
         }
 
-        public async Task OpenNewSquadAsync(string SquadDBGuid)
+        public async Task OpenNewSquadAsync(string squadGuid)
         {
-            var squad = await migrationRunner.GetSquadPersistence().GetSquadAsync(SquadDBGuid);
+            var squad = await migrationRunner.GetSquadPersistence().GetSquadAsync(squadGuid);
             if (squad != null)
             {
                 await migrationRunner.GetSquadPersistence().SaveSquadAsync(squad.DbID);
-                await OpenStoredSquadAsync(SquadDBGuid, true);
+                await OpenStoredSquadAsync(squadGuid, true);
             }
             if (squad != null && OnSquadNew != null)
             {

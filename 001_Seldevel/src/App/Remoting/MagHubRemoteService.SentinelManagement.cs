@@ -9,13 +9,13 @@ namespace App.Remoting
 {
 	public partial class MagHubRemoteService
 	{
-		public async Task<ClientSentinelInfo> CreateSentinel(string SentinelName)
+		public async Task<ClientSentinelInfo> CreateSentinel(string sentinelName)
 		{
 			if (hubService == null)
 				throw new Exception("No connection to MagHub!");
 			if (hubService.MagnetoClient == null)
 				throw new Exception("No MagHub account!");
-			var sentinel = await hubService.MagnetoClient.CreateSentinel(SentinelName);
+			var sentinel = await hubService.MagnetoClient.CreateSentinel(sentinelName);
 			var info = ClientSentinelInfo.FromSentinelInfo(sentinel);
 			var settings = GetSettingStorage().GetMagHubClientSettings();
 			// Adds and saves under one lock so the saved list always includes the new entry.
@@ -26,37 +26,37 @@ namespace App.Remoting
 			}
 			return info;
 		}
-		public async Task DeleteSentinel(string SentinelName)
+		public async Task DeleteSentinel(string sentinelId)
 		{
 			if (hubService == null)
 				throw new Exception("No connection to MagHub!");
 			if (hubService.MagnetoClient == null)
 				throw new Exception("No MagHub account!");
-			await hubService.MagnetoClient.DeleteSentinel(SentinelName, false);
+			await hubService.MagnetoClient.DeleteSentinel(sentinelId, false);
 		}
-		public async Task ForceReconnect(string SentinelName)
+		public async Task ForceReconnect(string sentinelId)
 		{
 			if (hubService == null)
 				throw new Exception("No connection to MagHub!");
 			if (hubService.MagnetoClient == null)
 				throw new Exception("No MagHub account!");
-			await hubService.MagnetoClient.ForceReconnect(SentinelName);
+			await hubService.MagnetoClient.ForceReconnect(sentinelId);
 		}
-		public async Task UpdateSentinelName(string SentinelName, string NewName)
+		public async Task UpdateSentinelName(string sentinelId, string newName)
 		{
 			if (hubService == null)
 				throw new Exception("No connection to MagHub!");
 			if (hubService.MagnetoClient == null)
 				throw new Exception("No MagHub account!");
-			await hubService.MagnetoClient.UpdateSentinelName(SentinelName, NewName);
+			await hubService.MagnetoClient.UpdateSentinelName(sentinelId, newName);
 		}
-		public async Task<SentinelInfoWithSessionCounts> GetSentinelInfo(long SentinelId)
+		public async Task<SentinelInfoWithSessionCounts> GetSentinelInfo(long sentinelId)
 		{
 			if (hubService == null)
 				throw new Exception("No connection to MagHub!");
 			if (hubService.MagnetoClient == null)
 				throw new Exception("No MagHub account!");
-			var (allSessions, associatedSessions, sentinelInfo) = await hubService.MagnetoClient.GetSentinelInfo(SentinelId);
+			var (allSessions, associatedSessions, sentinelInfo) = await hubService.MagnetoClient.GetSentinelInfo(sentinelId);
 			return new SentinelInfoWithSessionCounts
 			{
 				AllSessions = allSessions,
@@ -64,18 +64,18 @@ namespace App.Remoting
 				Info = ClientSentinelInfo.FromSentinelInfo(sentinelInfo),
 			};
 		}
-		async Task<string> IPingServerSettings.SendSentinelAutoConfigLink(string Payload)
+		async Task<string> IPingServerSettings.SendSentinelAutoConfigLink(string payload)
 		{
-			var (success, error) = await hubService?.MagnetoClient?.SendSentinelAutoConfigLink(Payload);
+			var (success, error) = await hubService?.MagnetoClient?.SendSentinelAutoConfigLink(payload);
 			if (!success)
 				throw new Exception(error);
 			// On success the second tuple value carries the result, so it is returned here; on
 			// failure it becomes the exception message.
 			return error;
 		}
-		async Task<string> IPingServerSettings.GetSentinelConfigLink(string SentinelId)
+		async Task<string> IPingServerSettings.GetSentinelConfigLink(string sentinelId)
 		{
-			var (success, error) = await hubService?.MagnetoClient?.GetSentinelConfigLink(SentinelId);
+			var (success, error) = await hubService?.MagnetoClient?.GetSentinelConfigLink(sentinelId);
 			if (!success)
 				throw new Exception(error);
 			return error;
@@ -96,13 +96,13 @@ namespace App.Remoting
 			return string.Concat(HubSettings.HubConstants.Qg(), code);
 		}
 
-		async Task<string> IPingServerSettings.SendMagicLink(string Recipient, string LinkTarget)
+		async Task<string> IPingServerSettings.SendMagicLink(string recipient, string linkTarget)
 		{
 			if (hubService == null)
 				throw new Exception("No connection to MagHub!");
 			if (hubService.MagnetoClient == null)
 				throw new Exception("No MagHub account!");
-			var (success, error) = await hubService.MagnetoClient.SendMagicLink(Recipient, LinkTarget);
+			var (success, error) = await hubService.MagnetoClient.SendMagicLink(recipient, linkTarget);
 			// The success flag is not checked, so this never throws on failure; the caller gets
 			// the second value either way.
 			return error;
