@@ -28,8 +28,8 @@ namespace App.Remoting
         /// 30000 ms is 30 seconds.
         /// </summary>
         public const int RequestTimeoutMs = 30000;
-        private string address;
-        private TimeSpan timeout;
+        private string appliedConfigId;
+        private TimeSpan appliedTraceInterval;
         private readonly MigrationRunner migrationRunner;
         private MagHubService hubService;
         /// <summary>
@@ -47,15 +47,15 @@ namespace App.Remoting
         public readonly ServerHostInfo Host;
         private Func<ILicense> licenseProvider;
         private StatusChangedHandler statusChanged;
-        private CloudConnectDeactivatedHandler connectionChanged;
+        private CloudConnectDeactivatedHandler cloudConnectDeactivated;
         private PingReceivedHandler pingReceived;
         private CollectorStatusHandler serverStarted;
         private CollectorErrorHandler serverStopped;
         private PingFailedHandler pingFailed;
         private ResponseReceivedHandler responseReceived;
         private CollectorClosedHandler nextTraceStarted;
-        private NonSentinelCollectorStatusHandler reconnected;
-        private SettingsAppliedHandler disconnected;
+        private NonSentinelCollectorStatusHandler collectorStatusChanged;
+        private SettingsAppliedHandler settingsApplied;
         private CollectorDataHandler fatalErrorHandler;
         private Action<Exception> errorRaised;
         private Action<(string, string, string)> collectorEventHandler;
@@ -67,16 +67,16 @@ namespace App.Remoting
         private MagnetoClientChangedHandler licenseChanged;
         private ConnectionChangedHandler onConnectionChanged;
         private MessageReceivedHandler messageReceived;
-        private MagnetoSentinelOnlineStatusChangedHandler messageSent;
+        private MagnetoSentinelOnlineStatusChangedHandler sentinelOnlineChanged;
         private ClientConnectionHandler authFailed;
         private SentinelClientConnectionChangedHandler keepAliveTick;
         private OfflineSentinelNotificationHandler keepAliveFailed;
         private CollectorStartedHandler collectorStarted;
         private CollectorStoppedHandler collectorStopped;
         private PingSentHandler pingSent;
-        private AgentEnablementChangedHandler configChanged;
-        private SessionRefusedHandler pongReceived;
-        private CloudConnectConfigChangedHandler batchReady;
+        private AgentEnablementChangedHandler agentEnablementChanged;
+        private SessionRefusedHandler sessionRefused;
+        private CloudConnectConfigChangedHandler cloudConnectConfigChanged;
         private SupportTicketHandler onSupportTicketSent;
         private CommandSentHandler commandSent;
         private CommandFailedHandler commandFailed;
@@ -86,29 +86,29 @@ namespace App.Remoting
         /// unlike the readonly per-instance localSettings.
         /// </summary>
         private static SettingStorage currentSettings;
-        private DnsResolver configurationSource;
+        private DnsResolver dnsResolver;
         private ExceptionBundler bundleHandler;
         private Task pendingTask;
         private readonly SettingStorage localSettings;
         private readonly OpenSessionRegistry sessionManager;
         private Func<CloudLinkSettings> configProvider;
-        private Func<NetworkDeviceLookup> connectionFactory;
-        private NetworkDeviceLookup connection;
+        private Func<NetworkDeviceLookup> deviceLookupFactory;
+        private NetworkDeviceLookup deviceLookup;
         private Action<string> logMessage;
-        private ProgressRequestHandler stateMachine;
+        private ProgressRequestHandler importHandler;
         private AggregationProcessHandler aggregationProcessChanged;
         public TimestampProvider Statistics;
         public RemoteTransportChannel TransportChannel;
 
         /// <summary>
-        /// address and timeout change only through the private setters, which are plain writes with
+        /// appliedConfigId and appliedTraceInterval change only through the private setters, which are plain writes with
         /// no locking. Only the handler fields use compare-and-swap.
         /// </summary>
-        public string GetAddress() => address;
-        private void SetAddress(string ba) => address = ba;
+        public string GetAppliedConfigID() => appliedConfigId;
+        private void SetAppliedConfigID(string configId) => appliedConfigId = configId;
 
-        public TimeSpan GetTimeout() => timeout;
-        private void SetTimeout(TimeSpan ba) => timeout = ba;
+        public TimeSpan GetAppliedTraceInterval() => appliedTraceInterval;
+        private void SetAppliedTraceInterval(TimeSpan interval) => appliedTraceInterval = interval;
 
         public MagHubService GetHubService() => hubService;
 
@@ -136,333 +136,333 @@ namespace App.Remoting
         /// is the one stored, so two callers subscribing at the same moment cannot overwrite each
         /// other.
         /// </summary>
-        public void AddStatusChanged(StatusChangedHandler ba)
+        public void AddStatusChanged(StatusChangedHandler handler)
         {
             // Take a snapshot of the current list. Delegates are immutable, so this copy stays
             // valid even while other threads subscribe.
-            StatusChangedHandler bb = statusChanged;
-            StatusChangedHandler bc;
+            StatusChangedHandler current = statusChanged;
+            StatusChangedHandler snapshot;
             do
             {
-                bc = bb;
+                snapshot = current;
                 // Combine builds a new list. A null current list gives just the new handler, and a
                 // null handler gives back the current list unchanged.
-                StatusChangedHandler bd = (StatusChangedHandler)Delegate.Combine(bc, ba);
+                StatusChangedHandler updated = (StatusChangedHandler)Delegate.Combine(snapshot, handler);
                 // Store the new list only if the field still holds the snapshot. The returned
                 // value is what the field held, so a mismatch starts the next try from the latest
                 // list.
-                bb = Interlocked.CompareExchange(ref statusChanged, bd, bc);
+                current = Interlocked.CompareExchange(ref statusChanged, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
         /// <summary>
         /// Removes a handler with the same compare-and-swap retry, so a removal racing an add is
         /// never lost.
         /// </summary>
-        public void RemoveStatusChanged(StatusChangedHandler ba)
+        public void RemoveStatusChanged(StatusChangedHandler handler)
         {
-            StatusChangedHandler bb = statusChanged;
-            StatusChangedHandler bc;
+            StatusChangedHandler current = statusChanged;
+            StatusChangedHandler snapshot;
             do
             {
-                bc = bb;
+                snapshot = current;
                 // Remove takes out only the last matching occurrence. A handler that is not in the
                 // list, or null, leaves the list as it was. Removing the only handler makes the
                 // field null, so code that raises it must check for null first.
-                StatusChangedHandler bd = (StatusChangedHandler)Delegate.Remove(bc, ba);
-                bb = Interlocked.CompareExchange(ref statusChanged, bd, bc);
+                StatusChangedHandler updated = (StatusChangedHandler)Delegate.Remove(snapshot, handler);
+                current = Interlocked.CompareExchange(ref statusChanged, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
 
         /// <summary>
-        /// Same lock-free add as AddStatusChanged, applied to connectionChanged.
+        /// Same lock-free add as AddStatusChanged, applied to cloudConnectDeactivated.
         /// </summary>
-        public void AddConnectionChanged(CloudConnectDeactivatedHandler ba)
+        public void AddCloudConnectDeactivated(CloudConnectDeactivatedHandler handler)
         {
-            CloudConnectDeactivatedHandler bb = connectionChanged;
-            CloudConnectDeactivatedHandler bc;
+            CloudConnectDeactivatedHandler current = cloudConnectDeactivated;
+            CloudConnectDeactivatedHandler snapshot;
             do
             {
-                bc = bb;
-                CloudConnectDeactivatedHandler bd = (CloudConnectDeactivatedHandler)Delegate.Combine(bc, ba);
-                bb = Interlocked.CompareExchange(ref connectionChanged, bd, bc);
+                snapshot = current;
+                CloudConnectDeactivatedHandler updated = (CloudConnectDeactivatedHandler)Delegate.Combine(snapshot, handler);
+                current = Interlocked.CompareExchange(ref cloudConnectDeactivated, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
 
         /// <summary>
         /// Same lock-free remove as RemoveStatusChanged. If the handler is not subscribed, nothing
         /// changes.
         /// </summary>
-        public void RemoveConnectionChanged(CloudConnectDeactivatedHandler ba)
+        public void RemoveCloudConnectDeactivated(CloudConnectDeactivatedHandler handler)
         {
-            CloudConnectDeactivatedHandler bb = connectionChanged;
-            CloudConnectDeactivatedHandler bc;
+            CloudConnectDeactivatedHandler current = cloudConnectDeactivated;
+            CloudConnectDeactivatedHandler snapshot;
             do
             {
-                bc = bb;
-                CloudConnectDeactivatedHandler bd = (CloudConnectDeactivatedHandler)Delegate.Remove(bc, ba);
-                bb = Interlocked.CompareExchange(ref connectionChanged, bd, bc);
+                snapshot = current;
+                CloudConnectDeactivatedHandler updated = (CloudConnectDeactivatedHandler)Delegate.Remove(snapshot, handler);
+                current = Interlocked.CompareExchange(ref cloudConnectDeactivated, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
 
         /// <summary>
         /// Same compare-and-swap add, applied to pingReceived.
         /// </summary>
-        public void AddPingReceived(PingReceivedHandler ba)
+        public void AddPingReceived(PingReceivedHandler handler)
         {
-            PingReceivedHandler bb = pingReceived;
-            PingReceivedHandler bc;
+            PingReceivedHandler current = pingReceived;
+            PingReceivedHandler snapshot;
             do
             {
-                bc = bb;
-                PingReceivedHandler bd = (PingReceivedHandler)Delegate.Combine(bc, ba);
-                bb = Interlocked.CompareExchange(ref pingReceived, bd, bc);
+                snapshot = current;
+                PingReceivedHandler updated = (PingReceivedHandler)Delegate.Combine(snapshot, handler);
+                current = Interlocked.CompareExchange(ref pingReceived, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
-        public void RemovePingReceived(PingReceivedHandler ba)
+        public void RemovePingReceived(PingReceivedHandler handler)
         {
-            PingReceivedHandler bb = pingReceived;
-            PingReceivedHandler bc;
+            PingReceivedHandler current = pingReceived;
+            PingReceivedHandler snapshot;
             do
             {
-                bc = bb;
-                PingReceivedHandler bd = (PingReceivedHandler)Delegate.Remove(bc, ba);
-                bb = Interlocked.CompareExchange(ref pingReceived, bd, bc);
+                snapshot = current;
+                PingReceivedHandler updated = (PingReceivedHandler)Delegate.Remove(snapshot, handler);
+                current = Interlocked.CompareExchange(ref pingReceived, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
 
         /// <summary>
         /// Same compare-and-swap add, applied to serverStarted.
         /// </summary>
-        public void AddServerStarted(CollectorStatusHandler ba)
+        public void AddServerStarted(CollectorStatusHandler handler)
         {
-            CollectorStatusHandler bb = serverStarted;
-            CollectorStatusHandler bc;
+            CollectorStatusHandler current = serverStarted;
+            CollectorStatusHandler snapshot;
             do
             {
-                bc = bb;
-                CollectorStatusHandler bd = (CollectorStatusHandler)Delegate.Combine(bc, ba);
-                bb = Interlocked.CompareExchange(ref serverStarted, bd, bc);
+                snapshot = current;
+                CollectorStatusHandler updated = (CollectorStatusHandler)Delegate.Combine(snapshot, handler);
+                current = Interlocked.CompareExchange(ref serverStarted, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
-        public void RemoveServerStarted(CollectorStatusHandler ba)
+        public void RemoveServerStarted(CollectorStatusHandler handler)
         {
-            CollectorStatusHandler bb = serverStarted;
-            CollectorStatusHandler bc;
+            CollectorStatusHandler current = serverStarted;
+            CollectorStatusHandler snapshot;
             do
             {
-                bc = bb;
-                CollectorStatusHandler bd = (CollectorStatusHandler)Delegate.Remove(bc, ba);
-                bb = Interlocked.CompareExchange(ref serverStarted, bd, bc);
+                snapshot = current;
+                CollectorStatusHandler updated = (CollectorStatusHandler)Delegate.Remove(snapshot, handler);
+                current = Interlocked.CompareExchange(ref serverStarted, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
 
         /// <summary>
         /// Same compare-and-swap add, applied to serverStopped.
         /// </summary>
-        public void AddServerStopped(CollectorErrorHandler ba)
+        public void AddServerStopped(CollectorErrorHandler handler)
         {
-            CollectorErrorHandler bb = serverStopped;
-            CollectorErrorHandler bc;
+            CollectorErrorHandler current = serverStopped;
+            CollectorErrorHandler snapshot;
             do
             {
-                bc = bb;
-                CollectorErrorHandler bd = (CollectorErrorHandler)Delegate.Combine(bc, ba);
-                bb = Interlocked.CompareExchange(ref serverStopped, bd, bc);
+                snapshot = current;
+                CollectorErrorHandler updated = (CollectorErrorHandler)Delegate.Combine(snapshot, handler);
+                current = Interlocked.CompareExchange(ref serverStopped, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
-        public void RemoveServerStopped(CollectorErrorHandler ba)
+        public void RemoveServerStopped(CollectorErrorHandler handler)
         {
-            CollectorErrorHandler bb = serverStopped;
-            CollectorErrorHandler bc;
+            CollectorErrorHandler current = serverStopped;
+            CollectorErrorHandler snapshot;
             do
             {
-                bc = bb;
-                CollectorErrorHandler bd = (CollectorErrorHandler)Delegate.Remove(bc, ba);
-                bb = Interlocked.CompareExchange(ref serverStopped, bd, bc);
+                snapshot = current;
+                CollectorErrorHandler updated = (CollectorErrorHandler)Delegate.Remove(snapshot, handler);
+                current = Interlocked.CompareExchange(ref serverStopped, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
 
         /// <summary>
         /// Same compare-and-swap add, applied to pingFailed.
         /// </summary>
-        public void AddPingFailed(PingFailedHandler ba)
+        public void AddPingFailed(PingFailedHandler handler)
         {
-            PingFailedHandler bb = pingFailed;
-            PingFailedHandler bc;
+            PingFailedHandler current = pingFailed;
+            PingFailedHandler snapshot;
             do
             {
-                bc = bb;
-                PingFailedHandler bd = (PingFailedHandler)Delegate.Combine(bc, ba);
-                bb = Interlocked.CompareExchange(ref pingFailed, bd, bc);
+                snapshot = current;
+                PingFailedHandler updated = (PingFailedHandler)Delegate.Combine(snapshot, handler);
+                current = Interlocked.CompareExchange(ref pingFailed, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
-        public void RemovePingFailed(PingFailedHandler ba)
+        public void RemovePingFailed(PingFailedHandler handler)
         {
-            PingFailedHandler bb = pingFailed;
-            PingFailedHandler bc;
+            PingFailedHandler current = pingFailed;
+            PingFailedHandler snapshot;
             do
             {
-                bc = bb;
-                PingFailedHandler bd = (PingFailedHandler)Delegate.Remove(bc, ba);
-                bb = Interlocked.CompareExchange(ref pingFailed, bd, bc);
+                snapshot = current;
+                PingFailedHandler updated = (PingFailedHandler)Delegate.Remove(snapshot, handler);
+                current = Interlocked.CompareExchange(ref pingFailed, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
 
         /// <summary>
         /// Same compare-and-swap add, applied to responseReceived.
         /// </summary>
-        public void AddResponseReceived(ResponseReceivedHandler ba)
+        public void AddResponseReceived(ResponseReceivedHandler handler)
         {
-            ResponseReceivedHandler bb = responseReceived;
-            ResponseReceivedHandler bc;
+            ResponseReceivedHandler current = responseReceived;
+            ResponseReceivedHandler snapshot;
             do
             {
-                bc = bb;
-                ResponseReceivedHandler bd = (ResponseReceivedHandler)Delegate.Combine(bc, ba);
-                bb = Interlocked.CompareExchange(ref responseReceived, bd, bc);
+                snapshot = current;
+                ResponseReceivedHandler updated = (ResponseReceivedHandler)Delegate.Combine(snapshot, handler);
+                current = Interlocked.CompareExchange(ref responseReceived, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
-        public void RemoveResponseReceived(ResponseReceivedHandler ba)
+        public void RemoveResponseReceived(ResponseReceivedHandler handler)
         {
-            ResponseReceivedHandler bb = responseReceived;
-            ResponseReceivedHandler bc;
+            ResponseReceivedHandler current = responseReceived;
+            ResponseReceivedHandler snapshot;
             do
             {
-                bc = bb;
-                ResponseReceivedHandler bd = (ResponseReceivedHandler)Delegate.Remove(bc, ba);
-                bb = Interlocked.CompareExchange(ref responseReceived, bd, bc);
+                snapshot = current;
+                ResponseReceivedHandler updated = (ResponseReceivedHandler)Delegate.Remove(snapshot, handler);
+                current = Interlocked.CompareExchange(ref responseReceived, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
 
         /// <summary>
         /// This subscribes to nextTraceStarted, not a field named after timeouts. Handlers added
         /// here run only when nextTraceStarted is raised.
         /// </summary>
-        public void AddTimeoutOccurred(CollectorClosedHandler ba)
+        public void AddTimeoutOccurred(CollectorClosedHandler handler)
         {
-            CollectorClosedHandler bb = nextTraceStarted;
-            CollectorClosedHandler bc;
+            CollectorClosedHandler current = nextTraceStarted;
+            CollectorClosedHandler snapshot;
             do
             {
-                bc = bb;
-                CollectorClosedHandler bd = (CollectorClosedHandler)Delegate.Combine(bc, ba);
-                bb = Interlocked.CompareExchange(ref nextTraceStarted, bd, bc);
+                snapshot = current;
+                CollectorClosedHandler updated = (CollectorClosedHandler)Delegate.Combine(snapshot, handler);
+                current = Interlocked.CompareExchange(ref nextTraceStarted, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
         /// <summary>
         /// Removes from nextTraceStarted, the same field AddTimeoutOccurred writes.
         /// </summary>
-        public void RemoveTimeoutOccurred(CollectorClosedHandler ba)
+        public void RemoveTimeoutOccurred(CollectorClosedHandler handler)
         {
-            CollectorClosedHandler bb = nextTraceStarted;
-            CollectorClosedHandler bc;
+            CollectorClosedHandler current = nextTraceStarted;
+            CollectorClosedHandler snapshot;
             do
             {
-                bc = bb;
-                CollectorClosedHandler bd = (CollectorClosedHandler)Delegate.Remove(bc, ba);
-                bb = Interlocked.CompareExchange(ref nextTraceStarted, bd, bc);
+                snapshot = current;
+                CollectorClosedHandler updated = (CollectorClosedHandler)Delegate.Remove(snapshot, handler);
+                current = Interlocked.CompareExchange(ref nextTraceStarted, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
 
         /// <summary>
-        /// Same compare-and-swap add, applied to reconnected.
+        /// Same compare-and-swap add, applied to collectorStatusChanged.
         /// </summary>
-        public void AddReconnected(NonSentinelCollectorStatusHandler ba)
+        public void AddCollectorStatusChanged(NonSentinelCollectorStatusHandler handler)
         {
-            NonSentinelCollectorStatusHandler bb = reconnected;
-            NonSentinelCollectorStatusHandler bc;
+            NonSentinelCollectorStatusHandler current = collectorStatusChanged;
+            NonSentinelCollectorStatusHandler snapshot;
             do
             {
-                bc = bb;
-                NonSentinelCollectorStatusHandler bd = (NonSentinelCollectorStatusHandler)Delegate.Combine(bc, ba);
-                bb = Interlocked.CompareExchange(ref reconnected, bd, bc);
+                snapshot = current;
+                NonSentinelCollectorStatusHandler updated = (NonSentinelCollectorStatusHandler)Delegate.Combine(snapshot, handler);
+                current = Interlocked.CompareExchange(ref collectorStatusChanged, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
-        public void RemoveReconnected(NonSentinelCollectorStatusHandler ba)
+        public void RemoveCollectorStatusChanged(NonSentinelCollectorStatusHandler handler)
         {
-            NonSentinelCollectorStatusHandler bb = reconnected;
-            NonSentinelCollectorStatusHandler bc;
+            NonSentinelCollectorStatusHandler current = collectorStatusChanged;
+            NonSentinelCollectorStatusHandler snapshot;
             do
             {
-                bc = bb;
-                NonSentinelCollectorStatusHandler bd = (NonSentinelCollectorStatusHandler)Delegate.Remove(bc, ba);
-                bb = Interlocked.CompareExchange(ref reconnected, bd, bc);
+                snapshot = current;
+                NonSentinelCollectorStatusHandler updated = (NonSentinelCollectorStatusHandler)Delegate.Remove(snapshot, handler);
+                current = Interlocked.CompareExchange(ref collectorStatusChanged, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
 
         /// <summary>
-        /// Same compare-and-swap add, applied to disconnected.
+        /// Same compare-and-swap add, applied to settingsApplied.
         /// </summary>
-        public void AddDisconnected(SettingsAppliedHandler ba)
+        public void AddSettingsApplied(SettingsAppliedHandler handler)
         {
-            SettingsAppliedHandler bb = disconnected;
-            SettingsAppliedHandler bc;
+            SettingsAppliedHandler current = settingsApplied;
+            SettingsAppliedHandler snapshot;
             do
             {
-                bc = bb;
-                SettingsAppliedHandler bd = (SettingsAppliedHandler)Delegate.Combine(bc, ba);
-                bb = Interlocked.CompareExchange(ref disconnected, bd, bc);
+                snapshot = current;
+                SettingsAppliedHandler updated = (SettingsAppliedHandler)Delegate.Combine(snapshot, handler);
+                current = Interlocked.CompareExchange(ref settingsApplied, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
-        public void RemoveDisconnected(SettingsAppliedHandler ba)
+        public void RemoveSettingsApplied(SettingsAppliedHandler handler)
         {
-            SettingsAppliedHandler bb = disconnected;
-            SettingsAppliedHandler bc;
+            SettingsAppliedHandler current = settingsApplied;
+            SettingsAppliedHandler snapshot;
             do
             {
-                bc = bb;
-                SettingsAppliedHandler bd = (SettingsAppliedHandler)Delegate.Remove(bc, ba);
-                bb = Interlocked.CompareExchange(ref disconnected, bd, bc);
+                snapshot = current;
+                SettingsAppliedHandler updated = (SettingsAppliedHandler)Delegate.Remove(snapshot, handler);
+                current = Interlocked.CompareExchange(ref settingsApplied, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
 
         /// <summary>
         /// This subscribes to fatalErrorHandler. Handlers added here run only when that field is
         /// raised.
         /// </summary>
-        public void AddFaulted(CollectorDataHandler ba)
+        public void AddFaulted(CollectorDataHandler handler)
         {
-            CollectorDataHandler bb = fatalErrorHandler;
-            CollectorDataHandler bc;
+            CollectorDataHandler current = fatalErrorHandler;
+            CollectorDataHandler snapshot;
             do
             {
-                bc = bb;
-                CollectorDataHandler bd = (CollectorDataHandler)Delegate.Combine(bc, ba);
-                bb = Interlocked.CompareExchange(ref fatalErrorHandler, bd, bc);
+                snapshot = current;
+                CollectorDataHandler updated = (CollectorDataHandler)Delegate.Combine(snapshot, handler);
+                current = Interlocked.CompareExchange(ref fatalErrorHandler, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
-        public void RemoveFaulted(CollectorDataHandler ba)
+        public void RemoveFaulted(CollectorDataHandler handler)
         {
-            CollectorDataHandler bb = fatalErrorHandler;
-            CollectorDataHandler bc;
+            CollectorDataHandler current = fatalErrorHandler;
+            CollectorDataHandler snapshot;
             do
             {
-                bc = bb;
-                CollectorDataHandler bd = (CollectorDataHandler)Delegate.Remove(bc, ba);
-                bb = Interlocked.CompareExchange(ref fatalErrorHandler, bd, bc);
+                snapshot = current;
+                CollectorDataHandler updated = (CollectorDataHandler)Delegate.Remove(snapshot, handler);
+                current = Interlocked.CompareExchange(ref fatalErrorHandler, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
 
         /// <summary>
@@ -470,29 +470,29 @@ namespace App.Remoting
         /// exception thrown by one stops the rest unless each entry from GetInvocationList is
         /// called on its own.
         /// </summary>
-        public void AddErrorHandler(Action<Exception> ba)
+        public void AddErrorHandler(Action<Exception> handler)
         {
-            Action<Exception> bb = errorRaised;
-            Action<Exception> bc;
+            Action<Exception> current = errorRaised;
+            Action<Exception> snapshot;
             do
             {
-                bc = bb;
-                Action<Exception> bd = (Action<Exception>)Delegate.Combine(bc, ba);
-                bb = Interlocked.CompareExchange(ref errorRaised, bd, bc);
+                snapshot = current;
+                Action<Exception> updated = (Action<Exception>)Delegate.Combine(snapshot, handler);
+                current = Interlocked.CompareExchange(ref errorRaised, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
-        public void RemoveErrorHandler(Action<Exception> ba)
+        public void RemoveErrorHandler(Action<Exception> handler)
         {
-            Action<Exception> bb = errorRaised;
-            Action<Exception> bc;
+            Action<Exception> current = errorRaised;
+            Action<Exception> snapshot;
             do
             {
-                bc = bb;
-                Action<Exception> bd = (Action<Exception>)Delegate.Remove(bc, ba);
-                bb = Interlocked.CompareExchange(ref errorRaised, bd, bc);
+                snapshot = current;
+                Action<Exception> updated = (Action<Exception>)Delegate.Remove(snapshot, handler);
+                current = Interlocked.CompareExchange(ref errorRaised, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
 
         /// <summary>
@@ -501,297 +501,297 @@ namespace App.Remoting
         /// </summary>
         public void AddDetailsReported(Action<(string, string, string)> value)
         {
-            Action<(string, string, string)> bb = collectorEventHandler;
-            Action<(string, string, string)> bc;
+            Action<(string, string, string)> current = collectorEventHandler;
+            Action<(string, string, string)> snapshot;
             do
             {
-                bc = bb;
-                Action<(string, string, string)> bd = (Action<(string, string, string)>)Delegate.Combine(bc, value);
-                bb = Interlocked.CompareExchange(ref collectorEventHandler, bd, bc);
+                snapshot = current;
+                Action<(string, string, string)> updated = (Action<(string, string, string)>)Delegate.Combine(snapshot, value);
+                current = Interlocked.CompareExchange(ref collectorEventHandler, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
         public void RemoveDetailsReported(Action<(string, string, string)> value)
         {
-            Action<(string, string, string)> bb = collectorEventHandler;
-            Action<(string, string, string)> bc;
+            Action<(string, string, string)> current = collectorEventHandler;
+            Action<(string, string, string)> snapshot;
             do
             {
-                bc = bb;
-                Action<(string, string, string)> bd = (Action<(string, string, string)>)Delegate.Remove(bc, value);
-                bb = Interlocked.CompareExchange(ref collectorEventHandler, bd, bc);
+                snapshot = current;
+                Action<(string, string, string)> updated = (Action<(string, string, string)>)Delegate.Remove(snapshot, value);
+                current = Interlocked.CompareExchange(ref collectorEventHandler, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
 
         /// <summary>
         /// Invoking a combined Func returns only the last handler's Task. Awaiting that single
         /// result does not wait for the others, so each entry must be invoked to await them all.
         /// </summary>
-        public void AddRequestHandled(Func<HostCollector, Task> ba)
+        public void AddRequestHandled(Func<HostCollector, Task> handler)
         {
-            Func<HostCollector, Task> bb = requestHandled;
-            Func<HostCollector, Task> bc;
+            Func<HostCollector, Task> current = requestHandled;
+            Func<HostCollector, Task> snapshot;
             do
             {
-                bc = bb;
-                Func<HostCollector, Task> bd = (Func<HostCollector, Task>)Delegate.Combine(bc, ba);
-                bb = Interlocked.CompareExchange(ref requestHandled, bd, bc);
+                snapshot = current;
+                Func<HostCollector, Task> updated = (Func<HostCollector, Task>)Delegate.Combine(snapshot, handler);
+                current = Interlocked.CompareExchange(ref requestHandled, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
-        public void RemoveRequestHandled(Func<HostCollector, Task> ba)
+        public void RemoveRequestHandled(Func<HostCollector, Task> handler)
         {
-            Func<HostCollector, Task> bb = requestHandled;
-            Func<HostCollector, Task> bc;
+            Func<HostCollector, Task> current = requestHandled;
+            Func<HostCollector, Task> snapshot;
             do
             {
-                bc = bb;
-                Func<HostCollector, Task> bd = (Func<HostCollector, Task>)Delegate.Remove(bc, ba);
-                bb = Interlocked.CompareExchange(ref requestHandled, bd, bc);
+                snapshot = current;
+                Func<HostCollector, Task> updated = (Func<HostCollector, Task>)Delegate.Remove(snapshot, handler);
+                current = Interlocked.CompareExchange(ref requestHandled, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
 
         /// <summary>
         /// Same compare-and-swap add, applied to sessionOpened.
         /// </summary>
-        public void AddSessionOpened(SessionOpenedHandler ba)
+        public void AddSessionOpened(SessionOpenedHandler handler)
         {
-            SessionOpenedHandler bb = sessionOpened;
-            SessionOpenedHandler bc;
+            SessionOpenedHandler current = sessionOpened;
+            SessionOpenedHandler snapshot;
             do
             {
-                bc = bb;
-                SessionOpenedHandler bd = (SessionOpenedHandler)Delegate.Combine(bc, ba);
-                bb = Interlocked.CompareExchange(ref sessionOpened, bd, bc);
+                snapshot = current;
+                SessionOpenedHandler updated = (SessionOpenedHandler)Delegate.Combine(snapshot, handler);
+                current = Interlocked.CompareExchange(ref sessionOpened, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
-        public void RemoveSessionOpened(SessionOpenedHandler ba)
+        public void RemoveSessionOpened(SessionOpenedHandler handler)
         {
-            SessionOpenedHandler bb = sessionOpened;
-            SessionOpenedHandler bc;
+            SessionOpenedHandler current = sessionOpened;
+            SessionOpenedHandler snapshot;
             do
             {
-                bc = bb;
-                SessionOpenedHandler bd = (SessionOpenedHandler)Delegate.Remove(bc, ba);
-                bb = Interlocked.CompareExchange(ref sessionOpened, bd, bc);
+                snapshot = current;
+                SessionOpenedHandler updated = (SessionOpenedHandler)Delegate.Remove(snapshot, handler);
+                current = Interlocked.CompareExchange(ref sessionOpened, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
 
         /// <summary>
         /// Same compare-and-swap add, applied to sessionClosed.
         /// </summary>
-        public void AddSessionClosed(SessionClosedHandler ba)
+        public void AddSessionClosed(SessionClosedHandler handler)
         {
-            SessionClosedHandler bb = sessionClosed;
-            SessionClosedHandler bc;
+            SessionClosedHandler current = sessionClosed;
+            SessionClosedHandler snapshot;
             do
             {
-                bc = bb;
-                SessionClosedHandler bd = (SessionClosedHandler)Delegate.Combine(bc, ba);
-                bb = Interlocked.CompareExchange(ref sessionClosed, bd, bc);
+                snapshot = current;
+                SessionClosedHandler updated = (SessionClosedHandler)Delegate.Combine(snapshot, handler);
+                current = Interlocked.CompareExchange(ref sessionClosed, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
-        public void RemoveSessionClosed(SessionClosedHandler ba)
+        public void RemoveSessionClosed(SessionClosedHandler handler)
         {
-            SessionClosedHandler bb = sessionClosed;
-            SessionClosedHandler bc;
+            SessionClosedHandler current = sessionClosed;
+            SessionClosedHandler snapshot;
             do
             {
-                bc = bb;
-                SessionClosedHandler bd = (SessionClosedHandler)Delegate.Remove(bc, ba);
-                bb = Interlocked.CompareExchange(ref sessionClosed, bd, bc);
+                snapshot = current;
+                SessionClosedHandler updated = (SessionClosedHandler)Delegate.Remove(snapshot, handler);
+                current = Interlocked.CompareExchange(ref sessionClosed, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
 
         /// <summary>
         /// Same compare-and-swap add, applied to heartbeatSent.
         /// </summary>
-        public void AddHeartbeatSent(HeartbeatSentHandler ba)
+        public void AddHeartbeatSent(HeartbeatSentHandler handler)
         {
-            HeartbeatSentHandler bb = heartbeatSent;
-            HeartbeatSentHandler bc;
+            HeartbeatSentHandler current = heartbeatSent;
+            HeartbeatSentHandler snapshot;
             do
             {
-                bc = bb;
-                HeartbeatSentHandler bd = (HeartbeatSentHandler)Delegate.Combine(bc, ba);
-                bb = Interlocked.CompareExchange(ref heartbeatSent, bd, bc);
+                snapshot = current;
+                HeartbeatSentHandler updated = (HeartbeatSentHandler)Delegate.Combine(snapshot, handler);
+                current = Interlocked.CompareExchange(ref heartbeatSent, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
-        public void RemoveHeartbeatSent(HeartbeatSentHandler ba)
+        public void RemoveHeartbeatSent(HeartbeatSentHandler handler)
         {
-            HeartbeatSentHandler bb = heartbeatSent;
-            HeartbeatSentHandler bc;
+            HeartbeatSentHandler current = heartbeatSent;
+            HeartbeatSentHandler snapshot;
             do
             {
-                bc = bb;
-                HeartbeatSentHandler bd = (HeartbeatSentHandler)Delegate.Remove(bc, ba);
-                bb = Interlocked.CompareExchange(ref heartbeatSent, bd, bc);
+                snapshot = current;
+                HeartbeatSentHandler updated = (HeartbeatSentHandler)Delegate.Remove(snapshot, handler);
+                current = Interlocked.CompareExchange(ref heartbeatSent, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
 
         /// <summary>
         /// Same compare-and-swap add, applied to heartbeatReceived.
         /// </summary>
-        public void AddHeartbeatReceived(HeartbeatReceivedHandler ba)
+        public void AddHeartbeatReceived(HeartbeatReceivedHandler handler)
         {
-            HeartbeatReceivedHandler bb = heartbeatReceived;
-            HeartbeatReceivedHandler bc;
+            HeartbeatReceivedHandler current = heartbeatReceived;
+            HeartbeatReceivedHandler snapshot;
             do
             {
-                bc = bb;
-                HeartbeatReceivedHandler bd = (HeartbeatReceivedHandler)Delegate.Combine(bc, ba);
-                bb = Interlocked.CompareExchange(ref heartbeatReceived, bd, bc);
+                snapshot = current;
+                HeartbeatReceivedHandler updated = (HeartbeatReceivedHandler)Delegate.Combine(snapshot, handler);
+                current = Interlocked.CompareExchange(ref heartbeatReceived, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
-        public void RemoveHeartbeatReceived(HeartbeatReceivedHandler ba)
+        public void RemoveHeartbeatReceived(HeartbeatReceivedHandler handler)
         {
-            HeartbeatReceivedHandler bb = heartbeatReceived;
-            HeartbeatReceivedHandler bc;
+            HeartbeatReceivedHandler current = heartbeatReceived;
+            HeartbeatReceivedHandler snapshot;
             do
             {
-                bc = bb;
-                HeartbeatReceivedHandler bd = (HeartbeatReceivedHandler)Delegate.Remove(bc, ba);
-                bb = Interlocked.CompareExchange(ref heartbeatReceived, bd, bc);
+                snapshot = current;
+                HeartbeatReceivedHandler updated = (HeartbeatReceivedHandler)Delegate.Remove(snapshot, handler);
+                current = Interlocked.CompareExchange(ref heartbeatReceived, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
 
         /// <summary>
         /// Same compare-and-swap add, applied to licenseChanged.
         /// </summary>
-        public void AddLicenseChanged(MagnetoClientChangedHandler ba)
+        public void AddLicenseChanged(MagnetoClientChangedHandler handler)
         {
-            MagnetoClientChangedHandler bb = licenseChanged;
-            MagnetoClientChangedHandler bc;
+            MagnetoClientChangedHandler current = licenseChanged;
+            MagnetoClientChangedHandler snapshot;
             do
             {
-                bc = bb;
-                MagnetoClientChangedHandler bd = (MagnetoClientChangedHandler)Delegate.Combine(bc, ba);
-                bb = Interlocked.CompareExchange(ref licenseChanged, bd, bc);
+                snapshot = current;
+                MagnetoClientChangedHandler updated = (MagnetoClientChangedHandler)Delegate.Combine(snapshot, handler);
+                current = Interlocked.CompareExchange(ref licenseChanged, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
-        public void RemoveLicenseChanged(MagnetoClientChangedHandler ba)
+        public void RemoveLicenseChanged(MagnetoClientChangedHandler handler)
         {
-            MagnetoClientChangedHandler bb = licenseChanged;
-            MagnetoClientChangedHandler bc;
+            MagnetoClientChangedHandler current = licenseChanged;
+            MagnetoClientChangedHandler snapshot;
             do
             {
-                bc = bb;
-                MagnetoClientChangedHandler bd = (MagnetoClientChangedHandler)Delegate.Remove(bc, ba);
-                bb = Interlocked.CompareExchange(ref licenseChanged, bd, bc);
+                snapshot = current;
+                MagnetoClientChangedHandler updated = (MagnetoClientChangedHandler)Delegate.Remove(snapshot, handler);
+                current = Interlocked.CompareExchange(ref licenseChanged, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
 
         /// <summary>
-        /// This subscribes to onConnectionChanged, which is separate from connectionChanged, the
-        /// field used by AddConnectionChanged.
+        /// This subscribes to onConnectionChanged, which is separate from cloudConnectDeactivated, the
+        /// field used by AddCloudConnectDeactivated.
         /// </summary>
-        public void AddStateChanged(ConnectionChangedHandler ba)
+        public void AddStateChanged(ConnectionChangedHandler handler)
         {
-            ConnectionChangedHandler bb = onConnectionChanged;
-            ConnectionChangedHandler bc;
+            ConnectionChangedHandler current = onConnectionChanged;
+            ConnectionChangedHandler snapshot;
             do
             {
-                bc = bb;
-                ConnectionChangedHandler bd = (ConnectionChangedHandler)Delegate.Combine(bc, ba);
-                bb = Interlocked.CompareExchange(ref onConnectionChanged, bd, bc);
+                snapshot = current;
+                ConnectionChangedHandler updated = (ConnectionChangedHandler)Delegate.Combine(snapshot, handler);
+                current = Interlocked.CompareExchange(ref onConnectionChanged, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
-        public void RemoveStateChanged(ConnectionChangedHandler ba)
+        public void RemoveStateChanged(ConnectionChangedHandler handler)
         {
-            ConnectionChangedHandler bb = onConnectionChanged;
-            ConnectionChangedHandler bc;
+            ConnectionChangedHandler current = onConnectionChanged;
+            ConnectionChangedHandler snapshot;
             do
             {
-                bc = bb;
-                ConnectionChangedHandler bd = (ConnectionChangedHandler)Delegate.Remove(bc, ba);
-                bb = Interlocked.CompareExchange(ref onConnectionChanged, bd, bc);
+                snapshot = current;
+                ConnectionChangedHandler updated = (ConnectionChangedHandler)Delegate.Remove(snapshot, handler);
+                current = Interlocked.CompareExchange(ref onConnectionChanged, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
 
         /// <summary>
         /// Same compare-and-swap add, applied to messageReceived.
         /// </summary>
-        public void AddMessageReceived(MessageReceivedHandler ba)
+        public void AddMessageReceived(MessageReceivedHandler handler)
         {
-            MessageReceivedHandler bb = messageReceived;
-            MessageReceivedHandler bc;
+            MessageReceivedHandler current = messageReceived;
+            MessageReceivedHandler snapshot;
             do
             {
-                bc = bb;
-                MessageReceivedHandler bd = (MessageReceivedHandler)Delegate.Combine(bc, ba);
-                bb = Interlocked.CompareExchange(ref messageReceived, bd, bc);
+                snapshot = current;
+                MessageReceivedHandler updated = (MessageReceivedHandler)Delegate.Combine(snapshot, handler);
+                current = Interlocked.CompareExchange(ref messageReceived, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
-        public void RemoveMessageReceived(MessageReceivedHandler ba)
+        public void RemoveMessageReceived(MessageReceivedHandler handler)
         {
-            MessageReceivedHandler bb = messageReceived;
-            MessageReceivedHandler bc;
+            MessageReceivedHandler current = messageReceived;
+            MessageReceivedHandler snapshot;
             do
             {
-                bc = bb;
-                MessageReceivedHandler bd = (MessageReceivedHandler)Delegate.Remove(bc, ba);
-                bb = Interlocked.CompareExchange(ref messageReceived, bd, bc);
+                snapshot = current;
+                MessageReceivedHandler updated = (MessageReceivedHandler)Delegate.Remove(snapshot, handler);
+                current = Interlocked.CompareExchange(ref messageReceived, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
 
         /// <summary>
-        /// Same compare-and-swap add, applied to messageSent.
+        /// Same compare-and-swap add, applied to sentinelOnlineChanged.
         /// </summary>
-        public void AddMessageSent(MagnetoSentinelOnlineStatusChangedHandler ba)
+        public void AddSentinelOnlineChanged(MagnetoSentinelOnlineStatusChangedHandler handler)
         {
-            MagnetoSentinelOnlineStatusChangedHandler bb = messageSent;
-            MagnetoSentinelOnlineStatusChangedHandler bc;
+            MagnetoSentinelOnlineStatusChangedHandler current = sentinelOnlineChanged;
+            MagnetoSentinelOnlineStatusChangedHandler snapshot;
             do
             {
-                bc = bb;
-                MagnetoSentinelOnlineStatusChangedHandler bd = (MagnetoSentinelOnlineStatusChangedHandler)Delegate.Combine(bc, ba);
-                bb = Interlocked.CompareExchange(ref messageSent, bd, bc);
+                snapshot = current;
+                MagnetoSentinelOnlineStatusChangedHandler updated = (MagnetoSentinelOnlineStatusChangedHandler)Delegate.Combine(snapshot, handler);
+                current = Interlocked.CompareExchange(ref sentinelOnlineChanged, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
-        public void RemoveMessageSent(MagnetoSentinelOnlineStatusChangedHandler ba)
+        public void RemoveSentinelOnlineChanged(MagnetoSentinelOnlineStatusChangedHandler handler)
         {
-            MagnetoSentinelOnlineStatusChangedHandler bb = messageSent;
-            MagnetoSentinelOnlineStatusChangedHandler bc;
+            MagnetoSentinelOnlineStatusChangedHandler current = sentinelOnlineChanged;
+            MagnetoSentinelOnlineStatusChangedHandler snapshot;
             do
             {
-                bc = bb;
-                MagnetoSentinelOnlineStatusChangedHandler bd = (MagnetoSentinelOnlineStatusChangedHandler)Delegate.Remove(bc, ba);
-                bb = Interlocked.CompareExchange(ref messageSent, bd, bc);
+                snapshot = current;
+                MagnetoSentinelOnlineStatusChangedHandler updated = (MagnetoSentinelOnlineStatusChangedHandler)Delegate.Remove(snapshot, handler);
+                current = Interlocked.CompareExchange(ref sentinelOnlineChanged, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
 
         /// <summary>
         /// Same compare-and-swap add, applied to authFailed.
         /// </summary>
-        public void AddAuthFailed(ClientConnectionHandler ba)
+        public void AddAuthFailed(ClientConnectionHandler handler)
         {
-            ClientConnectionHandler bb = authFailed;
-            ClientConnectionHandler bc;
+            ClientConnectionHandler current = authFailed;
+            ClientConnectionHandler snapshot;
             do
             {
-                bc = bb;
-                ClientConnectionHandler bd = (ClientConnectionHandler)Delegate.Combine(bc, ba);
-                bb = Interlocked.CompareExchange(ref authFailed, bd, bc);
+                snapshot = current;
+                ClientConnectionHandler updated = (ClientConnectionHandler)Delegate.Combine(snapshot, handler);
+                current = Interlocked.CompareExchange(ref authFailed, updated, snapshot);
             }
-            while (bb != bc);
+            while (current != snapshot);
         }
     }
 }

@@ -163,7 +163,7 @@ namespace Seldevel.Controller
                             hostEvent.SetRouteHostIDs(null); // No Route needed because it's not a new route
                             hostEvent.SetTraceInterval(mostRecentSampleSet.TraceInterval);
                             hostEvent.SessionKey = cltr.SessionKey;
-                            await cltr.A(hostEvent);
+                            await cltr.ApplyHostResultAsync(hostEvent);
                         }
                 }
 
@@ -183,7 +183,7 @@ namespace Seldevel.Controller
                     hostEvent.SetRouteHostIDs(collectorBatch.hasRouteChange ? mostRecentSampleSet.Route.Hosts.Select(h => h.HostID).ToArray() : null);
                     hostEvent.SetTraceInterval(mostRecentSampleSet.TraceInterval);
                     hostEvent.SessionKey = cltr.SessionKey;
-                    await cltr.A(hostEvent);
+                    await cltr.ApplyHostResultAsync(hostEvent);
                 }
             }
         }

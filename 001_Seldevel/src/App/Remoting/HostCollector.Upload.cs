@@ -16,30 +16,30 @@ namespace App.Remoting
     public partial class HostCollector : RemotableService, ICollector
     {
         #region Private, Internal, and Protected
-        private async Task PowerRenameMagnetoAsync(int op)
+        private async Task RefreshHostNameAsync(int hostId)
         {
-            HostRecord host = (HostRecord)this.GetHost(op);
+            HostRecord host = (HostRecord)this.GetHost(hostId);
             // The name is cleared before DNS resolution is started, so the host shows no old name
             // while the lookup runs.
-            await this.RenameHostAsync(op, string.Empty);
+            await this.RenameHostAsync(hostId, string.Empty);
             this.HostRegistry.BeginResolveDnsName(this.DnsResolver, host);
         }
 
-        private async Task SetHostAliasAsync(int op,
-            string paramaliasName)
+        private async Task SetHostAliasAsync(int hostId,
+            string aliasName)
         {
-            HostRecord host = (HostRecord)this.GetHost(op);
-            await this.HostRegistry.SetAliasNameAsync(host, paramaliasName);
+            HostRecord host = (HostRecord)this.GetHost(hostId);
+            await this.HostRegistry.SetAliasNameAsync(host, aliasName);
         }
 
-        private async Task InitializeCustomValueAsync(int op,
+        private async Task SetHostCustomValueAsync(int hostId,
             string name, string value)
         {
-            await this.HostRegistry.SetCustomValueAsync((HostRecord)this.GetHost(op),
+            await this.HostRegistry.SetCustomValueAsync((HostRecord)this.GetHost(hostId),
                             name, value);
         }
 
-        private async Task taskAsync(string sentinelID)
+        private async Task UploadSamplesAsync(string sentinelID)
         {
             this.SetNeedsUpload(true);
 
@@ -73,8 +73,8 @@ namespace App.Remoting
                         else if (iteration % ProgressReportStep == 0
                         && hostCount > ProgressReportStep)
                         {
-                            // Reports only every aEU items and only when there are more than aEU
-                            // hosts. Example: 250 hosts with aEU of 50 reports 20, 40, 60 and 80
+                            // Reports only every ProgressReportStep items and only when there are more than
+                            // ProgressReportStep hosts. Example: 250 hosts with a step of 50 reports 20, 40, 60 and 80
                             // percent.
                             progInfo.UpdateProgress(
                                  100.0f * iteration / hostCount, HubSettings.HubConstants.NR());
@@ -126,7 +126,7 @@ namespace App.Remoting
                     progInfo.SetCurrentOperationCompleted();
                 }
             }
-            finally { ((RemotableBase)progInfo).Dispose(); }
+            finally { progInfo.Dispose(); }
         }
         #endregion
 

@@ -42,7 +42,7 @@ namespace App.Remoting
                 range.SetEndTicks(end.Ticks);
             }
 
-            var scdr = FindCollector(collectorId);
+            var collector = FindCollector(collectorId);
             try
             {
                 // Both -1 and values above the maximum become MaxBufferSize. Other values pass
@@ -52,20 +52,20 @@ namespace App.Remoting
 
                 using (var ms = new MemoryStream())
                 {
-                    await ArchiveWriter.A(scdr, ms, name, Host.GetDisplayName(), Host.GetBuildInfo().GetVersion(), Host.GetBuildInfo().GetMachineId(), width, range);
+                    await ArchiveWriter.A(collector, ms, name, Host.GetDisplayName(), Host.GetBuildInfo().GetVersion(), Host.GetBuildInfo().GetMachineId(), width, range);
 
                     return ms.ToArray();
                 }
             }
             finally
             {
-                await sessionManager.RemoveAsync(scdr);
+                await sessionManager.RemoveAsync(collector);
             }
         }
 
-        async Task UploadAsync(string collectorId, Stream output, bool includeHeader, string label, DateRange range, CancellationToken cancellationToken)
+        async Task WriteCsvAsync(string collectorId, Stream output, bool includeHeader, string label, DateRange range, CancellationToken cancellationToken)
         {
-            await FindCollector(collectorId).A(output, includeHeader, label, range, cancellationToken);
+            await FindCollector(collectorId).WriteCsvAsync(output, includeHeader, label, range, cancellationToken);
         }
 
         private sealed class ProgressRemover
@@ -109,7 +109,7 @@ namespace App.Remoting
             internal async Task DisposeAfterDelayAsync()
             {
                 await Task.Delay(TimeSpan.FromSeconds(10));
-                ((RemotableBase)Progress).Dispose();
+                Progress.Dispose();
             }
         }
     }

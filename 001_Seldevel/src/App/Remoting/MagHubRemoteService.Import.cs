@@ -20,7 +20,7 @@ namespace App.Remoting
     {
         public async Task<string> ImportFileAsync(string preferredId, byte[] fileBytes, CancellationToken cancelToken)
         {
-            if (StatusHandler == null)
+            if (ImportHandler == null)
                 throw new Exception(HubConstants.MissingImportHandlerMessage());
             // File imports are never transient, have no progress key and are never persisted.
             return await ExecuteSessionAsync(preferredId, false, null, null, false, 0, cancelToken, async (collector, progress) =>
@@ -30,7 +30,7 @@ namespace App.Remoting
                 {
                     progress.UpdateProgress(0.0f, HubConstants.ImportFileMessage());
                     File.WriteAllBytes(tempPath, fileBytes);
-                    return await StatusHandler(tempPath, collector, progress, cancelToken);
+                    return await ImportHandler(tempPath, collector, progress, cancelToken);
                 }
                 finally
                 {
@@ -99,10 +99,10 @@ namespace App.Remoting
                     // used.
                     if (string.IsNullOrEmpty(hostName))
                     {
-                        if (!string.IsNullOrWhiteSpace(collector.GetHost().HostName) && collector.GetHost().HostName != HubConstants.LocalHostName())
-                            hostName = collector.GetHost().HostName;
+                        if (!string.IsNullOrWhiteSpace(collector.GetTargetHost().HostName) && collector.GetTargetHost().HostName != HubConstants.LocalHostName())
+                            hostName = collector.GetTargetHost().HostName;
                         else
-                            hostName = collector.GetHost().IPAddress.ToString();
+                            hostName = collector.GetTargetHost().IPAddress.ToString();
                     }
 
                     collector.GetHistory().SetName(hostName);
@@ -110,8 +110,8 @@ namespace App.Remoting
                     // The alias is appended only after the history and display name take the bare
                     // host name, so only the session name carries it, for example the host name,
                     // then the separator, then the alias.
-                    if (!string.IsNullOrEmpty(collector.GetHost().AliasName))
-                        hostName = $"{hostName}{HubConstants.AliasSeparator()}{collector.GetHost().AliasName}";
+                    if (!string.IsNullOrEmpty(collector.GetTargetHost().AliasName))
+                        hostName = $"{hostName}{HubConstants.AliasSeparator()}{collector.GetTargetHost().AliasName}";
                     var targetText = collector.GetTargetText();
                     if (!string.IsNullOrEmpty(targetText))
                     {
@@ -119,7 +119,7 @@ namespace App.Remoting
                         // session name was built, so it does not change this session's name.
                         var alias = TargetDescriptor.Parse(targetText, false).GetAlias();
                         if (!string.IsNullOrEmpty(alias))
-                            collector.GetHost().AliasName = alias;
+                            collector.GetTargetHost().AliasName = alias;
                     }
 
                     // First() and Last() give nothing when the store holds no sample sets, so the
@@ -181,13 +181,13 @@ namespace App.Remoting
                             await sessionManager.AddAsync(collector);
                         }
                         // A persisted collector is handed to the session manager under the persist
-                        // lock and then leaves the live collectors.
-                        await RemoveCollectorAsync(collector);
+                        // lock and then its squad session record is saved.
+                        await SaveSquadSessionAsync(collector);
                     }
 
                     collector.SetStatus(CollectorStatus.Paused);
                     if (null != sessionState)
-                        await sessionState.UpdateAsync(collector, collector.GetHost(), 0);
+                        await sessionState.UpdateAsync(collector, collector.GetTargetHost(), 0);
                     progress.UpdateProgress(1.0f, null);
                     return collector.CollectorID;
                 }
