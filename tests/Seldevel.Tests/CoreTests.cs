@@ -103,7 +103,7 @@ namespace Seldevel.Tests
         {
             var builder = new LineBuilder();
             builder.EndLine();
-            builder.Write2("first");
+            builder.Write("first");
             builder.EndLine("second");
             builder.EndLine();
             builder.EndLine();

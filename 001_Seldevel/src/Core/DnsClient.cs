@@ -16,7 +16,7 @@ namespace Core
         /// Reverse lookup: the host name of the address, then its aliases. A failed lookup throws
         /// when throwOnError is set, else gives no names.
         /// </summary>
-        public async Task<IEnumerable<string>> A(IPAddress address, bool throwOnError)
+        public async Task<IEnumerable<string>> GetHostNamesAsync(IPAddress address, bool throwOnError)
         {
             try
             {

@@ -12,14 +12,14 @@ namespace Core
 	{
 		private static readonly ConcurrentDictionary<IPAddress, Task<string>> pendingLookups = new ConcurrentDictionary<IPAddress, Task<string>>();
 
-		public static async Task<string> ResolveHostNameAsync(DnsClient smartServer, IPAddress ipAddress)
+		public static async Task<string> ResolveHostNameAsync(DnsClient dnsClient, IPAddress ipAddress)
 		{
 			// Concurrent calls for one address share a single lookup task; GetOrAdd may still run
 			// the factory more than once under a race.
 			Task<string> alreadyWorking = pendingLookups.GetOrAdd(ipAddress, async delegate(IPAddress address)
 			{
 				// Null when the lookup returns no names.
-				return (await smartServer.A(address, false)).FirstOrDefault();
+				return (await dnsClient.GetHostNamesAsync(address, false)).FirstOrDefault();
 			});
 			try
 			{

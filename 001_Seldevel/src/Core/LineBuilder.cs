@@ -53,7 +53,7 @@ namespace Core
         /// Closing a line that has no items does nothing, so repeated calls never add blank lines
         /// or bump the count.
         /// </summary>
-        public void EndLine(string alertMessage = null)
+        public void EndLine(string nextItem = null)
         {
             if (GetItemsOnLine() > 0)
             {
@@ -65,13 +65,13 @@ namespace Core
             
             // The message becomes the first item of the next line, which stays open until EndLine
             // is called again.
-            if(alertMessage != null)
+            if(nextItem != null)
             {
-                Write2(alertMessage);
+                Write(nextItem);
             }
         }
 
-        public void Write2(string message)
+        public void Write(string message)
         {
             // The separator goes only between items, never before the first one on a line.
             if(GetItemsOnLine() > 0)

@@ -11,7 +11,7 @@ namespace Core
     {
         public static IDisposable ReadLock(this System.Threading.ReaderWriterLockSlim thelock)
         {
-            return new LockScope(thelock, LockMode.LD);
+            return new LockScope(thelock, LockMode.Read);
         }
 
         /// <summary>
@@ -20,12 +20,12 @@ namespace Core
         /// </summary>
         public static IDisposable UpgradeableReadLock(this System.Threading.ReaderWriterLockSlim thelock)
         {
-            return new LockScope(thelock, LockMode.Ld);
+            return new LockScope(thelock, LockMode.UpgradeableRead);
         }
 
         public static IDisposable WriteLock(this System.Threading.ReaderWriterLockSlim thelock)
         {
-            return new LockScope(thelock, LockMode.LE);
+            return new LockScope(thelock, LockMode.Write);
         }
     }
 }

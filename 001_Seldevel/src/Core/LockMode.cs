@@ -5,8 +5,8 @@ namespace Core
     /// </summary>
     public enum LockMode
     {
-        LD,
-        Ld,
-        LE
+        Read,
+        UpgradeableRead,
+        Write
     }
 }

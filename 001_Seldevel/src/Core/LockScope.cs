@@ -17,13 +17,13 @@ namespace Core
             mode = typeOfLock;
             switch (mode)
             {
-                case LockMode.LD:
+                case LockMode.Read:
                     lockSlim.EnterReadLock();
                     break;
-                case LockMode.Ld:
+                case LockMode.UpgradeableRead:
                     lockSlim.EnterUpgradeableReadLock();
                     break;
-                case LockMode.LE:
+                case LockMode.Write:
                     lockSlim.EnterWriteLock();
                     break;
                 // Any other mode takes no lock, and Release exits none, so the pair stays
@@ -49,13 +49,13 @@ namespace Core
                 // free managed resources
                 switch (mode)
                 {
-                    case LockMode.LD:
+                    case LockMode.Read:
                         lockSlim.ExitReadLock();
                         break;
-                    case LockMode.Ld:
+                    case LockMode.UpgradeableRead:
                         lockSlim.ExitUpgradeableReadLock();
                         break;
-                    case LockMode.LE:
+                    case LockMode.Write:
                         lockSlim.ExitWriteLock();
                         break;
                     default:

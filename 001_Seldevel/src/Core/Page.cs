@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 namespace Core
 {
     /// <summary>
-    /// An open page that ReferenceTracker keeps alive: A() runs the page's keep-alive on each tick.
+    /// An open page that ReferenceTracker keeps alive: KeepAliveAsync() runs the page's keep-alive on each tick.
     /// </summary>
     public class Page
     {
@@ -15,7 +15,7 @@ namespace Core
             this.keepAlive = keepAlive;
         }
 
-        public Task A()
+        public Task KeepAliveAsync()
         {
             return keepAlive();
         }

@@ -13,16 +13,16 @@ namespace Core
 			NameValueCollection parameters = new NameValueCollection();
 			// Text after the first '?' is parsed, and a string without '?' is parsed whole. An
 			// empty string yields one entry with an empty name.
-			string[] array = url.Split('?', 2).Last().Split('&');
-			foreach (string text in array)
+			string[] pairs = url.Split('?', 2).Last().Split('&');
+			foreach (string pair in pairs)
 			{
 				// Only the first '=' separates name from value; a value may contain '='.
-				string[] array2 = text.Split('=', 2);
+				string[] nameAndValue = pair.Split('=', 2);
 				// Split always returns at least one element, so this check always passes.
-				if (array2.Length != 0)
+				if (nameAndValue.Length != 0)
 				{
-					string name = WebUtility.UrlDecode(array2[0]);
-					string value = array2.Length > 1 ? WebUtility.UrlDecode(array2[1]) : string.Empty;
+					string name = WebUtility.UrlDecode(nameAndValue[0]);
+					string value = nameAndValue.Length > 1 ? WebUtility.UrlDecode(nameAndValue[1]) : string.Empty;
 					// Repeated names are kept as several values under one key.
 					parameters.Add(name, value);
 				}

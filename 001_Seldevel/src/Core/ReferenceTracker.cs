@@ -83,11 +83,11 @@ namespace Core
                         var list = new List<WeakReference<Page>>();
                         foreach (var weakReference in this.trackedPages)
                         {
-                            if (weakReference.TryGetTarget(out var openTimedDialog))
+                            if (weakReference.TryGetTarget(out var page))
                             {
                                 try
                                 {
-                                    await openTimedDialog.A();
+                                    await page.KeepAliveAsync();
                                 }
                                 catch (Exception pageError)
                                 {
@@ -116,13 +116,13 @@ namespace Core
                     }
                 }
             }
-            catch (Exception obj)
+            catch (Exception error)
             {
                 try
                 {
                     // Handler exceptions are swallowed so an error in one cannot escape the async
                     // void timer callback and end the process.
-                    this.ErrorOccurred?.Invoke(obj);
+                    this.ErrorOccurred?.Invoke(error);
                 }
                 catch
                 {
