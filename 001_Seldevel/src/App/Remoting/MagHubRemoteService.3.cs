@@ -96,13 +96,13 @@ namespace App.Remoting
             {
                 try
                 {
-                    var parsed = global::D.Dg.A(request.ID);
-                    var collector = await GetCollectorByIDAsync(parsed.A());
+                    var parsed = global::D.WebStatId.Parse(request.ID);
+                    var collector = await GetCollectorByIDAsync(parsed.GetCollectorId());
 
                     Seldevel.Model.IRouteHostStats stats = null;
                     if (collector != null)
                     {
-                        var result = await collector.GetTraceStatsByHostIDsAsync(new[] { parsed.a() ?? 1 },
+                        var result = await collector.GetTraceStatsByHostIDsAsync(new[] { parsed.GetHostId() ?? 1 },
                             request.Start, request.End, hostFilter);
                         stats = result;
                     }
@@ -110,7 +110,7 @@ namespace App.Remoting
                     // entry. Only the first stats entry is returned.
                     if (stats?.Stats?.Length > 0)
                     {
-                        var host = collector.GetHost(parsed.a() ?? 1);
+                        var host = collector.GetHost(parsed.GetHostId() ?? 1);
                         var entry = new eb();
                         entry.a(host.IPAddress.ToString());
                         entry.A(string.IsNullOrEmpty(host.AliasName) ? host.PreferredName : host.AliasName);

@@ -1,27 +1,27 @@
 namespace D
 {
     /// <summary>A web statistics ID: "collector" or "collector/host".</summary>
-    public class Dg
+    public class WebStatId
     {
         private readonly string collectorId;
         private readonly int? hostId;
 
-        private Dg(string collectorId, int? hostId)
+        private WebStatId(string collectorId, int? hostId)
         {
             this.collectorId = collectorId;
             this.hostId = hostId;
         }
 
-        public static Dg A(string id)
+        public static WebStatId Parse(string id)
         {
             var parts = id.Split('/');
-            return new Dg(parts[0], parts.Length > 1 && int.TryParse(parts[1], out var host) ? host : (int?)null);
+            return new WebStatId(parts[0], parts.Length > 1 && int.TryParse(parts[1], out var host) ? host : (int?)null);
         }
 
         /// <summary>The collector ID.</summary>
-        public string A() => collectorId;
+        public string GetCollectorId() => collectorId;
 
         /// <summary>The host ID, when the ID names one.</summary>
-        public int? a() => hostId;
+        public int? GetHostId() => hostId;
     }
 }
