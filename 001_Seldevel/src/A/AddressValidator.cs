@@ -5,6 +5,6 @@ namespace A
     public static class AddressValidator
     {
         /// <summary>True for a target that has no usable address yet, so its name must be resolved.</summary>
-        public static bool A(IPAddress address) => address == null || IPAddress.Any.Equals(address) || IPAddress.IPv6Any.Equals(address);
+        public static bool NeedsResolving(IPAddress address) => address == null || IPAddress.Any.Equals(address) || IPAddress.IPv6Any.Equals(address);
     }
 }

@@ -5,6 +5,6 @@ namespace C
     /// </summary>
     public enum AppKind
     {
-        id
+        Desktop
     }
 }

@@ -18,7 +18,7 @@ namespace C
         /// Writes the hosts, route and at most maxSampleSets sample sets of the range (all when
         /// range is null) under the owner's name.
         /// </summary>
-        public static Task A(HostCollector collector, Stream output, string owner, string product, string version, string machineId, int maxSampleSets, DateRange range)
+        public static Task WriteAsync(HostCollector collector, Stream output, string owner, string product, string version, string machineId, int maxSampleSets, DateRange range)
         {
             var from = range == null ? DateTime.MinValue : new DateTime(range.GetStartTicks(), DateTimeKind.Utc);
             var to = range == null ? DateTime.MaxValue : new DateTime(range.GetEndTicks(), DateTimeKind.Utc);

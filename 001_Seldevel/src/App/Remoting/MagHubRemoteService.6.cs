@@ -52,7 +52,7 @@ namespace App.Remoting
 
                 using (var ms = new MemoryStream())
                 {
-                    await ArchiveWriter.A(scdr, ms, name, Host.B(), Host.a().GetVersion(), Host.a().GetMachineId(), width, range);
+                    await ArchiveWriter.WriteAsync(scdr, ms, name, Host.B(), Host.a().GetVersion(), Host.a().GetMachineId(), width, range);
 
                     return ms.ToArray();
                 }

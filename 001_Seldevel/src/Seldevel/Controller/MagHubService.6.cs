@@ -200,7 +200,7 @@ namespace Seldevel.Controller
 
           // Only targets the validator accepts are resolved; a resolution failure is reported as
           // BadConfiguration and stops session creation.
-          if (A.AddressValidator.A(targetDescriptorTask.Address))
+          if (A.AddressValidator.NeedsResolving(targetDescriptorTask.Address))
           {
             try
             {
