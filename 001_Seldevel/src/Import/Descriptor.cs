@@ -6,7 +6,7 @@ namespace Import {
     /// </summary>
     public class Descriptor {
         public string Label;
-        public HostRecord Mode;
+        public HostRecord Host;
         public bool Enabled;
     }
 }

@@ -27,7 +27,7 @@ namespace Import
             {
                 // Either path returns before any session is imported: the import itself runs only
                 // when the caller first reads the lazy task inside the result.
-                return (await LoadWorkspace(controller, filePath, liveCollection, onSessionsLoadError));
+                return (await LoadLegacyWorkspace(controller, filePath, liveCollection, onSessionsLoadError));
             }
 
             return (await LoadModernWorkspace(controller, filePath, liveCollection, onSessionsLoadError));
@@ -46,7 +46,7 @@ namespace Import
             try
             {
                 archive = new ZipArchive(fileStream);
-                workspaceJson = ZipArchiveReader.a(archive, HubSettings.HubConstants.gv());
+                workspaceJson = ZipArchiveReader.ReadText(archive, HubSettings.HubConstants.gv());
                 workspaceState = WorkspaceState.FromJson(workspaceJson);
 
                 // The squad is created before any session loads, so a failed or cancelled import can
@@ -65,8 +65,8 @@ namespace Import
                 .ToList();
 
             var progressTracker = new ProgressTracker();
-            progressTracker.A(entries.Count);
-            var cancellation = progressTracker.b();
+            progressTracker.SetTotal(entries.Count);
+            var cancellation = progressTracker.GetCancellation();
             var collectors = new List<ICollector>();
 
             // The Lazy wrapper means the loop does not start until the task is first requested,
@@ -91,7 +91,7 @@ namespace Import
                             // Each loaded session gets a fresh random name. The entry's file name
                             // serves only as the key that is swapped out of the workspace JSON.
                             var sessionName = Guid.NewGuid().ToBase32();
-                            var sessionData = ZipArchiveReader.A(archive, entry);
+                            var sessionData = ZipArchiveReader.ReadBytes(archive, entry);
                             var progressInfo = controller.CreateProgressInfo();
 
                             try
@@ -107,7 +107,7 @@ namespace Import
                                         statusMessage = string.Format(HubSettings.HubConstants.gw(), entryIndex + 1, entries.Count, args.StatusMessage);
                                     }
 
-                                    progressTracker.A(new ProgressChangedEventArgs
+                                    progressTracker.ReportProgress(new ProgressChangedEventArgs
                                     {
                                         ProgressPercent = args.ProgressPercent,
                                         StatusMessage = statusMessage,
@@ -133,7 +133,7 @@ namespace Import
                                     workspaceJson = workspaceJson.Replace(entryName, collector.CollectorID);
                                 // Overall progress advances one entry at a time; with 3 entries,
                                 // finishing the second reports 2 / 3 * 100 ≈ 66.7 percent.
-                                progressTracker.A(new ProgressChangedEventArgs
+                                progressTracker.ReportProgress(new ProgressChangedEventArgs
                                 {
                                     ProgressPercent = (entryIndex + 1f) / entries.Count * 100f,
                                 });
@@ -170,8 +170,8 @@ namespace Import
                     workspaceState.SquadDescription = squad.Description;
 
                     var result = new ImportResult();
-                    result.A(squad);
-                    result.A(workspaceState);
+                    result.SetSquad(squad);
+                    result.SetState(workspaceState);
 
                     return result;
                 }
@@ -183,14 +183,14 @@ namespace Import
             });
 
             var loadResult = new WorkspaceLoadResult();
-            loadResult.A(progressTracker);
-            loadResult.A(importTask);
+            loadResult.SetProgress(progressTracker);
+            loadResult.SetImport(importTask);
             return loadResult;
         }
 
-        private static async Task<WorkspaceLoadResult> LoadWorkspace(IPingServer controller, string filePath, bool liveCollection, Action<Exception> onSessionsLoadError)
+        private static async Task<WorkspaceLoadResult> LoadLegacyWorkspace(IPingServer controller, string filePath, bool liveCollection, Action<Exception> onSessionsLoadError)
         {
-            var pwsContent = PwsPathMapper.A(filePath);
+            var pwsContent = PwsPathMapper.ReadXml(filePath);
             // The squad description is the file name without its extension.
             var squad = await controller.StartNewSquad(Path.GetFileNameWithoutExtension(filePath));
 
@@ -203,11 +203,11 @@ namespace Import
 
             var workspaceContext = new PwsSessionDocument(workspaceDirectory, legacyWorkspace, controller, liveCollection);
 
-            Lazy<Task<ImportResult>> pfLazyWrapper = new Lazy<Task<ImportResult>>(async () =>
+            Lazy<Task<ImportResult>> importTask = new Lazy<Task<ImportResult>>(async () =>
             {
                 try
                 {
-                    var loadedSquad = await workspaceContext.C().Value;
+                    var loadedCollectors = await workspaceContext.GetLoad().Value;
 
                     var workspaceState = new WorkspaceState
                     {
@@ -215,12 +215,12 @@ namespace Import
                         SquadDescription = squad.Description,
                     };
 
-                    var pf = new ImportResult();
-                    pf.A(squad);
-                    pf.A(workspaceState);
-                    pf.A(loadedSquad);
+                    var result = new ImportResult();
+                    result.SetSquad(squad);
+                    result.SetState(workspaceState);
+                    result.SetCollectors(loadedCollectors);
 
-                    return pf;
+                    return result;
 
                 }
                 catch (Exception exc)
@@ -234,8 +234,8 @@ namespace Import
             });
 
             var loadResult = new WorkspaceLoadResult();
-            loadResult.A(workspaceContext);
-            loadResult.A(pfLazyWrapper);
+            loadResult.SetProgress(workspaceContext);
+            loadResult.SetImport(importTask);
             return loadResult;
 
         }

@@ -17,14 +17,14 @@ namespace Import
     public static class ZipArchiveReader
     {
         /// <summary>The text of the named entry.</summary>
-        public static string a(ZipArchive archive, string entryName)
+        public static string ReadText(ZipArchive archive, string entryName)
         {
             var entry = archive.GetEntry(entryName) ?? throw new FileNotFoundException(entryName);
             using (var reader = new StreamReader(entry.Open()))
                 return reader.ReadToEnd();
         }
 
-        public static byte[] A(ZipArchive archive, ZipArchiveEntry entry)
+        public static byte[] ReadBytes(ZipArchive archive, ZipArchiveEntry entry)
         {
             using (var input = entry.Open())
             using (var ms = new MemoryStream())
@@ -52,11 +52,11 @@ namespace Import
         public int Total { get; private set; }
         public event Action<ProgressChangedEventArgs> ProgressChanged;
 
-        public void A(int total) => Total = total;
+        public void SetTotal(int total) => Total = total;
 
-        public CancellationTokenSource b() => cancellation;
+        public CancellationTokenSource GetCancellation() => cancellation;
 
-        public void A(ProgressChangedEventArgs args) => ProgressChanged?.Invoke(args);
+        public void ReportProgress(ProgressChangedEventArgs args) => ProgressChanged?.Invoke(args);
 
         public void Cancel() => cancellation.Cancel();
     }
@@ -67,9 +67,9 @@ namespace Import
         public WorkspaceState State { get; private set; }
         public List<ICollector> Collectors { get; private set; }
 
-        public void A(ISquad squad) => Squad = squad;
-        public void A(WorkspaceState state) => State = state;
-        public void A(List<ICollector> collectors) => Collectors = collectors;
+        public void SetSquad(ISquad squad) => Squad = squad;
+        public void SetState(WorkspaceState state) => State = state;
+        public void SetCollectors(List<ICollector> collectors) => Collectors = collectors;
     }
 
     /// <summary>What a workspace load hands back at once: its progress and the import, run on first read.</summary>
@@ -78,14 +78,14 @@ namespace Import
         public ProgressTracker Progress { get; private set; }
         public Lazy<Task<ImportResult>> Import { get; private set; }
 
-        public void A(ProgressTracker progress) => Progress = progress;
-        public void A(Lazy<Task<ImportResult>> import) => Import = import;
+        public void SetProgress(ProgressTracker progress) => Progress = progress;
+        public void SetImport(Lazy<Task<ImportResult>> import) => Import = import;
     }
 
     public static class PwsPathMapper
     {
         /// <summary>The legacy workspace file's XML.</summary>
-        public static string A(string filePath) => File.ReadAllText(filePath);
+        public static string ReadXml(string filePath) => File.ReadAllText(filePath);
     }
 
     /// <summary>
@@ -99,16 +99,16 @@ namespace Import
         public PwsSessionDocument(string workspaceDirectory, LegacyWorkspace workspace, IPingServer controller, bool liveCollection)
         {
             var targets = workspace.Targets.Where(t => File.Exists(Path.Combine(workspaceDirectory, t.UniqueID + HubSettings.HubConstants.gW()))).ToList();
-            A(targets.Count);
+            SetTotal(targets.Count);
             load = new Lazy<Task<List<ICollector>>>(async () =>
             {
                 var collectors = new List<ICollector>();
                 for (int i = 0; i < targets.Count; i++)
                 {
-                    b().Token.ThrowIfCancellationRequested();
+                    GetCancellation().Token.ThrowIfCancellationRequested();
                     var data = File.ReadAllBytes(Path.Combine(workspaceDirectory, targets[i].UniqueID + HubSettings.HubConstants.gW()));
                     var progressInfo = controller.CreateProgressInfo();
-                    b().Token.Register(progressInfo.Cancel);
+                    GetCancellation().Token.Register(progressInfo.Cancel);
                     var sessionId = await controller.LoadPP2Async(data, progressInfo.LoaderID, -1, liveCollection, null, targets[i].TargetName, true, 0L, default(CancellationToken));
                     var collector = await controller.GetCollectorByIDAsync(sessionId);
                     if (collector != null)
@@ -116,12 +116,12 @@ namespace Import
                         await collector.SetPersistenceModeAsync(SessionPersistenceMode.PersistLocally);
                         collectors.Add(collector);
                     }
-                    A(new ProgressChangedEventArgs { ProgressPercent = (i + 1f) / targets.Count * 100f });
+                    ReportProgress(new ProgressChangedEventArgs { ProgressPercent = (i + 1f) / targets.Count * 100f });
                 }
                 return collectors;
             });
         }
 
-        public Lazy<Task<List<ICollector>>> C() => load;
+        public Lazy<Task<List<ICollector>>> GetLoad() => load;
     }
 }
