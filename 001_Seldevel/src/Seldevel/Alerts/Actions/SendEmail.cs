@@ -114,7 +114,7 @@ namespace Seldevel.Alerts.Actions
         private Mustache.FormatCompiler CreateAttachmentFormatCompiler(bool isHtml, Action<AttachToken> attachmentTokenFound = null)
         {
             FormatCompiler formatCompiler = new FormatCompiler();
-            List<AttachTagDefinition> ats = new List<AttachTagDefinition>(new AttachTagDefinition[]
+            List<AttachTagDefinition> tags = new List<AttachTagDefinition>(new AttachTagDefinition[]
              {
                 new AttachTagDefinition("data", attachmentTokenFound),
                 new AttachTagDefinition("timegraph", attachmentTokenFound),
@@ -126,14 +126,14 @@ namespace Seldevel.Alerts.Actions
             {
                 // Only image tags get a content id, so the HTML can point an img src at an inline
                 // attachment. The data export is attached as a plain file.
-                foreach (var at in ats.Where(a => a.TagName != "data"))
+                foreach (var tag in tags.Where(a => a.TagName != "data"))
                 {
-                    var filename = GetAttachmentFilename(Collector, at.TagName);
-                    at.ContentId = $"{filename}";
+                    var filename = GetAttachmentFilename(Collector, tag.TagName);
+                    tag.ContentId = $"{filename}";
                 }
             }
 
-            ats.ForEach(a => formatCompiler.RegisterTag(a, true));
+            tags.ForEach(a => formatCompiler.RegisterTag(a, true));
 
             return formatCompiler;
         }
@@ -307,8 +307,8 @@ namespace Seldevel.Alerts.Actions
             var config = ColumnDefsFactory.Build(GridType.SingleTarget, licenseService.GetCurrent().EffectiveMode, isMagnetoEnabled, null);
             config.AllStatDefs = hsSelections;
 
-            var ds = DisplaySettings.GetDefaults();
-            var traceVM = new EB(pingServer, licenseService, ds, new GeneralSettings(), config, (a, t) => a());
+            var displaySettings = DisplaySettings.GetDefaults();
+            var traceVM = new EB(pingServer, licenseService, displaySettings, new GeneralSettings(), config, (a, t) => a());
 
             ((ae)traceVM).A(TriggerContextException);
             await traceVM.A(templateDataSource.Collector);
@@ -425,11 +425,11 @@ namespace Seldevel.Alerts.Actions
         [MetaSettingIgnore]
         public PP2ExportPlatformInfoDelegate PP2ExportPlatformInfo { get; set; }
 
-        private EmailSettings exp;
-        public EmailSettings EmailSettings { get { return exp; } set { exp = value; } }
+        private EmailSettings _emailSettings;
+        public EmailSettings EmailSettings { get { return _emailSettings; } set { _emailSettings = value; } }
 
-        private AlertConditionConfig exq;
-        public AlertConditionConfig AlertConditionConfig { get { return exq; } set { exq = value; } }
+        private AlertConditionConfig _alertConditionConfig;
+        public AlertConditionConfig AlertConditionConfig { get { return _alertConditionConfig; } set { _alertConditionConfig = value; } }
 
         public override string TypeID
         {
@@ -480,17 +480,17 @@ namespace Seldevel.Alerts.Actions
         
         public string GetTemplateVariables()
         {
-            var stuff = BuildTemplateVariableList(typeof(AlertTemplateDataSource_Platform))
+            var variables = BuildTemplateVariableList(typeof(AlertTemplateDataSource_Platform))
                 .ToDictionary(x => x, x => $"{{{{{x}}}}}");
 
             // These snippets write the parameter as "of_last", the key CreateFromToken looks up.
             // Default values in the snippets are given for display.
-            stuff.Add("attach_data", "{{#attach_data '{of_last:\"60 minutes\", samples:200}'}}");
-            stuff.Add("attach_timegraph", "{{#attach_timegraph '{of_last:\"60 minutes\", width:1400, height:400}'}}");
-            stuff.Add("attach_tracegraph", "{{#attach_tracegraph '{of_last:\"60 minutes\", width:1400}'}}");
-            stuff.Add("attach_ugraph", "{{#attach_ugraph '{of_last:\"60 minutes\", width:1400}'}}");
+            variables.Add("attach_data", "{{#attach_data '{of_last:\"60 minutes\", samples:200}'}}");
+            variables.Add("attach_timegraph", "{{#attach_timegraph '{of_last:\"60 minutes\", width:1400, height:400}'}}");
+            variables.Add("attach_tracegraph", "{{#attach_tracegraph '{of_last:\"60 minutes\", width:1400}'}}");
+            variables.Add("attach_ugraph", "{{#attach_ugraph '{of_last:\"60 minutes\", width:1400}'}}");
 
-            return JsonConvert.SerializeObject(stuff);
+            return JsonConvert.SerializeObject(variables);
         }
 
         public class TemplateVariableNode
@@ -511,27 +511,27 @@ namespace Seldevel.Alerts.Actions
             /// </summary>
             protected IEnumerable<string> Collapse(string prefix)
             {
-                var n = prefix;
+                var path = prefix;
 
                 if (!IsHelper)
                 {
                     // A dot is added only when a prefix already exists, so top-level names have no
                     // leading dot.
-                    n += string.IsNullOrEmpty(n) ? "" : ".";
-                    n += Name;
+                    path += string.IsNullOrEmpty(path) ? "" : ".";
+                    path += Name;
                 }
 
                 if (IsDataNode)
-                    yield return IsHelper ? $"{Name}.{prefix}" : n;
+                    yield return IsHelper ? $"{Name}.{prefix}" : path;
 
-                foreach (var c in Children)
+                foreach (var child in Children)
                 {
-                    var gc = c.Collapse(n);
-                    if (gc.Any())
+                    var childPaths = child.Collapse(path);
+                    if (childPaths.Any())
                     {
-                        foreach (var ggc in gc)
+                        foreach (var childPath in childPaths)
                         {
-                            yield return ggc;
+                            yield return childPath;
                         }
                     }
                 }
