@@ -28,11 +28,9 @@ using Core;
 using Import;
 using Progress;
 
-using BridgeObfuscatedNames = System.Reflection.ObfuscationAttribute;
-
 namespace Seldevel.Alerts.Actions
 {
-    [BridgeObfuscatedNames(ApplyToMembers = true)]
+    [Obfuscation(ApplyToMembers = true)]
     public class SendEmail : AlertAction
     {
         public delegate NGraphics.IImageCanvas CreatePlatformCanvasDelegate(NGraphics.Size size);
