@@ -27,24 +27,24 @@ namespace Seldevel.ViewModel {
             // An XML declaration is prepended so the content is parsed as UTF-8 XML with a
             // declaration.
             string xmlContentWithDecl = String.Concat("<?xml version=\"1.0\" encoding=\"utf-8\"?>", fixedXmlContent, "\r\n");
-            XDocument soup = XDocument.Parse(xmlContentWithDecl);
+            XDocument document = XDocument.Parse(xmlContentWithDecl);
 
             // The same parsed document is later queried for visibility flags, so it is parsed only
             // once.
-            LegacyWorkspace workspace = (LegacyWorkspace)serializer.Deserialize(soup.CreateReader());
+            LegacyWorkspace workspace = (LegacyWorkspace)serializer.Deserialize(document.CreateReader());
 
             // Targets without a name are discarded before visibility is assigned.
             workspace.Targets.RemoveAll(w => string.IsNullOrEmpty(w.TargetName));
 
-            var soupSummaryElement = soup.Element("Workspace")?.Element("Summaries");
+            var summariesElement = document.Element("Workspace")?.Element("Summaries");
             // A file with no Summaries element is rejected. This also guarantees the query below
             // is never null.
-            if (soupSummaryElement == null)
+            if (summariesElement == null)
                 throw new WorkspaceImportException();
 
             // Visible IDs are read from Workspace/Summaries/Summary/Targets/Target elements with
             // IsVisible="true". Entries with an empty or missing UniqueID are ignored.
-            var selectedIds = soup.Element("Workspace")
+            var selectedIds = document.Element("Workspace")
                 ?.Element("Summaries")
                 ?.Elements("Summary")
                 ?.Elements("Targets")
