@@ -58,8 +58,7 @@ namespace Core
             if (GetItemsOnLine() > 0)
             {
                 GetBuffer().Append(System.Environment.NewLine);
-                var alertNumber = GetLineCount();
-                SetLineCount(alertNumber+1);
+                SetLineCount(GetLineCount() + 1);
                 SetItemsOnLine(0);
             }
             
@@ -79,8 +78,7 @@ namespace Core
                 GetBuffer().Append(HubSettings.HubConstants.i());
             }
             GetBuffer().Append(message);
-            int alertMessageNumber = GetItemsOnLine();
-            SetItemsOnLine(alertMessageNumber + 1);
+            SetItemsOnLine(GetItemsOnLine() + 1);
         }
 
         public override string ToString()

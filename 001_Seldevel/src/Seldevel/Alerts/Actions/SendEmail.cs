@@ -96,8 +96,7 @@ namespace Seldevel.Alerts.Actions
 
             public bool Equals(AttachToken x, AttachToken y)
             {
-                var rr = x.Token == y.Token && CollapseParams(x.Params) == CollapseParams(y.Params);
-                return rr;
+                return x.Token == y.Token && CollapseParams(x.Params) == CollapseParams(y.Params);
             }
 
             public int GetHashCode(AttachToken obj)
@@ -126,8 +125,7 @@ namespace Seldevel.Alerts.Actions
                 // attachment. The data export is attached as a plain file.
                 foreach (var tag in tags.Where(a => a.TagName != "data"))
                 {
-                    var filename = GetAttachmentFilename(Collector, tag.TagName);
-                    tag.ContentId = $"{filename}";
+                    tag.ContentId = GetAttachmentFilename(Collector, tag.TagName);
                 }
             }
 
@@ -144,8 +142,7 @@ namespace Seldevel.Alerts.Actions
             Host = Collector.GetHost(hostID);
 
             var formatCompiler = CreateAttachmentFormatCompiler(isHtml);
-            var result = await base.RenderTemplateAsync(template, null, formatCompiler);
-            return result;
+            return await base.RenderTemplateAsync(template, null, formatCompiler);
         }
  
         async Task DoSendEmailTask(IPingServer pingServer, ILicenseService licenseService)
