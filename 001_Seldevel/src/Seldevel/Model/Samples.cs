@@ -55,7 +55,6 @@ namespace Seldevel.Model
         }
     }
 
-    /// <summary>A stored statistic item of one host over a period.</summary>
     /// <summary>A received set's reply times by the host's place on its route.</summary>
     public class RouteLatencies
     {
@@ -76,6 +75,7 @@ namespace Seldevel.Model
         public IEnumerable<float> Values => sampleSet.Route.Hosts.Select(host => sampleSet.ReplyTimes[host.HostID]);
     }
 
+    /// <summary>A stored statistic item of one host over a period.</summary>
     public class SessionItem
     {
         public DateTime Start { get; set; }

@@ -4,9 +4,6 @@ using Seldevel.Model;
 
 namespace Seldevel.Persistence
 {
-    /// <summary>
-    /// A stored session's record. Its setters write through to the session store.
-    /// </summary>
     /// <summary>What a list of stored sessions shows of each.</summary>
     public interface ISessionSnapshot
     {
@@ -16,6 +13,9 @@ namespace Seldevel.Persistence
         SessionPersistenceMode PersistenceMode { get; }
     }
 
+    /// <summary>
+    /// A stored session's record. Its setters write through to the session store.
+    /// </summary>
     public class SessionData : ISessionSnapshot
     {
         private readonly MigrationRunner store;
