@@ -55,7 +55,7 @@ namespace Seldevel.Persistence
         public Task<IEnumerable<ISquadSession>> ListSquadSessionsAsync(int squadDbId)
         {
             var found = store.Query("SELECT SquadDbID, SessionID, ConfigID, TraceInterval, RunningState FROM SquadSessions WHERE SquadDbID = $squad ORDER BY rowid",
-                r => (ISquadSession)new SquadSession { SquadDbID = r.GetInt32(0), SessionID = r.GetString(1), ConfigID = r.IsDBNull(2) ? null : r.GetString(2), TraceInterval = r.GetInt32(3), RunningState = (byte)r.GetInt32(4) },
+                r => new SquadSession { SquadDbID = r.GetInt32(0), SessionID = r.GetString(1), ConfigID = r.IsDBNull(2) ? null : r.GetString(2), TraceInterval = r.GetInt32(3), RunningState = (byte)r.GetInt32(4) },
                 ("$squad", squadDbId));
             return Task.FromResult<IEnumerable<ISquadSession>>(found);
         }
