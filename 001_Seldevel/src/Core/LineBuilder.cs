@@ -53,25 +53,24 @@ namespace Core
         /// Closing a line that has no items does nothing, so repeated calls never add blank lines
         /// or bump the count.
         /// </summary>
-        public void EndLine(string alertMessage = null)
+        public void EndLine(string nextItem = null)
         {
             if (GetItemsOnLine() > 0)
             {
                 GetBuffer().Append(System.Environment.NewLine);
-                var alertNumber = GetLineCount();
-                SetLineCount(alertNumber+1);
+                SetLineCount(GetLineCount() + 1);
                 SetItemsOnLine(0);
             }
             
             // The message becomes the first item of the next line, which stays open until EndLine
             // is called again.
-            if(alertMessage != null)
+            if(nextItem != null)
             {
-                Write2(alertMessage);
+                Write(nextItem);
             }
         }
 
-        public void Write2(string message)
+        public void Write(string message)
         {
             // The separator goes only between items, never before the first one on a line.
             if(GetItemsOnLine() > 0)
@@ -79,8 +78,7 @@ namespace Core
                 GetBuffer().Append(HubSettings.HubConstants.i());
             }
             GetBuffer().Append(message);
-            int alertMessageNumber = GetItemsOnLine();
-            SetItemsOnLine(alertMessageNumber + 1);
+            SetItemsOnLine(GetItemsOnLine() + 1);
         }
 
         public override string ToString()

@@ -52,7 +52,7 @@ namespace App.Remoting
 
                 using (var ms = new MemoryStream())
                 {
-                    await ArchiveWriter.A(collector, ms, name, Host.GetDisplayName(), Host.GetBuildInfo().GetVersion(), Host.GetBuildInfo().GetMachineId(), width, range);
+                    await ArchiveWriter.WriteAsync(collector, ms, name, Host.GetDisplayName(), Host.GetBuildInfo().GetVersion(), Host.GetBuildInfo().GetMachineId(), width, range);
 
                     return ms.ToArray();
                 }

@@ -96,20 +96,20 @@ namespace App.Remoting
             {
                 try
                 {
-                    var parsed = global::D.Dg.A(request.ID);
-                    var collector = await GetCollectorByIDAsync(parsed.A());
+                    var parsed = global::D.WebStatId.Parse(request.ID);
+                    var collector = await GetCollectorByIDAsync(parsed.GetCollectorId());
 
                     Seldevel.Model.IRouteHostStats stats = null;
                     if (collector != null)
                     {
-                        stats = await collector.GetTraceStatsByHostIDsAsync(new[] { parsed.a() ?? 1 },
+                        stats = await collector.GetTraceStatsByHostIDsAsync(new[] { parsed.GetHostId() ?? 1 },
                             request.Start, request.End, hostFilter);
                     }
                     // A missing collector leaves stats null and falls through to the no-records
                     // entry. Only the first stats entry is returned.
                     if (stats?.Stats?.Length > 0)
                     {
-                        var host = collector.GetHost(parsed.a() ?? 1);
+                        var host = collector.GetHost(parsed.GetHostId() ?? 1);
                         var entry = new WebStatEntry();
                         entry.SetAddress(host.IPAddress.ToString());
                         entry.SetName(string.IsNullOrEmpty(host.AliasName) ? host.PreferredName : host.AliasName);

@@ -28,11 +28,9 @@ using Core;
 using Import;
 using Progress;
 
-using BridgeObfuscatedNames = System.Reflection.ObfuscationAttribute;
-
 namespace Seldevel.Alerts.Actions
 {
-    [BridgeObfuscatedNames(ApplyToMembers = true)]
+    [Obfuscation(ApplyToMembers = true)]
     public class SendEmail : AlertAction
     {
         public delegate NGraphics.IImageCanvas CreatePlatformCanvasDelegate(NGraphics.Size size);
@@ -98,8 +96,7 @@ namespace Seldevel.Alerts.Actions
 
             public bool Equals(AttachToken x, AttachToken y)
             {
-                var rr = x.Token == y.Token && CollapseParams(x.Params) == CollapseParams(y.Params);
-                return rr;
+                return x.Token == y.Token && CollapseParams(x.Params) == CollapseParams(y.Params);
             }
 
             public int GetHashCode(AttachToken obj)
@@ -114,7 +111,7 @@ namespace Seldevel.Alerts.Actions
         private Mustache.FormatCompiler CreateAttachmentFormatCompiler(bool isHtml, Action<AttachToken> attachmentTokenFound = null)
         {
             FormatCompiler formatCompiler = new FormatCompiler();
-            List<AttachTagDefinition> ats = new List<AttachTagDefinition>(new AttachTagDefinition[]
+            List<AttachTagDefinition> tags = new List<AttachTagDefinition>(new AttachTagDefinition[]
              {
                 new AttachTagDefinition("data", attachmentTokenFound),
                 new AttachTagDefinition("timegraph", attachmentTokenFound),
@@ -126,14 +123,13 @@ namespace Seldevel.Alerts.Actions
             {
                 // Only image tags get a content id, so the HTML can point an img src at an inline
                 // attachment. The data export is attached as a plain file.
-                foreach (var at in ats.Where(a => a.TagName != "data"))
+                foreach (var tag in tags.Where(a => a.TagName != "data"))
                 {
-                    var filename = GetAttachmentFilename(Collector, at.TagName);
-                    at.ContentId = $"{filename}";
+                    tag.ContentId = GetAttachmentFilename(Collector, tag.TagName);
                 }
             }
 
-            ats.ForEach(a => formatCompiler.RegisterTag(a, true));
+            tags.ForEach(a => formatCompiler.RegisterTag(a, true));
 
             return formatCompiler;
         }
@@ -146,8 +142,7 @@ namespace Seldevel.Alerts.Actions
             Host = Collector.GetHost(hostID);
 
             var formatCompiler = CreateAttachmentFormatCompiler(isHtml);
-            var result = await base.RenderTemplateAsync(template, null, formatCompiler);
-            return result;
+            return await base.RenderTemplateAsync(template, null, formatCompiler);
         }
  
         async Task DoSendEmailTask(IPingServer pingServer, ILicenseService licenseService)
@@ -307,8 +302,8 @@ namespace Seldevel.Alerts.Actions
             var config = ColumnDefsFactory.Build(GridType.SingleTarget, licenseService.GetCurrent().EffectiveMode, isMagnetoEnabled, null);
             config.AllStatDefs = hsSelections;
 
-            var ds = DisplaySettings.GetDefaults();
-            var traceVM = new TraceImageViewModel(pingServer, licenseService, ds, new GeneralSettings(), config, (a, t) => a());
+            var displaySettings = DisplaySettings.GetDefaults();
+            var traceVM = new TraceImageViewModel(pingServer, licenseService, displaySettings, new GeneralSettings(), config, (a, t) => a());
 
             ((IExceptionReporting)traceVM).SetExceptionHandler(TriggerContextException);
             await traceVM.OpenAsync(templateDataSource.Collector);
@@ -425,11 +420,11 @@ namespace Seldevel.Alerts.Actions
         [MetaSettingIgnore]
         public PP2ExportPlatformInfoDelegate PP2ExportPlatformInfo { get; set; }
 
-        private EmailSettings exp;
-        public EmailSettings EmailSettings { get { return exp; } set { exp = value; } }
+        private EmailSettings _emailSettings;
+        public EmailSettings EmailSettings { get { return _emailSettings; } set { _emailSettings = value; } }
 
-        private AlertConditionConfig exq;
-        public AlertConditionConfig AlertConditionConfig { get { return exq; } set { exq = value; } }
+        private AlertConditionConfig _alertConditionConfig;
+        public AlertConditionConfig AlertConditionConfig { get { return _alertConditionConfig; } set { _alertConditionConfig = value; } }
 
         public override string TypeID
         {
@@ -480,17 +475,17 @@ namespace Seldevel.Alerts.Actions
         
         public string GetTemplateVariables()
         {
-            var stuff = BuildTemplateVariableList(typeof(AlertTemplateDataSource_Platform))
+            var variables = BuildTemplateVariableList(typeof(AlertTemplateDataSource_Platform))
                 .ToDictionary(x => x, x => $"{{{{{x}}}}}");
 
             // These snippets write the parameter as "of_last", the key CreateFromToken looks up.
             // Default values in the snippets are given for display.
-            stuff.Add("attach_data", "{{#attach_data '{of_last:\"60 minutes\", samples:200}'}}");
-            stuff.Add("attach_timegraph", "{{#attach_timegraph '{of_last:\"60 minutes\", width:1400, height:400}'}}");
-            stuff.Add("attach_tracegraph", "{{#attach_tracegraph '{of_last:\"60 minutes\", width:1400}'}}");
-            stuff.Add("attach_ugraph", "{{#attach_ugraph '{of_last:\"60 minutes\", width:1400}'}}");
+            variables.Add("attach_data", "{{#attach_data '{of_last:\"60 minutes\", samples:200}'}}");
+            variables.Add("attach_timegraph", "{{#attach_timegraph '{of_last:\"60 minutes\", width:1400, height:400}'}}");
+            variables.Add("attach_tracegraph", "{{#attach_tracegraph '{of_last:\"60 minutes\", width:1400}'}}");
+            variables.Add("attach_ugraph", "{{#attach_ugraph '{of_last:\"60 minutes\", width:1400}'}}");
 
-            return JsonConvert.SerializeObject(stuff);
+            return JsonConvert.SerializeObject(variables);
         }
 
         public class TemplateVariableNode
@@ -511,27 +506,27 @@ namespace Seldevel.Alerts.Actions
             /// </summary>
             protected IEnumerable<string> Collapse(string prefix)
             {
-                var n = prefix;
+                var path = prefix;
 
                 if (!IsHelper)
                 {
                     // A dot is added only when a prefix already exists, so top-level names have no
                     // leading dot.
-                    n += string.IsNullOrEmpty(n) ? "" : ".";
-                    n += Name;
+                    path += string.IsNullOrEmpty(path) ? "" : ".";
+                    path += Name;
                 }
 
                 if (IsDataNode)
-                    yield return IsHelper ? $"{Name}.{prefix}" : n;
+                    yield return IsHelper ? $"{Name}.{prefix}" : path;
 
-                foreach (var c in Children)
+                foreach (var child in Children)
                 {
-                    var gc = c.Collapse(n);
-                    if (gc.Any())
+                    var childPaths = child.Collapse(path);
+                    if (childPaths.Any())
                     {
-                        foreach (var ggc in gc)
+                        foreach (var childPath in childPaths)
                         {
-                            yield return ggc;
+                            yield return childPath;
                         }
                     }
                 }
