@@ -5,7 +5,7 @@ using System.Net;
 using System.Threading.Tasks;
 using App.Events;
 using App.Remoting;
-using D;
+using TraceTargets;
 using Seldevel.Controller;
 using Seldevel.Licensing;
 using Seldevel.Model;

@@ -77,7 +77,7 @@ namespace Seldevel.Tests
 			Assert.Equal(TimeSpan.FromSeconds(2.5), window.ViewModel.Collector.TraceInterval);
 			CloudConnectAppDelegate.Storage.SaveServerConfiguration(new ServerConfiguration { ID = "one-second", Name = "One second", Engine = new EngineSettings { ConfigurationID = "one-second", TraceInterval = TimeSpan.FromSeconds(1) } });
 
-			window.TitleBar.ChooseConfiguration(new i.ConfigurationSelection { ConfigurationId = "one-second" });
+			window.TitleBar.ChooseConfiguration(new WindowState.ConfigurationSelection { ConfigurationId = "one-second" });
 
 			await WaitUntilAsync(() => window.TitleBar.Interval == TimeSpan.FromSeconds(1));
 			Assert.Equal(TimeSpan.FromSeconds(1), window.ViewModel.Collector.TraceInterval);

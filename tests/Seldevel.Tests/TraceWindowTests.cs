@@ -4,7 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using App.Windows;
 using AppKit;
-using c;
+using Charts;
 using Desktop;
 using Foundation;
 using GridRows;
@@ -51,7 +51,7 @@ namespace Seldevel.Tests
 			Directory.Delete(folder, true);
 		}
 
-		static int Replies(a.DataRow row) => row?.TraceRow?.Stat?.GetValue(HostStatDefList.TotalCountDef, 0) ?? 0;
+		static int Replies(GridCells.DataRow row) => row?.TraceRow?.Stat?.GetValue(HostStatDefList.TotalCountDef, 0) ?? 0;
 
 		async Task TraceLoopbackAsync()
 		{
@@ -242,8 +242,8 @@ namespace Seldevel.Tests
 		{
 			await TraceLoopbackAsync();
 
-			window.TitleBar.ChooseConfiguration(new i.ConfigurationSelection { ConfigurationId = "no-such-configuration" });
-			window.TitleBar.ChooseConfiguration(new i.ConfigurationSelection { ConfigurationId = "final-hop" });
+			window.TitleBar.ChooseConfiguration(new WindowState.ConfigurationSelection { ConfigurationId = "no-such-configuration" });
+			window.TitleBar.ChooseConfiguration(new WindowState.ConfigurationSelection { ConfigurationId = "final-hop" });
 
 			await WaitUntilAsync(() => window.ViewModel.ConfigurationId == "final-hop");
 			Assert.True(window.ViewModel.Collector.FinalHopOnly);

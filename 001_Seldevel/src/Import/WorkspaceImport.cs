@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 using System.IO;
 using System.IO.Compression;
 using A;
-using D;
+using TraceTargets;
 using Progress;
 using Seldevel.Controller;
 using Seldevel.Model;

@@ -82,7 +82,7 @@ namespace DataAccess
         }
 
         /// <summary>A query of the given kind on its own open connection, kept for the round.</summary>
-        public Task<T> PrepareQueryAsync<T>(bool open) where T : f.PageVersionQuery, new()
+        public Task<T> PrepareQueryAsync<T>(bool open) where T : PageVersions.PageVersionQuery, new()
         {
             var query = new T();
             var connection = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = path }.ToString());

@@ -81,11 +81,11 @@ namespace DataAccess
 
                         await pageDatabase.RunAsync(async connection =>
                         {
-                            var localQuery = await pageDatabase.PrepareQueryAsync<global::f.LocalVersionQuery>(true);
+                            var localQuery = await pageDatabase.PrepareQueryAsync<global::PageVersions.LocalVersionQuery>(true);
                             localQuery.PageIdParameter().Value = pageId;
                             localVersion = Convert.ToInt32(localQuery.ExecuteAndClose());
 
-                            var remoteQuery = await pageDatabase.PrepareQueryAsync<global::f.RemoteVersionQuery>(true);
+                            var remoteQuery = await pageDatabase.PrepareQueryAsync<global::PageVersions.RemoteVersionQuery>(true);
                             remoteQuery.PageIdParameter().Value = pageId;
                             remoteVersion = Convert.ToInt32(remoteQuery.ExecuteAndClose());
                         });

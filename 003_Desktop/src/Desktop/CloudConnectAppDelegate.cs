@@ -7,7 +7,7 @@ using AppKit;
 
 using App.Text;
 using App.Windows;
-using c;
+using Charts;
 using MagHubShared;
 using Seldevel.Controller;
 

@@ -11,10 +11,10 @@ using App.Text;
 using App.Windows;
 using GridRows;
 using GridTables;
-using a;
-using c;
-using D;
-using F;
+using GridCells;
+using Charts;
+using TraceTargets;
+using Watermarks;
 
 using NGraphics;
 

@@ -1,11 +1,11 @@
 using System.Linq;
-using a;
+using GridCells;
 using App.Text;
 using AppKit;
-using c;
+using Charts;
 using CoreGraphics;
-using D;
-using F;
+using TraceTargets;
+using Watermarks;
 using Foundation;
 using GridTables;
 using LocalizationResources;

@@ -4,7 +4,7 @@ using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
 using AppKit;
-using D;
+using TraceTargets;
 using Desktop;
 using LocalizationResources;
 using Seldevel.ImportExport;

@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using a;
+using GridCells;
 using App.Windows;
 using AppKit;
-using c;
-using E;
+using Charts;
+using GridMenus;
 using GridRows;
 using Seldevel.Model;
 

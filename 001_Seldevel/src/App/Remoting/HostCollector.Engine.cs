@@ -8,7 +8,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Threading.Tasks.Dataflow;
 using App.Events;
-using D;
+using TraceTargets;
 using Core;
 using MagHubShared.Messaging.Messages.MagnetoMessages;
 using Progress;

@@ -88,7 +88,7 @@ namespace App.Remoting
         /// <summary>The Sentinel collector of a recovered session, not yet started.</summary>
         private Task<HostCollector> InitializeRecoveredCollectorAsync(string sessionUniqueId, SentinelRecoverSessionsMessage request)
         {
-            var target = D.TargetDescriptor.Parse(request.OriginalTarget, false);
+            var target = TraceTargets.TargetDescriptor.Parse(request.OriginalTarget, false);
             return CreateCollectorAsync(request.OriginalTarget, target.Address, target.GetHost(), request.ConfigID, TimeSpan.FromMilliseconds(request.TraceInterval),
                 sessionUniqueId, request.SessionID, CollectorMode.Sentinel, null, request.SentinelUniqueID, request.SentinelID, false, 0);
         }

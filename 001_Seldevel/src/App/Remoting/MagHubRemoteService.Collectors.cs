@@ -6,7 +6,7 @@ using System.Net;
 using System.Threading.Tasks;
 using App.Events;
 using Core;
-using D;
+using TraceTargets;
 using Nito.AsyncEx;
 using Progress;
 using Remoting;

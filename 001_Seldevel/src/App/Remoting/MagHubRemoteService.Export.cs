@@ -13,7 +13,7 @@ using System.Xml.Linq;
 using App.Events;
 using C;
 using Core;
-using D;
+using TraceTargets;
 using Progress;
 using Newtonsoft.Json.Linq;
 using Nito.AsyncEx;

@@ -13,7 +13,7 @@ using AsyncTaskRunner = A.AsyncTaskRunner;
 using HubConstants = HubSettings.HubConstants;
 using LicenseChecker = C.LicenseChecker;
 using SampleSetImporter = C.SampleSetImporter;
-using TargetDescriptor = D.TargetDescriptor;
+using TargetDescriptor = TraceTargets.TargetDescriptor;
 namespace App.Remoting
 {
     public partial class MagHubRemoteService : RemotableService, IPingServer, IPingServerSettings, IDisposable

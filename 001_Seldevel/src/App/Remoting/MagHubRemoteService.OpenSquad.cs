@@ -6,7 +6,7 @@ using Seldevel.Persistence;
 using Seldevel.Controller;
 using Remoting;
 using MagHubShared;
-using D;
+using TraceTargets;
 using Core;
 using Utils;
 using Seldevel.Model;

@@ -96,7 +96,7 @@ namespace App.Remoting
             {
                 try
                 {
-                    var parsed = global::D.WebStatId.Parse(request.ID);
+                    var parsed = global::TraceTargets.WebStatId.Parse(request.ID);
                     var collector = await GetCollectorByIDAsync(parsed.GetCollectorId());
 
                     Seldevel.Model.IRouteHostStats stats = null;

@@ -11,7 +11,7 @@ using App.Extensions;
 using App.Events;
 using Core;
 using Progress;
-using D;
+using TraceTargets;
 
 namespace App.Remoting
 {

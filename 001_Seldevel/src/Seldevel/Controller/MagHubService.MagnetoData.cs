@@ -1,7 +1,7 @@
 using App.Remoting;
 using C;
 using Core;
-using D;
+using TraceTargets;
 using MagHubShared.Messaging.Messages.SentinelMessages;
 using MagHubShared.Messaging.Messages.MagnetoMessages;
 using SpeedTest;

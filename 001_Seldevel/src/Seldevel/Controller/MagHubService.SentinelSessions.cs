@@ -195,7 +195,7 @@ namespace Seldevel.Controller
         {
           this.UpdateSentinelConfiguration(msg.ConfigID, msg.ConfigJson, msg.GenericPacketType);
 
-          var targetDescriptor = D.TargetDescriptor.Parse(msg.TargetDescription, false);
+          var targetDescriptor = TraceTargets.TargetDescriptor.Parse(msg.TargetDescription, false);
 
           // Only targets the validator accepts are resolved; a resolution failure is reported as
           // BadConfiguration and stops session creation.

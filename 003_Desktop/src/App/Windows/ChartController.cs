@@ -3,11 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using AppKit;
-using c;
+using Charts;
 using CoreGraphics;
 using Desktop;
 using GridTables;
-using i;
+using WindowState;
 using Seldevel.ImportExport;
 using Seldevel.Model;
 using Seldevel.Persistence;
@@ -77,7 +77,7 @@ namespace App.Windows
 
 		public void Show()
 		{
-			h.WindowRegistry.Register(Window);
+			Windowing.WindowRegistry.Register(Window);
 			ShowWindow(this);
 		}
 

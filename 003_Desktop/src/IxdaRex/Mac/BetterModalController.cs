@@ -84,7 +84,7 @@ namespace IxdaRex.Mac
 			CurrentInstance = this;
 			openInstances.Add (this);
 
-			h.WindowRegistry.Register (window);
+			Windowing.WindowRegistry.Register (window);
 
 			window.MakeKeyAndOrderFront (window);
 

@@ -1,5 +1,5 @@
 using System;
-using D;
+using TraceTargets;
 
 namespace Seldevel.ImportExport
 {

@@ -6,7 +6,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using App.Events;
 using App.Remoting;
-using c;
+using Charts;
 using Core;
 using Desktop;
 using Seldevel.Controller;

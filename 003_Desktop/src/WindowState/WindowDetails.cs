@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Seldevel.Common;
 
-namespace i
+namespace WindowState
 {
     /// <summary>A trace window's layout and focus, kept to restore the window later.</summary>
     public class TraceWindowDetails

@@ -4,11 +4,11 @@ using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
-using a;
+using GridCells;
 using NGraphics;
 using Seldevel.Model;
 
-namespace c
+namespace Charts
 {
     public enum RowDisplayState
     {

@@ -3,7 +3,7 @@ using AppKit;
 using CoreGraphics;
 using CoreText;
 
-namespace F
+namespace Watermarks
 {
     /// <summary>The colours the grid's borders and the image watermark are drawn in.</summary>
     public static class ColorPalette

@@ -1,7 +1,7 @@
 using System;
 using System.Net;
 
-namespace D
+namespace TraceTargets
 {
     /// <summary>
     /// A typed trace target: a host name or address, optionally followed by a space and an alias

@@ -1,6 +1,6 @@
 using LocalizationResources;
 
-namespace c
+namespace Charts
 {
     /// <summary>The texts of the Cloud Connect configuration prompts.</summary>
     public static class ConfigConstants

@@ -3,14 +3,14 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using AppKit;
-using c;
+using Charts;
 using CoreGraphics;
 using Foundation;
 using LocalizationResources;
 using Seldevel.Model;
 using Seldevel.Settings;
 
-namespace a
+namespace GridCells
 {
     /// <summary>What a grid's rows share: the window's display settings and the target test.</summary>
     public class GridContext

@@ -2,11 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using a;
+using GridCells;
 using App.Windows;
 using AppKit;
 
-namespace E
+namespace GridMenus
 {
     /// <summary>The grid rows the user has selected.</summary>
     public class RowSelectionProvider

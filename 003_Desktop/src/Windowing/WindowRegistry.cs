@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using AppKit;
 
-namespace h
+namespace Windowing
 {
 	/// <summary>
 	/// Holds each shown window until it closes, so nothing collects a window still on screen.

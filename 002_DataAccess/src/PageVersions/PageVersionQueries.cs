@@ -1,6 +1,6 @@
 using Microsoft.Data.Sqlite;
 
-namespace f
+namespace PageVersions
 {
     /// <summary>
     /// A prepared single-value query of the page database: PageIdParameter() is its page id parameter, ExecuteAndClose() runs

@@ -1,4 +1,4 @@
-namespace D
+namespace TraceTargets
 {
     /// <summary>A web statistics ID: "collector" or "collector/host".</summary>
     public class WebStatId
