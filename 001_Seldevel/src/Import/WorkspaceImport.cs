@@ -5,7 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.IO;
 using System.IO.Compression;
-using A;
+using Helpers;
 using TraceTargets;
 using Progress;
 using Seldevel.Controller;

@@ -14,7 +14,7 @@ namespace DataAccess
             if (!IsSyncPending())
                 return;
 
-            global::A.StorageLog.Write(StringTable.DecodedText435());
+            global::Helpers.StorageLog.Write(StringTable.DecodedText435());
 
             SyncStarted?.Invoke();
 

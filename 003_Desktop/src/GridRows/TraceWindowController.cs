@@ -9,7 +9,7 @@ using System.Threading.Tasks;
 using GridCells;
 using App.Events;
 using App.Remoting;
-using A;
+using Helpers;
 using App.Text;
 using App.Windows;
 using AppKit;

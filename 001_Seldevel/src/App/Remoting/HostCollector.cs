@@ -16,7 +16,7 @@ using Remoting;
 using MagHubShared.Messaging.Messages;
 using MagHubShared.Messaging.Messages.MagnetoMessages;
 using Nito.AsyncEx;
-using A;
+using Helpers;
 using C;
 using App.Events;
 using Core;

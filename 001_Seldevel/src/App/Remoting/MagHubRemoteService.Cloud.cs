@@ -10,7 +10,7 @@ using Seldevel.Persistence;
 using Seldevel.Alerts;
 using Seldevel.Controller;
 using Seldevel.NetworkDiscovery;
-using AsyncTaskRunner = A.AsyncTaskRunner;
+using AsyncTaskRunner = Helpers.AsyncTaskRunner;
 
 namespace App.Remoting
 {

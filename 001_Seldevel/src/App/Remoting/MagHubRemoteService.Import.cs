@@ -9,7 +9,7 @@ using Progress;
 using Seldevel.Model;
 using Seldevel.Persistence;
 using Seldevel.Utils;
-using AsyncTaskRunner = A.AsyncTaskRunner;
+using AsyncTaskRunner = Helpers.AsyncTaskRunner;
 using HubConstants = HubSettings.HubConstants;
 using LicenseChecker = C.LicenseChecker;
 using SampleSetImporter = C.SampleSetImporter;

@@ -1,4 +1,4 @@
-using A;
+using Helpers;
 using App.Events;
 using App.Extensions;
 

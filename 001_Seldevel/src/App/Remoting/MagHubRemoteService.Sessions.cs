@@ -202,7 +202,7 @@ namespace App.Remoting
         private void OnSessionsToReconfigureChanged(SummaryCollection summary)
         {
             foreach (var collector in summary.GetEntries().Select(entry => entry.Collector).Distinct())
-                global::A.AsyncTaskRunner.Observe(collector.SetPersistenceModeAsync(SessionPersistenceMode.PersistLocally), OnNonFatalError);
+                global::Helpers.AsyncTaskRunner.Observe(collector.SetPersistenceModeAsync(SessionPersistenceMode.PersistLocally), OnNonFatalError);
         }
         #endregion
     }

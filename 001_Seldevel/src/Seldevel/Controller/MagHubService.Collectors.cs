@@ -27,7 +27,7 @@ using Seldevel.Updater.Client;
 using Remoting.Interceptor;
 using Seldevel.Persistence;
 using Seldevel.Utils;
-using A;
+using Helpers;
 using App.Events;
 using App.Remoting;
 using Core;

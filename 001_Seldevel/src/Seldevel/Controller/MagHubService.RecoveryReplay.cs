@@ -1,4 +1,4 @@
-using A;
+using Helpers;
 using App.Remoting;
 using Core;
 using MagHubShared;

@@ -199,7 +199,7 @@ namespace Seldevel.Controller
 
           // Only targets the validator accepts are resolved; a resolution failure is reported as
           // BadConfiguration and stops session creation.
-          if (A.AddressValidator.NeedsResolving(targetDescriptor.Address))
+          if (Helpers.AddressValidator.NeedsResolving(targetDescriptor.Address))
           {
             try
             {

@@ -1,6 +1,6 @@
 using System.Diagnostics;
 
-namespace A
+namespace Helpers
 {
     /// <summary>The storage component's log.</summary>
     public static class StorageLog

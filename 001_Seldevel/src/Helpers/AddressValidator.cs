@@ -1,6 +1,6 @@
 using System.Net;
 
-namespace A
+namespace Helpers
 {
     public static class AddressValidator
     {
