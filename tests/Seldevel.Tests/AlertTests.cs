@@ -53,7 +53,7 @@ namespace Seldevel.Tests
                 Host = collector.TargetHost,
                 SendEmailTo = "ops@localhost",
                 CreatePlatformCanvas = size => NGraphics.Platforms.Current.CreateImageCanvas(size),
-                PP2ExportPlatformInfo = (out string machine, out C.AppKind platform, out string os, out string build) => { machine = "test"; platform = default; os = "linux"; build = "1"; }
+                PP2ExportPlatformInfo = (out string machine, out global::Core.AppKind platform, out string os, out string build) => { machine = "test"; platform = default; os = "linux"; build = "1"; }
             };
         }
 
@@ -143,7 +143,7 @@ namespace Seldevel.Tests
             await NextMailAsync();
             // The attachment as it was received, base64-encoded.
             var data = Regex.Match(smtp.Messages.Single(), "name=data-.*?\\n\\s*\\n([A-Za-z0-9+/=\\s]+?)\\s+--", RegexOptions.Singleline).Groups[1].Value;
-            Assert.Single(C.SessionFile.Read(new MemoryStream(Convert.FromBase64String(Regex.Replace(data, "\\s", "")))).SampleSets);
+            Assert.Single(SessionFiles.SessionFile.Read(new MemoryStream(Convert.FromBase64String(Regex.Replace(data, "\\s", "")))).SampleSets);
         }
 
         [Fact]

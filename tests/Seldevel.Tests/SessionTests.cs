@@ -6,7 +6,7 @@ using System.Net;
 using System.Text;
 using System.Threading.Tasks;
 using App.Remoting;
-using C;
+using SessionFiles;
 using Import;
 using Seldevel.Controller;
 using Seldevel.Licensing;

@@ -23,12 +23,12 @@ namespace Seldevel.Tests
 
 			window.TitleBar.ActionsButton.Menu.SaveItem.PerformClick();
 
-			C.SessionFile Saved()
+			SessionFiles.SessionFile Saved()
 			{
 				try
 				{
 					using (var file = File.OpenRead(SavedFile()))
-						return C.SessionFile.Read(file);
+						return SessionFiles.SessionFile.Read(file);
 				}
 				catch (Exception)
 				{

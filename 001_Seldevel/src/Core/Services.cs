@@ -23,12 +23,12 @@ namespace Core
             return GetAppInfo().GetInfo();
         }
 
-        private static C.AppOptions options = new C.AppOptions();
-        public static C.AppOptions GetOptions()
+        private static AppOptions options = new AppOptions();
+        public static AppOptions GetOptions()
         {
             return options;
         }
-        private static void SetOptions(C.AppOptions value)
+        private static void SetOptions(AppOptions value)
         {
             options = value;
         }

@@ -13,7 +13,6 @@ using Helpers;
 using App.Text;
 using App.Windows;
 using AppKit;
-using C;
 using Charts;
 using CoreGraphics;
 using TraceTargets;

@@ -54,6 +54,6 @@ namespace App.Remoting
         /// <summary>
         /// Expression-bodied; the kind is fixed for this implementation.
         /// </summary>
-        public C.AppKind GetAppKind() => C.AppKind.Desktop;
+        public AppKind GetAppKind() => AppKind.Desktop;
     }
 }

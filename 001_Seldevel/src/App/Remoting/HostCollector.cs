@@ -17,7 +17,6 @@ using MagHubShared.Messaging.Messages;
 using MagHubShared.Messaging.Messages.MagnetoMessages;
 using Nito.AsyncEx;
 using Helpers;
-using C;
 using App.Events;
 using Core;
 

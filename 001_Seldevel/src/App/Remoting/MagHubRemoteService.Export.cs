@@ -12,6 +12,7 @@ using System.Threading.Tasks;
 using System.Xml.Linq;
 using App.Events;
 using C;
+using SessionFiles;
 using Core;
 using TraceTargets;
 using Progress;

@@ -12,7 +12,7 @@ using Seldevel.Utils;
 using AsyncTaskRunner = Helpers.AsyncTaskRunner;
 using HubConstants = HubSettings.HubConstants;
 using LicenseChecker = C.LicenseChecker;
-using SampleSetImporter = C.SampleSetImporter;
+using SampleSetImporter = SessionFiles.SampleSetImporter;
 using TargetDescriptor = TraceTargets.TargetDescriptor;
 namespace App.Remoting
 {

@@ -1,5 +1,4 @@
 using App.Remoting;
-using C;
 using Core;
 using TraceTargets;
 using MagHubShared.Messaging.Messages.SentinelMessages;

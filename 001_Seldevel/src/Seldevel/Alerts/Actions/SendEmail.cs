@@ -23,7 +23,6 @@ using NGraphics;
 using MetaUI;
 
 using App.Sessions;
-using C;
 using Core;
 using Import;
 using Progress;

@@ -1,4 +1,4 @@
-namespace C
+namespace Core
 {
     /// <summary>
     /// Process-wide options, held by Core.Services.

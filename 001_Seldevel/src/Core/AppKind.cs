@@ -1,4 +1,4 @@
-namespace C
+namespace Core
 {
     /// <summary>
     /// Which kind of program is running.

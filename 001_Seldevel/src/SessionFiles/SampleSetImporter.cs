@@ -9,7 +9,7 @@ using Core;
 using Progress;
 using Seldevel.Model;
 
-namespace C
+namespace SessionFiles
 {
     /// <summary>Writes a collector's session as a session file.</summary>
     public static class ArchiveWriter

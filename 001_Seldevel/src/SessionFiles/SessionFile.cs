@@ -5,7 +5,7 @@ using System.Text;
 using Newtonsoft.Json;
 using Seldevel.Persistence;
 
-namespace C
+namespace SessionFiles
 {
     /// <summary>
     /// The session file: a four-byte mark, the format version, the length of a UTF-8 JSON body,
