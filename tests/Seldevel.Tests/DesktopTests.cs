@@ -56,7 +56,7 @@ namespace Seldevel.Tests
 
 			string clicked = null;
 			Answer(1001);
-			Alerts.ShowButtonsAlert("t", "m", NSAlertStyle.Informational, new AlertButton2("a", () => clicked = "a"), new AlertButton2("b", () => clicked = "b"));
+			Alerts.ShowButtonsAlert("t", "m", NSAlertStyle.Informational, new ActionAlertButton("a", () => clicked = "a"), new ActionAlertButton("b", () => clicked = "b"));
 			Assert.Equal("b", clicked);
 		}
 

@@ -36,12 +36,12 @@ namespace Desktop
 	/// <summary>
 	/// A button for Alerts.ShowButtonsAlert: its title, and the action a click runs.
 	/// </summary>
-	public class AlertButton2
+	public class ActionAlertButton
 	{
 		private readonly string title;
 		private readonly Action action;
 
-		public AlertButton2(string title, Action action)
+		public ActionAlertButton(string title, Action action)
 		{
 			this.title = title;
 			this.action = action;

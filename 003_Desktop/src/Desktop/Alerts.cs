@@ -103,7 +103,7 @@ namespace Desktop
 		/// <summary>
 		/// Initialized with a list of buttons to initialize the modal dialog with.
 		/// </summary>
-		public static void ShowButtonsAlert (string text, string title = null, NSAlertStyle style = NSAlertStyle.Informational, params AlertButton2[] buttons)
+		public static void ShowButtonsAlert (string text, string title = null, NSAlertStyle style = NSAlertStyle.Informational, params ActionAlertButton[] buttons)
 		{
 			NSAlert alert = new NSAlert ();
 			alert.AlertStyle = style;
@@ -116,7 +116,7 @@ namespace Desktop
 				alert.InformativeText = text;
 			}
 
-			foreach (AlertButton2 button in buttons) {
+			foreach (ActionAlertButton button in buttons) {
 				alert.AddButton (button.GetTitle ());
 			}
 
